@@ -1,0 +1,533 @@
+using System;
+using System.Drawing;
+using ZenviNia.SolviFen;
+using Rhino.Geometry;
+using ZenviNia.Structure.SAP;
+using ZenviNia.Structure.Props;
+using System.Collections.Generic;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.Elements.StructElem;
+using Rhino;
+using ZenviNia.Structure;
+namespace ZenviNia {
+  /// <summary>
+  /// Provides utility methods for interacting with SAP2000, CSiBridge, and other structural analysis and design tools within the ZenviNia Structure API.
+  /// </summary>
+  /// <remarks>The ggGHUtil class consolidates static methods for creating, duplicating, transforming, and
+  /// managing structural analysis models and their elements, supporting workflows that bridge ZenviNia's modeling
+  /// capabilities with external software formats and interactive design environments. It also offers utilities for
+  /// logging, error handling, and integration with Rhino visualization for model inspection. All methods are static and
+  /// intended for use in advanced structural modeling, automation, and interoperability scenarios.</remarks>
+  public partial class ggGHUtil {
+    /// <summary>
+    /// Builds a link, tendon or frame, chosen by the type of section at loPropID. An end with an ID
+    /// of zero or less gets a node allocated at its point. When the allocated node lies away from
+    /// the point, the gap becomes that end's offset.
+    /// </summary>
+    internal static SAPFrame ams(StructCurveElemAtts mAttributes, int loPropID, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, 
+      Curve cl, int orientNodeID, Point3d orientation, double angle) {
+      amq();
+      SAPFrame elem;
+      double scale = SolviFen.SolviFen.aoe();
+      int loFrameID = amk.cqk.crx.cgu(Math.Max(1, mAttributes.mLowID));
+      SAPSectLink secl = amk.cqk.crr[loPropID] as SAPSectLink;
+      SAPSectTendon sect = amk.cqk.crr[loPropID] as SAPSectTendon;
+      bool isLink = secl != null;
+      bool isTendon = sect != null;
+      if (isLink)
+        elem = new SAPLink(loFrameID, -1, -2, -3);
+      else if (isTendon)
+        elem = new SAPTendon(loFrameID, -1, -2, -3);
+      else
+        elem = new SAPFrame(loFrameID, -1, -2, -3);
+      elem.Guid = mAttributes.mGlobalID;
+      int onRef = nodeIDOne, otRef = nodeIDTwo, onoRef = orientNodeID;
+      int loNode = Math.Max(1, mAttributes.mLowID);
+      const double tol = 2 / 1000.0;
+      Vector3d pOne = Vector3d.Unset, eOne = Vector3d.Unset;
+      SAPNode nOne = null, nTwo = null;
+      if (nodeIDOne <= 0) {
+        if (nPt1 != Point3d.Unset) {
+          Point3d np = scale * nPt1;
+          nOne = allocateNode(nPt1, null, Plane.Unset, loNode, 0, mAttributes.dhm * SolviFen.SolviFen.mScaleToCAD, true) as SAPNode;
+          onRef = nOne.cxb;
+          Point3d np2 = nOne.rfb;
+          if (np2.DistanceTo(np) > 0.001)
+            pOne = np - np2;
+        }
+      } else {
+        nOne = amk.cqk.csb[onRef];
+        if (nOne != null)
+          nOne.cnt += 1;
+      }
+      if (nodeIDTwo <= 0) {
+        if (nPt2 != Point3d.Unset) {
+          Point3d np = scale * nPt2;
+          nTwo = allocateNode(nPt2, null, Plane.Unset, loNode, 0, mAttributes.dhm * SolviFen.SolviFen.mScaleToCAD, true) as SAPNode;
+          otRef = nTwo.cxb;
+          Point3d np2 = nTwo.rfb;
+          if (np2.DistanceTo(np) > tol * SolviFen.SolviFen.mScaleFromCAD)
+            eOne = np - np2;
+        }
+      } else {
+        nTwo = amk.cqk.csb[otRef];
+        if (nTwo != null)
+          nTwo.cnt += 1;
+      }
+      // An orientation ID of zero or less means no orientation node.
+      if (orientNodeID <= 0)
+        onoRef = 0;
+      // A curve overrides both node IDs and both points, because it reassigns both ends.
+      if (cl != null) {
+        Point3d ptOne = cl.PointAtStart;
+        nOne = allocateNode(ptOne, null, Plane.Unset, loNode, 0, mAttributes.dhm * SolviFen.SolviFen.mScaleToCAD, true) as SAPNode;
+        onRef = nOne.cxb;
+        Point3d np2 = nOne.rfb;
+        // Curve ends are in CAD units. They are scaled to model units before being compared with
+        // the node position.
+        ptOne *= SolviFen.SolviFen.mScaleFromCAD;
+        if (np2.DistanceTo(ptOne) > tol * SolviFen.SolviFen.mScaleFromCAD)
+          pOne = ptOne - np2;
+        Point3d ptTwo = cl.PointAtEnd;
+        nTwo = allocateNode(ptTwo, null, Plane.Unset, loNode, 0, mAttributes.dhm * SolviFen.SolviFen.mScaleToCAD, true) as SAPNode;
+        otRef = nTwo.cxb;
+        np2 = nTwo.rfb;
+        ptTwo *= SolviFen.SolviFen.mScaleFromCAD;
+        if (np2.DistanceTo(ptTwo) > tol * SolviFen.SolviFen.mScaleFromCAD)
+          eOne = ptTwo - np2;
+        // A non-linear curve is stored as an arc through its start, the point at half its length
+        // and its end. Any other curvature is not kept.
+        if (!cl.IsLinear(amk.cqe)) {
+          elem.esc = cl.PointAtNormalizedLength(0.5) * SolviFen.SolviFen.mScaleFromCAD;
+          elem.mAxisCurve = new ArcCurve(new Arc(cl.PointAtStart * SolviFen.SolviFen.mScaleFromCAD, elem.esc, cl.PointAtEnd * SolviFen.SolviFen.mScaleFromCAD));
+        }
+      }
+      // Start and end on the same node cannot form a beam. cnt is lowered on both nodes before
+      // throwing.
+      if (onRef == otRef) {
+        StructNode n = amk.cqk.csb[onRef];
+        string ts = "";
+        if (n != null)
+          ts = n.rfb.ToString();
+        nOne.cnt -= 1;
+        nTwo.cnt -= 1;
+        throw new Exception("Reference for start/end of beam element are identical (" + onRef.ToString() + ") location of node: "+ts);
+      }
+      // Except for tendons, a frame already joining these two nodes is returned instead of a new
+      // one, and cnt is lowered on both nodes.
+      if (!isTendon) {
+        SAPFrame sec = nOne.con(nTwo.cxb) as SAPFrame;
+        if (sec != null) {
+          nOne.cnt -= 1;
+          nTwo.cnt -= 1;
+          return sec;
+        }
+      }
+      elem.dif = loPropID;
+      elem.dig = onoRef;
+      // An end offset is stored only when longer than amk.cqe. The other end gets Vector3d.Zero,
+      // and values already in dik are added to rather than replaced.
+      if (pOne.IsValid && pOne.Length > amk.cqe) {
+        if (eOne.IsValid && eOne.Length > amk.cqe) {
+          if (elem.dik == null)
+            elem.dik = new Vector3d[] { pOne, eOne };
+          else {
+            elem.dik[0] = pOne + (elem.dik[0].IsValid ? elem.dik[0] : Vector3d.Zero);
+            elem.dik[1] = eOne + (elem.dik[1].IsValid ? elem.dik[1] : Vector3d.Zero);
+          }
+        } else {
+          if (elem.dik == null)
+            elem.dik = new Vector3d[] { pOne, Vector3d.Zero };
+          else
+            elem.dik[0] = pOne + (elem.dik[0].IsValid ? elem.dik[0] : Vector3d.Zero);
+        }
+      } else if (eOne.IsValid && eOne.Length > amk.cqe) {
+        if (elem.dik == null)
+          elem.dik = new Vector3d[] { Vector3d.Zero, eOne };
+        else
+          elem.dik[1] = eOne + (elem.dik[1].IsValid ? elem.dik[1] : Vector3d.Zero);
+      }
+      elem.dih = new int[] { onRef, otRef };
+      amk.cqk.cua(elem);
+      // A valid orientation vector is scaled to model units and applied with the angle. Without
+      // one, only the angle is stored.
+      if (orientation.IsValid)
+        elem.dfu(orientation* scale, angle);
+      else
+        elem.rfl = angle;
+      elem.esd = mAttributes.mCardinal;
+      SAPSect sf = amk.cqk.crr[loPropID];
+      // A centroid cardinal point is replaced by the one derived from the section's integration
+      // points whenever those are not centroid.
+      if (sf != null && mAttributes.mCardinal == SAPSect.Cardinal.CENTROID && sf.IP != ggPropSec.IntegrationPoints.CENTROID)
+        elem.esd = SAPSect.fch(sf.IP);
+      elem.esf = mAttributes.CompressionLimit;
+      elem.esg = mAttributes.TensionLimit;
+      elem.ese = mAttributes.mHingeAssignments;
+      elem.setAtts(mAttributes);
+      return elem;
+    }
+
+    /// <summary>
+    /// Copies the model's own frame when the ID is found, otherwise the passed element.
+    /// </summary>
+    public static IStructBeam duplicateBeam(IStructBeam elem) {
+      SAPFrame f = amk.cqk.crx[elem.ID];
+      return f == null ? new SAPFrame(elem) : new SAPFrame((IStructBeam)f);
+    }
+    /// <summary>
+    /// Moves a copy of the node in CAD units and converts back to model units. The new node keeps
+    /// the old node's attributes. Any exception returns null.
+    /// </summary>
+    public static StructNode TransformNode(IStructNode node, int loNode, Transform xform, double tol) {
+      string s = "";
+      // Any status from dj.boc other than None aborts with its message.
+      if (dj.boc(ref s) != dj.dk.None) {
+        if (aml)
+          amo();
+        throw new Exception(s + ahh.raj(25845) + ae.amh);
+      }
+      try {
+        SAPNode n = amk.cqk.csb[node.ID];
+        Point3d p = n.rfb;
+        p.Transform(SolviFen.SolviFen.mXformToCAD);
+        p.Transform(xform);
+        p.Transform(SolviFen.SolviFen.mXformFromCAD);
+        return allocateNode(p, new StructNodeAttributes(n.cxh, n.cnk, n.cnl, n.cxd, n.cno, loNode), loNode, tol, false);
+      } catch (Exception) { }
+      return null;
+    }
+    /// <summary>
+    /// Copies a frame under a new ID and moves its end nodes by xform, which applies in CAD units.
+    /// Any failure, including a missing end node, returns null.
+    /// </summary>
+    public static IStructBeam TransformBeam(int id, int loId, int loNode, int group, Transform xform, double tol) {
+      string s = "";
+      if (dj.boc(ref s) != dj.dk.None) {
+        if (aml)
+          amo();
+        throw new Exception(s + ahh.raj(25624) + ae.amh);
+      }
+      try {
+        SAPFrame elem = amk.cqk.crx[id];
+        if (elem == null)
+          return null;
+        SAPFrame nElem = new SAPFrame((IStructBeam)elem);
+        nElem.cxb = amk.cqk.crx.cgu(loId);
+        if (group > 0)
+          nElem.cxc = group;
+        SAPNode n = amk.cqk.csb[nElem.dih[0]];
+        if (n == null)
+          return null;
+        Point3d p = n.rfb;
+        p.Transform(SolviFen.SolviFen.mXformToCAD);
+        p.Transform(xform);
+        p.Transform(SolviFen.SolviFen.mXformFromCAD);
+        Point3d pStart = p;
+        nElem.dih[0] = TransformNode(n, loNode, xform, tol).ID;
+        n = amk.cqk.csb[nElem.dih[1]];
+        if (n == null)
+          return null;
+        nElem.dih[1] = TransformNode(n, loNode, xform, tol).ID;
+        amk.cqk.cua(nElem);
+        if (nElem.dig > 0) {
+          n = amk.cqk.csb[nElem.dig];
+          nElem.dig = TransformNode(n, loNode, xform, tol).ID;
+        } else {
+          // Without an orientation node, the point one unit along the local Z axis is moved and
+          // its direction from the moved start node is kept as the new orientation.
+          Plane o = elem.OrientationPlane();
+          p = SolviFen.SolviFen.mScaleToCAD * (o.Origin + o.ZAxis);
+          p.Transform(xform);
+          p = SolviFen.SolviFen.mScaleFromCAD * p;
+          Vector3d v = p - pStart;
+          nElem.dfw(v, 0);
+        }
+        return nElem;
+      } catch (Exception) { }
+      return null;
+    }
+    #region Beam
+    /// <summary>
+    /// The end node IDs are copied before the frame is removed, so both nodes can still be released
+    /// afterwards. A missing frame releases nothing.
+    /// </summary>
+    public static void releaseElement(int id) {
+      SAPFrame elem = amk.cqk.crx[id];
+      List<int> ids = new List<int>();
+      if (elem != null) {
+        ids.AddRange(elem.dih);
+        amk.cqk.cuv(elem, false);
+      }
+      foreach (int i in ids)
+        releaseNode(i);
+    }
+    #endregion
+    #region Line
+    /// <summary>
+    /// Points are scaled by aoe(), and the curve is converted from CAD units. Identical end nodes
+    /// return null, and an existing line between the two nodes is returned in place of a new one.
+    /// </summary>
+    public static IStructLine allocateLine(int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, LineAttributes atts) {
+      string s = "";
+      if (dj.bod(ref s) != dj.dk.None) {
+        if (aml)
+          amo();
+        throw new Exception(s + ahh.raj(28424) + ae.amh);
+      }
+      try {
+        double scale= SolviFen.SolviFen.aoe();
+        int oNodeID = nodeIDOne, tNodeID = nodeIDTwo, orientID = 0;
+        int loNode = amk.cqk.csb.cgu(atts.mLoNodeID);
+        bool changed = false;
+        if (nodeIDOne <= 0 && nPt1 != Point3d.Unset) {
+          Point3d np = new Point3d(nPt1.X * scale, nPt1.Y * scale, nPt1.Z * scale) ;
+          SAPNode nd = amk.cqk.ctn(np, ref loNode, out changed);
+          oNodeID = nd.cxb;
+          nd.cnt += 1;
+        }
+        if (nodeIDTwo <= 0 && nPt2 != Point3d.Unset) {
+          Point3d np = new Point3d(nPt2.X * scale, nPt2.Y * scale, nPt2.Z * scale);
+          SAPNode nd = amk.cqk.ctn(np, ref loNode, out changed);
+          tNodeID = nd.cxb;
+          nd.cnt += 1;
+        }
+        if (cl != null) {
+          Curve c = cl.DuplicateCurve();
+          c.Transform(SolviFen.SolviFen.mXformFromCAD);
+          SAPNode nd = amk.cqk.ctn(c.PointAtStart, ref loNode, out changed);
+          oNodeID = nd.cxb;
+          nd.cnt += 1;
+          nd = amk.cqk.ctn(c.PointAtEnd, ref loNode, out changed);
+          tNodeID = nd.cxb;
+          nd.cnt += 1;
+        }
+        if (oNodeID == tNodeID && orientID == 0)
+          return null;
+        if (orientID == oNodeID || orientID == tNodeID)
+          return null;
+        ZenviNia.Structure.StructLine ret = amk.cqk.csb[oNodeID].cnx(tNodeID);
+        if(ret!=null)
+          return ret;
+        ret = new ZenviNia.Structure.StructLine(amk.cqk.csc.cgu(Math.Max(1, atts.mLoID)));
+        ret.cms = new int[] { oNodeID, tNodeID };
+        amk.cqk.ctz(ret);
+        return ret;
+      } catch (Exception err) { ggBasic.printMessage(err.Message); }
+      return null;
+    }
+    public static IStructLine duplicateLine(IStructLine line) {
+      ZenviNia.Structure.StructLine l = amk.cqk.csc[line.ID];
+      return l == null ? new ZenviNia.Structure.StructLine(line) : new ZenviNia.Structure.StructLine(l);
+    }
+    public static void releaseCurve(int id) {
+      amk.cqk.cuj(id);
+    }
+    #endregion Line Regions
+    #region Wall
+    /// <summary>
+    /// The flag read by aqw is restored with aqv before returning. An unknown area returns
+    /// Guid.Empty.
+    /// </summary>
+    public static Guid bakeArea(IStructArea area) {
+      bool b = SolviFenUtil.Instance.ank.aqw();
+      SAPArea c = amk.cqk.csw[area.ID];
+      SAPArea elem = c;
+      if (elem == null)
+        return Guid.Empty;
+      if (!StructureModel.cqj.cvl)
+        StructureModel.cqj.cvn(amk, true, false);
+      SolviFenUtil.Instance.ank.aqv(b);
+      return elem.Guid;
+    }
+    public static void releaseArea(int id) {
+      amk.cqk.csi.cgw(id, true);
+    }
+    #endregion Wall
+    #region FiniteElement
+    /// <summary>
+    /// An element not yet in the model is added before drawing. The flag read by aqw is restored at
+    /// the end.
+    /// </summary>
+    public static Guid bakeFE(RhinoDoc rhinoDoc, IStructFiniteElement elem) {
+      bool b = SolviFenUtil.Instance.ank.aqw();
+      SAPArea c = amk.cqk.csw[elem.ID];
+      SAPArea f = c;
+      if (f == null) {
+        f = new SAPArea(elem);
+        amk.cqk.cty(f);
+      }
+      if (!StructureModel.cqj.cvl)
+        StructureModel.cqj.cvn(amk, true, false);
+      f.__nd569f65ac7be64108c26cf33(StructureModel.cqj.cvf.LayerIndex);
+      foreach (int id in f.dih)
+        bakeNode(rhinoDoc, amk.cqk.csb[id]);
+      if (StructureModel.cqi.ain)
+        f.__n63af4b98098c7671d356ce63(rhinoDoc);
+      SolviFenUtil.Instance.ank.aqr = b;
+      return f.Guid;
+    }
+    #endregion FiniteElement
+    #region Mesh
+    /// <summary>
+    /// Applies one property, found or created by name, to every face.
+    /// </summary>
+    public static List<SAPArea> MeshGenFE(string prop, Mesh mesh, double tol, out List<StructNode> nodes, bool triangulate) {
+      Mesh mesh2 = new Mesh();
+      Struct2DProp prop2d = amk.cqk.crs.establishByName(prop);
+      StructFiniteElemAtts atts = new StructFiniteElemAtts(1, "", 1, Color.Empty, false, 1, null, null, tol, 0);
+      return MeshGenFE(new List<int>() { prop2d.cxb }, mesh, atts, out nodes, triangulate, null, null, null, out mesh2);
+    }
+    public static List<SAPArea> MeshGenFE(List<int> propIDs, Mesh mesh, StructFiniteElemAtts atts, out List<StructNode> nodes, bool triangulate, List<Vector3d> orientations, List<double> rotAngles, IStructNode orientNode, out Rhino.Geometry.Mesh reshapedFaces) {
+      string s = "";
+      if (dj.bod(ref s) != dj.dk.None) {
+        if (aml)
+          amo();
+        throw new Exception(s + ahh.raj(28394) + ae.amh);
+      }
+      reshapedFaces= new Mesh();
+      nodes = new List<StructNode>();
+      if (propIDs == null || propIDs.Count == 0) {
+        return null;
+      }
+      List<double> angles = new List<double>();
+      if (rotAngles != null)
+        angles = rotAngles;
+      List<Vector3d> orients = new List<Vector3d>();
+      if (orientations != null)
+        orients = orientations;
+      int loNode = Math.Max(1, atts.mLowNodeID);
+      int nVertices = mesh.Vertices.Count;
+      int loProp = propIDs[0];
+      double lenFactor;
+      int[] nodeIDs = new int[nVertices];
+      SAPArea extraRegion = null;
+      List<SAPArea> newArea = new List<SAPArea>(mesh.Faces.Count);
+      bool changed = false;
+      double scaleFromCAD = SolviFen.SolviFen.mScaleFromCAD;
+      lenFactor = scaleFromCAD;
+      double maxDistance = atts.mCoincTol * lenFactor;
+      // Each vertex reuses any node within maxDistance (the coincidence tolerance in model units),
+      // otherwise a new node named "MESH.<id>" is made. cnt rises once per vertex, even when the
+      // node is shared.
+      for (int i = 0; i < nVertices; i++) {
+        Rhino.Geometry.Point3f pntf = mesh.Vertices[i];
+        SAPNode newNode = amk.cqk.cto(new Point3d(pntf.X * lenFactor, pntf.Y * lenFactor, pntf.Z * lenFactor), ref loNode, maxDistance, out changed);
+        if (changed)
+          newNode.cxd = "MESH." + newNode.cxb.ToString();
+        newNode.cnt++;
+        nodes.Add(newNode);
+        nodeIDs[i] = newNode.ID;
+      }
+      // nVertices is reused here as the face count.
+      nVertices = mesh.Faces.Count;
+      Vector3d orientVector = Vector3d.Unset;
+      for (int loSurface = 0; loSurface < nVertices; loSurface++) {
+        // Faces beyond the end of propIDs keep the last property used. Faces beyond the angle list
+        // get angle 0, and faces beyond the orientation list get Vector3d.Unset.
+        if (loSurface < propIDs.Count)
+          loProp = propIDs[loSurface];
+        atts.mAngle = loSurface < angles.Count ? angles[loSurface] : 0;
+        if (loSurface < orients.Count) {
+          orientVector = orients[loSurface];
+        } else {
+          orientVector = Vector3d.Unset;
+        }
+        MeshFace mf = mesh.Faces.GetFace(loSurface);
+        int nA = mf.A;
+        int nB = mf.B;
+        int nC = mf.C;
+        // On a triangular face D equals C.
+        int nD = mf.D;
+        extraRegion = null;
+        newArea.Add(allocateFE(loProp, atts.mGroup, nodeIDs[nA], nodeIDs[nB], nodeIDs[nC], nodeIDs[nD],
+          Point3d.Unset, Point3d.Unset, Point3d.Unset, Point3d.Unset, orientNode, orientVector, 0, ref extraRegion, atts.mLowNodeID, atts.mLowID, triangulate, atts.mDummy));
+        // A non-null extraRegion means allocateFE split or reshaped this face; the second area is
+        // appended right after the first, and a red copy of the face, shrunk to 0.9 about the
+        // average of its four vertices, goes into reshapedFaces. Example: vertices (0,0,0),
+        // (2,0,0), (2,2,0) and (0,2,0) give centre (1,1,0), so (2,0,0) becomes (1.9,0.1,0). On a
+        // triangle C appears twice, so the centre leans toward C.
+        if (extraRegion != null) {
+          newArea.Add(extraRegion);
+          Rhino.Geometry.Point3f pntfA = mesh.Vertices[nA];
+          Rhino.Geometry.Point3f pntfB = mesh.Vertices[nB];
+          Rhino.Geometry.Point3f pntfC = mesh.Vertices[nC];
+          Rhino.Geometry.Point3f pntfD = mesh.Vertices[nD];
+          Transform s2 = Transform.Scale((Point3d)new Point3f((pntfA.X + pntfB.X + pntfC.X + pntfD.X) / 4f, (pntfA.Y + pntfB.Y + pntfC.Y + pntfD.Y) / 4f, (pntfA.Z + pntfB.Z + pntfC.Z + pntfD.Z) / 4f), 0.9);
+          Point3d pA = new Point3d(pntfA.X, pntfA.Y, pntfA.Z);
+          Point3d pB = new Point3d(pntfB.X, pntfB.Y, pntfB.Z);
+          Point3d pC = new Point3d(pntfC.X, pntfC.Y, pntfC.Z);
+          Point3d pD = new Point3d(pntfD.X, pntfD.Y, pntfD.Z);
+          pA.Transform(s2);
+          pB.Transform(s2);
+          pC.Transform(s2);
+          pD.Transform(s2);
+          System.Drawing.Color c = Color.Red;
+          int iVertex = reshapedFaces.Vertices.Count;
+          reshapedFaces.Vertices.Add(pA);
+          reshapedFaces.Vertices.Add(pB);
+          reshapedFaces.Vertices.Add(pC);
+          reshapedFaces.Vertices.Add(pD);
+          reshapedFaces.VertexColors.Add(c);
+          reshapedFaces.VertexColors.Add(c);
+          reshapedFaces.VertexColors.Add(c);
+          reshapedFaces.VertexColors.Add(c);
+          reshapedFaces.Faces.AddFace(iVertex, iVertex + 1, iVertex + 2, iVertex + 3);
+        }
+      }
+      // Callers get null rather than an empty mesh when no face was reshaped.
+      if (reshapedFaces.Vertices.Count == 0)
+        reshapedFaces = null;
+      return newArea;
+    }
+    #endregion Mesh
+    public static Guid bakeElement(RhinoDoc rhinoDoc, IStructElement elem) {
+      bool b = SolviFenUtil.Instance.ank.aqw();
+      SolviFenUtil.Instance.ank.arg();
+      SAPFrame elem2 = amk.cqk.crx[elem.ID];
+      if (elem2 == null) {
+        elem2 = new SAPFrame(elem);
+        amk.cqk.cua(elem2);
+      }
+      if (!StructureModel.cqj.cvl)
+        StructureModel.cqj.cvn(amk, true, false);
+      // Only end nodes whose cnu flag is false are drawn.
+      SAPNode nd = amk.cqk.csb[elem2.dih[0]];
+      if (nd != null && !nd.cnu)
+        bakeNode(rhinoDoc, nd);
+      nd = amk.cqk.csb[elem2.dih[1]];
+      if (nd != null && !nd.cnu)
+        bakeNode(rhinoDoc, nd);
+      elem2.__nd569f65ac7be64108c26cf33(StructureModel.cqj.cvf.LayerIndex);
+      if (StructureModel.cqi.aim) {
+        if (amk.cqk.crr[elem2.dif] == null)
+          amk.cqk.crr.Add(new SAPSect((StructPropSec)amk.cqk.crr[elem2.dif]));
+        elem2.__n63af4b98098c7671d356ce63(rhinoDoc);
+      }
+      SolviFenUtil.Instance.ank.aqr = b;
+      return elem2.Guid;
+    }
+    #region Line
+    public static Guid bakeLine(RhinoDoc rhinoDoc, IStructLine elem) {
+      bool b = SolviFenUtil.Instance.ank.aqw();
+      StructLine c = amk.cqk.csc[elem.ID];
+      StructLine elem2 = c;
+      if (elem2 == null) {
+        elem2 = new ZenviNia.Structure.StructLine(elem);
+        amk.cqk.ctz(elem2);
+      }
+      if (!StructureModel.cqj.cvl)
+        StructureModel.cqj.cvn(amk, true, false);
+      elem2.cng();
+      SAPNode nd = amk.cqk.csb[elem2.cms[0]];
+      if (nd != null)
+        bakeNode(rhinoDoc, nd);
+      nd = amk.cqk.csb[elem2.cms[1]];
+      if (nd != null)
+        bakeNode(rhinoDoc, nd);
+      SolviFenUtil.Instance.ank.aqr = b;
+      return elem2.Guid;
+    }
+    #endregion Line
+  }
+}

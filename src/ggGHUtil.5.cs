@@ -1,0 +1,604 @@
+using System;
+using System.Collections.Generic;
+using Rhino.Geometry;
+using Rhino.DocObjects;
+using Rhino.Collections;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.StructLoads;
+using ZenviNia.Structure.StructLists;
+using ZenviNia.Structure.Rhino;
+using ZenviNia.Structure.SAP;
+using ZenviNia.Structure.StructGrids;
+using ZenviNia.GGRhino;
+using Rhino;
+using Rhino.Input.Custom;
+using ZenviNia.Structure;
+using Rhino.Display;
+using System.Linq;
+using Rhino.FileIO;
+using Rhino.Render.ChangeQueue;
+
+namespace ZenviNia
+{
+    public partial class ggGHUtil
+    {
+        #region Elements
+        public static IStructBeam allocateCable(StructPropSec prop, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, SAPCableType cableType, int numSegs, double addWeight, double projLoad, double shapeVal, bool useDeform, bool asFrame, int loNodeID, int loELemID, double coincNodeTol)
+        {
+            allocateModel();
+            double scale = GGRhino.GGRhino.convFromCAD();
+            // A lower node ID of zero or below is raised to 1, so -3 becomes 1.
+            int loN = Math.Max(1, loNodeID);
+            double TOL = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * GGRhino.GGRhino.mScaleFromCAD;
+            Point3d end = Point3d.Unset;
+            Vector3d error1 = Vector3d.Unset;
+            Vector3d error2 = Vector3d.Unset;
+            SAPNode startNode = null;
+            SAPNode endNode = null;
+            // An ID of zero or below means no existing node was given, so one is allocated at
+            // nPt1. If nPt1 is also unset, the start node stays null.
+            if (nodeIDOne <= 0)
+            {
+                if (nPt1 != Point3d.Unset)
+                {
+                    // The requested point is scaled before the comparison because the node
+                    // position rfb is compared in scaled units.
+                    Point3d nScaled = new Point3d(nPt1.X, nPt1.Y, nPt1.Z) * scale;
+                    startNode = (SAPNode)allocateNode(nPt1, null, Plane.Unset, loN, 0, coincNodeTol);
+                    nodeIDOne = startNode.cxb;
+                    Point3d pnt = startNode.rfb;
+                    // When the allocated node lies more than TOL from the requested point, the
+                    // offset is kept in error1. This happens, for example, when an existing node
+                    // within coincNodeTol is reused.
+                    if (pnt.DistanceTo(nScaled) > TOL)
+                        error1 = nScaled - pnt;
+                }
+            }
+            else
+            {
+                // A positive ID refers to an existing node. Its cnt is raised for this cable end
+                // and lowered again if the ends turn out to coincide.
+                startNode = amk.cqk.csb[nodeIDOne];
+                if (startNode != null)
+                    startNode.cnt++;
+            }
+            if (nodeIDTwo <= 0)
+            {
+                if (nPt2 != Point3d.Unset)
+                {
+                    Point3d nScaled = new Point3d(nPt2.X * scale, nPt2.Y * scale, nPt2.Z * scale);
+                    endNode = (SAPNode)allocateNode(nPt2, null, Plane.Unset, loN, 0, coincNodeTol);
+                    nodeIDTwo = endNode.cxb;
+                    Point3d pnt = endNode.rfb;
+                    if (pnt.DistanceTo(nScaled) > TOL)
+                        error2 = nScaled - pnt;
+                }
+            }
+            else
+            {
+                endNode = amk.cqk.csb[nodeIDTwo];
+                if (endNode != null)
+                    endNode.cnt++;
+            }
+            // A curve takes precedence: its endpoints replace whatever start and end nodes were
+            // chosen from IDs or points above.
+            if (cl != null)
+            {
+                end = cl.PointAtStart;
+                startNode = (SAPNode)allocateNode(end, null, Plane.Unset, loN, 0, coincNodeTol);
+                nodeIDOne = startNode.cxb;
+                Point3d pnt = startNode.rfb;
+                if (pnt.DistanceTo(end) > TOL)
+                    error1 = end - pnt;
+                end = cl.PointAtEnd;
+                endNode = (SAPNode)allocateNode(end, null, Plane.Unset, loN, 0, coincNodeTol);
+                nodeIDTwo = endNode.cxb;
+                pnt = endNode.rfb;
+                if (pnt.DistanceTo(end) > TOL)
+                    error2 = end - pnt;
+            }
+            // A cable whose two ends resolve to the same node is rejected. The cnt increments made
+            // for both ends are undone before throwing.
+            if (nodeIDOne == nodeIDTwo)
+            {
+                SAPNode nnn = amk.cqk.csb[nodeIDOne];
+                string msg = "";
+                if (nnn != null)
+                    msg = nnn.rfb.ToString();
+                startNode.cnt--;
+                endNode.cnt--;
+                throw new Exception("Nodes with " + nodeIDOne.ToString() + " are coincident...   node positions:  " + msg);
+            }
+            // The element ID is requested from loELemID upward, with a floor of 1.
+            int elemID = amk.cqk.crx.cgu(Math.Max(1, loELemID));
+            SAPCable beamSAP = new SAPCable(elemID, nodeIDOne, nodeIDTwo, cableType, numSegs, addWeight, projLoad, shapeVal, useDeform, asFrame);
+            beamSAP.Name = "Cable" + elemID.ToString();
+            beamSAP.dif = prop.ID;
+            beamSAP.dih = new int[2] { nodeIDOne, nodeIDTwo };
+            amk.cqk.cua(beamSAP);
+            return beamSAP;
+        }
+
+        #endregion
+        #region Constraints
+        public static StructConstraint allocateConstraintLocal(string name, IStructList group, bool x, bool y, bool z, bool xx, bool yy, bool zz)
+        {
+            // The licence is checked before anything is allocated, so a failed check throws and
+            // leaves the model unchanged.
+            if (dj.bnz() != dj.dk.Valid)
+            {
+                if (aml)
+                    amo();
+                throw new Exception("License error: " + ae.amh);
+            }
+            // The constraint ID is also put into its name, for example "ConLoc7 " followed by the
+            // given name.
+            int loParentID = amk.cqk.cth.cgu(1);
+            SAPConstraintLocal constraint = new SAPConstraintLocal("ConLoc" + loParentID.ToString() + " " + name, group, x, y, z, xx, yy, zz);
+            constraint.cxb = loParentID;
+            amk.cqk.cth.Add(constraint);
+            return constraint;
+        }
+        public static StructConstraint allocateConstraint(string name, IStructList group, SAPConstraintDiaphragm.AXIS axis, IStructAxis coordSys, bool replace)
+        {
+            if (dj.bnz() != dj.dk.Valid)
+            {
+                if (aml)
+                    amo();
+                throw new Exception("License error: " + ae.amh);
+            }
+            // The constraint ID is also put into its name, for example "ConDia7 " followed by the
+            // given name.
+            int loParentID = amk.cqk.cth.cgu(1);
+            SAPConstraintDiaphragm constraint = new SAPConstraintDiaphragm("ConDia" + loParentID.ToString() + " " + name, group, axis, coordSys, replace);
+            constraint.cxb = loParentID;
+            amk.cqk.cth.Add(constraint);
+            return constraint;
+        }
+        #endregion
+        #region Design
+        public static SAPSectionCut allocateSectionCut(string name, string group, Brep cutsurface, Plane localaxis,Vector3d direction)
+        {
+            allocateModel();
+            SAPSectionCut sectioncut = new SAPSectionCut(0, name, group, cutsurface, localaxis);
+            int id = sectioncut.cxb;
+            // The ID from the constructor is kept only when it is positive and not already taken
+            // in ctd. Otherwise a new one is drawn starting from 1.
+            if (id <= 0 || amk.cqk.ctd[sectioncut.ID] != null)
+                sectioncut.cxb = amk.cqk.ctd.cgu(1);
+            // An invalid direction vector leaves the section cut at its default orientation.
+            if(direction.IsValid)
+            sectioncut.fan(direction, 0);
+            amk.cqk.ctd.Add(sectioncut);
+            return sectioncut;
+
+        }
+        public static void releaseSectionCut(int id)
+        {
+            amk.cqk.ctd.cgw(id);
+        }
+        #endregion
+        #region AreaElements
+        public static SAPArea allocateArea(Struct2DProp prop, Polyline perim, string name, Vector3d direction, SAPMeshOptions smo, out List<StructNode> nodes)
+        {
+            nodes = new List<StructNode>(4);
+            string vecstr = "";
+               
+            // Unlike the constraint and load helpers, a failed licence check here returns null
+            // instead of throwing.
+            if (dj.boc(ref vecstr) != dj.dk.Valid)
+            {
+                if (aml)
+                    amo();
+                return null;
+            }
+
+            // Nodes for the area are allocated relative to the current last node ID.
+            int id = amk.cqk.csb.Last;
+            List<int> nodeIDs = new List<int>();
+
+            // Trailing perimeter points that coincide with the first point within tol are dropped.
+            // A closed polyline repeats its start, so a square given as 5 points keeps 4. If every
+            // point coincides, null is returned.
+            int count = perim.Count;
+            Point3d startpt = perim[count - 1];
+            double tol = amk.cqe;
+            while (startpt.DistanceTo(perim[0]) < tol)
+            {
+                count--;
+                if (count == 0)
+                    return null;//should not happen!
+                startpt = perim[count - 1];
+            }
+            // Each point is compared with the previous kept point, starting from the last kept
+            // one, so consecutive duplicates are skipped. For example, A, A, B, C, D yields 4
+            // nodes.
+            for (int i = 0; i < count; i++)
+            {
+                Point3d pt = perim[i];
+                if (pt.DistanceTo(startpt) < tol)
+                    continue;
+                StructNode node = allocateNode(pt, null, id, amk.cqe, false);
+                nodeIDs.Add(node.ID);
+                nodes.Add(node);
+                startpt = pt;
+            }
+            // An area needs at least 3 distinct corners. Otherwise null is returned and no area is
+            // added.
+            if (nodeIDs.Count < 3)
+                return null;
+
+            // A null property is stored as property ID 0.
+            SAPArea area = new SAPArea(amk.cqk.csw.cgu(1), prop == null ? 0 : prop.cxb, nodeIDs.ToArray(), smo);
+            area.cxk =amk;
+            if (direction.IsValid)
+            {
+                area.dfw(direction);
+            }
+            amk.cqk.cty(area);
+            // When bxp is set, the name is a leading space plus the ID and an optional " - name",
+            // for example " 12 - Roof".
+            if (amk.bxp)
+            {
+                area.cxd = (amk.bxp ? " " : "") + area.cxb.ToString() + (String.IsNullOrEmpty(name) ? "" : (" - " + name));
+                return area;
+            }
+            else if (!string.IsNullOrEmpty(name))
+            {
+                // If another area already has this name, the ID is prefixed to keep names
+                // distinct, for example "12 - Roof". If the found area is this one, its name is
+                // left as it is.
+                SAPArea test = amk.cqk.csw.getByName(name);
+                if (test != null)
+                {
+                    if (test == area)
+                        return area;
+                    area.cxd = area.cxb.ToString() + " - " + name;
+                    return area;
+                }
+                area.cxd = name;
+            }
+            else
+            {
+                // Without a name, the area is named by its ID.
+                area.cxd = area.cxb.ToString();
+                return area;
+            }
+            return area;
+        }
+        public static SAPArea allocateFE(string prop, int groupID, int nodeIDOne, int nodeIDTwo, int nodeIDThree, int nodeIDFour, Point3d pt1, Point3d pt2, Point3d pt3, Point3d pt4, IStructNode orientNode, double orientAngle, ref SAPArea triAdditional, int lowNodeID, int lowElemID, bool triangulate, bool dummy)
+        {
+            // The property is looked up or created by name. The orientation vector is passed as
+            // unset, so only orientNode and orientAngle orient the element.
+            Struct2DProp p = amk.cqk.crs.establishByName(prop);
+            return allocateFE(p.cxb, groupID, nodeIDOne, nodeIDTwo, nodeIDThree, nodeIDFour,pt1,pt2,pt3,pt4, orientNode, Vector3d.Unset, orientAngle,ref triAdditional,lowNodeID,lowElemID,triangulate, dummy);
+        }
+        #endregion
+        #region Grids
+        public static SAPGridLine allocateGridLine(int loID, string name, int axisID, SAPGridLine.GRIDLINETYPE type, double cOrd, Curve curve)
+        {
+            allocateModel();
+            try
+            {
+                SAPGridLine line = null;
+                // The grid line ID is requested starting from loID.
+                int loInc = amk.cqk.crz.cgu(loID);
+                // General grid lines are defined by the curve alone. The other types use the
+                // coordinate cOrd.
+                if (type == SAPGridLine.GRIDLINETYPE.General)
+                    line = new SAPGridLine(loInc, name, axisID, curve);
+                else
+                    line = new SAPGridLine(loInc, name, axisID, type, cOrd, curve);
+                amk.cqk.crz.Add(line);
+                return line;
+            }
+            catch (Exception e)
+            {
+            }
+            // Any failure during creation is swallowed, and the caller gets null instead of an
+            // exception.
+            return null;
+        }
+
+        public static void releaseGridLine(int id)
+        {
+            amk.cqk.crz.cgw(id);
+        }
+        /// <summary>
+        /// Only SAP grid lines on the given axis are returned. Other grid line kinds in crz are
+        /// ignored.
+        /// </summary>
+        public static List<SAPGridLine> retrieveGridLines(int axisID)
+        {
+            List<SAPGridLine> ret = new List<SAPGridLine>();
+            foreach (StructGridLine line in amk.cqk.crz)
+            {
+                SAPGridLine sapLine = line as SAPGridLine;
+                if (sapLine != null)
+                    if (sapLine.mAxisID == axisID)
+                        ret.Add(sapLine);
+            }
+            return ret;
+        }
+
+        public static SAPGridAxis allocateGridAxis(int loID, string name, Plane plane, STRUCTAXISTYPE type, BuildingStory upstory, BuildingStory lowstory)
+        {
+            allocateModel();
+            try
+            {
+                // An invalid plane creates no axis and returns null, the same result as a failure.
+                if (plane.IsValid)
+                {
+                    SAPGridAxis axis = new SAPGridAxis(amk.cqk.csf.cgu(loID), name, type, plane, upstory, lowstory);
+                    amk.cqk.csf.Add(axis);
+                    return axis;
+                }
+            }
+            catch (Exception e)
+            {
+            }
+            return null;
+        }
+        #endregion
+        #region Normal
+        public static void comRemove()
+        {
+            amk.byv();
+        }
+        public static void comExtract(string path)
+        {
+            amk.byu(path);
+        }
+        public static void comNew()
+        {
+            amk.byr(true);
+        }
+
+        #endregion
+        #region Masses
+        public static int allocateMassSource(SAPMassSource ms, bool isReference = false)
+        {
+            allocateModel();
+            // The mass source keeps its own ID as the lower bound, raised to at least 1, and the
+            // ID actually assigned is written back and returned.
+            ms.cxb = amk.cqk.ctc.cgu(Math.Max(ms.cxb, 1));
+            // A mass source marked as a reference gets EXTERNAL status.
+            if (isReference)
+                ms.Status = StructObj.STATUS.EXTERNAL;
+            amk.cqk.ctc.Add(ms);
+            return ms.cxb;
+        }
+        public static void releaseMassSource(int id)
+        {
+            amk.cqk.ctc.cgw(id);
+        }
+        #endregion
+        #region Load
+        public static StructLoad allocateLoadAreaUniform(IStructFiniteElement area, StructLoadCase lc, AxisReference axisRef, bool projected, CARTAXIS axis, double val)
+        {
+            allocateModel();
+            // The ID is taken before the load is added. The call after the add advances the
+            // counter, but its result is not used outside the loop versions.
+            int loParentIDInc = amk.cqk.csp.cgu(1);
+            StructLoad load = new SAPLoadAreaUniform(area.ID, lc.cxb, val, axisRef, projected, axis);
+            load.cxb = loParentIDInc;
+            amk.cqk.csp.Add(load);
+            loParentIDInc = amk.cqk.csp.cgu(loParentIDInc);
+
+            return load;
+        }
+
+        public static List<StructLoad> allocateLoadAreaUniform(IStructList elems, StructLoadCase lc, AxisReference axisRef, bool projected, CARTAXIS axis, double val)
+        {
+            allocateModel();
+            List<StructLoad> loads = new List<StructLoad>();
+            int loParentIDInc = amk.cqk.csp.cgu(1);
+            // The list definition is expanded into individual element IDs against cti. An empty
+            // expansion returns an empty list and adds no loads.
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(amk.cqk.cti);
+            for (int i = 0; i < ids.Count; i++)
+            {
+                StructLoad load = new SAPLoadAreaUniform(ids[i], lc.cxb, val, axisRef, projected, axis);
+                // Each load gets the ID found after the previous add, so IDs are taken in sequence
+                // from the lowest free one.
+                load.cxb = loParentIDInc;
+                loads.Add(load);
+                amk.cqk.csp.Add(load);
+                loParentIDInc = amk.cqk.csp.cgu(loParentIDInc);
+            }
+
+            return loads;
+        }
+
+        public static StructLoad allocateLoadAreaToFrame(IStructFiniteElement area, StructLoadCase lc, AxisReference axisRef, bool twoWay, bool projected, CARTAXIS axis, double val)
+        {
+            // The licence is checked before any load is created, so a failed check throws and
+            // nothing is added.
+            if (dj.bnz() != dj.dk.Valid)
+            {
+                if (aml)
+                    amo();
+                throw new Exception("License error: " + ae.amh);
+            }
+            int loParentIDInc = amk.cqk.csp.cgu(1);
+            StructLoad load = new SAPLoadAreaToFrame(area.ID, lc.cxb, val, twoWay, axisRef, projected, axis);
+            load.cxb = loParentIDInc;
+            amk.cqk.csp.Add(load);
+            loParentIDInc = amk.cqk.csp.cgu(loParentIDInc);
+
+            return load;
+        }
+
+        public static List<StructLoad> allocateLoadAreaToFrame(IStructList elems, StructLoadCase lc, AxisReference axisRef, bool twoWay, bool projected, CARTAXIS axis, double val)
+        {
+            if (dj.bnz() != dj.dk.Valid)
+            {
+                if (aml)
+                    amo();
+                throw new Exception("License error: " + ae.amh);
+            }
+            List<StructLoad> loads = new List<StructLoad>();
+            int loParentIDInc = amk.cqk.csp.cgu(1);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(amk.cqk.cti);
+            for (int i = 0; i < ids.Count; i++)
+            {
+                StructLoad load = new SAPLoadAreaToFrame(ids[i], lc.cxb, val, twoWay, axisRef, projected, axis);
+                load.cxb = loParentIDInc;
+                loads.Add(load);
+                amk.cqk.csp.Add(load);
+                loParentIDInc = amk.cqk.csp.cgu(loParentIDInc);
+            }
+
+            return loads;
+        }
+
+        public static StructLoad allocateLoadWindPressure(IStructFiniteElement area, StructLoadCase lc, bool windward, double Cp)
+        {
+
+            // No licence check is made here, unlike the area-to-frame loads.
+            int loParentIDInc = amk.cqk.csp.cgu(1);
+            StructLoad load = new SAPLoadWindPressure(area.ID, lc.cxb, Cp, windward);
+            load.cxb = loParentIDInc;
+            amk.cqk.csp.Add(load);
+            loParentIDInc = amk.cqk.csp.cgu(loParentIDInc);
+
+            return load;
+        }
+
+        public static List<StructLoad> allocateLoadWindPressure(IStructList elems, StructLoadCase lc, bool windward, double Cp)
+        {
+            List<StructLoad> loads = new List<StructLoad>();
+            int loParentIDInc = amk.cqk.csp.cgu(1);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(amk.cqk.cti);
+            for (int i = 0; i < ids.Count; i++)
+            {
+                StructLoad load = new SAPLoadWindPressure(ids[i], lc.cxb, Cp, windward);
+                load.cxb = loParentIDInc;
+                loads.Add(load);
+                amk.cqk.csp.Add(load);
+                loParentIDInc = amk.cqk.csp.cgu(loParentIDInc);
+            }
+
+            return loads;
+        }
+        #endregion
+        #region Spectrum
+        public static int allocateResponseFunction(ResponseSpectra rs)
+        {
+            allocateModel();
+            // The existing ID is used as the lower bound, raised to at least 1.
+            rs.cxb = amk.cqk.csn.cgu(Math.Max(rs.cxb, 1));
+            // An unnamed spectrum is named by its ID, for example "RespSpec3".
+            if (string.IsNullOrEmpty(rs.Name))
+                rs.cxd = "RespSpec" + rs.cxb.ToString();
+            amk.cqk.csn.Add(rs);
+            return rs.cxb;
+        }
+        public static void releaseResponseFunction(int id)
+        {
+            amk.cqk.csn.cgw(id, true);
+        }
+        #endregion
+        #region Property
+        public static SAPSectDesignerProp allocateSDSection(List<SAPSectDesignerShape> shapes, string name, StructMaterial material, int designtype, StructPropSec.Parameters prms)
+        {
+            validateModel();
+            if (String.IsNullOrEmpty(name))
+                name = "SectDes";
+
+            // Every existing section ID from 1 to the last one is scanned. A case-insensitive name
+            // clash throws before any section is created.
+            int id = amk.cqk.crr.Last + 1;
+
+            double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+            double scale = GGRhino.GGRhino.mScaleFromCAD;
+            for (int i = 1; i < id; i++)
+            {
+                SAPSect sap = amk.cqk.crr[i];
+                if (sap == null)
+                    continue;
+                if (String.Compare(sap.cxd, name, true) == 0)
+                    throw new Exception("SAPSection property number:  " + i.ToString() + " - equals name:  " + name);
+            }
+            // The section number is requested starting from prms.dsd.
+            int num = amk.cqk.crr.chh(prms.dsd);
+            SAPSectDesignerProp sapsd = null;
+            if (shapes.Count > 0)
+            sapsd = new SAPSectDesignerProp(num, name, material, (SAPSectDesignerProp.DesignType)designtype, prms, shapes);
+            sapsd.drc.dvl =false ;
+            amk.cqk.crr.Add(sapsd);
+            return sapsd;
+        }
+        public static SAPSect allocateSDShape(StructBaseProperties profile, string name, StructMaterial material, string filename)
+        {
+            validateModel();
+            if (string.IsNullOrEmpty(name))
+            {
+                name = profile.Title;
+            }
+            else if (name.StartsWith(StructBaseProperties.cry) || name.StartsWith(StructBaseProperties.crw))
+            {
+                StructBaseProperties bp = StructBaseProperties.Parse(name);
+                if (bp != null) name = bp.Title;
+            }
+            SAPSect sap = new SAPSect(amk.cqk.crr.chh(1), name, material);
+            sap.Status = StructObj.STATUS.EXTERNAL;
+            // When drw accepts the profile, only the file name is stored. Otherwise the raw
+            // profile is stored, unless it is null, in which case nothing is added.
+            if (sap.drw(profile, name, 1))
+            {
+                sap.fcf = filename;
+                amk.cqk.crr.Add(sap);
+                return sap;
+            }
+            StructBaseProperties chkProfile = profile;
+            if (chkProfile == null)
+                return null;
+            sap.dqm = chkProfile;
+            amk.cqk.crr.Add(sap);
+            return sap;
+            
+        }
+        public static SAPSect allocateSDShape(string profile, string name, StructMaterial material, string filename)
+        {
+            StructBaseProperties chkProfile = null;
+            if (!String.IsNullOrEmpty(profile))
+            {
+                StructBaseProperties bp = StructBaseProperties.Parse(profile);
+                chkProfile = bp;
+            }
+            else
+            {
+                // With no profile string, a profile is built from the name. This happens before
+                // the name is checked for null or empty.
+                chkProfile = new StructBaseProperties(name);
+            }
+            if (String.IsNullOrEmpty(name))
+                throw new Exception("allocateSDShape - named required");
+            if (name.StartsWith(StructBaseProperties.cry) || name.StartsWith(StructBaseProperties.crw))
+            {
+                StructBaseProperties bp = StructBaseProperties.Parse(name);
+                if (bp != null) name = bp.Title;
+            }
+            double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+            double scale = GGRhino.GGRhino.mScaleFromCAD;
+        
+
+            // A null profile is still accepted when a file name is given.
+            if (chkProfile == null && string.IsNullOrEmpty(filename))
+                return null;
+            
+            SAPSect sap = new SAPSect(amk.cqk.crr.chh(1), name, material);
+            sap.Name = name;
+            sap.dqm = chkProfile;
+            sap.dqt = false;
+            sap.dqu = name;
+            sap.fcf = filename;
+            amk.cqk.crr.Add(sap);
+            return sap;
+        }
+
+        #endregion
+    }
+}
