@@ -1,12 +1,12 @@
 using System;
 using System.Drawing;
-using ZenviNia.SolviFen;
+using ZenviNia.GGRhino;
 using Rhino.Geometry;
 using ZenviNia.Structure.SAP;
 using ZenviNia.Structure.Props;
 using System.Collections.Generic;
 using ZenviNia.Structure.Elements;
-using ZenviNia.Structure.Elements.StructElem;
+using static ZenviNia.Structure.Elements.StructElem;
 using Rhino;
 using ZenviNia.Structure;
 namespace ZenviNia {
@@ -28,7 +28,7 @@ namespace ZenviNia {
       Curve cl, int orientNodeID, Point3d orientation, double angle) {
       amq();
       SAPFrame elem;
-      double scale = SolviFen.SolviFen.aoe();
+      double scale = GGRhino.GGRhino.convFromCAD();
       int loFrameID = amk.cqk.crx.cgu(Math.Max(1, mAttributes.mLowID));
       SAPSectLink secl = amk.cqk.crr[loPropID] as SAPSectLink;
       SAPSectTendon sect = amk.cqk.crr[loPropID] as SAPSectTendon;
@@ -49,7 +49,7 @@ namespace ZenviNia {
       if (nodeIDOne <= 0) {
         if (nPt1 != Point3d.Unset) {
           Point3d np = scale * nPt1;
-          nOne = allocateNode(nPt1, null, Plane.Unset, loNode, 0, mAttributes.dhm * SolviFen.SolviFen.mScaleToCAD, true) as SAPNode;
+          nOne = allocateNode(nPt1, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
           onRef = nOne.cxb;
           Point3d np2 = nOne.rfb;
           if (np2.DistanceTo(np) > 0.001)
@@ -63,10 +63,10 @@ namespace ZenviNia {
       if (nodeIDTwo <= 0) {
         if (nPt2 != Point3d.Unset) {
           Point3d np = scale * nPt2;
-          nTwo = allocateNode(nPt2, null, Plane.Unset, loNode, 0, mAttributes.dhm * SolviFen.SolviFen.mScaleToCAD, true) as SAPNode;
+          nTwo = allocateNode(nPt2, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
           otRef = nTwo.cxb;
           Point3d np2 = nTwo.rfb;
-          if (np2.DistanceTo(np) > tol * SolviFen.SolviFen.mScaleFromCAD)
+          if (np2.DistanceTo(np) > tol * GGRhino.GGRhino.mScaleFromCAD)
             eOne = np - np2;
         }
       } else {
@@ -80,26 +80,26 @@ namespace ZenviNia {
       // A curve overrides both node IDs and both points, because it reassigns both ends.
       if (cl != null) {
         Point3d ptOne = cl.PointAtStart;
-        nOne = allocateNode(ptOne, null, Plane.Unset, loNode, 0, mAttributes.dhm * SolviFen.SolviFen.mScaleToCAD, true) as SAPNode;
+        nOne = allocateNode(ptOne, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
         onRef = nOne.cxb;
         Point3d np2 = nOne.rfb;
         // Curve ends are in CAD units. They are scaled to model units before being compared with
         // the node position.
-        ptOne *= SolviFen.SolviFen.mScaleFromCAD;
-        if (np2.DistanceTo(ptOne) > tol * SolviFen.SolviFen.mScaleFromCAD)
+        ptOne *= GGRhino.GGRhino.mScaleFromCAD;
+        if (np2.DistanceTo(ptOne) > tol * GGRhino.GGRhino.mScaleFromCAD)
           pOne = ptOne - np2;
         Point3d ptTwo = cl.PointAtEnd;
-        nTwo = allocateNode(ptTwo, null, Plane.Unset, loNode, 0, mAttributes.dhm * SolviFen.SolviFen.mScaleToCAD, true) as SAPNode;
+        nTwo = allocateNode(ptTwo, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
         otRef = nTwo.cxb;
         np2 = nTwo.rfb;
-        ptTwo *= SolviFen.SolviFen.mScaleFromCAD;
-        if (np2.DistanceTo(ptTwo) > tol * SolviFen.SolviFen.mScaleFromCAD)
+        ptTwo *= GGRhino.GGRhino.mScaleFromCAD;
+        if (np2.DistanceTo(ptTwo) > tol * GGRhino.GGRhino.mScaleFromCAD)
           eOne = ptTwo - np2;
         // A non-linear curve is stored as an arc through its start, the point at half its length
         // and its end. Any other curvature is not kept.
         if (!cl.IsLinear(amk.cqe)) {
-          elem.esc = cl.PointAtNormalizedLength(0.5) * SolviFen.SolviFen.mScaleFromCAD;
-          elem.mAxisCurve = new ArcCurve(new Arc(cl.PointAtStart * SolviFen.SolviFen.mScaleFromCAD, elem.esc, cl.PointAtEnd * SolviFen.SolviFen.mScaleFromCAD));
+          elem.esc = cl.PointAtNormalizedLength(0.5) * GGRhino.GGRhino.mScaleFromCAD;
+          elem.mAxisCurve = new ArcCurve(new Arc(cl.PointAtStart * GGRhino.GGRhino.mScaleFromCAD, elem.esc, cl.PointAtEnd * GGRhino.GGRhino.mScaleFromCAD));
         }
       }
       // Start and end on the same node cannot form a beam. cnt is lowered on both nodes before
@@ -190,9 +190,9 @@ namespace ZenviNia {
       try {
         SAPNode n = amk.cqk.csb[node.ID];
         Point3d p = n.rfb;
-        p.Transform(SolviFen.SolviFen.mXformToCAD);
+        p.Transform(GGRhino.GGRhino.mXformToCAD);
         p.Transform(xform);
-        p.Transform(SolviFen.SolviFen.mXformFromCAD);
+        p.Transform(GGRhino.GGRhino.mXformFromCAD);
         return allocateNode(p, new StructNodeAttributes(n.cxh, n.cnk, n.cnl, n.cxd, n.cno, loNode), loNode, tol, false);
       } catch (Exception) { }
       return null;
@@ -220,9 +220,9 @@ namespace ZenviNia {
         if (n == null)
           return null;
         Point3d p = n.rfb;
-        p.Transform(SolviFen.SolviFen.mXformToCAD);
+        p.Transform(GGRhino.GGRhino.mXformToCAD);
         p.Transform(xform);
-        p.Transform(SolviFen.SolviFen.mXformFromCAD);
+        p.Transform(GGRhino.GGRhino.mXformFromCAD);
         Point3d pStart = p;
         nElem.dih[0] = TransformNode(n, loNode, xform, tol).ID;
         n = amk.cqk.csb[nElem.dih[1]];
@@ -237,9 +237,9 @@ namespace ZenviNia {
           // Without an orientation node, the point one unit along the local Z axis is moved and
           // its direction from the moved start node is kept as the new orientation.
           Plane o = elem.OrientationPlane();
-          p = SolviFen.SolviFen.mScaleToCAD * (o.Origin + o.ZAxis);
+          p = GGRhino.GGRhino.mScaleToCAD * (o.Origin + o.ZAxis);
           p.Transform(xform);
-          p = SolviFen.SolviFen.mScaleFromCAD * p;
+          p = GGRhino.GGRhino.mScaleFromCAD * p;
           Vector3d v = p - pStart;
           nElem.dfw(v, 0);
         }
@@ -276,7 +276,7 @@ namespace ZenviNia {
         throw new Exception(s + ahh.raj(28424) + ae.amh);
       }
       try {
-        double scale= SolviFen.SolviFen.aoe();
+        double scale= GGRhino.GGRhino.convFromCAD();
         int oNodeID = nodeIDOne, tNodeID = nodeIDTwo, orientID = 0;
         int loNode = amk.cqk.csb.cgu(atts.mLoNodeID);
         bool changed = false;
@@ -294,7 +294,7 @@ namespace ZenviNia {
         }
         if (cl != null) {
           Curve c = cl.DuplicateCurve();
-          c.Transform(SolviFen.SolviFen.mXformFromCAD);
+          c.Transform(GGRhino.GGRhino.mXformFromCAD);
           SAPNode nd = amk.cqk.ctn(c.PointAtStart, ref loNode, out changed);
           oNodeID = nd.cxb;
           nd.cnt += 1;
@@ -330,14 +330,14 @@ namespace ZenviNia {
     /// Guid.Empty.
     /// </summary>
     public static Guid bakeArea(IStructArea area) {
-      bool b = SolviFenUtil.Instance.ank.aqw();
+      bool b = GGRhinoUtil.Instance.ank.aqw();
       SAPArea c = amk.cqk.csw[area.ID];
       SAPArea elem = c;
       if (elem == null)
         return Guid.Empty;
       if (!StructureModel.cqj.cvl)
         StructureModel.cqj.cvn(amk, true, false);
-      SolviFenUtil.Instance.ank.aqv(b);
+      GGRhinoUtil.Instance.ank.aqv(b);
       return elem.Guid;
     }
     public static void releaseArea(int id) {
@@ -350,7 +350,7 @@ namespace ZenviNia {
     /// the end.
     /// </summary>
     public static Guid bakeFE(RhinoDoc rhinoDoc, IStructFiniteElement elem) {
-      bool b = SolviFenUtil.Instance.ank.aqw();
+      bool b = GGRhinoUtil.Instance.ank.aqw();
       SAPArea c = amk.cqk.csw[elem.ID];
       SAPArea f = c;
       if (f == null) {
@@ -364,7 +364,7 @@ namespace ZenviNia {
         bakeNode(rhinoDoc, amk.cqk.csb[id]);
       if (StructureModel.cqi.ain)
         f.__n63af4b98098c7671d356ce63(rhinoDoc);
-      SolviFenUtil.Instance.ank.aqr = b;
+      GGRhinoUtil.Instance.ank.aqr = b;
       return f.Guid;
     }
     #endregion FiniteElement
@@ -404,7 +404,7 @@ namespace ZenviNia {
       SAPArea extraRegion = null;
       List<SAPArea> newArea = new List<SAPArea>(mesh.Faces.Count);
       bool changed = false;
-      double scaleFromCAD = SolviFen.SolviFen.mScaleFromCAD;
+      double scaleFromCAD = GGRhino.GGRhino.mScaleFromCAD;
       lenFactor = scaleFromCAD;
       double maxDistance = atts.mCoincTol * lenFactor;
       // Each vertex reuses any node within maxDistance (the coincidence tolerance in model units),
@@ -482,8 +482,8 @@ namespace ZenviNia {
     }
     #endregion Mesh
     public static Guid bakeElement(RhinoDoc rhinoDoc, IStructElement elem) {
-      bool b = SolviFenUtil.Instance.ank.aqw();
-      SolviFenUtil.Instance.ank.arg();
+      bool b = GGRhinoUtil.Instance.ank.aqw();
+      GGRhinoUtil.Instance.ank.arg();
       SAPFrame elem2 = amk.cqk.crx[elem.ID];
       if (elem2 == null) {
         elem2 = new SAPFrame(elem);
@@ -504,12 +504,12 @@ namespace ZenviNia {
           amk.cqk.crr.Add(new SAPSect((StructPropSec)amk.cqk.crr[elem2.dif]));
         elem2.__n63af4b98098c7671d356ce63(rhinoDoc);
       }
-      SolviFenUtil.Instance.ank.aqr = b;
+      GGRhinoUtil.Instance.ank.aqr = b;
       return elem2.Guid;
     }
     #region Line
     public static Guid bakeLine(RhinoDoc rhinoDoc, IStructLine elem) {
-      bool b = SolviFenUtil.Instance.ank.aqw();
+      bool b = GGRhinoUtil.Instance.ank.aqw();
       StructLine c = amk.cqk.csc[elem.ID];
       StructLine elem2 = c;
       if (elem2 == null) {
@@ -525,7 +525,7 @@ namespace ZenviNia {
       nd = amk.cqk.csb[elem2.cms[1]];
       if (nd != null)
         bakeNode(rhinoDoc, nd);
-      SolviFenUtil.Instance.ank.aqr = b;
+      GGRhinoUtil.Instance.ank.aqr = b;
       return elem2.Guid;
     }
     #endregion Line

@@ -15,6 +15,7 @@ using ZenviNia.Structure.Props;
 using ZenviNia.Structure.Design;
 using ZenviNia.Structure.SAP;
 using ZenviNia.GGRhino;
+using StructLoads = ZenviNia.Structure.StructLoads;
 
 /// <summary>
 /// Helper class that exposes a high-level API to users of API methods

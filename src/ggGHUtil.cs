@@ -6,6 +6,7 @@ using Props = ZenviNia.Structure.Props;
 using SAP = ZenviNia.Structure.SAP;
 using StructLists = ZenviNia.Structure.StructLists;
 using StructLoads = ZenviNia.Structure.StructLoads;
+using hr = ZenviNia.Structure.SAP.SAPNode;
 //ggGrasshopperUtilities
 namespace ZenviNia {
   /// <summary>
@@ -404,7 +405,7 @@ namespace ZenviNia {
     /// Convenience function instantiate or retrieve beam with parameters provided
     /// </summary>
     public static SAP.SAPFrame allocateBeam(Elements.StructElem.StructCurveElemAtts atts, int prop, int nodeIDOne, int nodeIDTwo, Rhino.Geometry.Point3d nPt1, Rhino.Geometry.Point3d nPt2, Rhino.Geometry.Curve cl, int nodeIDOrient, Rhino.Geometry.Point3d ptOrient, double angle) {
-      return allocateSAPFrame(atts, prop, nodeIDOne, nodeIDTwo, nPt1, nPt2, cl, nodeIDOrient, ptOrient, angle);
+      return ams(atts, prop, nodeIDOne, nodeIDTwo, nPt1, nPt2, cl, nodeIDOrient, ptOrient, angle);
     }
   }
 }

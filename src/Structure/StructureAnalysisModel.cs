@@ -7,6 +7,7 @@ using ZenviNia.Structure.SAP;
 using ZenviNia.Structure.StructLoads;
 using System.Windows.Forms;
 using Rhino;
+using AnalysisNode = ZenviNia.Structure.SAP.SAPNode;
 
 namespace ZenviNia.Structure
 {

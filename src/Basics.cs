@@ -1,0 +1,42 @@
+namespace ZenviNia
+{
+    // The code's hidden string table; its text is not decoded here.
+    internal static class ahh
+    {
+        internal static string raj(int id) => string.Empty;
+    }
+
+    internal static class ae
+    {
+        internal static string amh = string.Empty;
+    }
+
+    internal class ai
+    {
+        internal bool bSuppressLicense;
+        internal bool ain = true;
+        internal bool aim = true;
+        internal double ajq;
+    }
+
+    internal static class j
+    {
+        internal static ai aia = new ai();
+    }
+
+    internal static class ggBasic
+    {
+        internal static void printMessage(string message) => System.Console.WriteLine(message);
+    }
+}
+
+namespace ZenviNia.Structure
+{
+    internal static class ResourceStrings
+    {
+        internal static string LookupString(int id) => ahh.raj(id);
+    }
+}
+
+namespace ZenviNia.Structure.Rhino { }
+namespace ZenviNia.Structure.Loading { }

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+
+namespace ZenviNia {
+  // Mesher for faceted breps: each planar face is triangulated on its plane, edges divided once and shared.
+  internal static class cv {
+    internal class cw {
+      public double tol, bis, bit;
+      public bool biu, bir;
+      public cw(double tolerance) { tol = tolerance; }
+    }
+
+    internal static Mesh bii(Brep brep, List<Point3d> points, double edgeLength, cw options, ref string message) {
+      double tol = Math.Max(options.tol, 1e-9), h = edgeLength > tol ? edgeLength : double.MaxValue;
+      List<Point3d> given = (points ?? new List<Point3d>()).Distinct().ToList();
+      List<Point3d> P = new List<Point3d>();
+      int[] vx = new int[brep.Vertices.Count];
+      for (int i = 0; i < vx.Length; i++) { vx[i] = P.Count; P.Add(brep.Vertices[i].Location); }
+      List<int>[] ed = new List<int>[brep.Edges.Count];
+      foreach (BrepEdge e in brep.Edges) {
+        List<Point3d> pts = options.biu ? Divide(e, h) : new List<Point3d> { e.PointAtStart, e.PointAtEnd };
+        foreach (Point3d g in given) {
+          for (int i = 0; i + 1 < pts.Count; i++) {
+            Line ln = new Line(pts[i], pts[i + 1]);
+            if (ln.DistanceTo(g, true) > tol || g.DistanceTo(pts[i]) <= tol || g.DistanceTo(pts[i + 1]) <= tol) continue;
+            pts.Insert(i + 1, g);
+            pts.RemoveAll(p => p != g && p != pts[0] && p != pts[pts.Count - 1] && p.DistanceTo(g) < Math.Max(options.bis, h / 2));
+            break;
+          }
+        }
+        List<int> ids = new List<int> { vx[e.StartVertex.VertexIndex] };
+        for (int i = 1; i + 1 < pts.Count; i++) { ids.Add(P.Count); P.Add(pts[i]); }
+        ids.Add(vx[e.EndVertex.VertexIndex]);
+        ed[e.EdgeIndex] = ids;
+      }
+      Mesh mesh = new Mesh();
+      List<int[]> tris = new List<int[]>();
+      foreach (BrepFace f in brep.Faces) {
+        if (!f.UnderlyingSurface().TryGetPlane(out Plane pl, tol)) {
+          message = "Face " + f.FaceIndex + " is not planar";
+          return null;
+        }
+        List<List<int>> loops = new List<List<int>>();
+        foreach (BrepLoop lp in f.Loops) {
+          List<int> l = new List<int>();
+          foreach (BrepTrim t in lp.Trims) {
+            if (t.Edge == null) continue;
+            List<int> ids = new List<int>(ed[t.Edge.EdgeIndex]);
+            if (t.IsReversed()) ids.Reverse();
+            l.AddRange(ids.Take(ids.Count - 1));
+          }
+          if (l.Count > 2) { if (lp.LoopType == BrepLoopType.Outer) loops.Insert(0, l); else loops.Add(l); }
+        }
+        if (loops.Count == 0) continue;
+        List<int> vid = loops.SelectMany(l => l).Distinct().ToList();
+        Func<Point3d, Point2d> uv = p => { pl.ClosestParameter(p, out double u, out double v); return new Point2d(u, v); };
+        List<Point2d> q = vid.Select(i => uv(P[i])).ToList();
+        List<Point2d[]> polys = loops.Select(l => l.Select(i => uv(P[i])).ToArray()).ToList();
+        Func<Point2d, bool> inside = p => Inside(polys[0], p) && !polys.Skip(1).Any(o => Inside(o, p));
+        Func<Point2d, double> bd = p => polys.Min(o => Dist(o, p));
+        List<Point2d> extra = new List<Point2d>();
+        if (options.biu && h < double.MaxValue) {
+          BoundingBox bb = new BoundingBox(polys[0].Select(p => new Point3d(p.X, p.Y, 0)));
+          double dy = h * Math.Sqrt(3) / 2;
+          int ny = (int)(bb.Diagonal.Y / dy), nx = (int)(bb.Diagonal.X / h);
+          double y0 = bb.Min.Y + (bb.Diagonal.Y - ny * dy) / 2, x0 = bb.Min.X + (bb.Diagonal.X - nx * h) / 2;
+          for (int j = 0; j <= ny; j++)
+            for (int i = -1; i <= nx; i++) {
+              Point2d p = new Point2d(x0 + i * h + (j % 2) * h / 2, y0 + j * dy);
+              if (inside(p) && bd(p) > Math.Max(0.6 * h, options.bis)) extra.Add(p);
+            }
+        }
+        foreach (Point3d g in given) {
+          Point2d p = uv(g);
+          if (Math.Abs(pl.DistanceTo(g)) > tol || !inside(p) || bd(p) <= tol || vid.Any(i => P[i].DistanceTo(g) <= tol)) continue;
+          extra.RemoveAll(x => x.DistanceTo(p) < Math.Max(options.bis, h / 2));
+          vid.Add(P.Count); P.Add(g); q.Add(p);
+        }
+        foreach (Point2d p in extra) { vid.Add(P.Count); P.Add(pl.PointAt(p.X, p.Y)); q.Add(p); }
+        foreach (int[] t in Delaunay(q)) {
+          Point2d c = new Point2d((q[t[0]].X + q[t[1]].X + q[t[2]].X) / 3, (q[t[0]].Y + q[t[1]].Y + q[t[2]].Y) / 3);
+          if (!inside(c) || Cross(q[t[0]], q[t[1]], q[t[2]]) < tol * tol) continue;
+          tris.Add(f.OrientationIsReversed ? new[] { vid[t[0]], vid[t[2]], vid[t[1]] } : new[] { vid[t[0]], vid[t[1]], vid[t[2]] });
+        }
+      }
+      int[] map = new int[P.Count];
+      for (int i = 0; i < map.Length; i++) map[i] = -1;
+      foreach (int[] t in tris) {
+        for (int k = 0; k < 3; k++) if (map[t[k]] < 0) map[t[k]] = mesh.Vertices.Add(P[t[k]]);
+        mesh.Faces.AddFace(map[t[0]], map[t[1]], map[t[2]]);
+      }
+      mesh.Normals.ComputeNormals();
+      return mesh;
+    }
+
+    static List<Point3d> Divide(Curve c, double h) {
+      const int m = 64;
+      List<Point3d> s = new List<Point3d>();
+      double[] l = new double[m + 1];
+      for (int i = 0; i <= m; i++) {
+        s.Add(c.PointAt(c.Domain.ParameterAt(i / (double)m)));
+        if (i > 0) l[i] = l[i - 1] + s[i].DistanceTo(s[i - 1]);
+      }
+      int n = Math.Max(1, (int)Math.Ceiling(l[m] / h - 1e-6));
+      List<Point3d> r = new List<Point3d> { c.PointAtStart };
+      for (int k = 1, i = 1; k < n; k++) {
+        double target = l[m] * k / n;
+        while (l[i] < target) i++;
+        r.Add(c.PointAt(c.Domain.ParameterAt((i - 1 + (target - l[i - 1]) / (l[i] - l[i - 1])) / m)));
+      }
+      r.Add(c.PointAtEnd);
+      return r;
+    }
+
+    internal static bool Inside(IList<Point2d> poly, Point2d p) {
+      bool r = false;
+      for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
+        if ((poly[i].Y > p.Y) != (poly[j].Y > p.Y) && p.X < (poly[j].X - poly[i].X) * (p.Y - poly[i].Y) / (poly[j].Y - poly[i].Y) + poly[i].X)
+          r = !r;
+      return r;
+    }
+
+    static double Dist(IList<Point2d> poly, Point2d p) {
+      double d = double.MaxValue;
+      for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
+        d = Math.Min(d, new Line(new Point3d(poly[j].X, poly[j].Y, 0), new Point3d(poly[i].X, poly[i].Y, 0)).DistanceTo(new Point3d(p.X, p.Y, 0), true));
+      return d;
+    }
+
+    static double Cross(Point2d a, Point2d b, Point2d c) => (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
+
+    // Bowyer-Watson; triangles are counter-clockwise.
+    static List<int[]> Delaunay(List<Point2d> p) {
+      int n = p.Count;
+      BoundingBox bb = new BoundingBox(p.Select(x => new Point3d(x.X, x.Y, 0)));
+      double d = Math.Max(bb.Diagonal.Length, 1e-9) * 100;
+      Point2d c = new Point2d(bb.Center.X, bb.Center.Y);
+      List<Point2d> v = new List<Point2d>(p) { c + new Vector2d(-d, -d), c + new Vector2d(d, -d), c + new Vector2d(0, d) };
+      List<int[]> t = new List<int[]> { new[] { n, n + 1, n + 2 } };
+      for (int i = 0; i < n; i++) {
+        List<int[]> bad = t.Where(x => InCircle(v[x[0]], v[x[1]], v[x[2]], v[i])).ToList();
+        List<(int, int)> e = bad.SelectMany(x => new[] { (x[0], x[1]), (x[1], x[2]), (x[2], x[0]) }).ToList();
+        t.RemoveAll(bad.Contains);
+        foreach (var (a, b) in e)
+          if (!e.Contains((b, a))) t.Add(new[] { a, b, i });
+      }
+      t.RemoveAll(x => x.Any(k => k >= n));
+      return t;
+    }
+
+    static bool InCircle(Point2d a, Point2d b, Point2d c, Point2d p) {
+      double ax = a.X - p.X, ay = a.Y - p.Y, bx = b.X - p.X, by = b.Y - p.Y, cx = c.X - p.X, cy = c.Y - p.Y;
+      double det = (ax * ax + ay * ay) * (bx * cy - cx * by) - (bx * bx + by * by) * (ax * cy - cx * ay) + (cx * cx + cy * cy) * (ax * by - bx * ay);
+      return det > 1e-12 * (ax * ax + ay * ay + bx * bx + by * by + cx * cx + cy * cy);
+    }
+  }
+}

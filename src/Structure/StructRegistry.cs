@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino;
+using Rhino.Geometry;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.SAP;
+using ZenviNia.Structure.StructGrids;
+using ZenviNia.Structure.StructLists;
+using ZenviNia.Structure.StructLoads;
+
+namespace ZenviNia.Structure
+{
+    /// <summary>
+    /// The model's objects, one manager per kind, and the links between nodes and the elements
+    /// and lines that use them.
+    /// </summary>
+    public partial class StructRegistry
+    {
+        internal StructureAnalysisModel mModel;
+        readonly List<StructMgr> all = new List<StructMgr>();
+        public double cry = 0.001;
+        public readonly StructMgr<SAPNode> csb;
+        public readonly StructMgr<StructNode> csd;
+        public readonly StructMgr<StructLine> csc;
+        public readonly StructMgr<SAPFrame> crx;
+        public readonly StructMgr<SAPArea> csw;
+        public readonly StructMgr<SAPSolid> cta;
+        public readonly StructMgr<StructObj> ctb;
+        public readonly StructMgr<SAPSect> crr;
+        public readonly StructMgr<Struct2DProp> crs;
+        public readonly StructMgr<StructPropSpring> cse;
+        public readonly StructMgr<StructMaterial> csj;
+        public readonly StructMgr<StructList> cti;
+        public readonly StructMgr<StructConstraint> cth;
+        public readonly StructMgr<StructAxis> csf;
+        public readonly StructMgr<StructGridLine> crz;
+        public readonly StructMgr<StructStage> csk;
+        public readonly StructMgr<SAPMassSource> ctc;
+        public readonly StructMgr<ResponseSpectra> csn;
+        public readonly StructMgr<SAPSectionCut> ctd;
+        public readonly StructMgr<SAPLoadPattern> cso;
+        public readonly StructMgr<SAPLoadCase> csr;
+        public readonly StructMgr<StructTask> css;
+        public readonly StructMgr<StructLoadCaseCombination> csq;
+        public readonly StructMgr<StructLoad> csp;
+        public StructMgr<SAPArea> csi => csw;
+        public StructMgr<SAPNode> NodeManager => csb;
+        public StructMgr<SAPFrame> FrameManager => crx;
+        public StructMgr<SAPArea> PlateManager => csw;
+        public StructMgr<SAPLoadPattern> LoadPatternManager => cso;
+        public StructMgr<SAPLoadCase> LoadCaseManager => csr;
+        public StructMgr<StructLoadCaseCombination> LoadCaseCombinationManager => csq;
+        public StructMgr<ResponseSpectra> ResponseSpectraManager => csn;
+        public StructMgr<StructLoad> LoadManager => csp;
+
+        public StructRegistry(StructureAnalysisModel model, StructRegistry src = null)
+        {
+            mModel = model;
+            csb = mk<SAPNode>();
+            csd = mk<StructNode>();
+            csc = mk<StructLine>();
+            crx = mk<SAPFrame>();
+            csw = mk<SAPArea>();
+            cta = mk<SAPSolid>();
+            ctb = mk<StructObj>();
+            crr = mk<SAPSect>();
+            crs = mk<Struct2DProp>((id, name) => new SAPShell(id, name));
+            cse = mk<StructPropSpring>();
+            csj = mk<StructMaterial>();
+            cti = mk<StructList>();
+            cth = mk<StructConstraint>();
+            csf = mk<StructAxis>();
+            crz = mk<StructGridLine>();
+            csk = mk<StructStage>();
+            ctc = mk<SAPMassSource>();
+            csn = mk<ResponseSpectra>();
+            ctd = mk<SAPSectionCut>();
+            cso = mk<SAPLoadPattern>();
+            csr = mk<SAPLoadCase>();
+            css = mk<StructTask>();
+            csq = mk<StructLoadCaseCombination>((id, name) => new StructLoadCaseCombination(id, name, default(StructLoadCaseCombination.Type), new List<StructAnalysisCase>(), new List<double>(), new List<StructLoadCaseCombination>(), new List<double>(), ""));
+            csp = mk<StructLoad>();
+            if (src != null)
+            {
+                cry = src.cry;
+                for (int i = 0; i < all.Count; i++) all[i].CopyFrom(src.all[i]);
+            }
+        }
+        StructMgr<T> mk<T>(Func<int, string, T> f = null) where T : StructObj
+        {
+            StructMgr<T> m = new StructMgr<T>(mModel, f);
+            all.Add(m);
+            return m;
+        }
+        public void ctl(bool b)
+        {
+            foreach (StructMgr m in all) m.Clear();
+        }
+
+        public SAPNode cto(Point3d p, ref int lo, double tol, out bool isNew)
+        {
+            SAPNode n = near(csb, p, tol);
+            isNew = n == null;
+            if (isNew)
+            {
+                lo = csb.cgu(lo);
+                csb.Add(n = new SAPNode(lo, p));
+            }
+            return n;
+        }
+        public SAPNode ctn(Point3d p, ref int lo, out bool isNew) => cto(p, ref lo, mModel.cqe, out isNew);
+        public StructNode ctt(Point3d p, ref int lo, double tol, out bool isNew)
+        {
+            StructNode n = near(csd, p, tol);
+            isNew = n == null;
+            if (isNew)
+            {
+                lo = csd.cgu(lo);
+                csd.Add(n = new StructNode(lo, p));
+            }
+            return n;
+        }
+        static T near<T>(StructMgr<T> m, Point3d p, double tol) where T : StructNode
+        {
+            T best = null;
+            double bd = double.MaxValue;
+            if (tol >= 0)
+                foreach (T n in m)
+                {
+                    double d = n.Point.DistanceTo(p);
+                    if (d <= tol && d < bd) { best = n; bd = d; }
+                }
+            return best;
+        }
+        public void cub(SAPNode n) => csb.Add(n);
+        public void cuc(StructNode p) => csd.Add(p);
+        public void cuf(StructNode p, bool b) => csd.cgw(p.cxb);
+        public void cui(SAPNode n)
+        {
+            n.cnt--;
+            if (n.cnt <= 0) csb.cgw(n.cxb);
+        }
+        void reg(StructObj o, int[] ids, bool add)
+        {
+            if (ids == null) return;
+            foreach (int id in ids)
+            {
+                SAPNode n = csb[id];
+                if (n == null) continue;
+                n.cnp.Remove(o);
+                if (add) n.cnp.Add(o);
+            }
+        }
+        public void cua(SAPFrame f) { crx.Add(f); reg(f, f.dih, true); }
+        public void cuv(SAPFrame f, bool b) { reg(f, f.dih, false); crx.cgw(f.cxb); }
+        public void cty(SAPArea a) { csw.Add(a); reg(a, a.dih, true); }
+        public void cuu(SAPArea a, bool remove)
+        {
+            reg(a, a.dih, false);
+            if (remove) csw.cgw(a.cxb);
+        }
+        public void cup(SAPSolid s, bool remove)
+        {
+            if (s == null) return;
+            reg(s, s.dih, false);
+            if (remove) cta.cgw(s.cxb);
+        }
+        public void ctz(StructLine l)
+        {
+            csc.Add(l);
+            foreach (int id in l.cms)
+            {
+                SAPNode n = csb[id];
+                if (n != null && !n.cns.Contains(l)) n.cns.Add(l);
+            }
+        }
+        public void cuj(int id)
+        {
+            StructLine l = csc[id];
+            if (l == null) return;
+            csc.cgw(id);
+            foreach (int i in l.cms)
+            {
+                SAPNode n = csb[i];
+                if (n == null) continue;
+                n.cns.Remove(l);
+                cui(n);
+            }
+        }
+        public void cuo(RhinoDoc doc, Guid g)
+        {
+            doc.Objects.Delete(g);
+            if (g == Guid.Empty) return;
+            foreach (SAPFrame f in crx.Where(x => x.Guid == g).ToList()) cuv(f, true);
+            foreach (SAPArea a in csw.Where(x => x.Guid == g).ToList()) cuu(a, true);
+            foreach (StructLine l in csc.Where(x => x.Guid == g).ToList()) cuj(l.cxb);
+            foreach (SAPNode n in csb.Where(x => x.Guid == g).ToList()) csb.cgw(n.cxb);
+            foreach (StructNode p in csd.Where(x => x.Guid == g).ToList()) csd.cgw(p.cxb);
+        }
+    }
+}

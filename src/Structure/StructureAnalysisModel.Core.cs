@@ -1,0 +1,25 @@
+namespace ZenviNia.Structure
+{
+    public partial class StructureAnalysisModel
+    {
+        public enum UNITS { N_m_C, kN_m_C, N_mm_C, kN_mm_C }
+        internal ulong cqg;
+        internal bool bxu;
+        internal bool bxp;
+        internal UNITS bxm;
+        internal double cqe = 0.001;
+        internal StructRegistry cqk;
+        internal StructRegistry ModelRegistry => cqk;
+        internal double LengthToMeters => bxm == UNITS.N_mm_C || bxm == UNITS.kN_mm_C ? 0.001 : 1;
+        internal double ForceToNewtons => bxm == UNITS.kN_m_C || bxm == UNITS.kN_mm_C ? 1000 : 1;
+        public StructureAnalysisModel() { cqk = new StructRegistry(this); }
+        public StructureAnalysisModel(StructureAnalysisModel src)
+        {
+            bxm = src.bxm;
+            bxp = src.bxp;
+            cqe = src.cqe;
+            cqk = new StructRegistry(this, src.cqk);
+        }
+        internal void cal(bool b) => cqk.ctl(b);
+    }
+}

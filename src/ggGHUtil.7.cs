@@ -1,0 +1,27 @@
+using ZenviNia.Structure;
+
+namespace ZenviNia {
+  public partial class ggGHUtil {
+    internal static StructureAnalysisModel amk => gModel;
+    static bool aml => gInform;
+    static double amm => gScaleModelToCurrent;
+    static StructureAnalysisModel.UNITS amn { get { return _Units; } set { _Units = value; } }
+    static void amo() => displayLicense();
+    static void amp() => checkModelLicense();
+    static void amq() => checkMemberLicense();
+    static void initialiseConfig() => allocateModel();
+    static void initialisePropertyConfig() => allocateModel();
+    static void validateModel() => allocateModel();
+    static void allocateModel() {
+      if (gModel == null)
+        changeDatabase(0);
+    }
+    public static StructNode allocateNode(Rhino.Geometry.Point3d pt, StructNodeAttributes atts, Rhino.Geometry.Plane localAxis, int loID, int merge, double tol) {
+      return allocateNode(pt, atts, localAxis, loID, merge, tol, true);
+    }
+    internal partial class ah {
+      internal System.Collections.Generic.List<System.Collections.Generic.List<int>> amv = new System.Collections.Generic.List<System.Collections.Generic.List<int>>();
+      internal System.Collections.Generic.List<System.Collections.Generic.List<int>> amu = new System.Collections.Generic.List<System.Collections.Generic.List<int>>();
+    }
+  }
+}
