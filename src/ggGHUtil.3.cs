@@ -6,6 +6,7 @@ using Rhino.Geometry;
 using ZenviNia.Structure;
 using SAP = ZenviNia.Structure.SAP;
 using BasicOpenNurbs = ZenviNia.Geometry.BasicOpenNurbs;
+using hj = ZenviNia.Structure.StructLoads.StructLoadNode;
 
 namespace ZenviNia
 {

@@ -20,22 +20,14 @@ namespace ZenviNia {
       for (int i = 0; i < vx.Length; i++) { vx[i] = P.Count; P.Add(brep.Vertices[i].Location); }
       List<int>[] ed = new List<int>[brep.Edges.Count];
       foreach (BrepEdge e in brep.Edges) {
-        List<Point3d> pts = options.biu ? Divide(e, h) : new List<Point3d> { e.PointAtStart, e.PointAtEnd };
-        foreach (Point3d g in given) {
-          for (int i = 0; i + 1 < pts.Count; i++) {
-            Line ln = new Line(pts[i], pts[i + 1]);
-            if (ln.DistanceTo(g, true) > tol || g.DistanceTo(pts[i]) <= tol || g.DistanceTo(pts[i + 1]) <= tol) continue;
-            pts.Insert(i + 1, g);
-            pts.RemoveAll(p => p != g && p != pts[0] && p != pts[pts.Count - 1] && p.DistanceTo(g) < Math.Max(options.bis, h / 2));
-            break;
-          }
-        }
+        List<Point3d> pts = Divide(e, options.biu ? h : double.MaxValue, Math.Max(options.bit, 1e-3), given, tol);
         List<int> ids = new List<int> { vx[e.StartVertex.VertexIndex] };
         for (int i = 1; i + 1 < pts.Count; i++) { ids.Add(P.Count); P.Add(pts[i]); }
         ids.Add(vx[e.EndVertex.VertexIndex]);
         ed[e.EdgeIndex] = ids;
       }
       Mesh mesh = new Mesh();
+      mesh.Vertices.UseDoublePrecisionVertices = true;
       List<int[]> tris = new List<int[]>();
       foreach (BrepFace f in brep.Faces) {
         if (!f.UnderlyingSurface().TryGetPlane(out Plane pl, tol)) {
@@ -79,10 +71,21 @@ namespace ZenviNia {
           vid.Add(P.Count); P.Add(g); q.Add(p);
         }
         foreach (Point2d p in extra) { vid.Add(P.Count); P.Add(pl.PointAt(p.X, p.Y)); q.Add(p); }
-        foreach (int[] t in Delaunay(q)) {
-          Point2d c = new Point2d((q[t[0]].X + q[t[1]].X + q[t[2]].X) / 3, (q[t[0]].Y + q[t[1]].Y + q[t[2]].Y) / 3);
-          if (!inside(c) || Cross(q[t[0]], q[t[1]], q[t[2]]) < tol * tol) continue;
-          tris.Add(f.OrientationIsReversed ? new[] { vid[t[0]], vid[t[2]], vid[t[1]] } : new[] { vid[t[0]], vid[t[1]], vid[t[2]] });
+        Func<int[], Point2d> cen = t => new Point2d((q[t[0]].X + q[t[1]].X + q[t[2]].X) / 3, (q[t[0]].Y + q[t[1]].Y + q[t[2]].Y) / 3);
+        for (int it = 0; ; it++) {
+          List<int[]> tr = Delaunay(q).Where(t => inside(cen(t)) && Cross(q[t[0]], q[t[1]], q[t[2]]) > tol * tol).ToList();
+          List<Point2d> add = new List<Point2d>();
+          if (options.biu && it < 10)
+            foreach (int[] t in tr)
+              for (int k = 0; k < 3; k++) {
+                Point2d a = q[t[k]], b = q[t[(k + 1) % 3]], c = (a + b) / 2;
+                if (a.DistanceTo(b) > 1.3 * h && inside(c) && bd(c) > options.bis && q.Concat(add).All(x => x.DistanceTo(c) > Math.Max(options.bis, h / 3))) add.Add(c);
+              }
+          if (add.Count == 0) {
+            tris.AddRange(tr.Select(t => t.Select(k => vid[k]).ToArray()).Select(t => f.OrientationIsReversed ? new[] { t[0], t[2], t[1] } : t));
+            break;
+          }
+          foreach (Point2d p in add) { vid.Add(P.Count); P.Add(pl.PointAt(p.X, p.Y)); q.Add(p); }
         }
       }
       int[] map = new int[P.Count];
@@ -95,22 +98,36 @@ namespace ZenviNia {
       return mesh;
     }
 
-    static List<Point3d> Divide(Curve c, double h) {
-      const int m = 64;
+    // Divides a curve into pieces of at most h, breaking it at kinks sharper than ang and at the given points on it.
+    internal static List<Point3d> Divide(Curve c, double h, double ang, List<Point3d> given, double tol) {
       List<Point3d> s = new List<Point3d>();
+      if (c.TryGetPolyline(out Polyline pl)) s.AddRange(pl);
+      else for (int i = 0; i <= 64; i++) s.Add(c.PointAt(c.Domain.ParameterAt(i / 64.0)));
+      int m = s.Count - 1;
       double[] l = new double[m + 1];
-      for (int i = 0; i <= m; i++) {
-        s.Add(c.PointAt(c.Domain.ParameterAt(i / (double)m)));
-        if (i > 0) l[i] = l[i - 1] + s[i].DistanceTo(s[i - 1]);
+      for (int i = 1; i <= m; i++) l[i] = l[i - 1] + s[i].DistanceTo(s[i - 1]);
+      SortedList<double, Point3d> fix = new SortedList<double, Point3d> { [0] = s[0], [l[m]] = s[m] };
+      for (int i = 1; i < m; i++)
+        if (Vector3d.VectorAngle(s[i] - s[i - 1], s[i + 1] - s[i]) > ang) fix[l[i]] = s[i];
+      foreach (Point3d g in given)
+        for (int i = 1; i <= m; i++) {
+          Line ln = new Line(s[i - 1], s[i]);
+          double a = l[i - 1] + Math.Max(0, Math.Min(1, ln.ClosestParameter(g))) * (l[i] - l[i - 1]);
+          if (ln.DistanceTo(g, true) > tol || fix.Keys.Any(k => Math.Abs(k - a) <= tol)) continue;
+          fix[a] = g;
+          break;
+        }
+      List<Point3d> r = new List<Point3d> { s[0] };
+      for (int j = 1; j < fix.Count; j++) {
+        double a = fix.Keys[j - 1], b = fix.Keys[j];
+        int n = Math.Max(1, (int)Math.Ceiling((b - a) / h - 1e-6));
+        for (int k = 1, i = 1; k < n; k++) {
+          double x = a + (b - a) * k / n;
+          while (l[i] < x) i++;
+          r.Add(s[i - 1] + (s[i] - s[i - 1]) * ((x - l[i - 1]) / (l[i] - l[i - 1])));
+        }
+        r.Add(fix.Values[j]);
       }
-      int n = Math.Max(1, (int)Math.Ceiling(l[m] / h - 1e-6));
-      List<Point3d> r = new List<Point3d> { c.PointAtStart };
-      for (int k = 1, i = 1; k < n; k++) {
-        double target = l[m] * k / n;
-        while (l[i] < target) i++;
-        r.Add(c.PointAt(c.Domain.ParameterAt((i - 1 + (target - l[i - 1]) / (l[i] - l[i - 1])) / m)));
-      }
-      r.Add(c.PointAtEnd);
       return r;
     }
 

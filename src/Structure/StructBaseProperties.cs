@@ -1,0 +1,60 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using ZenviNia.SectionCatalogue;
+
+namespace ZenviNia.Structure
+{
+    // A section profile: a shape and its dimensions. Written as text, cry + "SHAPE d1 d2 ..." is a
+    // profile by dimensions and crw + "NAME" a section of the shipped catalogue.
+    public class StructBaseProperties
+    {
+        public enum Shape { NONE, I, CHANNEL, ANGLE, TEE, RECT, BOX, PIPE, CIRCLE }
+        static readonly int[] dims = { -1, 4, 4, 3, 4, 2, 3, 2, 1 };
+        public const string cry = "P:", crw = "C:";
+        public Shape Type;
+        public double[] Dims = new double[0];
+        public string Title;
+        internal bool cat;
+
+        StructBaseProperties() { }
+
+        // A profile text or a catalogue section name; otherwise a profile with only a title.
+        public StructBaseProperties(string name)
+        {
+            StructBaseProperties p = Parse(name) ?? find(name);
+            Title = name;
+            if (p == null) return;
+            Type = p.Type; Dims = p.Dims; Title = p.Title; cat = p.cat;
+        }
+
+        public override string ToString()
+        {
+            return cat ? crw + Title : cry + Type + " " + string.Join(" ", Dims.Select(f));
+        }
+
+        public static StructBaseProperties Parse(string s)
+        {
+            if (s == null) return null;
+            if (s.StartsWith(crw)) return find(s.Substring(crw.Length));
+            if (!s.StartsWith(cry)) return null;
+            string[] w = s.Substring(cry.Length).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            Shape t;
+            if (w.Length == 0 || !char.IsLetter(w[0][0]) || !Enum.TryParse(w[0], true, out t) || w.Length != dims[(int)t] + 1)
+                return null;
+            double[] d = new double[w.Length - 1];
+            for (int i = 0; i < d.Length; i++)
+                if (!double.TryParse(w[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out d[i]) || !(d[i] > 0))
+                    return null;
+            return new StructBaseProperties { Type = t, Dims = d, Title = t + " " + string.Join("x", d.Select(f)) };
+        }
+
+        static string f(double d) => d.ToString("R", CultureInfo.InvariantCulture);
+
+        static StructBaseProperties find(string name)
+        {
+            return new StructCatalogueCollection().Regions.Values.SelectMany(r => r.tables.Values).SelectMany(t => t)
+                .FirstOrDefault(p => string.Equals(p.Title, name, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+using ZenviNia.Ifc;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.SAP;
+using ZenviNia.Structure.StructLists;
+using ZenviNia.Structure.StructLoads;
+
+namespace ZenviNia.Structure
+{
+    public partial class StructureAnalysisModel
+    {
+        public class ConvertToIfcOptions { public bool GenerateStructureAnalysis = true; }
+        public class ProjectInfo { public string Title = "", SubTitle = ""; }
+        public ProjectInfo bxs = new ProjectInfo();
+
+        public List<List<string>> cbf(List<StructNode> nodes, List<IStructBeam> linElems, List<SAPArea> finElems, List<StructMaterial> mats, List<StructPropSec> sps, List<Struct2DProp> aps, List<StructList> lists, List<SAPLoadPattern> patterns, List<SAPLoadCase> tasks, List<StructLoadCaseCombination> combinations)
+        {
+            return new List<List<string>> { fill(nodes, cqk.csb), fill(linElems, cqk.crx), fill(finElems, cqk.csw), fill(mats, cqk.csj), fill(sps, cqk.crr),
+                fill(aps, cqk.crs), fill(lists, cqk.cti), fill(patterns, cqk.cso), fill(tasks, cqk.csr), fill(combinations, cqk.csq) };
+        }
+
+        static List<string> fill<T, S>(List<T> list, IEnumerable<S> objs) where S : StructObj, T
+        {
+            List<string> names = new List<string>();
+            foreach (S o in objs)
+            {
+                list?.Add(o);
+                names.Add(o.cxd);
+            }
+            return names;
+        }
+
+        public DatabaseIfc cbx(ModelView view, ConvertToIfcOptions options)
+        {
+            DatabaseIfc db = new DatabaseIfc(view);
+            IfcProject proj = new IfcProject(db, string.IsNullOrEmpty(bxs.Title) ? "Project" : bxs.Title) { LongName = bxs.SubTitle };
+            if (options != null && !options.GenerateStructureAnalysis)
+                return db;
+            IfcStructuralAnalysisModel sam = new IfcStructuralAnalysisModel(proj, bxs.Title);
+            double s = LengthToMeters;
+            Dictionary<int, IfcStructuralPointConnection> conns = new Dictionary<int, IfcStructuralPointConnection>();
+            foreach (SAPNode n in cqk.csb)
+                conns[n.cxb] = new IfcStructuralPointConnection(sam, n.cxd, n.Point * s, n.cnk);
+            foreach (SAPFrame f in cqk.crx)
+            {
+                if (f.dih == null || f.dih.Length < 2 || !conns.ContainsKey(f.dih[0]) || !conns.ContainsKey(f.dih[1]))
+                    continue;
+                IfcStructuralCurveMember m = new IfcStructuralCurveMember(sam, f.cxd, conns[f.dih[0]], conns[f.dih[1]], f is SAPCable);
+                SAPSect sec = cqk.crr[f.dif];
+                if (sec == null)
+                    continue;
+                m.Profile = sec.cxd;
+                m.Material = matName(sec);
+                db.Associate("P" + sec.cxb, () => new IfcBase(db, "IFCMATERIALPROFILESET", sec.cxd, null, new object[] {
+                    new IfcBase(db, "IFCMATERIALPROFILE", sec.cxd, null, db.Material(m.Material), new IfcBase(db, "IFCPROFILEDEF", new Raw(".AREA."), sec.cxd), null, null) }, null), m);
+            }
+            foreach (SAPArea a in cqk.csw)
+            {
+                if (a.dih == null || a.dih.Any(id => !conns.ContainsKey(id)))
+                    continue;
+                IfcStructuralSurfaceMember m = new IfcStructuralSurfaceMember(sam, a.cxd, a.dih.Select(id => conns[id]).ToArray());
+                Struct2DProp p = cqk.crs[a.dif];
+                if (p == null)
+                    continue;
+                m.Prop = p.cxd;
+                db.Associate("A" + p.cxb, () => new IfcBase(db, "IFCMATERIALLAYERSET", new object[] {
+                    new IfcBase(db, "IFCMATERIALLAYER", db.Material(matName(p)), 0.0, null, p.cxd, null, null, null) }, p.cxd, null), m);
+            }
+            return db;
+        }
+
+        public DSTV.DatabaseDSTV cby()
+        {
+            DSTV.DatabaseDSTV db = new DSTV.DatabaseDSTV();
+            foreach (SAPFrame f in cqk.crx)
+            {
+                SAPSect sec = cqk.crr[f.dif];
+                SAPNode a = f.dih == null || f.dih.Length < 2 ? null : cqk.csb[f.dih[0]];
+                SAPNode b = a == null ? null : cqk.csb[f.dih[1]];
+                if (sec == null || b == null)
+                    continue;
+                db.Parts.Add(new DSTV.DatabaseDSTV.Part
+                {
+                    Piece = string.IsNullOrEmpty(f.cxd) ? f.cxb.ToString() : f.cxd,
+                    Profile = sec.cxd,
+                    Material = matName(sec),
+                    Length = a.Point.DistanceTo(b.Point) * LengthToMeters * 1000
+                });
+            }
+            return db;
+        }
+
+        string matName(StructPropSec p) => cqk.csj[p.MATERIALID]?.cxd;
+        string matName(Struct2DProp p) => cqk.csj[p.MATERIALID]?.cxd;
+    }
+}

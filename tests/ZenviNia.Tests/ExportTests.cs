@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Rhino.Geometry;
+using Xunit;
+using ZenviNia.Ifc;
+using ZenviNia.Structure;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.SAP;
+using ZenviNia.Structure.StructLists;
+using ZenviNia.Structure.StructLoads;
+
+namespace ZenviNia.Tests
+{
+    [Collection("model")]
+    public class ExportTests
+    {
+        static SAPNode Node(StructRegistry r, double x, double y, double tol = 0.001)
+        {
+            int lo = 1;
+            SAPNode n = r.cto(new Point3d(x, y, 0), ref lo, tol, out bool _);
+            n.cnt++;
+            return n;
+        }
+
+        // two nodes joined by a cable, an area on them and two more
+        static StructRegistry Model(ulong id)
+        {
+            ggGHUtil.changeDatabase(id);
+            ggGHUtil.resetDatabase();
+            StructRegistry r = ggGHUtil.gModel.cqk;
+            SAPNode a = Node(r, 0, 0), b = Node(r, 3, 0), c = Node(r, 3, 2), d = Node(r, 0, 2);
+            a.cxd = "N1";
+            a.cnk = new[] { true, true, true, false, false, false };
+            r.csj.Add(new StructMaterial(1, "S355"));
+            r.crr.Add(new SAPSect(1, "IPE200", r.csj[1]));
+            ggGHUtil.allocateCable(r.crr[1], a.cxb, b.cxb, Point3d.Unset, Point3d.Unset, null, default(SAPCableType), 1, 0, 0, 0, false, false, 1, 1, 0.001);
+            r.cty(new SAPArea(r.csw.cgu(1), r.crs.establishByName("Slab").cxb, new[] { a.cxb, b.cxb, c.cxb, d.cxb }));
+            return r;
+        }
+
+        static int Count(string text, string what) => text.Split(new[] { what }, System.StringSplitOptions.None).Length - 1;
+
+        [Fact]
+        public void DecomposeFillsAndNames()
+        {
+            Model(6601);
+            var beams = new List<IStructBeam>();
+            var secs = new List<StructPropSec>();
+            var names = ggGHUtil.ModelDecompose(new List<StructNode>(), beams, new List<SAPArea>(), new List<StructMaterial>(), secs, new List<Struct2DProp>(),
+                new List<StructList>(), new List<SAPLoadPattern>(), new List<SAPLoadCase>(), new List<StructLoadCaseCombination>());
+            Assert.Equal(new[] { 4, 1, 1, 1, 1, 1, 0, 0, 0, 0 }, names.Select(l => l.Count));
+            Assert.Equal(new[] { "N1", "Cable1", "S355", "IPE200", "Slab" }, new[] { names[0][0], names[1][0], names[3][0], names[4][0], names[5][0] });
+            Assert.IsType<SAPCable>(Assert.Single(beams));
+            Assert.Same(ggGHUtil.gModel.cqk.crr[1], Assert.Single(secs));
+        }
+
+        [Fact]
+        public void ExportToIfcWritesStep()
+        {
+            Model(6602);
+            Assert.NotNull(ggGHUtil.ExportToIFC(ModelView.Ifc4DesignTransfer).Project);
+            string path = Path.GetTempFileName();
+            Assert.True(ggGHUtil.ExportToIFC(ModelView.Ifc4DesignTransfer, path, new StructureAnalysisModel.ConvertToIfcOptions()));
+            string text = File.ReadAllText(path);
+            Assert.StartsWith("ISO-10303-21;\nHEADER;\nFILE_DESCRIPTION(('ViewDefinition [DesignTransferView", text);
+            Assert.Equal(new[] { 1, 4, 1, 1 }, new[] { "ANALYSISMODEL(", "POINTCONNECTION(", "CURVEMEMBER(", "SURFACEMEMBER(" }.Select(e => Count(text, "=IFCSTRUCTURAL" + e)));
+            Assert.Contains("IFCBOUNDARYNODECONDITION($,IFCBOOLEAN(.T.)", text);
+            Assert.EndsWith("END-ISO-10303-21;\n", text);
+
+            // no analysis model
+            Assert.True(ggGHUtil.ExportToIFC(ModelView.Ifc4ReferenceView, path, new StructureAnalysisModel.ConvertToIfcOptions { GenerateStructureAnalysis = false }));
+            text = File.ReadAllText(path);
+            Assert.Contains("ReferenceView", text);
+            Assert.Equal(new[] { 1, 0 }, new[] { Count(text, "=IFCPROJECT("), Count(text, "IFCSTRUCTURAL") });
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void ExportToDstvWritesParts()
+        {
+            Model(6603);
+            string path = Path.GetTempFileName();
+            Assert.True(ggGHUtil.ExportToDSTV(path));
+            string[] lines = File.ReadAllLines(path).Select(l => l.Trim()).ToArray();
+            Assert.Equal(new[] { "ST", "EN" }, lines.Where(l => l.Length == 2 && char.IsLetter(l[0])));
+            Assert.Equal(new[] { "Cable1", "S355", "1", "IPE200", "I", "3000.00" }, lines.Skip(4).Take(6));
+        }
+
+        [Fact]
+        public void IfcImportsRefuse()
+        {
+            Model(6604);
+            var db = ggGHUtil.ExportToIFC(ModelView.Ifc4DesignTransfer);
+            string log = "", log2 = "";
+            Assert.False(ggGHUtil.ConvertFromIFC(db, true, null, ref log) || ggGHUtil.BakeFromIFC(db, true, "", null, ref log2));
+            Assert.Equal(new[] { "Not licensed.", "Not licensed." }, new[] { log, log2 });
+            Assert.Null(ggGHUtil.ModelToIFC("model.sdb"));
+            Assert.Equal(4, ggGHUtil.gModel.cqk.csb.Count);
+        }
+
+        [Fact]
+        public void ExtractGivesModelBackMergingNodes()
+        {
+            StructRegistry src = Model(6605);
+            Node(src, 3.0005, 2, -1); // a lone node within cry of a corner
+            var db = ggGHUtil.gModel.cbx(ModelView.Ifc4DesignTransfer, new StructureAnalysisModel.ConvertToIfcOptions());
+            Assert.NotNull(db.Project.RootElement().FindStructAnalysisModel(true));
+            var back = new StructureAnalysisModel();
+            db.Project.extractStructureAnalysis(back, new IfcStructuralAnalysisModel.ConvertFromIfcOptions());
+            var r = back.cqk;
+            Assert.Equal(4, r.csb.Count);
+            Assert.Equal(new[] { true, true, true, false, false, false }, r.csb.getByName("N1").cnk);
+            SAPFrame f = Assert.Single(r.crx);
+            Assert.Equal(new[] { "Cable1", "IPE200" }, new[] { f.cxd, r.crr[f.dif].cxd });
+            Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(3, 0, 0) }, f.dih.Select(i => r.csb[i].Point));
+            SAPArea a = Assert.Single(r.csw);
+            Assert.Equal(src.csw.First().dih.Select(i => src.csb[i].Point), a.dih.Select(i => r.csb[i].Point));
+            Assert.Equal("Slab", r.crs[a.dif].cxd);
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+using Xunit;
+using ZenviNia.Structure;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.SAP;
+using ZenviNia.Structure.StructLoads;
+
+namespace ZenviNia.Tests
+{
+    [Collection("model")]
+    public class GeometryTests
+    {
+        static Brep Rect(double x, double y) => Brep.CreateFromSurface(new PlaneSurface(Plane.WorldXY, new Interval(0, x), new Interval(0, y)));
+
+        [Fact]
+        public void MeshFacetedBrepAndTribAreaLoadsRefuseWithoutLicence()
+        {
+            ggGHUtil.changeDatabase(901);
+            ggGHUtil.resetDatabase();
+            Assert.ThrowsAny<Exception>(() => ggGHUtil.MeshFacetedBrep(1, Rect(2, 1), null, new List<Point3d>(), 0.5, out List<StructNode> n, true));
+            Assert.ThrowsAny<Exception>(() => ggGHUtil.tribAreaLoads(new List<IStructBeam>(), new List<Brep>(), new List<StructLoadCase>(), Plane.WorldXY, Plane.WorldXY, 0, 1, Vector3d.Unset, false, new List<double>(), new List<Curve>()));
+        }
+
+        [Fact]
+        public void RectangleIsMeshedIntoSmallTrianglesKeepingGivenPoint()
+        {
+            string msg = "";
+            Point3d p = new Point3d(0.7, 0.3, 0);
+            Mesh m = cv.bii(Rect(2, 1), new List<Point3d> { p }, 0.5, new cv.cw(0.001) { bis = 0.05, biu = true }, ref msg);
+            double area = 0, longest = 0;
+            foreach (MeshFace f in m.Faces)
+            {
+                Point3d a = m.Vertices[f.A], b = m.Vertices[f.B], c = m.Vertices[f.C];
+                Assert.True(f.IsTriangle);
+                area += Vector3d.CrossProduct(b - a, c - a).Length / 2;
+                longest = new[] { a.DistanceTo(b), b.DistanceTo(c), c.DistanceTo(a), longest }.Max();
+            }
+            Assert.Equal(2, area, 4);
+            Assert.True(longest <= 0.5 * 1.35, "longest edge " + longest);
+            Assert.Contains(m.Vertices, v => ((Point3d)v).DistanceTo(p) < 1e-6);
+        }
+
+        [Fact]
+        public void SharedEdgesAreWeldedAndNoNewVerticesWhenNotAllowed()
+        {
+            string msg = "";
+            Mesh box = cv.bii(Brep.CreateFromBox(new BoundingBox(0, 0, 0, 2, 1, 1)), null, 0.4, new cv.cw(0.001) { bis = 0.04, biu = true }, ref msg);
+            Assert.True(box.IsClosed);
+            Mesh few = cv.bii(Rect(2, 1), new List<Point3d> { new Point3d(0.7, 0.3, 0) }, 0.5, new cv.cw(0.001) { biu = false }, ref msg);
+            Assert.Equal(5, few.Vertices.Count);
+        }
+
+        [Fact]
+        public void NonPlanarFaceGivesNullWithMessage()
+        {
+            string msg = "";
+            Assert.Null(cv.bii(Brep.CreateFromSphere(new Sphere(Point3d.Origin, 1)), null, 0.5, new cv.cw(0.001) { biu = true }, ref msg));
+            Assert.NotEmpty(msg);
+        }
+
+        [Fact]
+        public void RectangleOverTwoBeamsIsSplitBetweenThem()
+        {
+            ggGHUtil.changeDatabase(902);
+            ggGHUtil.resetDatabase();
+            StructureAnalysisModel model = ggGHUtil.gModel;
+            model.bxm = StructureAnalysisModel.UNITS.N_m_C;
+            StructRegistry r = model.cqk;
+            int lo = 1;
+            SAPFrame Beam(int id, double y)
+            {
+                SAPFrame f = new SAPFrame(id, 0, r.cto(new Point3d(0, y, 0), ref lo, 0.001, out bool n1).cxb, r.cto(new Point3d(4, y, 0), ref lo, 0.001, out bool n2).cxb);
+                r.cua(f);
+                return f;
+            }
+            List<IStructBeam> beams = new List<IStructBeam> { Beam(1, 0), Beam(2, 2) };
+            List<StructLoadCase> cases = new List<StructLoadCase> { new StructLoadCase(1, "A"), new StructLoadCase(2, "B") };
+            List<double> areas = new List<double>();
+            List<Curve> perims = new List<Curve>();
+            List<StructLoadNode> loads = new ey(beams, model, false, true, true, int.MaxValue).dbq(new List<Brep> { Rect(4, 2) }, cases, Plane.WorldXY, Plane.WorldXY, Vector3d.Unset, false, 1, perims, areas);
+            Assert.Equal(2, areas.Count);
+            Assert.All(areas, a => Assert.Equal(4, a, 6));
+            Assert.Equal(2, perims.Count);
+            foreach (StructLoadCase c in cases)
+            {
+                List<StructLoadNode> l = loads.Where(x => x.LoadCase == c.cxb).ToList();
+                Assert.Equal(4, l.Count);
+                Assert.Equal(-8, l.Sum(x => x.Force.Z), 6);
+            }
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+using Xunit;
+using ZenviNia.Structure;
+using ZenviNia.Structure.SAP;
+using ZenviNia.Structure.StructLists;
+using ZenviNia.Structure.StructLoads;
+
+namespace ZenviNia.Tests
+{
+    [Collection("model")]
+    public class LoadTests
+    {
+        static StructRegistry Fresh(ulong id)
+        {
+            ggGHUtil.changeDatabase(id);
+            ggGHUtil.resetDatabase();
+            return ggGHUtil.gModel.cqk;
+        }
+
+        static StructList Ids(params int[] ids)
+        {
+            StructList l = new StructList(0, "L", StructListType.ELEMENT, ids.ToList());
+            l.ddm();
+            return l;
+        }
+
+        [Fact]
+        public void PatternsCasesAndCombinationsTakeLowestFreeIdsAndRelease()
+        {
+            StructRegistry r = Fresh(801);
+            r.cso.Add(new SAPLoadPattern(1, "DEAD"));
+            r.cso.Add(new SAPLoadPattern(2, "LIVE"));
+            ggGHUtil.releaseLoadCase(1);
+            Assert.Null(r.cso[1]);
+            Assert.Equal(1, r.cso.cgu(1));
+
+            SAPLoadCase c1 = new SAPLoadCaseStatic("C1", new List<SAPLoadPattern> { r.cso[2] }, new List<double> { 1.5 }) { cxb = 1 };
+            SAPLoadCase c2 = new SAPLoadCaseStatic("C2", null, null) { cxb = 2 };
+            r.csr.Add(c1);
+            r.csr.Add(c2);
+            var cases = new List<StructAnalysisCase> { c1, c2 };
+            StructLoadCaseCombination a = ggGHUtil.allocateCaseCombination(0, "A", StructLoadCaseCombination.Type.Envelope, cases, new List<double> { 1.2, 1.6 }, null, null, "n");
+            StructLoadCaseCombination b = ggGHUtil.allocateCaseCombination(0, "B", StructLoadCaseCombination.Type.SRSS, cases, new List<double> { 1, 1 }, new List<StructLoadCaseCombination> { a }, new List<double> { 2 }, "");
+            Assert.Equal(1, a.cxb);
+            Assert.Equal(2, b.cxb);
+            Assert.Equal(new[] { 1, 2 }, b.ehi);
+            Assert.Equal(new[] { 1 }, b.mSAPLoadCasesCombinations);
+            Assert.Equal(StructLoadCaseCombination.Type.SRSS, (StructLoadCaseCombination.Type)3);
+            ggGHUtil.releaseCaseCombination(1);
+            Assert.Null(r.csq[1]);
+            Assert.Equal(1, ggGHUtil.allocateCaseCombination(0, "C", default(StructLoadCaseCombination.Type), null, null, null, null, "").cxb);
+            Assert.Equal(3, ggGHUtil.allocateCaseCombination(2, "D", default(StructLoadCaseCombination.Type), null, null, null, null, "").cxb);
+
+            ggGHUtil.releaseAnalysisCase(1);
+            Assert.Null(r.csr[1]);
+            Assert.Same(c2, r.csr[2]);
+        }
+
+        [Fact]
+        public void LoadCallsAddOneLoadPerElementWithOwnIdsAndClearLoadsRemovesThem()
+        {
+            StructRegistry r = Fresh(802);
+            SAPLoadPattern lc = new SAPLoadPattern(3, "DEAD");
+            r.cso.Add(lc);
+            StructLoad g = ggGHUtil.allocateLoadGravity("ALL", lc, new Vector3d(0, 0, -1));
+            List<StructLoad> faces = ggGHUtil.allocateLoad2dFace(Ids(4, 5, 6), lc, AreaFace.Top, 2.5);
+            List<StructLoad> uni = ggGHUtil.allocateLoadAreaUniform(Ids(7, 8), lc, AxisReference.GLOBAL, false, CARTAXIS.Z, -1);
+            List<StructLoad> wind = ggGHUtil.allocateLoadWindPressure(Ids(9), lc, true, 0.8);
+
+            List<StructLoad> all = new[] { g }.Concat(faces).Concat(uni).Concat(wind).ToList();
+            Assert.Equal(Enumerable.Range(1, 7), all.Select(l => l.cxb));
+            Assert.Equal(7, r.csp.Count);
+            Assert.All(all, l => Assert.Equal(3, l.LoadCase));
+            Assert.Equal(new[] { 4, 5, 6 }, faces.Select(l => l.Target));
+            Assert.Equal(AreaFace.Top, ((hp)faces[0]).Face);
+            Assert.Equal(CARTAXIS.Z, ((SAPLoadAreaUniform)uni[1]).Direction);
+            Assert.Equal(9, wind[0].Target);
+
+            ggGHUtil.clearLoads(new List<int> { 2, 5, 99 });
+            Assert.Equal(5, r.csp.Count);
+            Assert.Null(r.csp[2]);
+            Assert.Null(r.csp[5]);
+            StructLoad f = ggGHUtil.allocateLoad2dFace(new SAPArea(11, 1, new[] { 1, 2, 3 }), lc, AreaFace.Bottom, 1);
+            Assert.Equal(2, f.cxb);
+            Assert.Equal(11, f.Target);
+        }
+
+        [Fact]
+        public void LicenceCheckedLoadCallsRefuseAndChangeNothing()
+        {
+            StructRegistry r = Fresh(803);
+            SAPLoadPattern lc = new SAPLoadPattern(1, "DEAD");
+            StructTask task = new StructTask(1, "T");
+            r.css.Add(task);
+            SAPLoadCase ac = new SAPLoadCaseStatic("C", null, null) { egy = 1 };
+            StructList nodes = Ids(1, 2);
+            Action[] calls =
+            {
+                () => ggGHUtil.allocateLoadCase(lc),
+                () => ggGHUtil.allocateAnalysisCase(ac),
+                () => ggGHUtil.allocateLoadNode((IStructNode)null, lc, Vector3d.ZAxis, Vector3d.Zero),
+                () => ggGHUtil.allocateLoadNode(nodes, lc, Vector3d.ZAxis, Vector3d.Zero),
+                () => ggGHUtil.allocateLoadSettlements(nodes, lc, new Vector3d(0, 0, -0.01)),
+                () => ggGHUtil.allocateLoadNodeDisplacement(nodes, lc, Vector3d.XAxis),
+                () => ggGHUtil.allocateLoadAreaToFrame(nodes, lc, AxisReference.GLOBAL, true, false, CARTAXIS.Z, 1),
+                () => ggGHUtil.tribAreaLoads(null, null, null, Plane.WorldXY, Plane.WorldXY, 0, 1, Vector3d.Unset, false, null, null),
+            };
+            foreach (Action call in calls)
+                Assert.ThrowsAny<Exception>(call);
+            Assert.Equal(0, r.cso.Count + r.csr.Count + r.csp.Count);
+            Assert.Empty(task.egg);
+        }
+    }
+}

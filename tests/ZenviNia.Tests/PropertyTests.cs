@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using Xunit;
+using ZenviNia.SectionCatalogue;
+using ZenviNia.Structure;
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.SAP;
+
+namespace ZenviNia.Tests
+{
+    [Collection("model")]
+    public class PropertyTests
+    {
+        static StructRegistry Fresh(ulong id)
+        {
+            ggGHUtil.changeDatabase(id);
+            ggGHUtil.resetDatabase();
+            return ggGHUtil.gModel.cqk;
+        }
+
+        [Fact]
+        public void MaterialTakesLowestFreeIdAndIsReleased()
+        {
+            StructRegistry r = Fresh(601);
+            r.csj.Add(new StructMaterial(1, "Taken"));
+            StructMaterial m = new StructMaterial(0, "S355");
+            Assert.Equal(2, ggGHUtil.allocateMaterial(m));
+            Assert.Same(m, r.csj.getByName("S355"));
+            StructMaterial x = new StructMaterial(7, "C30");
+            Assert.Equal(7, ggGHUtil.allocateMaterial(x, true));
+            Assert.Equal(StructObj.STATUS.EXTERNAL, x.Status);
+            ggGHUtil.releaseMaterial(2);
+            Assert.Null(r.csj[2]);
+        }
+
+        [Fact]
+        public void SpringsOfEachKindKeepTheirStiffness()
+        {
+            StructRegistry r = Fresh(602);
+            var a = (StructPropSpring)ggGHUtil.allocateSpringProp(1, "", Color.Red, 0, StructPropSpring.AXIALTYPE.TENSION, 5, 0.1);
+            var b = (StructPropSpring)ggGHUtil.allocateSpringProp(1, "Rot", Color.Red, 1, false, 1, 2, 3, 0.2);
+            var c = (StructPropSpring)ggGHUtil.allocateSpringPropGeneral(1, null, Color.Red, 0, 1, 2, 3, 4, 5, 6, 0.3);
+            Assert.Equal(new[] { 1, 2, 3 }, new[] { a.cxb, b.cxb, c.cxb });
+            Assert.Equal("SpringProp1", a.cxd);
+            Assert.Equal(StructPropSpring.TYPE.TENSION, a.Type);
+            Assert.Equal(5, a.K[0]);
+            Assert.Equal(new double[] { 0, 0, 0, 0, 0, 0, 0, 1, 0, 2, 0, 3 }, b.K);
+            Assert.Equal(StructPropSpring.TYPE.GENERAL, c.Type);
+            Assert.Equal(new double[] { 1, 0, 2, 0, 3, 0, 4, 0, 5, 0, 6, 0 }, c.K);
+            Assert.Same(b, r.cse[2]);
+            ggGHUtil.releaseSpringProperty(2);
+            Assert.Null(r.cse[2]);
+        }
+
+        [Fact]
+        public void ShellPropertiesTakeFreeIdsAndAreReleased()
+        {
+            StructRegistry r = Fresh(603);
+            SAPShell s = new SAPShell(0, "Slab");
+            ggGHUtil.allocate2dProp(s);
+            Assert.Equal(1, s.cxb);
+            Assert.Equal(2, ggGHUtil.allocate2dProp(new SAPShell(9, "Wall"), 1));
+            SAPShell e = ggGHUtil.allocate2dPropByRef("Ext");
+            Assert.Equal(3, e.cxb);
+            Assert.Equal(StructObj.STATUS.EXTERNAL, e.Status);
+            Assert.Same(s, r.crs.getByName("Slab"));
+            ggGHUtil.release2dProp(1);
+            Assert.Null(r.crs[1]);
+        }
+
+        [Fact]
+        public void SectionDesignerSectionsAndShapes()
+        {
+            StructRegistry r = Fresh(604);
+            StructMaterial m = new StructMaterial(1, "S275");
+            var shapes = new List<SAPSectDesignerShape> { new SAPSectDesignerShape(new StructBaseProperties("IPE200"), m, 0, 0) };
+            var prms = new StructPropSec.Parameters { dsd = 1 };
+            SAPSectDesignerProp sd = ggGHUtil.allocateSDSection(shapes, "Built", m, 1, prms);
+            Assert.Equal(1, sd.cxb);
+            Assert.Same(sd, r.crr[1]);
+            Assert.Equal(SAPSectDesignerProp.DesignType.GENERAL_STEEL, sd.Design);
+            Assert.Throws<Exception>(() => ggGHUtil.allocateSDSection(shapes, "BUILT", m, 0, prms));
+
+            SAPSect cat = ggGHUtil.allocateSDShape(new StructBaseProperties("hea100"), "", m, "EURO.PRO");
+            Assert.Equal(2, cat.cxb);
+            Assert.Equal("HEA100", cat.cxd);
+            Assert.True(cat.dqt);
+            Assert.Equal("EURO.PRO", cat.fcf);
+            SAPSect byName = ggGHUtil.allocateSDShape("", "P:RECT 300 200", m, "");
+            Assert.Equal("RECT 300x200", byName.cxd);
+            Assert.Equal(StructBaseProperties.Shape.RECT, byName.dqm.Type);
+            Assert.Throws<Exception>(() => ggGHUtil.allocateSDShape("", "", m, ""));
+        }
+
+        [Fact]
+        public void AutoSelectRefusesWithoutSap2000()
+        {
+            StructRegistry r = Fresh(605);
+            var e = Assert.Throws<Exception>(() => ggGHUtil.allocateAutoSelect("Auto", new List<StructPropSec>(), 0, "", SAPAutoSelect.Type.STEEL));
+            Assert.StartsWith("Not available", e.Message);
+            Assert.Equal(0, r.crr.Count);
+        }
+
+        [Fact]
+        public void CatalogueListsShippedRegions()
+        {
+            Assert.Equal(new[] { "Europe (EN 10365, mm)", "United Kingdom (BS 4-1, mm)", "United States (AISC, in)" },
+                new StructCatalogueCollection().getRegionTitles());
+        }
+
+        [Fact]
+        public void ProfilesParseWhatTheyWrite()
+        {
+            foreach (StructBaseProperties p in new[] { StructBaseProperties.Parse("P:i 300 150 10.70 7.1"), new StructBaseProperties("W12X26") })
+            {
+                StructBaseProperties q = StructBaseProperties.Parse(p.ToString());
+                Assert.Equal(p.Type, q.Type);
+                Assert.Equal(p.Dims, q.Dims);
+                Assert.Equal(p.Title, q.Title);
+            }
+            Assert.Equal("I 300x150x10.7x7.1", StructBaseProperties.Parse("P:I 300 150 10.7 7.1").Title);
+            foreach (string s in new[] { null, "", "IPE100", "P:", "P:I 1 2 3", "P:RECT 1 -2", "P:RECT 1 x", "P:3 1 2", "P:NONE", "C:NOPE" })
+                Assert.Null(StructBaseProperties.Parse(s));
+        }
+    }
+}

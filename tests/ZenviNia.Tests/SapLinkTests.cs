@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CSiAPIv1;
+using Rhino.Geometry;
+using Xunit;
+using ZenviNia.Structure;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.SAP;
+using ZenviNia.Structure.StructLists;
+using ZenviNia.Structure.StructLoads;
+
+namespace ZenviNia.Tests
+{
+    [Collection("model")]
+    public class SapLinkTests
+    {
+        const string ProgID = "CSI.SAP2000.API.SapObject";
+        List<StructNode> nodes = new();
+        List<IStructBeam> beams = new();
+        List<SAPArea> areas = new();
+        List<StructMaterial> mats = new();
+        List<StructPropSec> secs = new();
+        List<Struct2DProp> shells = new();
+        List<StructList> lists = new();
+        List<SAPLoadPattern> pats = new();
+        List<SAPLoadCase> cases = new();
+        List<StructLoadCaseCombination> combos = new();
+
+        static StructRegistry Reg(ulong id)
+        {
+            ggGHUtil.changeDatabase(id);
+            ggGHUtil.resetDatabase();
+            return ggGHUtil.gModel.cqk;
+        }
+        static void Exit()
+        {
+            try { new Helper().GetObject(ProgID).ApplicationExit(false); } catch { }
+        }
+        static string Temp(string name)
+        {
+            string p = Path.Combine(Path.GetTempPath(), name);
+            File.Delete(p);
+            return p;
+        }
+
+        [Fact]
+        public void BakedFileReadsBackAsTheSameModel()
+        {
+            StructRegistry q = Reg(11001);
+            int lo = 1;
+            SAPNode a = q.cto(new Point3d(0, 0, 0), ref lo, 0.001, out _), b = q.cto(new Point3d(4, 0, 3), ref lo, 0.001, out _), c = q.cto(new Point3d(0, 3, 0), ref lo, 0.001, out _);
+            a.cnk = new[] { true, true, true, false, false, false };
+            ggGHUtil.allocateMaterial(new StructMaterial(0, "S355"));
+            q.crr.Add(new SAPSect(1, "I200", q.csj[1]) { dqm = StructBaseProperties.Parse("P:I 0.2 0.1 0.0085 0.0056"), dqt = true });
+            ggGHUtil.allocate2dProp(new SAPShell(0, "Slab"));
+            q.cua(new SAPCable(1, a.cxb, b.cxb, SAPCableType.MinTensionI, 1, 0, 0, 0, false, false) { dif = 1 });
+            q.cty(new SAPArea(1, 1, new[] { a.cxb, b.cxb, c.cxb }));
+            q.cti.Add(new StructList(1, "Ends", StructListType.NODE, "1 2"));
+            q.cso.Add(new SAPLoadPattern(1, "Dead", 1));
+            q.csr.Add(new SAPLoadCaseStatic("DL", new List<SAPLoadPattern> { q.cso[1] }, new List<double> { 1 }) { cxb = 1 });
+            q.csq.Add(new StructLoadCaseCombination(1, "ULS", StructLoadCaseCombination.Type.Envelope, new List<StructAnalysisCase> { q.csr[1] }, new List<double> { 1.35 }, null, null, "uls"));
+            q.csp.Add(new StructLoadNode(1, b.cxb, new Vector3d(0, 0, -10), Vector3d.Zero) { cxb = 1 });
+            string path = Temp("saplink.sdb");
+            ggGHUtil.bakeVirtual(new StructureAnalysisModel.BakeOptions { DocumentPath = path });
+            Assert.True(File.Exists(path));
+
+            Reg(11002);
+            ggGHUtil.extractModel(path, true, nodes, beams, areas, mats, secs, shells, lists, pats, cases, combos);
+            Assert.Equal(q.csb.Select(n => n.cxb + " " + n.Point), nodes.Select(n => n.cxb + " " + n.Point));
+            Assert.Equal(a.cnk, nodes[0].cnk);
+            SAPFrame f = Assert.IsType<SAPFrame>(Assert.Single(beams));
+            Assert.Equal(new[] { 1, 2 }, f.dih);
+            Assert.Equal(new[] { 1, 2, 3 }, Assert.Single(areas).dih);
+            StructPropSec s = Assert.Single(secs);
+            Assert.Equal(new object[] { "I200", f.dif, "S355", StructBaseProperties.Shape.I, 0.0056 }, new object[] { s.cxd, s.cxb, mats.Single(x => x.cxb == s.MATERIALID).cxd, s.dqm.Type, s.dqm.Dims[3] });
+            Assert.Equal(Assert.Single(shells).cxb, areas[0].dif);
+            Assert.Equal(1.0, Assert.Single(pats).SelfWeight);
+            SAPLoadCase lc = Assert.IsType<SAPLoadCaseStatic>(Assert.Single(cases));
+            Assert.Equal(new object[] { "DL", pats[0], 1.0 }, new object[] { lc.cxd, lc.Patterns[0], lc.Factors[0] });
+            StructLoadCaseCombination cb = Assert.Single(combos);
+            Assert.Equal(new object[] { "ULS", StructLoadCaseCombination.Type.Envelope, lc.cxb, 1.35, "uls" }, new object[] { cb.cxd, cb.mType, cb.mSAPLoadCases[0], cb.mFactorsCases[0], cb.mDescription });
+            StructList g = Assert.IsType<SAPGroup>(Assert.Single(lists));
+            Assert.Equal("Ends", g.cxd);
+            Assert.Equal(new[] { 1, 2 }, ggGHUtil.GetListElements(g.cxb).Select(o => o.cxb));
+            Exit();
+        }
+
+        [Fact]
+        public void ExtractModelCOMReadsTheRunningProgram()
+        {
+            Reg(11003);
+            cOAPI api = new Helper().CreateObjectProgID(ProgID);
+            api.ApplicationStart(eUnits.kN_mm_C);
+            cSapModel m = api.SapModel;
+            string p1 = "", p2 = "", fr = "";
+            m.PointObj.AddCartesian(0, 0, 0, ref p1, "A");
+            m.PointObj.AddCartesian(2000, 0, 0, ref p2, "B");
+            m.PropFrame.SetRectangle("R", "S275", 300, 200);
+            m.FrameObj.AddByPoint(p1, p2, ref fr, "R");
+            m.LoadPatterns.Add("Live", eLoadPatternType.Live);
+
+            ggGHUtil.extractModelCOM(nodes, beams, areas, mats, secs, shells, lists, pats, cases, combos);
+            Assert.Equal(new[] { "A", "B" }, nodes.Select(n => n.cxd));
+            Assert.Equal(2.0, nodes[1].Point.X, 9);
+            Assert.Equal(0.3, secs[0].dqm.Dims[0], 9);
+            Assert.Equal(new[] { nodes[0].cxb, nodes[1].cxb }, ((SAPFrame)Assert.Single(beams)).dih);
+            Assert.Equal("Live", Assert.Single(pats).cxd);
+            Assert.Equal("Live", Assert.Single(cases).Patterns[0].cxd);
+            api.ApplicationExit(false);
+        }
+
+        [Fact]
+        public void ComCallsActOnTheRunningProgram()
+        {
+            Reg(11004);
+            ggGHUtil.comNew();
+            cSapModel m = new Helper().GetObject(ProgID).SapModel;
+            string p = "";
+            m.PointObj.AddCartesian(1, 2, 3, ref p);
+            string path = Temp("saplink2.sdb");
+            m.File.Save(path);
+            ggGHUtil.comNew();
+            int n = 0;
+            string[] names = null;
+            m.PointObj.GetNameList(ref n, ref names);
+            Assert.Equal(0, n);
+            ggGHUtil.comExtract(path);
+            Assert.Equal(new Point3d(1, 2, 3), Assert.Single(ggGHUtil.gModel.cqk.csb).Point);
+            Assert.Same(m, ggGHUtil.gModel.ApiHandle.SapModel);
+            ggGHUtil.comRemove();
+            Assert.Null(ggGHUtil.gModel.ApiHandle);
+            Assert.NotNull(new Helper().GetObject(ProgID));
+            Assert.False(ggGHUtil.gModel.bzj(Temp("missing.sdb")));
+            Exit();
+        }
+
+        [Fact]
+        public void RemoteOpenRefuses()
+        {
+            Reg(11005);
+            Assert.Throws<Exception>(() => ggGHUtil.remoteOpen(Temp("saplink3.sdb")));
+            Assert.Null(ggGHUtil.gModel.ApiHandle);
+        }
+    }
+}
