@@ -18,6 +18,7 @@ namespace ZenviNia.Structure
             bxm = src.bxm;
             bxp = src.bxp;
             cqe = src.cqe;
+            bxr = src.bxr;
             cqk = new StructRegistry(this, src.cqk);
         }
         internal void cal(bool b) => cqk.ctl(b);

@@ -8,6 +8,6 @@ namespace ZenviNia.Structure.Design {
     public SAPDesignCode Code;
     public SAPDesignCode.SAPDesignInputs Inputs;
     public List<IStructBeam> Members;
-    public StructDesign(SAPDesignCode code, SAPDesignCode.SAPDesignInputs inputs, List<IStructBeam> members) { Code = code; Inputs = inputs; Members = members ?? new List<IStructBeam>(); }
+    public StructDesign(SAPDesignCode code, SAPDesignCode.SAPDesignInputs inputs, List<IStructBeam> members) { Code = code; Inputs = inputs ?? new SAPDesignCode.SAPDesignInputs(); Members = members ?? new List<IStructBeam>(); }
   }
 }

@@ -26,8 +26,8 @@ namespace ZenviNia.Structure.Elements
             dif = e.dif; dig = e.dig; dih = (int[])e.dih?.Clone(); dik = (Vector3d[])e.dik?.Clone();
             rfl = e.rfl; dfv = e.dfv; dfx = e.dfx; dfy = e.dfy;
         }
-        public void dfu(Point3d p, double angle) { dfv = p; rfl = angle; }
-        public void dfw(Vector3d v, double angle = 0) { dfx = v; rfl = angle; }
+        public void dfu(Point3d p, double angle) { dfv = p; dfx = Vector3d.Unset; rfl = angle; }
+        public void dfw(Vector3d v, double angle = 0) { dfx = v; dfv = Point3d.Unset; rfl = angle; }
         public void __nd569f65ac7be64108c26cf33(int layerIndex) { dfy = layerIndex; }
         public void __n63af4b98098c7671d356ce63(RhinoDoc doc)
         {
