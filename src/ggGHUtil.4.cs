@@ -332,6 +332,8 @@ namespace ZenviNia
       /// <param name="results">An empty list object for results to be returned in</param>
       public static bool modifySolve(List<ModifyModel> modifications, string templateFileName, string solveFileName, StructureAnalysisModel.SolveOptions options, List<ResultsExtract> extractResults, List<List<object>> results, ref string log)
       {
+         if (!File.Exists(templateFileName))
+            return false;
          {
             // Saving happens only when a file name is given; the solve itself runs either way.
             bool save = !string.IsNullOrEmpty(solveFileName);

@@ -41,6 +41,21 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void UnitsCarryToNewDatabasesAndCadScale()
+        {
+            Fresh(108);
+            ggGHUtil.Units = StructureAnalysisModel.UNITS.kN_mm_C;
+            ggGHUtil.changeDatabase(109);
+            Assert.Equal(StructureAnalysisModel.UNITS.kN_mm_C, ggGHUtil.gModel.bxm);
+            Assert.Equal(1000, GGRhino.GGRhino.mScaleFromCAD, 9);
+            ggGHUtil.Units = StructureAnalysisModel.UNITS.N_m_C;
+            Assert.Equal(1, GGRhino.GGRhino.mScaleFromCAD, 9);
+            ggGHUtil.UpdateTag = true;
+            Assert.True(ggGHUtil.gModel.bxp);
+            ggGHUtil.UpdateTag = false;
+        }
+
+        [Fact]
         public void LicenceChecksRefuse()
         {
             Fresh(103);
@@ -120,21 +135,42 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
-        public void BakedNodeIsReplacedAndDeletedWithItsObject()
+        public void BakedObjectsAreReplacedAndDeletedWithTheirElements()
         {
             StructRegistry r = Fresh(107);
             RhinoDoc doc = RhinoDoc.ActiveDoc;
             bool added;
             int lo = 1;
-            SAPNode n = r.ctn(new Point3d(2, 0, 0), ref lo, out added);
-            Guid g = ggGHUtil.bakeNode(doc, n);
+            SAPNode[] n = { r.ctn(new Point3d(2, 0, 0), ref lo, out added), r.ctn(new Point3d(2, 3, 0), ref lo, out added), r.ctn(new Point3d(0, 3, 0), ref lo, out added) };
+            SAPFrame cable = new SAPCable(1, 1, 2, default(SAPCableType), 1, 0, 0, 0, false, false);
+            r.cua(cable);
+            SAPArea area = new SAPArea(1, 0, new[] { 1, 2, 3 });
+            r.cty(area);
+            StructLine line = new StructLine(1) { cms = new[] { 1, 3 } };
+            r.ctz(line);
+            int lo2 = 1;
+            StructNode point = r.ctt(new Point3d(5, 5, 5), ref lo2, 0, out added);
+            Guid[] g = { ggGHUtil.bakeNode(doc, n[0]), ggGHUtil.bakeElement(doc, cable), ggGHUtil.bakeFE(doc, area), ggGHUtil.bakeLine(doc, line), ggGHUtil.bakePoint(doc, point) };
+            Assert.Equal(area.Guid, ggGHUtil.bakeArea(area));
             int count = doc.Objects.Count;
-            Assert.Equal(new Point3d(2, 0, 0), ((Point)doc.Objects.FindId(g).Geometry).Location);
-            Assert.NotEqual(g, ggGHUtil.bakeNode(doc, n));
+            Assert.Equal(new Point3d(2, 0, 0), ((Point)doc.Objects.FindId(n[0].Guid).Geometry).Location);
+            Assert.Equal(new Point3d(2, 3, 0), ((Curve)doc.Objects.FindId(g[1]).Geometry).PointAtEnd);
+            Assert.Equal(3, ((Mesh)doc.Objects.FindId(g[2]).Geometry).Vertices.Count);
+            Assert.Equal(new Point3d(0, 3, 0), ((Curve)doc.Objects.FindId(g[3]).Geometry).PointAtEnd);
+            Assert.Equal(new Point3d(5, 5, 5), ((Point)doc.Objects.FindId(g[4]).Geometry).Location);
+            int layer = doc.Objects.FindId(g[1]).Attributes.LayerIndex;
+            Assert.Equal(StructureModel.LayerName, doc.Layers.FindIndex(layer).Name);
+            ggGHUtil.bakeElement(doc, cable);
+            ggGHUtil.bakeNode(doc, n[0]);
             Assert.Equal(count, doc.Objects.Count);
-            ggGHUtil.deleteRhinoStructureElement(doc, n.Guid);
-            Assert.Null(r.csb[n.cxb]);
-            Assert.Equal(count - 1, doc.Objects.Count);
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bake-test.3dm");
+            Assert.True(doc.Write(path));
+            Assert.Equal(count, Rhino.FileIO.File3dm.Read(path).Objects.Count);
+            ggGHUtil.deleteRhinoStructureElement(doc, cable.Guid);
+            ggGHUtil.deleteRhinoStructureElement(doc, n[2].Guid);
+            Assert.Null(r.crx[1]);
+            Assert.Null(r.csb[3]);
+            Assert.Equal(count - 2, doc.Objects.Count);
         }
     }
 }

@@ -103,6 +103,7 @@ namespace ZenviNia.Tests
             Assert.Contains("\tX\t", File.ReadAllText(saved));
 
             Assert.False(ggGHUtil.modifyBake(mods, Temp("missing.sdb"), saved, true, ref log));
+            Assert.False(ggGHUtil.modifySolve(mods, Temp("missing.sdb"), "", new Opts(), null, null, ref log));
             Assert.True(ggGHUtil.modifyBake(mods, template, baked, true, ref log));
             Assert.Contains("\tX\t", File.ReadAllText(baked));
             Res res = new();
