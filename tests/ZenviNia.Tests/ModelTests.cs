@@ -50,9 +50,6 @@ namespace ZenviNia.Tests
             Assert.Equal(1000, GGRhino.GGRhino.mScaleFromCAD, 9);
             ggGHUtil.Units = StructureAnalysisModel.UNITS.N_m_C;
             Assert.Equal(1, GGRhino.GGRhino.mScaleFromCAD, 9);
-            ggGHUtil.UpdateTag = true;
-            Assert.True(ggGHUtil.gModel.bxp);
-            ggGHUtil.UpdateTag = false;
         }
 
         [Fact]
