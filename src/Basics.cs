@@ -27,6 +27,19 @@ namespace ZenviNia
     internal static class ggBasic
     {
         internal static void printMessage(string message) => System.Console.WriteLine(message);
+        internal static bool writeFile(string path, string text)
+        {
+            try
+            {
+                System.IO.File.WriteAllText(path, text);
+                return true;
+            }
+            catch (System.Exception e)
+            {
+                printMessage(e.Message);
+                return false;
+            }
+        }
     }
 }
 

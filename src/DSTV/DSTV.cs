@@ -45,16 +45,7 @@ namespace ZenviNia.DSTV
                     sb.Append("  ").Append(v).Append('\n');
                 sb.Append("EN\n");
             }
-            try
-            {
-                File.WriteAllText(path, sb.ToString());
-                return true;
-            }
-            catch (Exception e)
-            {
-                ggBasic.printMessage(e.Message);
-                return false;
-            }
+            return ggBasic.writeFile(path, sb.ToString());
         }
     }
 }

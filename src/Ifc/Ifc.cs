@@ -70,16 +70,7 @@ namespace ZenviNia.Ifc
             foreach (IfcBase e in Items)
                 sb.Append("#" + e.Index + "=" + e.Type + "(" + string.Join(",", e.Attributes().Select(Fmt)) + ");\n");
             sb.Append("ENDSEC;\nEND-ISO-10303-21;\n");
-            try
-            {
-                File.WriteAllText(path, sb.ToString());
-                return true;
-            }
-            catch (Exception e)
-            {
-                ggBasic.printMessage(e.Message);
-                return false;
-            }
+            return ggBasic.writeFile(path, sb.ToString());
         }
 
         static string Fmt(object o)

@@ -99,26 +99,17 @@ namespace ZenviNia.Structure
             foreach (StructMgr m in all) m.Clear();
         }
 
-        public SAPNode cto(Point3d p, ref int lo, double tol, out bool isNew)
-        {
-            SAPNode n = near(csb, p, tol);
-            isNew = n == null;
-            if (isNew)
-            {
-                lo = csb.cgu(lo);
-                csb.Add(n = new SAPNode(lo, p));
-            }
-            return n;
-        }
+        public SAPNode cto(Point3d p, ref int lo, double tol, out bool isNew) => find(csb, p, ref lo, tol, out isNew, (id, q) => new SAPNode(id, q));
         public SAPNode ctn(Point3d p, ref int lo, out bool isNew) => cto(p, ref lo, mModel.cqe, out isNew);
-        public StructNode ctt(Point3d p, ref int lo, double tol, out bool isNew)
+        public StructNode ctt(Point3d p, ref int lo, double tol, out bool isNew) => find(csd, p, ref lo, tol, out isNew, (id, q) => new StructNode(id, q));
+        static T find<T>(StructMgr<T> m, Point3d p, ref int lo, double tol, out bool isNew, Func<int, Point3d, T> make) where T : StructNode
         {
-            StructNode n = near(csd, p, tol);
+            T n = near(m, p, tol);
             isNew = n == null;
             if (isNew)
             {
-                lo = csd.cgu(lo);
-                csd.Add(n = new StructNode(lo, p));
+                lo = m.cgu(lo);
+                m.Add(n = make(lo, p));
             }
             return n;
         }
