@@ -3,11 +3,8 @@ using ZenviNia.Structure.Elements;
 
 namespace ZenviNia.Structure.SAP
 {
-    // SAP2000's automatic area mesh (MeshType 0 = none).
     public class SAPMeshOptions
     {
-        public int MeshType, N1 = 1, N2 = 1;
-        public double MaxSize1, MaxSize2;
     }
 
     public class SAPArea : StructElem, IStructFiniteElement, IStructArea

@@ -53,7 +53,6 @@ namespace ZenviNia.Structure.SAP
 
     public class SAPTendonLayoutPoint
     {
-        public Point3d mPoint;
     }
 
     public class SAPTendonAtts : StructElem.StructCurveElemAtts

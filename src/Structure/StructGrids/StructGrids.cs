@@ -12,7 +12,5 @@ namespace ZenviNia.Structure.StructGrids
 
     public class BuildingStory
     {
-        public string Name = "";
-        public double Elevation;
     }
 }
