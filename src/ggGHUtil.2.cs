@@ -214,6 +214,11 @@ namespace ZenviNia {
           return null;
         SAPFrame nElem = new SAPFrame((IStructBeam)elem);
         nElem.cxb = amk.cqk.crx.cgu(loId);
+        nElem.Guid = Guid.Empty;
+        Transform t = GGRhino.GGRhino.mXformFromCAD * xform * GGRhino.GGRhino.mXformToCAD;
+        nElem.mAxisCurve?.Transform(t);
+        if (nElem.esc.IsValid)
+          nElem.esc.Transform(t);
         if (group > 0)
           nElem.cxc = group;
         SAPNode n = amk.cqk.csb[nElem.dih[0]];
@@ -341,6 +346,8 @@ namespace ZenviNia {
       return elem.Guid;
     }
     public static void releaseArea(int id) {
+      if (amk.cqk.csi[id] != null)
+        amk.cqk.cuu(amk.cqk.csi[id], false);
       amk.cqk.csi.cgw(id, true);
     }
     #endregion Wall

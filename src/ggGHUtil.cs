@@ -399,6 +399,8 @@ namespace ZenviNia {
       bool newOwner = false;
       StructNode n = gModel.cqk.ctt(cnPt, ref lOwner, tol, out newOwner);
       n.coa(atts);
+      if (atts != null && !string.IsNullOrEmpty(atts.Name))
+        n.cxd = atts.Name;
       return n;
     }
     /// <summary>

@@ -56,7 +56,6 @@ namespace ZenviNia.Structure
             if (a.Restraints != null) cnk = (bool[])a.Restraints.Clone();
             cnl = a.Spring;
             cno = a.Constraint;
-            if (!string.IsNullOrEmpty(a.Name)) cxd = a.Name;
         }
         public void __nffdd50dda2e596e1a951fe52(RhinoDoc doc)
         {

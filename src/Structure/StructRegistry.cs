@@ -131,9 +131,9 @@ namespace ZenviNia.Structure
         public void cui(SAPNode n)
         {
             n.cnt--;
-            if (n.cnt <= 0) csb.cgw(n.cxb);
+            if (n.cnp.Count == 0 && n.cns.Count == 0) csb.cgw(n.cxb);
         }
-        void reg(StructObj o, int[] ids, bool add)
+        internal void reg(StructObj o, int[] ids, bool add)
         {
             if (ids == null) return;
             foreach (int id in ids)

@@ -94,8 +94,6 @@ namespace ZenviNia.Tests
             SAPArea a1 = new SAPArea(1, 0, new[] { 1, 2, 3, 4 });
             q.cty(a1);
             q.cty(new SAPArea(2, 0, new[] { 2, 5, 3 }));
-            foreach (int n in new[] { 1, 2, 2, 3, 3, 4, 5 })
-                q.csb[n].cnt++;
             var copy = ggGHUtil.duplicateFE(ggGHUtil.FE(1));
             Assert.NotSame(q.csw[1], copy);
             Assert.Equal(q.csw[1].dih, ((SAPArea)copy).dih);
@@ -113,7 +111,10 @@ namespace ZenviNia.Tests
             ggGHUtil.releaseSolid(1);
             ggGHUtil.releaseSolid(7);
             Assert.Null(q.cta[1]);
-            Assert.Equal(0, q.csb.Count);
+            Assert.Equal(3, q.csb.Count);
+            ggGHUtil.releaseArea(2);
+            ggGHUtil.releaseNode(5);
+            Assert.Null(q.csb[5]);
         }
 
         [Fact]

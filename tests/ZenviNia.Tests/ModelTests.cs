@@ -89,6 +89,18 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void NodeAttributesLeaveTheNameClashToAllocateNode()
+        {
+            StructRegistry r = Fresh(110);
+            int lo = 2;
+            SAPNode m = r.ctn(Point3d.Origin, ref lo, out bool added);
+            m.cxd = "M";
+            lo = 1;
+            r.ctn(new Point3d(1, 0, 0), ref lo, out added).coa(new StructNodeAttributes(System.Drawing.Color.Empty, null, 0, "M", 0, 1));
+            Assert.Same(m, r.csb.getByName("M"));
+        }
+
+        [Fact]
         public void NodeUsedByTwoLinesGoesWithTheSecond()
         {
             StructRegistry r = Fresh(105);
