@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using ZenviNia.Structure;
 
 namespace ZenviNia.DSTV
 {
@@ -17,11 +18,16 @@ namespace ZenviNia.DSTV
             public string Piece, Material, Profile;
             public int Quantity = 1;
             public double Length;
+            public double[] Section = new double[0];   // mm: height, flange width, flange thickness, web thickness
         }
         public List<Part> Parts = new List<Part>();
 
         static readonly string[,] codes = { { "CHS", "RO" }, { "RHS", "M" }, { "SHS", "M" }, { "IPE", "I" }, { "HE", "I" }, { "UB", "I" }, { "UC", "I" },
             { "W", "I" }, { "UPN", "U" }, { "UPE", "U" }, { "PFC", "U" }, { "C", "U" }, { "L", "L" }, { "T", "T" } };
+
+        // which of a profile's dimensions give the height, flange width, flange thickness and web thickness, by shape
+        static readonly string[] slots = { "", "0123", "0123", "0122", "0123", "01", "0122", "0011", "00" };
+        internal static double[] Section(StructBaseProperties p, double toMm) => p == null ? new double[0] : slots[(int)p.Type].Select(c => p.Dims[c - '0'] * toMm).ToArray();
 
         internal static string Code(string profile)
         {
@@ -36,12 +42,11 @@ namespace ZenviNia.DSTV
             StringBuilder sb = new StringBuilder();
             foreach (Part p in Parts)
             {
-                string len = p.Length.ToString("0.00", CultureInfo.InvariantCulture);
-                // order, drawing, phase, piece, steel quality, quantity, profile, profile code, length, saw length,
+                // order, drawing, phase, piece, steel quality, quantity, profile, profile code, length,
                 // height, flange width, flange thickness, web thickness, radius, weight/m, paint surface/m, 4 end cuts
-                string[] st = { "1", "1", "1", p.Piece, p.Material ?? "", p.Quantity.ToString(), p.Profile ?? "", Code(p.Profile), len, len };
+                string[] st = { "1", "1", "1", p.Piece, p.Material ?? "", p.Quantity.ToString(), p.Profile ?? "", Code(p.Profile) };
                 sb.Append("ST\n");
-                foreach (string v in st.Concat(Enumerable.Repeat("0.00", 11)))
+                foreach (string v in st.Concat(p.Section.Prepend(p.Length).Concat(Enumerable.Repeat(0.0, 11 - p.Section.Length)).Select(d => d.ToString("0.00", CultureInfo.InvariantCulture))))
                     sb.Append("  ").Append(v).Append('\n');
                 sb.Append("EN\n");
             }

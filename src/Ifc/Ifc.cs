@@ -21,7 +21,7 @@ namespace ZenviNia.Ifc
         internal readonly List<IfcBase> Items = new List<IfcBase>();
         internal readonly ModelView View;
         internal IfcBase Ctx, Placement, Units;
-        readonly Dictionary<string, IfcBase> mats = new Dictionary<string, IfcBase>();
+        readonly Dictionary<string, IfcBase> mats = new Dictionary<string, IfcBase>(), profs = new Dictionary<string, IfcBase>();
         readonly Dictionary<string, List<IfcRoot>> assoc = new Dictionary<string, List<IfcRoot>>();
         public IfcContext Context { get; internal set; }
         public IfcProject Project => Context as IfcProject;
@@ -47,6 +47,31 @@ namespace ZenviNia.Ifc
             if (name == null) return null;
             if (!mats.TryGetValue(name, out IfcBase m)) mats[name] = m = new IfcBase(this, "IFCMATERIAL", name, null, null);
             return m;
+        }
+
+        // IFC profiles by shape: the entity, then for each attribute after Position the profile's dimension it holds
+        // (r: half the first), $ for one left unset
+        static readonly string[] profiles = { "", "ISHAPE 1032$$$", "USHAPE 0132$$$", "LSHAPE 012$$$", "TSHAPE 0132$$$$$", "RECTANGLE 10", "RECTANGLEHOLLOW 102$$", "CIRCLEHOLLOW r1", "CIRCLE r" };
+
+        // One profile per name, its dimensions times s
+        internal IfcBase Profile(string name, StructBaseProperties p, double s)
+        {
+            if (profs.TryGetValue(name, out IfcBase e)) return e;
+            string[] k = profiles[(int)(p?.Type ?? StructBaseProperties.Shape.NONE)].Split(' ');
+            return profs[name] = k.Length < 2 ? new IfcBase(this, "IFCPROFILEDEF", new Raw(".AREA."), name) : new IfcBase(this, "IFC" + k[0] + "PROFILEDEF",
+                new object[] { new Raw(".AREA."), name, null }.Concat(k[1].Select(c => c == '$' ? null : (object)((c == 'r' ? p.Dims[0] / 2 : p.Dims[c - '0']) * s))).ToArray());
+        }
+
+        internal static StructBaseProperties Profile(IfcBase e, double s)
+        {
+            int t = Array.FindIndex(profiles, k => k != "" && e.Type == "IFC" + k.Split(' ')[0] + "PROFILEDEF");
+            if (t < 0) return null;
+            string k = profiles[t].Split(' ')[1];
+            object[] a = e.Attributes();
+            double[] d = new double[k.Count(c => c != '$')];
+            for (int i = 0; i < k.Length; i++)
+                if (k[i] != '$') d[k[i] == 'r' ? 0 : k[i] - '0'] = (double)a[i + 3] * (k[i] == 'r' ? 2 : 1) * s;
+            return StructBaseProperties.Of((StructBaseProperties.Shape)t, d);
         }
 
         // One material association per key; make builds the material definition the first time.
@@ -163,7 +188,7 @@ namespace ZenviNia.Ifc
         public IfcProject(DatabaseIfc d, string name) : base(d, "IFCPROJECT", name) { }
         internal override object[] Attributes() => R(null, LongName, null, new object[] { db.Ctx }, db.Units);
 
-        public void extractStructureAnalysis(StructureAnalysisModel model, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
+        internal void extractStructureAnalysis(StructureAnalysisModel model, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
         {
             StructRegistry r = model.cqk;
             double s = 1 / model.LengthToMeters;
@@ -185,7 +210,7 @@ namespace ZenviNia.Ifc
                     if (a == b) continue;
                     a.cnt++;
                     b.cnt++;
-                    r.cua(new SAPFrame(r.crx.cgu(1), section(r, cm.Profile, cm.Material), a.cxb, b.cxb) { Name = cm.Name ?? "" });
+                    r.cua(new SAPFrame(r.crx.cgu(1), section(r, cm.Profile, cm.Material, s), a.cxb, b.cxb) { Name = cm.Name ?? "" });
                 }
                 foreach (IfcStructuralSurfaceMember sm in m.Items.OfType<IfcStructuralSurfaceMember>())
                 {
@@ -198,16 +223,18 @@ namespace ZenviNia.Ifc
             }
         }
 
-        static int section(StructRegistry r, string profile, string material)
+        static int section(StructRegistry r, IfcBase profile, string material, double s)
         {
             if (profile == null) return 0;
-            SAPSect sec = r.crr.getByName(profile);
+            string name = (string)profile.Attributes()[1];
+            SAPSect sec = r.crr.getByName(name);
             if (sec == null)
             {
                 StructMaterial mat = material == null ? null : r.csj.getByName(material);
                 if (mat == null && material != null)
                     r.csj.Add(mat = new StructMaterial(r.csj.cgu(1), material));
-                r.crr.Add(sec = new SAPSect(r.crr.chh(1), profile, mat));
+                r.crr.Add(sec = new SAPSect(r.crr.chh(1), name, mat) { dqm = DatabaseIfc.Profile(profile, s) });
+                sec.dqt = sec.dqm != null;
             }
             return sec.cxb;
         }
@@ -259,7 +286,8 @@ namespace ZenviNia.Ifc
     internal class IfcStructuralCurveMember : IfcStructuralMember
     {
         internal IfcStructuralPointConnection[] Ends;
-        internal string Profile, Material;
+        internal IfcBase Profile;
+        internal string Material;
         internal Raw Kind;
         IfcBase axis;
         internal IfcStructuralCurveMember(IfcStructuralAnalysisModel m, string name, IfcStructuralPointConnection a, IfcStructuralPointConnection b, bool cable)

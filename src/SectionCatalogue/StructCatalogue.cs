@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using ZenviNia.Structure;
 
@@ -7,12 +8,13 @@ namespace ZenviNia.SectionCatalogue
     public class StructRegCollection
     {
         public string title;
+        public double unit;
         public Dictionary<string, List<StructBaseProperties>> tables = new Dictionary<string, List<StructBaseProperties>>();
     }
 
     public partial class StructCatalogueCollection
     {
-        // Reads the shipped Catalogue.txt: "region KEY Title", "table NAME SHAPE", then "NAME d1 d2 ..." rows.
+        // Reads the shipped Catalogue.txt: "region KEY METRES-PER-UNIT Title", "table NAME SHAPE", then "NAME d1 d2 ..." rows.
         void fillCatalogueCollection()
         {
             var regions = new SortedDictionary<string, StructRegCollection>();
@@ -22,11 +24,11 @@ namespace ZenviNia.SectionCatalogue
             using (var r = new StreamReader(typeof(StructCatalogueCollection).Assembly.GetManifestResourceStream("ZenviNia.SectionCatalogue.Catalogue.txt")))
                 for (string l; (l = r.ReadLine()) != null;)
                 {
-                    string[] w = l.Trim().Split(new[] { ' ' }, 3);
+                    string[] w = l.Trim().Split(new[] { ' ' }, 4);
                     if (w.Length < 2 || w[0].StartsWith("#"))
                         continue;
                     if (w[0] == "region")
-                        regions[w[1]] = reg = new StructRegCollection { title = w.Length > 2 ? w[2] : w[1] };
+                        regions[w[1]] = reg = new StructRegCollection { title = w.Length > 3 ? w[3] : w[1], unit = double.Parse(w[2], CultureInfo.InvariantCulture) };
                     else if (w[0] == "table")
                     {
                         reg.tables[w[1]] = table = new List<StructBaseProperties>();

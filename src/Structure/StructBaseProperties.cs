@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using ZenviNia.SectionCatalogue;
@@ -51,10 +52,16 @@ namespace ZenviNia.Structure
 
         static string f(double d) => d.ToString("R", CultureInfo.InvariantCulture);
 
+        internal static StructBaseProperties Of(Shape t, IEnumerable<double> d) => Parse(cry + t + " " + string.Join(" ", d.Select(f)));
+
+        // A catalogue section in the active model's length unit.
         static StructBaseProperties find(string name)
         {
-            return new StructCatalogueCollection().Regions.Values.SelectMany(r => r.tables.Values).SelectMany(t => t)
-                .FirstOrDefault(p => string.Equals(p.Title, name, StringComparison.OrdinalIgnoreCase));
+            foreach (StructRegCollection r in new StructCatalogueCollection().Regions.Values)
+                foreach (StructBaseProperties p in r.tables.Values.SelectMany(t => t))
+                    if (string.Equals(p.Title, name, StringComparison.OrdinalIgnoreCase))
+                        return new StructBaseProperties { Type = p.Type, Dims = p.Dims.Select(d => d * (r.unit / (ggGHUtil.gModel?.LengthToMeters ?? 1))).ToArray(), Title = p.Title, cat = true };
+            return null;
         }
     }
 }

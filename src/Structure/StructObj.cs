@@ -96,7 +96,7 @@ namespace ZenviNia.Structure
         }
         internal override void CopyFrom(StructMgr src)
         {
-            foreach (T o in ((StructMgr<T>)src).items.Values) items[o.cxb] = o;
+            foreach (T o in ((StructMgr<T>)src).items.Values) items[o.cxb] = o is SAP.SAPNode n ? (T)(StructObj)new SAP.SAPNode(n) { cxk = mModel } : o;
         }
         public IEnumerator<T> GetEnumerator() => items.Values.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

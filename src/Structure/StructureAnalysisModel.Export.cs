@@ -52,10 +52,10 @@ namespace ZenviNia.Structure
                 SAPSect sec = cqk.crr[f.dif];
                 if (sec == null)
                     continue;
-                m.Profile = sec.cxd;
+                m.Profile = db.Profile(sec.cxd, sec.dqm, s);
                 m.Material = matName(sec);
                 db.Associate("P" + sec.cxb, () => new IfcBase(db, "IFCMATERIALPROFILESET", sec.cxd, null, new object[] {
-                    new IfcBase(db, "IFCMATERIALPROFILE", sec.cxd, null, db.Material(m.Material), new IfcBase(db, "IFCPROFILEDEF", new Raw(".AREA."), sec.cxd), null, null) }, null), m);
+                    new IfcBase(db, "IFCMATERIALPROFILE", sec.cxd, null, db.Material(m.Material), m.Profile, null, null) }, null), m);
             }
             foreach (SAPArea a in cqk.csw)
             {
@@ -87,7 +87,8 @@ namespace ZenviNia.Structure
                     Piece = string.IsNullOrEmpty(f.cxd) ? f.cxb.ToString() : f.cxd,
                     Profile = sec.cxd,
                     Material = matName(sec),
-                    Length = a.Point.DistanceTo(b.Point) * LengthToMeters * 1000
+                    Length = a.Point.DistanceTo(b.Point) * LengthToMeters * 1000,
+                    Section = DSTV.DatabaseDSTV.Section(sec.dqm, LengthToMeters * 1000)
                 });
             }
             return db;

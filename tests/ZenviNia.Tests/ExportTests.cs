@@ -89,6 +89,30 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void DstvHeaderHoldsSectionDimensions()
+        {
+            Model(6606).crr[1].dqm = new StructBaseProperties("IPE200");
+            string path = Path.GetTempFileName();
+            Assert.True(ggGHUtil.ExportToDSTV(path));
+            string[] lines = File.ReadAllLines(path).Select(l => l.Trim()).ToArray();
+            Assert.Equal(new[] { "I", "3000.00", "200.00", "100.00", "8.50", "5.60", "0.00" }, lines.Skip(8).Take(7));
+            Assert.Equal(22, lines.Length);
+        }
+
+        [Fact]
+        public void IfcKeepsSectionShapes()
+        {
+            StructRegistry r = Model(6607);
+            ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.N_mm_C;
+            r.crr[1].dqm = StructBaseProperties.Parse("P:BOX 200 100 8");
+            var back = new StructureAnalysisModel();
+            ggGHUtil.gModel.cbx(ModelView.Ifc4DesignTransfer, null).Project.extractStructureAnalysis(back, null);
+            StructBaseProperties p = back.cqk.crr.getByName("IPE200").dqm;
+            Assert.Equal(StructBaseProperties.Shape.BOX, p.Type);
+            Assert.Equal(new[] { 0.2, 0.1, 0.008 }, p.Dims.Select(d => System.Math.Round(d, 9)));
+        }
+
+        [Fact]
         public void IfcImportsRefuse()
         {
             Model(6604);

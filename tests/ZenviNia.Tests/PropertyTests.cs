@@ -111,6 +111,16 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
+        public void CatalogueProfilesComeInModelUnits()
+        {
+            Fresh(606);
+            Assert.Equal(0.3, ggGHUtil.allocateSDShape("C:IPE300", "IPE300", null, "").dqm.Dims[0], 12);
+            Assert.Equal(0.30988, new StructBaseProperties("W12X26").Dims[0], 12);
+            ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.kN_mm_C;
+            Assert.Equal(new[] { 309.88, 164.846 }, StructBaseProperties.Parse("C:W12X26").Dims.Take(2).Select(d => Math.Round(d, 9)));
+        }
+
+        [Fact]
         public void ProfilesParseWhatTheyWrite()
         {
             foreach (StructBaseProperties p in new[] { StructBaseProperties.Parse("P:i 300 150 10.70 7.1"), new StructBaseProperties("W12X26") })
