@@ -152,9 +152,9 @@ namespace ZenviNia {
     static List<int[]> Delaunay(List<Point2d> p) {
       int n = p.Count;
       BoundingBox bb = new BoundingBox(p.Select(x => new Point3d(x.X, x.Y, 0)));
-      double d = Math.Max(bb.Diagonal.Length, 1e-9) * 100;
-      Point2d c = new Point2d(bb.Center.X, bb.Center.Y);
-      List<Point2d> v = new List<Point2d>(p) { c + new Vector2d(-d, -d), c + new Vector2d(d, -d), c + new Vector2d(0, d) };
+      double s = Math.Max(bb.Diagonal.Length, 1e-9);
+      List<Point2d> v = p.Select(x => new Point2d((x.X - bb.Center.X) / s, (x.Y - bb.Center.Y) / s)).ToList();
+      v.AddRange(new[] { new Point2d(-100, -100), new Point2d(100, -100), new Point2d(0, 100) });
       List<int[]> t = new List<int[]> { new[] { n, n + 1, n + 2 } };
       for (int i = 0; i < n; i++) {
         List<int[]> bad = t.Where(x => InCircle(v[x[0]], v[x[1]], v[x[2]], v[i])).ToList();

@@ -7,7 +7,8 @@ using ZenviNia.Structure.Elements;
 using ZenviNia.Structure.StructLoads;
 
 namespace ZenviNia {
-  // Tributary areas: each planar loading face is split among the beams by nearest beam, measured in the load plane.
+  // Tributary areas: each planar loading face is meshed, each mesh vertex goes to the support nearest in space, and triangles
+  // whose corners go to different supports are cut where the distances, interpolated linearly, are equal.
   internal class ey {
     public bool dan;
     readonly List<(int n0, int n1, Point3d a, Point3d b)> beams = new List<(int, int, Point3d, Point3d)>();
@@ -28,45 +29,76 @@ namespace ZenviNia {
       Vector3d dir = optLoadDir.IsValid && !optLoadDir.IsZero ? optLoadDir : -(structureRef.IsValid ? structureRef.ZAxis : Vector3d.ZAxis);
       dir.Unitize();
       double[] share = new double[beams.Count];
+      Vector3d[] mom = new Vector3d[beams.Count];
+      List<Line> sup = beams.Select(x => new Line(x.a, x.b)).ToList();
       foreach (Brep b0 in loadings.Where(b => b != null)) {
         Brep brep = b0.DuplicateBrep();
         brep.Transform(GGRhino.GGRhino.mXformFromCAD);
         foreach (BrepFace f in brep.Faces) {
-          if (f.AdjacentEdges().Length > fc || !f.UnderlyingSurface().TryGetPlane(out Plane fp, tol)) continue;
-          Plane m = projectedAreas ? new Plane(fp.Origin, dir) : loadRef.IsValid ? loadRef : fp;
-          double cos = Math.Abs(m.ZAxis * fp.ZAxis);
-          if (cos < 1e-6) {
-            if (projectedAreas) continue;
-            m = fp; cos = 1;
-          }
-          Func<Point3d, Point2d> uv = p => { m.ClosestParameter(p, out double u, out double v); return new Point2d(u, v); };
-          List<Point2d> poly = new List<Point2d>();
-          foreach (BrepTrim t in f.OuterLoop.Trims.Where(t => t.Edge != null)) {
-            List<Point3d> pts = cv.Divide(t.Edge, double.MaxValue, 1e-3, new List<Point3d>(), tol);
-            if (t.IsReversed()) pts.Reverse();
-            poly.AddRange(pts.Take(pts.Count - 1).Select(uv));
-          }
-          List<(Point2d, Point2d)> seg = beams.Select(x => (uv(x.a), uv(x.b))).ToList();
-          for (int i = 0; i < beams.Count; i++) {
-            List<Point2d> r = poly;
-            for (int j = 0; j < beams.Count && r.Count > 2; j++) {
-              if (j == i) continue;
-              int ii = i, jj = j;
-              r = Clip(r, x => Dist(seg[ii], x) - Dist(seg[jj], x) + (ii < jj ? -1e-9 : 1e-9));
+          if (sup.Count == 0 || f.AdjacentEdges().Length > fc || !f.UnderlyingSurface().TryGetPlane(out Plane fp, tol)) continue;
+          double cos = projectedAreas ? Math.Abs(dir * fp.ZAxis) : 1, h = f.GetBoundingBox(false).Diagonal.Length / 40;
+          string msg = "";
+          Mesh mesh = cos < 1e-6 ? null : cv.bii(f.DuplicateFace(false), beams.SelectMany(x => new[] { x.a, x.b }).ToList(), h, new cv.cw(tol) { bis = h / 10, biu = true }, ref msg);
+          if (mesh == null) continue;
+          Point3d[] P = mesh.Vertices.ToPoint3dArray();
+          Func<int, int, double> d = (i, v) => sup[i].DistanceTo(P[v], true);
+          int[] L = P.Select((x, v) => Enumerable.Range(0, sup.Count).OrderBy(i => d(i, v)).First()).ToArray();
+          Dictionary<(int, int), Point3d> pt = new Dictionary<(int, int), Point3d>();
+          double[] fa = new double[sup.Count];
+          Vector3d[] fm = new Vector3d[sup.Count];
+          HashSet<((int, int), (int, int))>[] E = sup.Select(x => new HashSet<((int, int), (int, int))>()).ToArray();
+          for (int k = 0; k < mesh.Faces.Count; k++) {
+            int[] t = { mesh.Faces[k].A, mesh.Faces[k].B, mesh.Faces[k].C };
+            bool three = t.Select(v => L[v]).Distinct().Count() == 3;
+            if (three) {
+              Func<int, int, Vector3d> g = (s, r) => new Vector3d(d(s, t[0]) - d(r, t[0]), d(s, t[1]) - d(r, t[1]), d(s, t[2]) - d(r, t[2]));
+              Vector3d w = Vector3d.CrossProduct(g(L[t[0]], L[t[1]]), g(L[t[0]], L[t[2]]));
+              w /= w.X + w.Y + w.Z;
+              if (!(w.X >= 0 && w.Y >= 0 && w.Z >= 0)) w = new Vector3d(1, 1, 1) / 3;
+              pt[(-1 - k, 0)] = P[t[0]] * w.X + P[t[1]] * w.Y + P[t[2]] * w.Z;
             }
-            double a2 = 0;
-            for (int k = 0; k < r.Count; k++) a2 += r[k].X * r[(k + 1) % r.Count].Y - r[(k + 1) % r.Count].X * r[k].Y;
-            a2 = Math.Abs(a2) / 2;
-            if (r.Count < 3 || a2 < tol * tol) continue;
-            double a = (projectedAreas ? a2 : a2 / cos) * SIscale * SIscale;
-            share[i] += a;
-            areas?.Add(a);
-            List<Point3d> outline = r.Select(x => {
-              Point3d q = m.PointAt(x.X, x.Y);
-              return q + m.ZAxis * (((fp.Origin - q) * fp.ZAxis) / (m.ZAxis * fp.ZAxis));
-            }).ToList();
-            outline.Add(outline[0]);
-            tribAreaPerims?.Add(new PolylineCurve(outline));
+            Dictionary<int, List<(int, int)>> poly = new Dictionary<int, List<(int, int)>>();
+            Func<int, List<(int, int)>> at = s => poly.TryGetValue(s, out List<(int, int)> l) ? l : poly[s] = new List<(int, int)>();
+            for (int j = 0; j < 3; j++) {
+              int u = t[j], v = t[(j + 1) % 3], a = Math.Min(u, v), b = Math.Max(u, v);
+              pt[(u, u)] = P[u];
+              at(L[u]).Add((u, u));
+              if (L[u] == L[v]) continue;
+              double ga = d(L[a], a) - d(L[b], a), gb = d(L[a], b) - d(L[b], b);
+              pt[(a, b)] = P[a] + (P[b] - P[a]) * (ga / (ga - gb));
+              at(L[u]).Add((a, b));
+              if (three) at(L[u]).Add((-1 - k, 0));
+              at(L[v]).Add((a, b));
+            }
+            foreach (var e in poly)
+              for (int i = 0; i < e.Value.Count; i++) {
+                (int, int) m = e.Value[i], n = e.Value[(i + 1) % e.Value.Count];
+                Point3d o = pt[e.Value[0]], p = pt[m], q = pt[n];
+                double a = Vector3d.CrossProduct(p - o, q - o) * fp.ZAxis / 2;
+                fa[e.Key] += a;
+                fm[e.Key] += new Vector3d(o + p + q) * (a / 3);
+                if (!E[e.Key].Remove((n, m))) E[e.Key].Add((m, n));
+              }
+          }
+          for (int i = 0; i < sup.Count; i++) {
+            double A = Math.Abs(fa[i]) * cos * SIscale * SIscale;
+            if (A <= 0) continue;
+            share[i] += A;
+            mom[i] += fm[i] / fa[i] * A;
+            areas?.Add(A);
+            List<((int, int) a, (int, int) b)> el = E[i].ToList();
+            while (el.Count > 0) {
+              Polyline pl = new Polyline();
+              (int, int) c = el[0].a;
+              for (int j = 0; j >= 0; j = el.FindIndex(x => x.a == c)) {
+                pl.Add(pt[c]);
+                c = el[j].b;
+                el.RemoveAt(j);
+              }
+              pl.Add(pl[0]);
+              pl.ReduceSegments(tol);
+              tribAreaPerims?.Add(new PolylineCurve(pl));
+            }
           }
         }
       }
@@ -74,54 +106,11 @@ namespace ZenviNia {
       foreach (StructLoadCase c in cases)
         for (int i = 0; i < beams.Count; i++)
           if (share[i] > 0) {
-            loads.Add(new StructLoadNode(c.cxb, beams[i].n0, dir * (share[i] / 2), Vector3d.Zero));
-            loads.Add(new StructLoadNode(c.cxb, beams[i].n1, dir * (share[i] / 2), Vector3d.Zero));
+            double s = Math.Max(0, Math.Min(1, sup[i].ClosestParameter(new Point3d(mom[i] / share[i]))));
+            loads.Add(new StructLoadNode(c.cxb, beams[i].n0, dir * (share[i] * (1 - s)), Vector3d.Zero));
+            loads.Add(new StructLoadNode(c.cxb, beams[i].n1, dir * (share[i] * s), Vector3d.Zero));
           }
       return loads;
-    }
-
-    static double Dist((Point2d a, Point2d b) s, Point2d p) {
-      Vector2d d = s.b - s.a;
-      double l = d.X * d.X + d.Y * d.Y, t = l > 0 ? Math.Max(0, Math.Min(1, ((p.X - s.a.X) * d.X + (p.Y - s.a.Y) * d.Y) / l)) : 0;
-      return p.DistanceTo(s.a + d * t);
-    }
-
-    // Keeps the part of the polygon where g <= 0; crossings found by bisection, the curve g = 0 between them traced by subdivision.
-    static List<Point2d> Clip(List<Point2d> poly, Func<Point2d, double> g) {
-      List<Point2d> r = new List<Point2d>();
-      int exit = -1;
-      for (int k = 0; k < poly.Count; k++) {
-        Point2d a = poly[k], b = poly[(k + 1) % poly.Count];
-        bool ina = g(a) <= 0;
-        if (ina) r.Add(a);
-        if (ina == g(b) <= 0) continue;
-        Point2d x = Root(a, b, g);
-        if (!ina && exit >= 0) Trace(r[exit], x, g, r, 0);
-        r.Add(x);
-        exit = ina ? r.Count - 1 : -1;
-      }
-      if (exit >= 0 && r.Count > 1) Trace(r[exit], r[0], g, r, 0);
-      return r.Where((x, k) => x.DistanceTo(r[(k + 1) % r.Count]) > 1e-9).ToList();
-    }
-
-    static Point2d Root(Point2d lo, Point2d hi, Func<Point2d, double> g) {
-      bool inlo = g(lo) <= 0;
-      for (int n = 0; n < 50; n++) {
-        Point2d mid = (lo + hi) / 2;
-        if ((g(mid) <= 0) == inlo) lo = mid; else hi = mid;
-      }
-      return (lo + hi) / 2;
-    }
-
-    static void Trace(Point2d p, Point2d q, Func<Point2d, double> g, List<Point2d> r, int depth) {
-      Vector2d d = q - p;
-      Point2d m = (p + q) / 2, a = m + new Vector2d(-d.Y, d.X) / 2, b = m - new Vector2d(-d.Y, d.X) / 2;
-      if (depth > 5 || d.Length < 1e-6 || (g(a) <= 0) == (g(b) <= 0)) return;
-      Point2d x = Root(a, b, g);
-      if (x.DistanceTo(m) < 1e-4 * d.Length) return;
-      Trace(p, x, g, r, depth + 1);
-      r.Add(x);
-      Trace(x, q, g, r, depth + 1);
     }
   }
 }

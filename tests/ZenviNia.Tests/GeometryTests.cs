@@ -91,5 +91,28 @@ namespace ZenviNia.Tests
                 Assert.Equal(-8, l.Sum(x => x.Force.Z), 6);
             }
         }
+
+        [Fact]
+        public void BeamInsideTheFaceGetsItsShare()
+        {
+            ggGHUtil.changeDatabase(903);
+            ggGHUtil.resetDatabase();
+            ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.N_m_C;
+            StructRegistry r = ggGHUtil.gModel.cqk;
+            int lo = 1, id = 1;
+            double[][] xy = { new double[] { 0, 0, 4, 0 }, new double[] { 4, 0, 4, 2 }, new double[] { 4, 2, 0, 2 }, new double[] { 0, 2, 0, 0 }, new double[] { 2, 0, 2, 2 } };
+            List<IStructBeam> beams = xy.Select(c =>
+            {
+                SAPFrame f = new SAPFrame(id++, 0, r.cto(new Point3d(c[0], c[1], 0), ref lo, 0.001, out bool n1).cxb, r.cto(new Point3d(c[2], c[3], 0), ref lo, 0.001, out bool n2).cxb);
+                r.cua(f);
+                return (IStructBeam)f;
+            }).ToList();
+            List<double> areas = new List<double>();
+            List<Curve> perims = new List<Curve>();
+            List<StructLoadNode> loads = new ey(beams, ggGHUtil.gModel, false, true, true, int.MaxValue).dbq(new List<Brep> { Rect(4, 2) }, new List<StructLoadCase> { new StructLoadCase(1, "A") }, Plane.WorldXY, Plane.WorldXY, Vector3d.Unset, false, 1, perims, areas);
+            Assert.Equal(new[] { 2.0, 1, 2, 1, 2 }, areas.Select(a => Math.Round(a, 6)));
+            Assert.Equal(5, perims.Count(c => c.IsClosed));
+            Assert.Equal(-8, loads.Sum(x => x.Force.Z), 6);
+        }
     }
 }
