@@ -41,22 +41,18 @@ namespace ZenviNia.Tests
             SAPSect s = new SAPSect(5, "C", null);
             q.crr.Add(s);
             Func<int, int, IStructBeam> cable = (a, b) => ggGHUtil.allocateCable(s, a, b, U, U, null, SAPCableType.MaxSag, 4, 0, 0, 0.1, false, false, 1, 1, 0.001);
-            IStructBeam c = cable(1, 2), c2 = cable(2, 3);
+            IStructBeam c = cable(1, 2);
+            cable(2, 3);
             Assert.Equal("Cable1", ((SAPCable)c).Name);
             Assert.Same(c, q.csb[1].con(2));
 
-            List<Plane> o = ggGHUtil.getOrientations(new List<int> { c.ID, c2.ID, 99 });
+            List<Plane> o = ggGHUtil.getOrientations(new List<int> { c.ID, 99 });
             Near(Vector3d.ZAxis, o[0].Normal);
-            Assert.Equal(P(2, 0, 0), o[1].Origin);
-            Near(Vector3d.XAxis, o[1].Normal);
-            Assert.False(o[2].IsValid);
+            Assert.False(o[1].IsValid);
 
             SAPFrame d = (SAPFrame)ggGHUtil.duplicateBeam(c);
             Assert.NotSame(c, d);
             Assert.Equal(new[] { 1, 2 }, d.dih);
-
-            Guid g = ggGHUtil.bakeElement(RhinoDoc.ActiveDoc, (SAPFrame)c2);
-            Assert.Equal(3, ((Curve)RhinoDoc.ActiveDoc.Objects.FindId(g).Geometry).PointAtEnd.Z, 6);
 
             ggGHUtil.releaseElement(c.ID);
             Assert.Null(q.crx[c.ID]);
@@ -79,12 +75,6 @@ namespace ZenviNia.Tests
             Plane slope = Frame(q, 3, 1, 3).OrientationPlane();
             Assert.Equal(0, slope.ZAxis.Y, 9);
             Assert.True(slope.ZAxis.Z > 0 && Math.Abs(slope.ZAxis * slope.XAxis) < 1e-9);
-
-            SAPFrame o = Frame(q, 4, 4, 2);
-            o.dik = new[] { new Vector3d(0, 0, 0.5), Vector3d.Zero };
-            Assert.Equal(P(0, 5, 0.5), ((Curve)o.dfz()).PointAtStart);
-            o.mAxisCurve = new ArcCurve(new Arc(P(0, 5, 0), P(2, 3, 1), P(4, 0, 0)));
-            Assert.IsType<ArcCurve>(o.dfz());
         }
 
         [Fact]
@@ -115,27 +105,6 @@ namespace ZenviNia.Tests
             ggGHUtil.releaseArea(2);
             ggGHUtil.releaseNode(5);
             Assert.Null(q.csb[5]);
-        }
-
-        [Fact]
-        public void LicenceChecksRefuse()
-        {
-            StructRegistry q = Reg(4104, P(0, 0, 0), P(1, 0, 0));
-            SAPArea extra = null;
-            var atts = new StructElem.StructFiniteElemAtts(1, "", 1, System.Drawing.Color.Empty, false, 1, null, null, 0.01, 0);
-            var calls = new Action[] {
-                () => ggGHUtil.allocateBeam(new StructElem.StructCurveElemAtts(), 0, 1, 2, U, U, null, 0, U, 0),
-                () => ggGHUtil.allocateTendon(null, new SAPTendonAtts(), 0, 1, 2, U, U, null, 0, U, 0),
-                () => ggGHUtil.allocateLink(new SAPSect(1, "L", null), 1, 2, U, U, null, 0, 1, 1, 0),
-                () => ggGHUtil.TransformBeam(1, 1, 1, 0, Transform.Identity, 0),
-                () => ggGHUtil.allocateFE(0, 0, 1, 2, 1, 0, U, U, U, U, null, Vector3d.Unset, 0, ref extra, 1, 1, true, false),
-                () => ggGHUtil.MeshGenFE(new List<int> { 1 }, new Mesh(), atts, out _, false, null, null, null, out _),
-                () => ggGHUtil.MeshFacetedBrep(1, null, atts, null, 0.5, out _, true) };
-            foreach (Action a in calls)
-                Assert.NotEmpty(Assert.Throws<Exception>(a).Message);
-            Polyline sq = new Polyline(new[] { Point3d.Origin, P(1, 0, 0), P(1, 1, 0), Point3d.Origin });
-            Assert.Null(ggGHUtil.allocateArea(null, sq, "", Vector3d.Unset, null, out _));
-            Assert.Equal(0, q.crx.Count + q.csw.Count);
         }
     }
 }

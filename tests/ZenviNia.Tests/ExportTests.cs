@@ -113,18 +113,6 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
-        public void IfcImportsRefuse()
-        {
-            Model(6604);
-            var db = ggGHUtil.ExportToIFC(ModelView.Ifc4DesignTransfer);
-            string log = "", log2 = "";
-            Assert.False(ggGHUtil.ConvertFromIFC(db, true, null, ref log) || ggGHUtil.BakeFromIFC(db, true, "", null, ref log2));
-            Assert.Equal(new[] { "Not licensed.", "Not licensed." }, new[] { log, log2 });
-            Assert.Null(ggGHUtil.ModelToIFC("model.sdb"));
-            Assert.Equal(4, ggGHUtil.gModel.cqk.csb.Count);
-        }
-
-        [Fact]
         public void ExtractGivesModelBackMergingNodes()
         {
             StructRegistry src = Model(6605);

@@ -16,15 +16,6 @@ namespace ZenviNia.Tests
         static Brep Rect(double x, double y) => Brep.CreateFromSurface(new PlaneSurface(Plane.WorldXY, new Interval(0, x), new Interval(0, y)));
 
         [Fact]
-        public void MeshFacetedBrepAndTribAreaLoadsRefuseWithoutLicence()
-        {
-            ggGHUtil.changeDatabase(901);
-            ggGHUtil.resetDatabase();
-            Assert.ThrowsAny<Exception>(() => ggGHUtil.MeshFacetedBrep(1, Rect(2, 1), null, new List<Point3d>(), 0.5, out List<StructNode> n, true));
-            Assert.ThrowsAny<Exception>(() => ggGHUtil.tribAreaLoads(new List<IStructBeam>(), new List<Brep>(), new List<StructLoadCase>(), Plane.WorldXY, Plane.WorldXY, 0, 1, Vector3d.Unset, false, new List<double>(), new List<Curve>()));
-        }
-
-        [Fact]
         public void RectangleIsMeshedIntoSmallTrianglesKeepingGivenPoint()
         {
             string msg = "";

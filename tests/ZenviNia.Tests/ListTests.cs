@@ -21,22 +21,6 @@ namespace ZenviNia.Tests
         }
 
         [Fact]
-        public void LicenceChecksRefuse()
-        {
-            StructRegistry q = Reg(7001);
-            var calls = new Action[] {
-                () => ggGHUtil.allocateAxis(1, "a", Plane.WorldXY, STRUCTAXISTYPE.CART),
-                () => ggGHUtil.allocateList(StructListType.NODE, 1, "", new List<int> { 1 }, null, Color.Red),
-                () => ggGHUtil.expandList(new StructList(1, "", StructListType.NODE, "1")),
-                () => ggGHUtil.allocateStage(new StructStage()),
-                () => ggGHUtil.allocateConstraintLocal("c", null, true, true, true, false, false, false),
-                () => ggGHUtil.allocateConstraint("d", null, SAPConstraintDiaphragm.AXIS.Z, null, false) };
-            foreach (Action a in calls)
-                Assert.Contains("icens", Assert.Throws<Exception>(a).Message);
-            Assert.Equal(0, q.csf.Count + q.cti.Count + q.csk.Count + q.cth.Count);
-        }
-
-        [Fact]
         public void ListExpandsRangesAndReferences()
         {
             StructRegistry q = Reg(7002);

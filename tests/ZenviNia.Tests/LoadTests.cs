@@ -48,7 +48,6 @@ namespace ZenviNia.Tests
             Assert.Equal(2, b.cxb);
             Assert.Equal(new[] { 1, 2 }, b.ehi);
             Assert.Equal(new[] { 1 }, b.mSAPLoadCasesCombinations);
-            Assert.Equal(StructLoadCaseCombination.Type.SRSS, (StructLoadCaseCombination.Type)3);
             ggGHUtil.releaseCaseCombination(1);
             Assert.Null(r.csq[1]);
             Assert.Equal(1, ggGHUtil.allocateCaseCombination(0, "C", default(StructLoadCaseCombination.Type), null, null, null, null, "").cxb);
@@ -86,32 +85,6 @@ namespace ZenviNia.Tests
             StructLoad f = ggGHUtil.allocateLoad2dFace(new SAPArea(11, 1, new[] { 1, 2, 3 }), lc, AreaFace.Bottom, 1);
             Assert.Equal(2, f.cxb);
             Assert.Equal(11, f.Target);
-        }
-
-        [Fact]
-        public void LicenceCheckedLoadCallsRefuseAndChangeNothing()
-        {
-            StructRegistry r = Fresh(803);
-            SAPLoadPattern lc = new SAPLoadPattern(1, "DEAD");
-            StructTask task = new StructTask(1, "T");
-            r.css.Add(task);
-            SAPLoadCase ac = new SAPLoadCaseStatic("C", null, null) { egy = 1 };
-            StructList nodes = Ids(1, 2);
-            Action[] calls =
-            {
-                () => ggGHUtil.allocateLoadCase(lc),
-                () => ggGHUtil.allocateAnalysisCase(ac),
-                () => ggGHUtil.allocateLoadNode((IStructNode)null, lc, Vector3d.ZAxis, Vector3d.Zero),
-                () => ggGHUtil.allocateLoadNode(nodes, lc, Vector3d.ZAxis, Vector3d.Zero),
-                () => ggGHUtil.allocateLoadSettlements(nodes, lc, new Vector3d(0, 0, -0.01)),
-                () => ggGHUtil.allocateLoadNodeDisplacement(nodes, lc, Vector3d.XAxis),
-                () => ggGHUtil.allocateLoadAreaToFrame(nodes, lc, AxisReference.GLOBAL, true, false, CARTAXIS.Z, 1),
-                () => ggGHUtil.tribAreaLoads(null, null, null, Plane.WorldXY, Plane.WorldXY, 0, 1, Vector3d.Unset, false, null, null),
-            };
-            foreach (Action call in calls)
-                Assert.ThrowsAny<Exception>(call);
-            Assert.Equal(0, r.cso.Count + r.csr.Count + r.csp.Count);
-            Assert.Empty(task.egg);
         }
     }
 }

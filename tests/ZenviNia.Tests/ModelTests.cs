@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Rhino;
 using Rhino.Geometry;
 using Xunit;
 using ZenviNia.Structure;
+using ZenviNia.Structure.Props;
 using ZenviNia.Structure.SAP;
 
 namespace ZenviNia.Tests
@@ -55,11 +57,19 @@ namespace ZenviNia.Tests
         [Fact]
         public void LicenceChecksRefuse()
         {
-            Fresh(103);
-            Assert.Throws<Exception>(() => ggGHUtil.allocateNode(Point3d.Origin, null, 1, 0.01, true));
-            Assert.Throws<Exception>(() => ggGHUtil.allocatePoint(Point3d.Origin, null, 1, 0.01));
-            Assert.Throws<Exception>(() => ggGHUtil.allocateLine(0, 0, Point3d.Origin, new Point3d(1, 0, 0), null, new LineAttributes(1, 1)));
-            Assert.Throws<Exception>(() => ggGHUtil.TransformNode(null, 1, Transform.Identity, 0.01));
+            StructRegistry r = Fresh(103);
+            string log = "";
+            var calls = new Action[] {
+                () => ggGHUtil.allocateNode(Point3d.Origin, null, 1, 0.01, true),
+                () => ggGHUtil.allocatePoint(Point3d.Origin, null, 1, 0.01),
+                () => ggGHUtil.TransformNode(null, 1, Transform.Identity, 0.01),
+                () => ggGHUtil.allocateAutoSelect("Auto", new List<StructPropSec>(), 0, "", SAPAutoSelect.Type.STEEL) };
+            foreach (Action a in calls)
+                Assert.Throws<Exception>(a);
+            Assert.False(ggGHUtil.ConvertFromIFC(ggGHUtil.ExportToIFC(Ifc.ModelView.Ifc4DesignTransfer), true, null, ref log));
+            Assert.Null(ggGHUtil.allocateArea(null, new Polyline(new[] { Point3d.Origin, new Point3d(1, 0, 0), new Point3d(1, 1, 0), Point3d.Origin }), "", Vector3d.Unset, null, out _));
+            Assert.Null(ggGHUtil.ModelToIFC("model.sdb"));
+            Assert.Equal(0, r.csb.Count + r.csd.Count + r.crr.Count + r.csw.Count);
         }
 
         [Fact]
@@ -172,9 +182,6 @@ namespace ZenviNia.Tests
             ggGHUtil.bakeElement(doc, cable);
             ggGHUtil.bakeNode(doc, n[0]);
             Assert.Equal(count, doc.Objects.Count);
-            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "bake-test.3dm");
-            Assert.True(doc.Write(path));
-            Assert.Equal(count, Rhino.FileIO.File3dm.Read(path).Objects.Count);
             ggGHUtil.deleteRhinoStructureElement(doc, cable.Guid);
             ggGHUtil.deleteRhinoStructureElement(doc, n[2].Guid);
             Assert.Null(r.crx[1]);

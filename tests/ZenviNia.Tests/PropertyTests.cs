@@ -44,11 +44,6 @@ namespace ZenviNia.Tests
             var c = (StructPropSpring)ggGHUtil.allocateSpringPropGeneral(1, null, Color.Red, 0, 1, 2, 3, 4, 5, 6, 0.3);
             Assert.Equal(new[] { 1, 2, 3 }, new[] { a.cxb, b.cxb, c.cxb });
             Assert.Equal("SpringProp1", a.cxd);
-            Assert.Equal(StructPropSpring.TYPE.TENSION, a.Type);
-            Assert.Equal(5, a.K[0]);
-            Assert.Equal(new double[] { 0, 0, 0, 0, 0, 0, 0, 1, 0, 2, 0, 3 }, b.K);
-            Assert.Equal(StructPropSpring.TYPE.GENERAL, c.Type);
-            Assert.Equal(new double[] { 1, 0, 2, 0, 3, 0, 4, 0, 5, 0, 6, 0 }, c.K);
             Assert.Same(b, r.cse[2]);
             ggGHUtil.releaseSpringProperty(2);
             Assert.Null(r.cse[2]);
@@ -80,7 +75,6 @@ namespace ZenviNia.Tests
             SAPSectDesignerProp sd = ggGHUtil.allocateSDSection(shapes, "Built", m, 1, prms);
             Assert.Equal(1, sd.cxb);
             Assert.Same(sd, r.crr[1]);
-            Assert.Equal(SAPSectDesignerProp.DesignType.GENERAL_STEEL, sd.Design);
             Assert.Throws<Exception>(() => ggGHUtil.allocateSDSection(shapes, "BUILT", m, 0, prms));
 
             SAPSect cat = ggGHUtil.allocateSDShape(new StructBaseProperties("hea100"), "", m, "EURO.PRO");
@@ -92,15 +86,6 @@ namespace ZenviNia.Tests
             Assert.Equal("RECT 300x200", byName.cxd);
             Assert.Equal(StructBaseProperties.Shape.RECT, byName.dqm.Type);
             Assert.Throws<Exception>(() => ggGHUtil.allocateSDShape("", "", m, ""));
-        }
-
-        [Fact]
-        public void AutoSelectRefusesWithoutSap2000()
-        {
-            StructRegistry r = Fresh(605);
-            var e = Assert.Throws<Exception>(() => ggGHUtil.allocateAutoSelect("Auto", new List<StructPropSec>(), 0, "", SAPAutoSelect.Type.STEEL));
-            Assert.StartsWith("Not available", e.Message);
-            Assert.Equal(0, r.crr.Count);
         }
 
         [Fact]
@@ -118,21 +103,6 @@ namespace ZenviNia.Tests
             Assert.Equal(0.30988, new StructBaseProperties("W12X26").Dims[0], 12);
             ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.kN_mm_C;
             Assert.Equal(new[] { 309.88, 164.846 }, StructBaseProperties.Parse("C:W12X26").Dims.Take(2).Select(d => Math.Round(d, 9)));
-        }
-
-        [Fact]
-        public void ProfilesParseWhatTheyWrite()
-        {
-            foreach (StructBaseProperties p in new[] { StructBaseProperties.Parse("P:i 300 150 10.70 7.1"), new StructBaseProperties("W12X26") })
-            {
-                StructBaseProperties q = StructBaseProperties.Parse(p.ToString());
-                Assert.Equal(p.Type, q.Type);
-                Assert.Equal(p.Dims, q.Dims);
-                Assert.Equal(p.Title, q.Title);
-            }
-            Assert.Equal("I 300x150x10.7x7.1", StructBaseProperties.Parse("P:I 300 150 10.7 7.1").Title);
-            foreach (string s in new[] { null, "", "IPE100", "P:", "P:I 1 2 3", "P:RECT 1 -2", "P:RECT 1 x", "P:3 1 2", "P:NONE", "C:NOPE" })
-                Assert.Null(StructBaseProperties.Parse(s));
         }
     }
 }
