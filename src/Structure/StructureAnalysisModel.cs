@@ -415,8 +415,8 @@ namespace ZenviNia.Structure
                     SAPLoadPattern lp = getOrCreate((string)uniqueName.GetValue(j), loadPatterns);
                     AnalysisNode structNode = ModelRegistry.NodeManager.getByName(name);
                     // Forces are scaled by ForceScale. Moment components are multiplied by
-                    // LengthScale.
-                    StructLoadNode node = new StructLoadNode(lp.cGUID, structNode.cGUID, scale.ForceScale * new Vector3d((double)f1.GetValue(j), (double)f2.GetValue(j), (double)f3.GetValue(j)), scale.LengthScale * new Vector3d((double)m1.GetValue(j), (double)m2.GetValue(j), (double)m3.GetValue(j)));
+                    // ForceScale * LengthScale.
+                    StructLoadNode node = new StructLoadNode(lp.cGUID, structNode.cGUID, scale.ForceScale * new Vector3d((double)f1.GetValue(j), (double)f2.GetValue(j), (double)f3.GetValue(j)), scale.ForceScale * scale.LengthScale * new Vector3d((double)m1.GetValue(j), (double)m2.GetValue(j), (double)m3.GetValue(j)));
                     tag = node.cGUID = ModelRegistry.LoadManager.generateNewGuid(tag);
                     ModelRegistry.LoadManager.Add(node);
                 }

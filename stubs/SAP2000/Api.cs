@@ -8,6 +8,7 @@ public enum eMatType { Steel = 1, Concrete = 2, NoDesign = 3 }
 public enum eLoadPatternType { Dead = 1, Live = 3, Other = 8 }
 public enum eLoadCaseType { LinearStatic = 1, NonlinearStatic = 2, Modal = 3, ResponseSpectrum = 4, Buckling = 10 }
 public enum eCNameType { LoadCase = 0, LoadCombo = 1 }
+public enum eConstraintAxis { X = 1, Y = 2, Z = 3, AutoAxis = 4 }
 public enum eFramePropType { I = 1, Channel = 2, T = 3, Angle = 4, Box = 6, Pipe = 7, Rectangular = 8, Circle = 9, General = 10 }
 
 public interface cHelper {

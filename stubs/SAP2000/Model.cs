@@ -21,6 +21,13 @@ public partial class cSapModel {
   public cFrameObj FrameObj => new cFrameObj { m = this };
   public cAreaObj AreaObj => new cAreaObj { m = this };
   public cSolidObj SolidObj => new cSolidObj { m = this };
+  public cLinkObj LinkObj => new cLinkObj { m = this };
+  public cCableObj CableObj => new cCableObj { m = this };
+  public cTendonObj TendonObj => new cTendonObj { m = this };
+  public cPropLink PropLink => new cPropLink { m = this };
+  public cPropCable PropCable => new cPropCable { m = this };
+  public cPropTendon PropTendon => new cPropTendon { m = this };
+  public cConstraint ConstraintDef => new cConstraint { m = this };
   public cGroup GroupDef => new cGroup { m = this };
   public cLoadPatterns LoadPatterns => new cLoadPatterns { m = this };
   public cLoadCases LoadCases => new cLoadCases { m = this };
@@ -99,7 +106,7 @@ public partial class cSapModel {
   }
 
   internal static readonly CultureInfo CI = CultureInfo.InvariantCulture;
-  internal static string S(object o) => o is double d ? d.ToString("R", CI) : o is Enum ? Convert.ToInt32(o).ToString() : Convert.ToString(o, CI);
+  internal static string S(object o) => o is double d ? d.ToString("R", CI) : o is Enum ? Convert.ToInt32(o).ToString() : o is Array a ? string.Join(" ", a.Cast<object>().Select(S)) : Convert.ToString(o, CI);
   internal static object P(string s, Type t) => t.IsEnum ? Enum.ToObject(t, int.Parse(s)) : Convert.ChangeType(s, t, CI);
 }
 
@@ -163,4 +170,27 @@ public class cPropArea : cPart {
   public int SetShell_1(string Name, int ShellType, bool IncludeDrillingDOF, string MatProp, double MatAng, double Thickness, double Bending)
     => m.Set("AreaProp", Name, "Type", ShellType, "Mat", MatProp, "Th", Thickness, "Bend", Bending);
   public int GetNameList(ref int NumberNames, ref string[] MyName) => m.Names("AreaProp", ref NumberNames, ref MyName);
+  public int GetShell_1(string Name, ref int ShellType, ref bool IncludeDrillingDOF, ref string MatProp, ref double MatAng, ref double Thickness, ref double Bending, ref int Color, ref string Notes, ref string GUID) {
+    Row r = m.Row("AreaProp", Name); if (r == null) return 1;
+    ShellType = r.V<int>("Type"); MatProp = r.V<string>("Mat"); Thickness = r.V<double>("Th"); Bending = r.V<double>("Bend");
+    return 0;
+  }
+}
+
+public class cPropLink : cPart {
+  public int SetLinear(string Name, ref bool[] DOF, ref bool[] Fixed, ref double[] Ke, ref double[] Ce, double dj2, double dj3, bool KeCoupled = false, bool CeCoupled = false, string Notes = "", string GUID = "")
+    => m.Set("LinkProp", Name, "DOF", DOF, "Fixed", Fixed, "Ke", Ke, "Ce", Ce, "DJ2", dj2, "DJ3", dj3);
+}
+
+public class cPropCable : cPart {
+  public int SetProp(string Name, string MatProp, double Area, int Color = -1, string Notes = "", string GUID = "") => m.Set("CableProp", Name, "Mat", MatProp, "Area", Area);
+}
+
+public class cPropTendon : cPart {
+  public int SetProp(string Name, string MatProp, int ModelingOption, double Area, int Color = -1, string Notes = "", string GUID = "") => m.Set("TendonProp", Name, "Mat", MatProp, "Option", ModelingOption, "Area", Area);
+}
+
+public class cConstraint : cPart {
+  public int SetLocal(string Name, ref bool[] Value) => m.Set("Constraint", Name, "DOF", Value);
+  public int SetDiaphragm(string Name, eConstraintAxis Axis = eConstraintAxis.AutoAxis, string CSys = "Global") => m.Set("Constraint", Name, "Axis", Axis, "CSys", CSys);
 }

@@ -1,4 +1,4 @@
-// Stand-in for the SAP2000 API (CSiAPIv1): point, frame, area and solid objects, their loads, and groups.
+// Stand-in for the SAP2000 API (CSiAPIv1): point, frame, link, cable, tendon, area and solid objects, their loads and attributes, and groups.
 using System.Collections.Generic;
 using System.Linq;
 namespace CSiAPIv1;
@@ -27,6 +27,8 @@ public class cObj : cPart {
     return 0;
   }
   internal string[] Pts(string Name) => m.Row(t, Name)?.A<string>("P", 0);
+  internal int Att(string Name, params object[] fv) => m.Row(t, Name) == null ? 1 : m.Set(t, Name, fv);
+  public int SetLoadGravity(string Name, string LoadPat, double x, double y, double z, bool Replace = true, string CSys = "Global", eItemType ItemType = eItemType.Objects) => Load(Name, LoadPat, "G", CSys, x, y, z);
   public int GetProperty(string Name, ref string PropName) {
     Row r = m.Row(t, Name); if (r == null) return 1;
     PropName = r.V<string>("Prop");
@@ -57,6 +59,16 @@ public class cPointObj : cObj {
     if (l == null) return 1;
     NumberItems = l.Count; PointName = l.C<string>(0); LoadPat = l.C<string>(1); LCStep = l.C<int>(2); CSys = l.C<string>(3);
     F1 = l.C<double>(4); F2 = l.C<double>(5); F3 = l.C<double>(6); M1 = l.C<double>(7); M2 = l.C<double>(8); M3 = l.C<double>(9);
+    return 0;
+  }
+  public int SetLoadDispl(string Name, string LoadPat, ref double[] Value, bool Replace = false, string CSys = "Global", eItemType ItemType = eItemType.Objects) => Load(Name, LoadPat, "Dsp", CSys, Value);
+  public int SetSpring(string Name, ref double[] k, eItemType ItemType = eItemType.Objects, bool IsLocalCSys = false, bool Replace = false) => Att(Name, "K", k, "KLocal", IsLocalCSys);
+  public int SetLocalAxes(string Name, double a, double b, double c, eItemType ItemType = eItemType.Objects) => Att(Name, "Ang", new[] { a, b, c });
+  public int SetConstraint(string Name, string ConstraintName, eItemType ItemType = eItemType.Objects, bool Replace = true) {
+    Row r = m.Row(t, Name);
+    if (r == null || m.Row("Constraint", ConstraintName) == null) return 1;
+    if (Replace) r.Put("C", 0);
+    r.Add("C", (object)ConstraintName);
     return 0;
   }
 }
@@ -92,10 +104,10 @@ public class cFrameObj : cObj {
   }
   public int SetLoadPoint(string Name, string LoadPat, int MyType, int Dir, double Dist, double Val, string CSys = "Global", bool RelDist = true) {
     double l = Len(Name);
-    return Load(Name, LoadPat, "P", MyType, CSys, Dir, RelDist ? Dist : Dist / l, RelDist ? Dist * l : Dist, Val);
+    return Load(Name, LoadPat, "Q", MyType, CSys, Dir, RelDist ? Dist : Dist / l, RelDist ? Dist * l : Dist, Val);
   }
   public int GetLoadPoint(string Name, ref int NumberItems, ref string[] FrameName, ref string[] LoadPat, ref int[] MyType, ref string[] CSys, ref int[] Dir, ref double[] RelDist, ref double[] Dist, ref double[] Val, eItemType ItemType = eItemType.Objects) {
-    List<string[]> l = m.Loads(t, type, Name, ItemType, "P");
+    List<string[]> l = m.Loads(t, type, Name, ItemType, "Q");
     if (l == null) return 1;
     NumberItems = l.Count; FrameName = l.C<string>(0); LoadPat = l.C<string>(1); MyType = l.C<int>(2); CSys = l.C<string>(3); Dir = l.C<int>(4);
     RelDist = l.C<double>(5); Dist = l.C<double>(6); Val = l.C<double>(7);
@@ -108,6 +120,30 @@ public class cFrameObj : cObj {
     NumberItems = l.Count; FrameName = l.C<string>(0); LoadPat = l.C<string>(1); MyType = l.C<int>(2); Val = l.C<double>(3); PatternName = l.C<string>(4);
     return 0;
   }
+  public int SetLocalAxes(string Name, double Ang, eItemType ItemType = eItemType.Objects) => Att(Name, "Ang", Ang);
+  public int SetInsertionPoint(string Name, int CardinalPoint, bool Mirror2, bool StiffTransform, ref double[] Offset1, ref double[] Offset2, string CSys = "Local", eItemType ItemType = eItemType.Objects)
+    => Att(Name, "CP", CardinalPoint, "OffI", Offset1, "OffJ", Offset2, "OffCSys", CSys);
+}
+
+public class cLinkObj : cObj {
+  public cLinkObj() { t = "Link"; type = 7; }
+  public int AddByPoint(string Point1, string Point2, ref string Name, bool IsSingleJoint = false, string PropName = "Default", string UserName = "") => Add(new[] { Point1, Point2 }, ref Name, UserName, "Prop", PropName);
+}
+
+public class cLineObj : cObj {
+  public int AddByPoint(string Point1, string Point2, ref string Name, string PropName = "Default", string UserName = "") => Add(new[] { Point1, Point2 }, ref Name, UserName, "Prop", PropName);
+}
+
+public class cCableObj : cLineObj {
+  public cCableObj() { t = "Cable"; type = 3; }
+  public int SetCableData(string Name, int CableType, int NumSegs, double Weight, double ProjectedLoad, double Value, bool UseDeformedGeom = false, bool ModelUsingFrames = false)
+    => Att(Name, "Type", CableType, "Segs", NumSegs, "Weight", Weight, "ProjLoad", ProjectedLoad, "Value", Value, "Deformed", UseDeformedGeom, "AsFrames", ModelUsingFrames);
+}
+
+public class cTendonObj : cLineObj {
+  public cTendonObj() { t = "Tendon"; type = 4; }
+  public int SetDiscretization(string Name, double Value, eItemType ItemType = eItemType.Objects) => Att(Name, "Disc", Value);
+  public int SetLoadedGroup(string Name, string GroupName, eItemType ItemType = eItemType.Objects) => Att(Name, "LoadedGroup", GroupName);
 }
 
 public class cAreaObj : cObj {
@@ -126,6 +162,9 @@ public class cAreaObj : cObj {
     NumberItems = l.Count; AreaName = l.C<string>(0); LoadPat = l.C<string>(1); CSys = l.C<string>(2); Dir = l.C<int>(3); Value = l.C<double>(4);
     return 0;
   }
+  public int SetLoadSurfacePressure(string Name, string LoadPat, int Face, double Value, string PatternName = "", bool Replace = true, eItemType ItemType = eItemType.Objects) => Load(Name, LoadPat, "S", Face, Value, PatternName);
+  public int SetLoadWindPressure(string Name, string LoadPat, int MyType, double Cp, eItemType ItemType = eItemType.Objects) => Load(Name, LoadPat, "W", MyType, Cp);
+  public int SetLoadUniformToFrame(string Name, string LoadPat, double Value, int Dir, int DistType, bool Replace = true, string CSys = "Global", eItemType ItemType = eItemType.Objects) => Load(Name, LoadPat, "UF", CSys, Dir, Value, DistType);
 }
 
 public class cSolidObj : cObj {

@@ -56,7 +56,7 @@ namespace ZenviNia.Tests
             ggGHUtil.allocateMaterial(new StructMaterial(0, "S355"));
             q.crr.Add(new SAPSect(1, "I200", q.csj[1]) { dqm = StructBaseProperties.Parse("P:I 0.2 0.1 0.0085 0.0056"), dqt = true });
             ggGHUtil.allocate2dProp(new SAPShell(0, "Slab"));
-            q.cua(new SAPCable(1, a.cxb, b.cxb, SAPCableType.MinTensionI, 1, 0, 0, 0, false, false) { dif = 1 });
+            q.cua(new SAPFrame(1, 1, a.cxb, b.cxb));
             q.cty(new SAPArea(1, 1, new[] { a.cxb, b.cxb, c.cxb }));
             q.cti.Add(new StructList(1, "Ends", StructListType.NODE, "1 2"));
             q.cso.Add(new SAPLoadPattern(1, "Dead", 1));
@@ -134,6 +134,44 @@ namespace ZenviNia.Tests
             Assert.Null(ggGHUtil.gModel.ApiHandle);
             Assert.NotNull(new Helper().GetObject(ProgID));
             Assert.False(ggGHUtil.gModel.bzj(Temp("missing.sdb")));
+            Exit();
+        }
+
+        [Fact]
+        public void BakesAllKindsReadsLoadsBack()
+        {
+            StructRegistry q = Reg(11006);
+            ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.kN_mm_C;
+            int lo = 1;
+            SAPNode N(double x, double y) => q.cto(new Point3d(x, y, 0), ref lo, 1, out _);
+            SAPNode a = N(0, 0), b = N(4, 0), c = N(0, 3);
+            a.cnk = new[] { true, true, true, false, false, false }; a.cnl = b.cno = 1;
+            b.cnv = new Plane(Point3d.Origin, Vector3d.YAxis, -Vector3d.XAxis);
+            q.cse.Add(new StructPropSpring(1, "K", default, 0, 0, 5, 0));
+            q.cth.Add(new SAPConstraintDiaphragm("D", null, SAPConstraintDiaphragm.AXIS.Z, null, true) { cxb = 1 });
+            q.csj.Add(new StructMaterial(1, "C30")); q.crs.Add(new SAPShell(1, "S") { MATERIALID = 1 });
+            q.crr.Add(new SAPSectLink(2, "L")); q.crr.Add(new SAPSectTendon(3, "T"));
+            q.cua(new SAPFrame(1, 0, 1, 2) { rfl = Math.PI / 2, dik = new[] { Vector3d.ZAxis, default } });
+            q.cua(new SAPLink(2, 2, 2, 3)); q.cua(new SAPTendon(4, 3, 3, 2));
+            q.cua(new SAPCable(3, 1, 3, SAPCableType.MaxSag, 4, 0, 0, 150, false, false));
+            q.cty(new SAPArea(1, 1, new[] { 1, 2, 3 })); q.cso.Add(new SAPLoadPattern(1, "P"));
+            StructLoad[] ls = { new StructLoadNode(1, 2, -Vector3d.ZAxis, 2000 * Vector3d.ZAxis), new SAPLoadAreaUniform(1, 1, -1, 0, false, CARTAXIS.Z),
+                new StructLoadBeamUDL(1, q.cso[1], 0, false, DIRECTION.Z, -2), new StructLoadBeamPoint(1, 1, 0, false, DIRECTION.Z, 1000, -5), new StructLoadBeamTemp(1, 1, 20, 0),
+                new hp(1, 1, 1, AreaFace.Top), new SAPLoadWindPressure(1, 1, 0.8, true), new SAPLoadAreaToFrame(1, 1, -2, true, 0, false, CARTAXIS.Z),
+                new StructLoadGravity("1", 1, -Vector3d.ZAxis), new hk(1, 3, -5 * Vector3d.ZAxis, default), new StructLoadSettlement("s", 1, DIRECTION.Z, -10) };
+            for (int i = 0; i < ls.Length; i++) { ls[i].cxb = i + 1; q.csp.Add(ls[i]); }
+            ggGHUtil.gModel.cbh(new StructureAnalysisModel.BakeOptions());
+            cSapModel m = ggGHUtil.gModel.ApiHandle.SapModel;
+            Assert.Equal("1|1|1|1|90|0 0 1|L|T|150|D|0 0 -5 0 0 0|0 0 -10 0 0 0|5 0 0 0 0 0|90 0 0", string.Join("|",
+                "Area 1 S,Area 1 W,Area 1 UF,Area 1 G,Frame 1 Ang,Frame 1 OffI,Link 2 Prop,Tendon 4 Prop,Cable 3 Value,Point 2 C0.0,Point 3 Dsp0.2,Point 1 Dsp0.2,Point 1 K,Point 2 Ang"
+                .Split(',').Select(k => k.Split(' ')).Select(k => m.Row(k[0], k[1])[k[2]])));
+            m.GroupDef.SetGroup(""); m.PointObj.SetGroupAssign("2", "");
+            m.FrameObj.SetGroupAssign("1", ""); m.AreaObj.SetGroupAssign("1", "");
+            q = Reg(11007);
+            ggGHUtil.gModel.bzl(StructObj.STATUS.ACTIVE);
+            Assert.Equal(5, q.csp.Select(l => l.GetType()).Distinct().Count());
+            Assert.Equal(2000, ((StructLoadNode)q.csp.First()).Moment.Z);
+            Assert.Equal("C30", q.csj[q.crs.First().MATERIALID].cxd);
             Exit();
         }
 
