@@ -270,7 +270,7 @@ namespace ZenviNia {
     #endregion
     #region Line
     /// <summary>
-    /// Points are scaled by aoe(), and the curve is converted from CAD units. Identical end nodes
+    /// Points are scaled by convFromCAD(), and the curve is converted from CAD units. Identical end nodes
     /// return null, and an existing line between the two nodes is returned in place of a new one.
     /// </summary>
     public static IStructLine allocateLine(int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, LineAttributes atts) {

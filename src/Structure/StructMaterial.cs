@@ -2,7 +2,6 @@ namespace ZenviNia.Structure
 {
     public class StructMaterial : StructObj
     {
-        public StructMaterial() { }
         public StructMaterial(int id, string name) : base(id, name) { }
     }
 }

@@ -150,7 +150,6 @@ public class cPropFrame : cPart {
   public int SetCircle(string Name, string MatProp, double T3) => Sec(Name, eFramePropType.Circle, MatProp, T3);
   public int SetGeneral(string Name, string MatProp, double T3, double T2, double Area, double As2, double As3, double Torsion, double I22, double I33, double S22, double S33, double Z22, double Z33, double R22, double R33)
     => Sec(Name, eFramePropType.General, MatProp, T3, T2);
-  public int GetNameList(ref int NumberNames, ref string[] MyName) => m.Names("Section", ref NumberNames, ref MyName);
   public int GetMaterial(string Name, ref string PropName) {
     Row r = m.Row("Section", Name); if (r == null) return 1;
     PropName = r.V<string>("Mat");

@@ -1,4 +1,4 @@
-// Stand-in for SAP2000's analysis, results and design API (CSiAPIv1): running only marks the model as run; results and designs answer zero rows.
+// Stand-in for SAP2000's analysis, results and design API (CSiAPIv1): running only marks the model as run; results and designs answer rows of zeros.
 using System.Collections.Generic;
 using System.Linq;
 namespace CSiAPIv1;

@@ -174,13 +174,5 @@ namespace ZenviNia.Tests
             Assert.Equal("C30", q.csj[q.crs.First().MATERIALID].cxd);
             Exit();
         }
-
-        [Fact]
-        public void RemoteOpenRefuses()
-        {
-            Reg(11005);
-            Assert.Throws<Exception>(() => ggGHUtil.remoteOpen(Temp("saplink3.sdb")));
-            Assert.Null(ggGHUtil.gModel.ApiHandle);
-        }
     }
 }

@@ -13,7 +13,6 @@ namespace ZenviNia.Structure.Props
         public string dqu;
         public Parameters drc = new Parameters();
 
-        public StructPropSec() { }
         public StructPropSec(int id, string name, StructMaterial material) : base(id, name) { MATERIALID = material?.cxb ?? 0; }
         public StructPropSec(StructPropSec p) : base(p)
         {
