@@ -16,6 +16,7 @@ namespace ZenviNia.DSTV
         public class Part
         {
             public string Piece, Material, Profile;
+            public StructBaseProperties.Shape Shape;
             public int Quantity = 1;
             public double Length;
             public double[] Section = new double[0];   // mm: height, flange width, flange thickness, web thickness
@@ -29,8 +30,12 @@ namespace ZenviNia.DSTV
         static readonly string[] slots = { "", "0123", "0123", "0122", "0123", "01", "0122", "0011", "00" };
         internal static double[] Section(StructBaseProperties p, double toMm) => p == null ? new double[0] : slots[(int)p.Type].Select(c => p.Dims[c - '0'] * toMm).ToArray();
 
-        internal static string Code(string profile)
+        // by the profile's shape where the section holds one, else by the name's prefix
+        static readonly string[] shapes = { "", "I", "U", "L", "T", "B", "M", "RO", "RU" };
+        internal static string Code(string profile, StructBaseProperties.Shape shape)
         {
+            if (shape != StructBaseProperties.Shape.NONE)
+                return shapes[(int)shape];
             for (int i = 0; i < codes.GetLength(0); i++)
                 if ((profile ?? "").StartsWith(codes[i, 0], StringComparison.OrdinalIgnoreCase))
                     return codes[i, 1];
@@ -44,7 +49,7 @@ namespace ZenviNia.DSTV
             {
                 // order, drawing, phase, piece, steel quality, quantity, profile, profile code, length,
                 // height, flange width, flange thickness, web thickness, radius, weight/m, paint surface/m, 4 end cuts
-                string[] st = { "1", "1", "1", p.Piece, p.Material ?? "", p.Quantity.ToString(), p.Profile ?? "", Code(p.Profile) };
+                string[] st = { "1", "1", "1", p.Piece, p.Material ?? "", p.Quantity.ToString(), p.Profile ?? "", Code(p.Profile, p.Shape) };
                 sb.Append("ST\n");
                 foreach (string v in st.Concat(p.Section.Prepend(p.Length).Concat(Enumerable.Repeat(0.0, 11 - p.Section.Length)).Select(d => d.ToString("0.00", CultureInfo.InvariantCulture))))
                     sb.Append("  ").Append(v).Append('\n');

@@ -131,7 +131,7 @@ namespace ZenviNia.Structure
         public void cui(SAPNode n)
         {
             n.cnt--;
-            if (n.cnp.Count == 0 && n.cns.Count == 0) csb.cgw(n.cxb);
+            if (n.cnt <= 0 && n.cnp.Count == 0 && n.cns.Count == 0) csb.cgw(n.cxb);
         }
         internal void reg(StructObj o, int[] ids, bool add)
         {

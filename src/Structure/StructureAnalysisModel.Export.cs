@@ -86,6 +86,7 @@ namespace ZenviNia.Structure
                 {
                     Piece = string.IsNullOrEmpty(f.cxd) ? f.cxb.ToString() : f.cxd,
                     Profile = sec.cxd,
+                    Shape = sec.dqm?.Type ?? StructBaseProperties.Shape.NONE,
                     Material = matName(sec),
                     Length = a.Point.DistanceTo(b.Point) * LengthToMeters * 1000,
                     Section = DSTV.DatabaseDSTV.Section(sec.dqm, LengthToMeters * 1000)

@@ -520,9 +520,6 @@ namespace ZenviNia.Structure
             double[] distEnd = new double[0];
             if (_sapModel.FrameObj.GetLoadDistributed(ResourceStrings.LookupString(77010), ref count, ref stringArray, ref uniqueName, ref l, ref loadPat, ref numberItems, ref distStart, ref distEnd, ref distOne, ref distTwo, ref f1, ref f2, eItemType.Group) == 0)
             {
-                // A line load is force per length, so the force scale is divided by the length
-                // scale once. For example, 1000 / 1000 = 1.
-                double autoSizeMemberSizing = scale.ForceScale / scale.LengthScale;
                 for (int j = 0; j < count; j++)
                 {
                     name = (string)stringArray.GetValue(j);
@@ -537,6 +534,10 @@ namespace ZenviNia.Structure
                     DIRECTION direction = DIRECTION.X;
                     double FSign = 1;
                     int loadType = (int)l.GetValue(j);
+                    // A line load is force per length, so the force scale is divided by the length
+                    // scale once (1000 / 1000 = 1). A line moment (load type 2) is moment per
+                    // length, so the force scale alone applies.
+                    double autoSizeMemberSizing = loadType == 2 ? scale.ForceScale : scale.ForceScale / scale.LengthScale;
                     if (dirType == 1)
                     {
                         ar = AxisReference.LOCAL;
@@ -623,9 +624,6 @@ namespace ZenviNia.Structure
             }
             if (_sapModel.FrameObj.GetLoadPoint(ResourceStrings.LookupString(77010), ref count, ref stringArray, ref uniqueName, ref l, ref loadPat, ref numberItems, ref distStart, ref distOne, ref f1, eItemType.Group) == 0)
             {
-                // Point forces are plain forces, so only ForceScale applies. The position is
-                // scaled by LengthScale.
-                double autoSizeMemberSizing = scale.ForceScale;
                 for (int j = 0; j < count; j++)
                 {
                     name = (string)stringArray.GetValue(j);
@@ -636,6 +634,10 @@ namespace ZenviNia.Structure
                     AxisReference ar = AxisReference.GLOBAL;
                     DIRECTION direction = DIRECTION.X;
                     int loadType = (int)l.GetValue(j);
+                    // Point forces are plain forces, so only ForceScale applies; a point moment
+                    // (load type 2) takes ForceScale * LengthScale. The position is scaled by
+                    // LengthScale.
+                    double autoSizeMemberSizing = loadType == 2 ? scale.ForceScale * scale.LengthScale : scale.ForceScale;
                     double FSign = 1;
                     if (dirType == 1)
                     {

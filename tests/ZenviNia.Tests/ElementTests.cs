@@ -105,6 +105,14 @@ namespace ZenviNia.Tests
             ggGHUtil.releaseArea(2);
             ggGHUtil.releaseNode(5);
             Assert.Null(q.csb[5]);
+
+            int lo = 1;
+            SAPNode held = q.cto(P(3, 3, 0), ref lo, -1, out bool _);
+            held.cnt = 2; // held by two allocations
+            ggGHUtil.releaseNode(held.cxb);
+            Assert.NotNull(q.csb[held.cxb]);
+            ggGHUtil.releaseNode(held.cxb);
+            Assert.Null(q.csb[held.cxb]);
         }
     }
 }

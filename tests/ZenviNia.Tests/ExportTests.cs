@@ -91,7 +91,9 @@ namespace ZenviNia.Tests
         [Fact]
         public void DstvHeaderHoldsSectionDimensions()
         {
-            Model(6606).crr[1].dqm = new StructBaseProperties("IPE200");
+            SAPSect s = Model(6606).crr[1];
+            s.dqm = new StructBaseProperties("IPE200");
+            s.cxd = "Column"; // the name tells no shape
             string path = Path.GetTempFileName();
             Assert.True(ggGHUtil.ExportToDSTV(path));
             string[] lines = File.ReadAllLines(path).Select(l => l.Trim()).ToArray();

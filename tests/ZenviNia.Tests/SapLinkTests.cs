@@ -156,7 +156,7 @@ namespace ZenviNia.Tests
             q.cua(new SAPCable(3, 1, 3, SAPCableType.MaxSag, 4, 0, 0, 150, false, false));
             q.cty(new SAPArea(1, 1, new[] { 1, 2, 3 })); q.cso.Add(new SAPLoadPattern(1, "P"));
             StructLoad[] ls = { new StructLoadNode(1, 2, -Vector3d.ZAxis, 2000 * Vector3d.ZAxis), new SAPLoadAreaUniform(1, 1, -1, 0, false, CARTAXIS.Z),
-                new StructLoadBeamUDL(1, q.cso[1], 0, false, DIRECTION.Z, -2), new StructLoadBeamPoint(1, 1, 0, false, DIRECTION.Z, 1000, -5), new StructLoadBeamTemp(1, 1, 20, 0),
+                new StructLoadBeamUDL(1, q.cso[1], 0, false, DIRECTION.Z, -2), new StructLoadBeamPoint(1, 1, 0, false, DIRECTION.YY, 1000, -5), new StructLoadBeamTemp(1, 1, 20, 0),
                 new hp(1, 1, 1, AreaFace.Top), new SAPLoadWindPressure(1, 1, 0.8, true), new SAPLoadAreaToFrame(1, 1, -2, true, 0, false, CARTAXIS.Z),
                 new StructLoadGravity("1", 1, -Vector3d.ZAxis), new hk(1, 3, -5 * Vector3d.ZAxis, default), new StructLoadSettlement("s", 1, DIRECTION.Z, -10) };
             for (int i = 0; i < ls.Length; i++) { ls[i].cxb = i + 1; q.csp.Add(ls[i]); }
@@ -171,6 +171,7 @@ namespace ZenviNia.Tests
             ggGHUtil.gModel.bzl(StructObj.STATUS.ACTIVE);
             Assert.Equal(5, q.csp.Select(l => l.GetType()).Distinct().Count());
             Assert.Equal(2000, ((StructLoadNode)q.csp.First()).Moment.Z);
+            Assert.Equal(-5, q.csp.OfType<StructLoadBeamPoint>().Single().Value, 9);
             Assert.Equal("C30", q.csj[q.crs.First().MATERIALID].cxd);
             Exit();
         }
