@@ -507,8 +507,9 @@ namespace ZenviNia {
         bakeNode(rhinoDoc, nd);
       elem2.__nd569f65ac7be64108c26cf33(StructureModel.cqj.cvf.LayerIndex);
       if (StructureModel.cqi.aim) {
+        // A section missing from this model is copied from the model the element came from.
         if (amk.cqk.crr[elem2.dif] == null)
-          amk.cqk.crr.Add(new SAPSect((StructPropSec)amk.cqk.crr[elem2.dif]));
+          amk.cqk.crr.Add(new SAPSect((StructPropSec)((elem as StructElem)?.Registry ?? amk.cqk).crr[elem2.dif]));
         elem2.__n63af4b98098c7671d356ce63(rhinoDoc);
       }
       GGRhinoUtil.Instance.ank.aqr = b;

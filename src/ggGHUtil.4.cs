@@ -415,9 +415,7 @@ namespace ZenviNia
          if (!solve(bakeOptions, bake, options, null, results, ref log))
             return false;
          amk.byk(designTasks, failed, notChecked, designed);
-         // These results go into a discarded list, so the results argument gets nothing from this
-         // query.
-         query(extractResults, new List<List<object>>(), ref log);
+         query(extractResults, results, ref log);
          return true;
       }
       /// <summary>

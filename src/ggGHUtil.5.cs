@@ -524,10 +524,13 @@ namespace ZenviNia
             // The section number is requested starting from prms.dsd.
             int num = amk.cqk.crr.chh(prms.dsd);
             SAPSectDesignerProp sapsd = null;
+            // Without shapes no section is made and null is returned.
             if (shapes.Count > 0)
-            sapsd = new SAPSectDesignerProp(num, name, material, (SAPSectDesignerProp.DesignType)designtype, prms, shapes);
-            sapsd.drc.dvl =false ;
-            amk.cqk.crr.Add(sapsd);
+            {
+                sapsd = new SAPSectDesignerProp(num, name, material, (SAPSectDesignerProp.DesignType)designtype, prms, shapes);
+                sapsd.drc.dvl =false ;
+                amk.cqk.crr.Add(sapsd);
+            }
             return sapsd;
         }
         public static SAPSect allocateSDShape(StructBaseProperties profile, string name, StructMaterial material, string filename)

@@ -190,7 +190,7 @@ namespace ZenviNia {
     public static bool ConvertFromIFC(Ifc.DatabaseIfc db, bool append, Ifc.IfcStructuralAnalysisModel.ConvertFromIfcOptions options, ref string log) {
       if (dj.bod(ref log) != dj.dk.LICENSE_CHECKED_OUT)
         return false;
-      StructureAnalysisModel sam = append ? gModel : new StructureAnalysisModel();
+      StructureAnalysisModel sam = gModel;
       // Both IFC imports set this value to 0.001 before extraction, so the extraction runs with
       // that setting.
       sam.cqk.cry = 0.001;
@@ -200,6 +200,9 @@ namespace ZenviNia {
         log = ahh.raj(25507);
         return false;
       }
+      // Without append the active model is emptied first, and the extraction fills it.
+      if (!append)
+        sam.cal(false);
       proj.extractStructureAnalysis(sam, options);
       sam.bxs.Title = proj.Name;
       sam.bxs.SubTitle = proj.LongName;

@@ -674,7 +674,7 @@ namespace ZenviNia.Structure
                     else
                     {
                         // In the else branch, any code other than 7 or 8 falls back to projected
-                        // global Z without a sign flip.
+                        // global Z; the projected gravity direction (11) points down.
                         projected = true;
                         if (dirType == 7)
                             direction = DIRECTION.X;
@@ -682,6 +682,8 @@ namespace ZenviNia.Structure
                             direction = DIRECTION.Y;
                         else
                             direction = DIRECTION.Z;
+                        if (dirType == 11)
+                            FSign = -1;
                     }
                     if (loadType == 2)
                     {

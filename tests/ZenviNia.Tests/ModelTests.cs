@@ -187,6 +187,15 @@ namespace ZenviNia.Tests
             Assert.Null(r.crx[1]);
             Assert.Null(r.csb[3]);
             Assert.Equal(count - 2, doc.Objects.Count);
+
+            // A frame from another model brings its section along.
+            StructRegistry other = Fresh(117);
+            other.crr.Add(new SAPSect(4, "Beam", null));
+            SAPFrame beam = new SAPFrame(2, 4, 1, 2);
+            other.cua(beam);
+            ggGHUtil.changeDatabase(107);
+            ggGHUtil.bakeElement(doc, beam);
+            Assert.Equal("Beam", r.crr[4]?.Name);
         }
     }
 }

@@ -76,6 +76,8 @@ namespace ZenviNia.Tests
             Assert.Equal(1, sd.cxb);
             Assert.Same(sd, r.crr[1]);
             Assert.Throws<Exception>(() => ggGHUtil.allocateSDSection(shapes, "BUILT", m, 0, prms));
+            Assert.Null(ggGHUtil.allocateSDSection(new List<SAPSectDesignerShape>(), "Empty", m, 1, prms));
+            Assert.Null(r.crr.getByName("Empty"));
 
             SAPSect cat = ggGHUtil.allocateSDShape(new StructBaseProperties("hea100"), "", m, "EURO.PRO");
             Assert.Equal(2, cat.cxb);

@@ -167,11 +167,12 @@ namespace ZenviNia.Tests
                 .Split(',').Select(k => k.Split(' ')).Select(k => m.Row(k[0], k[1])[k[2]])));
             m.GroupDef.SetGroup(""); m.PointObj.SetGroupAssign("2", "");
             m.FrameObj.SetGroupAssign("1", ""); m.AreaObj.SetGroupAssign("1", "");
+            m.FrameObj.SetLoadPoint("1", "P", 1, 11, 0.5, 3);
             q = Reg(11007);
             ggGHUtil.gModel.bzl(StructObj.STATUS.ACTIVE);
             Assert.Equal(5, q.csp.Select(l => l.GetType()).Distinct().Count());
             Assert.Equal(2000, ((StructLoadNode)q.csp.First()).Moment.Z);
-            Assert.Equal(-5, q.csp.OfType<StructLoadBeamPoint>().Single().Value, 9);
+            Assert.Equal(new[] { -5.0, -3000 }, q.csp.OfType<StructLoadBeamPoint>().Select(l => Math.Round(l.Value, 9)));
             Assert.Equal("C30", q.csj[q.crs.First().MATERIALID].cxd);
             Exit();
         }

@@ -82,7 +82,9 @@ namespace ZenviNia.Tests
             List<string> failed = new(), notChecked = new();
             List<IStructBeam> designed = new();
             var task = new StructDesign(new SAPDesignCode("ACI 318-19", true), inputs, new List<IStructBeam> { q.crx[1], new SAPFrame(5, 1, 1, 2) });
-            Assert.True(ggGHUtil.Design(new Bake { DocumentPath = Temp("design2.sdb") }, true, opts, new Ex(), res, ref log, new List<StructDesign> { task }, failed, notChecked, designed));
+            res = new();
+            Assert.True(ggGHUtil.Design(new Bake { DocumentPath = Temp("design2.sdb") }, true, opts, new Ex { ggGHUtil.createResultNodeDisp(I(2), 1, false) }, res, ref log, new List<StructDesign> { task }, failed, notChecked, designed));
+            Assert.Equal("2 DL U1 U2 U3 R1 R2 R3", Rows(res.Single()));
             Assert.Equal(new object[] { q.crx[1] }, designed);
             Assert.Equal(new[] { "5" }, notChecked);
             Assert.Empty(failed);
