@@ -77,8 +77,13 @@ namespace ZenviNia {
       // An orientation ID of zero or less means no orientation node.
       if (orientNodeID <= 0)
         onoRef = 0;
-      // A curve overrides both node IDs and both points, because it reassigns both ends.
+      // A curve overrides both node IDs and both points, because it reassigns both ends; the nodes
+      // chosen above give back their cnt.
       if (cl != null) {
+        if (nOne != null)
+          nOne.cnt -= 1;
+        if (nTwo != null)
+          nTwo.cnt -= 1;
         Point3d ptOne = cl.PointAtStart;
         nOne = allocateNode(ptOne, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
         onRef = nOne.cxb;
@@ -109,8 +114,10 @@ namespace ZenviNia {
         string ts = "";
         if (n != null)
           ts = n.rfb.ToString();
-        nOne.cnt -= 1;
-        nTwo.cnt -= 1;
+        if (nOne != null)
+          nOne.cnt -= 1;
+        if (nTwo != null)
+          nTwo.cnt -= 1;
         throw new Exception("Reference for start/end of beam element are identical (" + onRef.ToString() + ") location of node: "+ts);
       }
       // Except for tendons, a frame already joining these two nodes is returned instead of a new
@@ -234,7 +241,6 @@ namespace ZenviNia {
         if (n == null)
           return null;
         nElem.dih[1] = TransformNode(n, loNode, xform, tol).ID;
-        amk.cqk.cua(nElem);
         if (nElem.dig > 0) {
           n = amk.cqk.csb[nElem.dig];
           nElem.dig = TransformNode(n, loNode, xform, tol).ID;
@@ -248,6 +254,8 @@ namespace ZenviNia {
           Vector3d v = p - pStart;
           nElem.dfw(v, 0);
         }
+        // The copy joins the model only once its orientation is moved too.
+        amk.cqk.cua(nElem);
         return nElem;
       } catch (Exception) { }
       return null;
@@ -285,17 +293,21 @@ namespace ZenviNia {
         int oNodeID = nodeIDOne, tNodeID = nodeIDTwo, orientID = 0;
         int loNode = amk.cqk.csb.cgu(atts.mLoNodeID);
         bool changed = false;
+        // Nodes whose cnt is raised here give it back when no new line is made.
+        List<SAPNode> raised = new List<SAPNode>();
         if (nodeIDOne <= 0 && nPt1 != Point3d.Unset) {
           Point3d np = new Point3d(nPt1.X * scale, nPt1.Y * scale, nPt1.Z * scale) ;
           SAPNode nd = amk.cqk.ctn(np, ref loNode, out changed);
           oNodeID = nd.cxb;
           nd.cnt += 1;
+          raised.Add(nd);
         }
         if (nodeIDTwo <= 0 && nPt2 != Point3d.Unset) {
           Point3d np = new Point3d(nPt2.X * scale, nPt2.Y * scale, nPt2.Z * scale);
           SAPNode nd = amk.cqk.ctn(np, ref loNode, out changed);
           tNodeID = nd.cxb;
           nd.cnt += 1;
+          raised.Add(nd);
         }
         if (cl != null) {
           Curve c = cl.DuplicateCurve();
@@ -303,17 +315,23 @@ namespace ZenviNia {
           SAPNode nd = amk.cqk.ctn(c.PointAtStart, ref loNode, out changed);
           oNodeID = nd.cxb;
           nd.cnt += 1;
+          raised.Add(nd);
           nd = amk.cqk.ctn(c.PointAtEnd, ref loNode, out changed);
           tNodeID = nd.cxb;
           nd.cnt += 1;
+          raised.Add(nd);
         }
-        if (oNodeID == tNodeID && orientID == 0)
+        if (oNodeID == tNodeID && orientID == 0) {
+          raised.ForEach(n => n.cnt -= 1);
           return null;
+        }
         if (orientID == oNodeID || orientID == tNodeID)
           return null;
         ZenviNia.Structure.StructLine ret = amk.cqk.csb[oNodeID].cnx(tNodeID);
-        if(ret!=null)
+        if(ret!=null) {
+          raised.ForEach(n => n.cnt -= 1);
           return ret;
+        }
         ret = new ZenviNia.Structure.StructLine(amk.cqk.csc.cgu(Math.Max(1, atts.mLoID)));
         ret.cms = new int[] { oNodeID, tNodeID };
         amk.cqk.ctz(ret);

@@ -189,11 +189,18 @@ namespace ZenviNia
                 }
                 SAP.SAPArea fe = null;
                 // A missing fourth node, or one that repeats node 1 or node 3, gives a triangle. A
-                // triangle with any repeated corner is rejected and returns null.
+                // triangle with any repeated corner is rejected and returns null, and corners made
+                // from points above give back their cnt.
                 if (nodeID4 <= 0 || nodeID3 == nodeID4 || nodeID1 == nodeID4)
                 {
                     if (nodeID1 == nodeID2 || nodeID1 == nodeID3 || nodeID2 == nodeID3)
+                    {
+                        int[] given = { nodeIDOne, nodeIDTwo, nodeIDThree, nodeIDFour }, used = { nodeID1, nodeID2, nodeID3, nodeID4 };
+                        for (int i = 0; i < 4; i++)
+                            if (given[i] <= 0 && used[i] > 0)
+                                --amk.cqk.csb[used[i]].cnt;
                         return null;
+                    }
                     // Triangles take the first free ID from 1 upward, whereas quads start their
                     // search at lowElemID.
                     fe = new SAP.SAPArea(amk.cqk.csw.cgu(1), propID, new int[] { nodeID1, nodeID2, nodeID3 });
@@ -695,6 +702,7 @@ namespace ZenviNia
             int index = amk.cqk.csp.cgu(1);
             hj ld = new hj(lc.cxb, node.ID, dir, moment);
             ld.cxb = index;
+            ld.cxd = name;
             loads.Add(ld);
             amk.cqk.csp.Add(ld);
             return loads;
@@ -720,6 +728,7 @@ namespace ZenviNia
             {
                 hj ld = new hj(lc.cxb, n, dir, moment);
                 ld.cxb = index;
+                ld.cxd = name;
                 loads.Add(ld);
                 amk.cqk.csp.Add(ld);
                 // The next ID is searched from the one just used, which gives every load its own

@@ -309,10 +309,12 @@ namespace ZenviNia
          if (string.IsNullOrEmpty(solveFileName))
             save = false;
          amk.bzg();
-         // The return on a missing template comes after bzg but skips bzh, so whatever bzg starts
-         // is left open.
+         // A missing template closes the session bzg started before returning.
          if (!File.Exists(templateFileName))
+         {
+            amk.bzh();
             return false;
+         }
          amk.byx(templateFileName);
          amk.bza(modifications, ref log);
          if (save)
@@ -651,11 +653,11 @@ namespace ZenviNia
                string s = "";
                if (sn3 != null)
                   s = sn3.rfb.ToString();
-               // If either end was given by a non-positive id with an unset point, that node stays
-               // null and these decrements throw NullReferenceException before the intended
-               // message.
-               --sn1.cnt;
-               --sn2.cnt;
+               // An end given by a non-positive id with an unset point has no node to lower.
+               if (sn1 != null)
+                  --sn1.cnt;
+               if (sn2 != null)
+                  --sn2.cnt;
                throw new Exception("Internal configuration error Nodes are at the same location " + nodeIDOne.ToString() + " " + s);
             }
          }

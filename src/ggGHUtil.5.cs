@@ -82,9 +82,13 @@ namespace ZenviNia
                     endNode.cnt++;
             }
             // A curve takes precedence: its endpoints replace whatever start and end nodes were
-            // chosen from IDs or points above.
+            // chosen from IDs or points above, and their cnt increments are undone.
             if (cl != null)
             {
+                if (startNode != null)
+                    startNode.cnt--;
+                if (endNode != null)
+                    endNode.cnt--;
                 end = cl.PointAtStart;
                 startNode = (SAPNode)allocateNode(end, null, Plane.Unset, loN, 0, coincNodeTol);
                 nodeIDOne = startNode.cxb;
@@ -106,8 +110,10 @@ namespace ZenviNia
                 string msg = "";
                 if (nnn != null)
                     msg = nnn.rfb.ToString();
-                startNode.cnt--;
-                endNode.cnt--;
+                if (startNode != null)
+                    startNode.cnt--;
+                if (endNode != null)
+                    endNode.cnt--;
                 throw new Exception("Nodes with " + nodeIDOne.ToString() + " are coincident...   node positions:  " + msg);
             }
             // The element ID is requested from loELemID upward, with a floor of 1.
@@ -295,8 +301,9 @@ namespace ZenviNia
             }
             catch (Exception e)
             {
+                ggBasic.printMessage(e.Message);
             }
-            // Any failure during creation is swallowed, and the caller gets null instead of an
+            // Any failure during creation is printed, and the caller gets null instead of an
             // exception.
             return null;
         }
@@ -327,7 +334,8 @@ namespace ZenviNia
             allocateModel();
             try
             {
-                // An invalid plane creates no axis and returns null, the same result as a failure.
+                // An invalid plane creates no axis and returns null, the same result as a failure,
+                // whose message is printed.
                 if (plane.IsValid)
                 {
                     SAPGridAxis axis = new SAPGridAxis(amk.cqk.csf.cgu(loID), name, type, plane, upstory, lowstory);
@@ -337,6 +345,7 @@ namespace ZenviNia
             }
             catch (Exception e)
             {
+                ggBasic.printMessage(e.Message);
             }
             return null;
         }

@@ -379,6 +379,7 @@ namespace ZenviNia {
     }
     public static Guid bakePoint(Rhino.RhinoDoc rhinoDoc, IStructNode node) {
       bool changesSuppressed = GGRhinoUtil.Instance.ank.aqw();
+      GGRhinoUtil.Instance.ank.arg();
       StructNode n = gModel.cqk.csd[node.ID];
       if (n == null) {
         n = new StructNode(node);

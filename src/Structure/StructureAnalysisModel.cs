@@ -224,7 +224,7 @@ namespace ZenviNia.Structure
                                 }
                                 // The solver type is turned into a flag: any value other than 0 is
                                 // true.
-                                SAPLoadCaseModalEigen eigenCase = new SAPLoadCaseModalEigen(name, maxModes, minModes, cutOffFreq, maxFreq, 0.005, solverType != 0, initialCase == null ? null : ModelRegistry.LoadCaseManager.getByName(initialCase), appliedLoads);
+                                SAPLoadCaseModalEigen eigenCase = new SAPLoadCaseModalEigen(name, maxModes, minModes, cutOffFreq, maxFreq, massTol, solverType != 0, initialCase == null ? null : ModelRegistry.LoadCaseManager.getByName(initialCase), appliedLoads);
                                 eigenCase.cGUID = ModelRegistry.LoadCaseManager.generateNewGuid(1);
                                 eigenCase.Status = statLoadCases;
                                 ModelRegistry.LoadCaseManager.Add(eigenCase);
