@@ -2,10 +2,7 @@ using ZenviNia.Structure;
 
 namespace ZenviNia {
   public partial class ggGHUtil {
-    internal static StructureAnalysisModel amk => gModel;
     static bool aml => gInform;
-    static double amm => gScaleModelToCurrent;
-    static StructureAnalysisModel.UNITS amn { get { return _Units; } set { _Units = value; } }
     static void amo() => displayLicense();
     static void amp() => checkModelLicense();
     static void amq() => checkMemberLicense();

@@ -39,11 +39,11 @@ namespace ZenviNia
          initialiseConfig();
          // cgu picks a free id starting from the preferred one, so the returned property may carry
          // a different id from loid.
-         int id = amk.cqk.cse.cgu(loid);
+         int id = gModel.cqk.cse.cgu(loid);
          // The three-way AXIALTYPE choice maps to the matching TYPE; any value other than LINEAR
          // or COMPRESSION becomes TENSION.
          StructPropSpring p = new StructPropSpring(id, string.IsNullOrEmpty(name) ? "SpringProp" + id.ToString() : name, col, axis, type == StructPropSpring.AXIALTYPE.LINEAR ? StructPropSpring.TYPE.LINEAR : (type == StructPropSpring.AXIALTYPE.COMPRESSION ? StructPropSpring.TYPE.COMPRESSION : StructPropSpring.TYPE.TENSION), stiffness, damping);
-         amk.cqk.cse.Add(p);
+         gModel.cqk.cse.Add(p);
          return p;
       }
       /// <summary>
@@ -61,11 +61,11 @@ namespace ZenviNia
       public static StructObj allocateSpringProp(int loid, string name, Color col, int axis, bool translational, double x, double y, double z, double damping)
       {
          initialiseConfig();
-         int id = amk.cqk.cse.cgu(loid);
+         int id = gModel.cqk.cse.cgu(loid);
          // Zeros are passed into the alternating slots next to each stiffness, so only x, y and z
          // are set.
          StructPropSpring p = new StructPropSpring(id, string.IsNullOrEmpty(name) ? "SpringProp" + id.ToString() : name, col, axis, translational, 0, x, 0, y, 0, z, damping);
-         amk.cqk.cse.Add(p);
+         gModel.cqk.cse.Add(p);
          return p;
       }
       /// <summary>
@@ -84,11 +84,11 @@ namespace ZenviNia
       public static StructObj allocateSpringPropGeneral(int loid, string name, Color col, int axis, double x, double y, double z, double xx, double yy, double zz, double damping)
       {
          initialiseConfig();
-         int id = amk.cqk.cse.cgu(loid);
+         int id = gModel.cqk.cse.cgu(loid);
          // Only the six main stiffnesses are set; each alternating slot is zero, so there is no
          // coupling between directions.
          StructPropSpring p = new StructPropSpring(id, string.IsNullOrEmpty(name) ? "SpringProp" + id.ToString() : name, col, axis, StructPropSpring.TYPE.GENERAL, x, 0, y, 0, z, 0, xx, 0, yy, 0, zz, 0, damping);
-         amk.cqk.cse.Add(p);
+         gModel.cqk.cse.Add(p);
          return p;
       }
       /// <summary>
@@ -97,7 +97,7 @@ namespace ZenviNia
       /// <param name="id">ID of the SpringProp to release</param>
       public static void releaseSpringProperty(int id)
       {
-         amk.cqk.cse.cgw(id, false);
+         gModel.cqk.cse.cgw(id, false);
       }
       /// <summary>
       /// Allocates a StructMaterial to the model, the ID of the StructMaterial will be changed if the ID is already in use
@@ -111,8 +111,8 @@ namespace ZenviNia
          // An id of 0 means no id was chosen, and a free one is found starting from 1; a non-zero
          // id is added unchanged.
          if (id == 0)
-            sm.cxb = amk.cqk.csj.cgu(1);
-         amk.cqk.csj.Add(sm);
+            sm.cxb = gModel.cqk.csj.cgu(1);
+         gModel.cqk.csj.Add(sm);
          if (isReference)
              sm.Status = StructObj.STATUS.EXTERNAL;
           return sm.cxb;
@@ -124,15 +124,15 @@ namespace ZenviNia
       /// <param name="id">ID of the StructMaterial to release</param>
       public static void releaseMaterial(int id)
       {
-         amk.cqk.csj.cgw(id, false);
+         gModel.cqk.csj.cgw(id, false);
       }
       public static int allocate2dProp(SAPShell p, int loID)
       {
          initialiseConfig();
          // The preferred id is replaced by a free one, and the shell's own id is overwritten.
-         int id = amk.cqk.crs.cgu(loID);
+         int id = gModel.cqk.crs.cgu(loID);
          p.cxb = id;
-         amk.cqk.crs.Add(p);
+         gModel.cqk.crs.Add(p);
          return id;
       }
       public static void allocate2dProp(SAPShell p)
@@ -141,8 +141,8 @@ namespace ZenviNia
          int id = p.cxb;
          // Same rule as allocateMaterial: only an id of 0 gets a new one.
          if (id == 0)
-            p.cxb = amk.cqk.crs.cgu(1);
-         amk.cqk.crs.Add(p);
+            p.cxb = gModel.cqk.crs.cgu(1);
+         gModel.cqk.crs.Add(p);
       }
       /// <summary>
       /// Creates a reference 2dProp
@@ -151,11 +151,11 @@ namespace ZenviNia
       public static SAPShell allocate2dPropByRef(string name)
       {
          initialiseConfig();
-         SAPShell p = new SAPShell(amk.cqk.crs.cgu(1), name);
+         SAPShell p = new SAPShell(gModel.cqk.crs.cgu(1), name);
          // Marked external so the property refers to a definition in the analysis model rather
          // than one generated here.
          p.Status = StructObj.STATUS.EXTERNAL;
-         amk.cqk.crs.Add(p);
+         gModel.cqk.crs.Add(p);
          return p;
       }
       /// <summary>
@@ -164,7 +164,7 @@ namespace ZenviNia
       /// <param name="id">ID of the SAP2dProp to release</param>
       public static void release2dProp(int id)
       {
-         amk.cqk.crs.cgw(id, false);
+         gModel.cqk.crs.cgw(id, false);
       }
       /// <summary>
       /// Releases a SAP3dProp from the model
@@ -172,7 +172,7 @@ namespace ZenviNia
       /// <param name="id">ID of the SAP3dProp to release</param>
       public static void release3dProp(int id)
       {
-         amk.cqk.ctb.cgw(id, false);
+         gModel.cqk.ctb.cgw(id, false);
       }
       /// <summary>
       /// Releases a SAPSolid from the model
@@ -182,45 +182,45 @@ namespace ZenviNia
       {
          // Indexer lookup may return null for an unknown id; the null check below covers that
          // case, so a missing solid is not an error here.
-         SAPSolid s = amk.cqk.cta[id];
+         SAPSolid s = gModel.cqk.cta[id];
          List<int> ids = new List<int>();
          if (s != null)
          {
             // Node ids are copied before the solid is removed, so the list stays usable even if
             // removal clears or changes dih.
             ids.AddRange(s.dih);
-            amk.cqk.cup(s, false);
+            gModel.cqk.cup(s, false);
             for (int index = 0; index < ids.Count; ++index)
             {
-               var sn = amk.cqk.csb[ids[index]];
+               var sn = gModel.cqk.csb[ids[index]];
                if (sn != null)
-                  amk.cqk.cui(sn);
+                  gModel.cqk.cui(sn);
             }
          }
          // This second call with true runs even when s is null, so it must tolerate a missing
          // solid.
-         amk.cqk.cup(s, true);
+         gModel.cqk.cup(s, true);
       }
       /// <summary>
       /// Sets the Units for base model units
       /// </summary>
       public static StructureAnalysisModel.UNITS Units
       {
-         get { return amk.bxm; }
-         // Setting the units also updates the cached amn, so both always hold the same value.
-         set { amn = amk.bxm = value; }
+         get { return gModel.bxm; }
+         // Setting the units also updates the cached _Units, so both always hold the same value.
+         set { _Units = gModel.bxm = value; }
       }
       public static bool UpdateTag
       {
-         get { return amk.bxp; }
-         set { amk.bxp = value; }
+         get { return gModel.bxp; }
+         set { gModel.bxp = value; }
       }
       /// <summary>
       /// Sets the Path to SAP2000 executable
       /// </summary>
       public static string ApplicationPath
       {
-         set { amk.bxr = value; }
+         set { gModel.bxr = value; }
       }
       /// <summary>
       /// Solves the model with the load cases required by the design inputs, runs the design and optionally extracts results.
@@ -239,7 +239,7 @@ namespace ZenviNia
                if (!list.Contains(lc))
                {
                   list.Add(lc);
-                  options.ccy.Add(amk.cqk.csr[lc]);
+                  options.ccy.Add(gModel.cqk.csr[lc]);
                }
             }
          }
@@ -250,7 +250,7 @@ namespace ZenviNia
                if (!list.Contains(lc))
                {
                   list.Add(lc);
-                  options.ccy.Add(amk.cqk.csr[lc]);
+                  options.ccy.Add(gModel.cqk.csr[lc]);
                }
             }
          }
@@ -262,14 +262,14 @@ namespace ZenviNia
             if (!list.Contains(ci))
             {
                list.Add(ci);
-               options.ccy.Add(amk.cqk.csr[ci]);
+               options.ccy.Add(gModel.cqk.csr[ci]);
             }
          }
          // The solve comes before design, and the solve also extracts the analysis results; design
          // results are queried afterwards.
          solve(new StructureAnalysisModel.BakeOptions() { DocumentPath = filePath, NewFile = newModel }, bake, options, extractResults, results, ref log);
          // The design pass or fail is returned even when the later result query logs problems.
-         bool pass = amk.bzc(design, inputs);
+         bool pass = gModel.bzc(design, inputs);
          if (extractResultsD != null && extractResultsD.Count > 0)
             query(extractResultsD, resultsD, ref log);
          return pass;
@@ -282,9 +282,9 @@ namespace ZenviNia
       /// <param name="save">Flag with model should be saved after modifications</param>
       public static bool modifyModel(List<ModifyModel> modifications, string savefileName, bool save, ref string log)
       {
-         amk.bza(modifications, ref log);
+         gModel.bza(modifications, ref log);
          if (save)
-            amk.byl(savefileName);
+            gModel.byl(savefileName);
          return true;
       }
       /// <summary>
@@ -295,9 +295,9 @@ namespace ZenviNia
       /// <param name="save">Flag with model should be saved after modifications</param>
       public static bool modifyDesignModel(List<ModifyModel> modifications, string savefileName, bool save, ref string log)
       {
-         amk.bzb(modifications, ref log);
+         gModel.bzb(modifications, ref log);
          if (save)
-            amk.byl(savefileName);
+            gModel.byl(savefileName);
          return true;
       }
       /// <summary>
@@ -308,19 +308,19 @@ namespace ZenviNia
          // With no target file name, saving is turned off instead of writing to an empty path.
          if (string.IsNullOrEmpty(solveFileName))
             save = false;
-         amk.bzg();
+         gModel.bzg();
          // A missing template closes the session bzg started before returning.
          if (!File.Exists(templateFileName))
          {
-            amk.bzh();
+            gModel.bzh();
             return false;
          }
-         amk.byx(templateFileName);
-         amk.bza(modifications, ref log);
+         gModel.byx(templateFileName);
+         gModel.bza(modifications, ref log);
          if (save)
-            amk.byl(solveFileName);
+            gModel.byl(solveFileName);
          // bzh closes the session opened by bzg once the modifications and save are done.
-         amk.bzh();
+         gModel.bzh();
          return true;
       }
       /// <summary>
@@ -339,14 +339,14 @@ namespace ZenviNia
          {
             // Saving happens only when a file name is given; the solve itself runs either way.
             bool save = !string.IsNullOrEmpty(solveFileName);
-            amk.bzg();
-            amk.byx(templateFileName);
-            amk.bza(modifications, ref log);
-            amk.byn(solveFileName, save, options, ref log);
+            gModel.bzg();
+            gModel.byx(templateFileName);
+            gModel.bza(modifications, ref log);
+            gModel.byn(solveFileName, save, options, ref log);
             if (extractResults != null && extractResults.Count > 0)
                query(extractResults, results, ref log);
             // Results are queried before bzh, since extraction needs the open session.
-            amk.bzh();
+            gModel.bzh();
          }
          return true;
       }
@@ -361,14 +361,14 @@ namespace ZenviNia
       public static bool solve(StructureAnalysisModel.BakeOptions bakeOptions, bool bake, StructureAnalysisModel.SolveOptions options, List<ResultsExtract> extractResults, List<List<object>> results, ref string log)
       {
          if (bake)
-            amk.cbh(bakeOptions);
+            gModel.cbh(bakeOptions);
 
          // The solve always saves to the document path, whether or not a bake was done.
-         amk.byn(bakeOptions.DocumentPath, true, options, ref log);
+         gModel.byn(bakeOptions.DocumentPath, true, options, ref log);
          if (extractResults != null && extractResults.Count > 0)
             query(extractResults, results, ref log);
          // Any caller that wants more results, such as Design, must query again after this.
-         amk.bzh();
+         gModel.bzh();
          return true;
       }
       /// <summary>
@@ -379,7 +379,7 @@ namespace ZenviNia
       {
          // results must already hold one inner list per extract request; byq fills them by
          // position.
-         amk.byq(extractResults, results, ref log);
+         gModel.byq(extractResults, results, ref log);
          for (int resultsIterator = 0; resultsIterator < results.Count; resultsIterator++)
          {
             foreach (object o in results[resultsIterator])
@@ -416,7 +416,7 @@ namespace ZenviNia
          // Results are not extracted during the solve; they are queried after the design.
          if (!solve(bakeOptions, bake, options, null, results, ref log))
             return false;
-         amk.byk(designTasks, failed, notChecked, designed);
+         gModel.byk(designTasks, failed, notChecked, designed);
          query(extractResults, results, ref log);
          return true;
       }
@@ -425,28 +425,28 @@ namespace ZenviNia
       /// </summary>
       public static SAPResultsExtractSectionCut createResultSectionCutForces(List<int> elements, int resultcase, bool combo)
       {
-         return new SAPResultsExtractSectionCut(elements, resultcase, combo, amk);
+         return new SAPResultsExtractSectionCut(elements, resultcase, combo, gModel);
       }
       /// <summary>
       /// Creates a SAPResultsExtractDatabaseTable object, required to extract multiple result case types from given elements
       /// </summary>
       public static SAPResultsExtractDatabaseTable createResultDatabaseTable(string key, List<string> resultCases, List<bool> combos)
       {
-         return new SAPResultsExtractDatabaseTable(key, resultCases, combos, amk);
+         return new SAPResultsExtractDatabaseTable(key, resultCases, combos, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtractReaction object, required for Base Reactions for a global reaction
       /// </summary>
       public static ResultsExtractBaseReaction createResultGlobalReaction(string resultcase, bool combo)
       {
-         return new ResultsExtractBaseReaction(resultcase, combo, amk);
+         return new ResultsExtractBaseReaction(resultcase, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtractNodeDisplacement object object, required for Displacements
       /// </summary>
       public static ResultsExtractNodeDisplacement createResultNodeDisp(List<int> elements, int resultcase, bool combo)
       {
-         return new ResultsExtractNodeDisplacement(elements, resultcase, combo, amk);
+         return new ResultsExtractNodeDisplacement(elements, resultcase, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtractNodeReactionF object, required for SAP2000 Reactions.
@@ -454,27 +454,27 @@ namespace ZenviNia
       /// </summary>
       public static ResultsExtractNodeReactionF createResultNodeReactionF(List<int> ids, string resultcase, bool combo)
       {
-         return new ResultsExtractNodeReactionF(ids, resultcase, combo, amk);
+         return new ResultsExtractNodeReactionF(ids, resultcase, combo, gModel);
       }
       public static ResultsExtractNodeReactionM createResultNodeReactionM(List<int> ids, int resultcase, bool combo)
       {
-         return new ResultsExtractNodeReactionM(ids, resultcase, combo, amk);
+         return new ResultsExtractNodeReactionM(ids, resultcase, combo, gModel);
       }
 
       public static ResultsExtractNodeVelocity createResultNodeVelocity(List<int> ids, int resultcase, bool combo)
       {
-         return new ResultsExtractNodeVelocity(ids, resultcase, combo, amk);
+         return new ResultsExtractNodeVelocity(ids, resultcase, combo, gModel);
       }
       public static ResultsExtractNodeAcceleration createResultNodeAcceleration(List<int> ids, int resultcase, bool combo)
       {
-         return new ResultsExtractNodeAcceleration(ids, resultcase, combo, amk);
+         return new ResultsExtractNodeAcceleration(ids, resultcase, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtract1dForce object, required for requried for 1d forces and moments
       /// </summary>
       public static ResultsExtract1dForce createResultForce1d(List<int> elements, int resultcase, bool Fx, bool Fy, bool Fz, bool Mxx, bool Myy, bool mZZ, Results1DOption opt, bool combo)
       {
-         return new ResultsExtract1dForce(elements, resultcase, Fx, Fy, Fz, Mxx, Myy, mZZ, opt, combo, amk);
+         return new ResultsExtract1dForce(elements, resultcase, Fx, Fy, Fz, Mxx, Myy, mZZ, opt, combo, gModel);
       }
 
       /// <summary>
@@ -482,75 +482,75 @@ namespace ZenviNia
       /// </summary>
       public static ResultsExtract1dForces createResultForces1d(List<int> elements, int resultcase, Results1DOption opt, bool combo)
       {
-         return new ResultsExtract1dForces(elements, resultcase, opt, combo, amk);
+         return new ResultsExtract1dForces(elements, resultcase, opt, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtract2dProjectForces object, required for requried for projected 2d element forces and moments
       /// </summary>
       public static ResultsExtract2dProjectForces createResult2dProjectForces(List<int> elements, int resultcase, bool f11, bool f22, bool f12, bool m11, bool m22, bool m12, bool v13, bool v23, Results2DOption opt, bool combo)
       {
-         return new ResultsExtract2dProjectForces(elements, resultcase, f11, f22, f12, m11, m22, m12, v13, v23, opt, combo, amk);
+         return new ResultsExtract2dProjectForces(elements, resultcase, f11, f22, f12, m11, m22, m12, v13, v23, opt, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtract2dDerivedForces object, required for requried for derived 2d element forces and moments
       /// </summary>
       public static ResultsExtract2dDerivedForces createResult2dDerivedForces(List<int> elements, int resultcase, bool fmax, bool fmin, bool fvm, bool mmax, bool mmin, bool vmax, Results2DOption opt, bool combo)
       {
-         return new ResultsExtract2dDerivedForces(elements, resultcase, fmax, fmin, fvm, mmax, mmin, vmax, opt, combo, amk);
+         return new ResultsExtract2dDerivedForces(elements, resultcase, fmax, fmin, fvm, mmax, mmin, vmax, opt, combo, gModel);
       }
 
       public static ResultsExtract2dPrincipalStress createResult2dPrincipalStress(List<int> elements, int resultcase, Results2DOption opt, bool combo)
       {
-         return new ResultsExtract2dPrincipalStress(elements, resultcase, opt, combo, amk);
+         return new ResultsExtract2dPrincipalStress(elements, resultcase, opt, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtract2dProjectStress object, required for requried for projected 2d element forces and moments
       /// </summary>
       public static ResultsExtract2dProjectStress createResult2dProjectStress(List<int> elements, int resultcase, bool s11, bool s22, bool s12, bool s13, bool s23, Results2DOption opt, bool combo)
       {
-         return new ResultsExtract2dProjectStress(elements, resultcase, s11, s22, s12, s13, s23, opt, combo, amk);
+         return new ResultsExtract2dProjectStress(elements, resultcase, s11, s22, s12, s13, s23, opt, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtract2dDerivedStress object, required for requried for derived 2d element forces and moments
       /// </summary>
       public static ResultsExtract2dDerivedStress createResult2dDerivedStress(List<int> elements, int resultcase, bool max, bool min, bool vm, bool shear, Results2DOption opt, bool combo)
       {
-         return new ResultsExtract2dDerivedStress(elements, resultcase, max, min, vm, shear, opt, combo, amk);
+         return new ResultsExtract2dDerivedStress(elements, resultcase, max, min, vm, shear, opt, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtract2dProjectStrain object, required for requried for projected 2d element forces and moments
       /// </summary>
       public static ResultsExtract2dProjectStrain createResult2dProjectStrain(List<int> elements, int resultcase, bool e11, bool e22, bool g12, bool g13, bool g23, Results2DOption opt, bool combo)
       {
-         return new ResultsExtract2dProjectStrain(elements, resultcase, e11, e22, g12, g13, g23, opt, combo, amk);
+         return new ResultsExtract2dProjectStrain(elements, resultcase, e11, e22, g12, g13, g23, opt, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtract2dDerivedStrain object, required for requried for derived 2d element forces and moments
       /// </summary>
       public static ResultsExtract2dDerivedStrain createResult2dDerivedStrain(List<int> elements, int resultcase, bool max, bool min, bool vm, bool shear, Results2DOption opt, bool combo)
       {
-         return new ResultsExtract2dDerivedStrain(elements, resultcase, max, min, vm, shear, opt, combo, amk);
+         return new ResultsExtract2dDerivedStrain(elements, resultcase, max, min, vm, shear, opt, combo, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtractSteelUtilisationis object, required to extract steel utilisation summary results
       /// </summary>
       public static SAPResultsExtractSteelUtilisationSummarySet createResultSteelUtilisationSummary(List<int> ids)
       {
-         return new SAPResultsExtractSteelUtilisationSummarySet(ids, amk);
+         return new SAPResultsExtractSteelUtilisationSummarySet(ids, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtractConcBeamUtilisationis object, required to extract concrete utilisation summary results
       /// </summary>
       public static SAPResultsExtractConcBeamUtilisationSummarySet createResultConcBeamUtilisationSummary(List<int> ids)
       {
-         return new SAPResultsExtractConcBeamUtilisationSummarySet(ids, amk);
+         return new SAPResultsExtractConcBeamUtilisationSummarySet(ids, gModel);
       }
       /// <summary>
       /// Creates a ResultsExtractConcColumnUtilisationis object, required to extract concrete utilisation summary results
       /// </summary>
       public static SAPResultsExtractConcColumnUtilisationSummarySet createResultConcColumnUtilisationSummary(List<int> ids)
       {
-         return new SAPResultsExtractConcColumnUtilisationSummarySet(ids, amk);
+         return new SAPResultsExtractConcColumnUtilisationSummarySet(ids, gModel);
       }
       /// <summary>
       /// Convert analysis file to IFC
@@ -587,10 +587,10 @@ namespace ZenviNia
                amo();
             throw new Exception("Not available under ETABS " + ae.amh);
          }
-         int id = amk.cqk.crr.chh(1);
+         int id = gModel.cqk.crr.chh(1);
          SAPAutoSelect asp = new SAPAutoSelect(name, candidates, initialIndex, notes, type);
          asp.cxb = id;
-         amk.cqk.crr.Add(asp);
+         gModel.cqk.crr.Add(asp);
          return asp;
       }
 
@@ -627,7 +627,7 @@ namespace ZenviNia
             }
             else
             {
-               sn1 = amk.cqk.csb[nodeIDOne];
+               sn1 = gModel.cqk.csb[nodeIDOne];
                if (sn1 != null)
                   ++sn1.cnt;
             }
@@ -641,7 +641,7 @@ namespace ZenviNia
             }
             else
             {
-               sn2 = amk.cqk.csb[nodeIDTwo];
+               sn2 = gModel.cqk.csb[nodeIDTwo];
                if (sn2 != null)
                   ++sn2.cnt;
             }
@@ -649,7 +649,7 @@ namespace ZenviNia
             // reported as coincident nodes.
             if (nodeIDOne == nodeIDTwo)
             {
-               StructNode sn3 = amk.cqk.csb[nodeIDOne];
+               StructNode sn3 = gModel.cqk.csb[nodeIDOne];
                string s = "";
                if (sn3 != null)
                   s = sn3.rfb.ToString();
@@ -663,7 +663,7 @@ namespace ZenviNia
          }
          // As with nodes, the preferred element id is kept at 1 or more, then moved to a free id
          // if already taken.
-         int index = amk.cqk.crx.cgu(Math.Max(1, loElemID));
+         int index = gModel.cqk.crx.cgu(Math.Max(1, loElemID));
          SAPLink elem = new SAPLink(index, prop.ID, nodeIDOne, nodeIDTwo)
          {
             Name = "Link" + index.ToString()
@@ -672,7 +672,7 @@ namespace ZenviNia
          // constructor arguments.
          elem.dih = new int[2] { nodeIDOne, nodeIDTwo };
          {
-            amk.cqk.cua(elem);
+            gModel.cqk.cua(elem);
             return elem;
          }
       }
