@@ -20,7 +20,7 @@ namespace ZenviNia {
       tol = model.cqe > 0 ? model.cqe : 1e-6;
       foreach (StructElem e in elements.OfType<StructElem>()) {
         if (e.dih == null || e.dih.Length < 2) continue;
-        StructNode p = model.cqk.csb[e.dih[0]], q = model.cqk.csb[e.dih[e.dih.Length - 1]];
+        StructNode p = model.ModelRegistry.NodeManager[e.dih[0]], q = model.ModelRegistry.NodeManager[e.dih[e.dih.Length - 1]];
         if (p != null && q != null) beams.Add((p.cxb, q.cxb, p.rfb, q.rfb));
       }
     }

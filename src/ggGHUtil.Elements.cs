@@ -29,9 +29,9 @@ namespace ZenviNia {
       amq();
       SAPFrame elem;
       double scale = GGRhino.GGRhino.convFromCAD();
-      int loFrameID = gModel.cqk.crx.cgu(Math.Max(1, mAttributes.mLowID));
-      SAPSectLink secl = gModel.cqk.crr[loPropID] as SAPSectLink;
-      SAPSectTendon sect = gModel.cqk.crr[loPropID] as SAPSectTendon;
+      int loFrameID = gModel.ModelRegistry.FrameManager.cgu(Math.Max(1, mAttributes.mLowID));
+      SAPSectLink secl = gModel.ModelRegistry.crr[loPropID] as SAPSectLink;
+      SAPSectTendon sect = gModel.ModelRegistry.crr[loPropID] as SAPSectTendon;
       bool isLink = secl != null;
       bool isTendon = sect != null;
       if (isLink)
@@ -56,7 +56,7 @@ namespace ZenviNia {
             pOne = np - np2;
         }
       } else {
-        nOne = gModel.cqk.csb[onRef];
+        nOne = gModel.ModelRegistry.NodeManager[onRef];
         if (nOne != null)
           nOne.cnt += 1;
       }
@@ -70,7 +70,7 @@ namespace ZenviNia {
             eOne = np - np2;
         }
       } else {
-        nTwo = gModel.cqk.csb[otRef];
+        nTwo = gModel.ModelRegistry.NodeManager[otRef];
         if (nTwo != null)
           nTwo.cnt += 1;
       }
@@ -110,7 +110,7 @@ namespace ZenviNia {
       // Start and end on the same node cannot form a beam. cnt is lowered on both nodes before
       // throwing.
       if (onRef == otRef) {
-        StructNode n = gModel.cqk.csb[onRef];
+        StructNode n = gModel.ModelRegistry.NodeManager[onRef];
         string ts = "";
         if (n != null)
           ts = n.rfb.ToString();
@@ -155,7 +155,7 @@ namespace ZenviNia {
           elem.dik[1] = eOne + (elem.dik[1].IsValid ? elem.dik[1] : Vector3d.Zero);
       }
       elem.dih = new int[] { onRef, otRef };
-      gModel.cqk.cua(elem);
+      gModel.ModelRegistry.cua(elem);
       // A valid orientation vector is scaled to model units and applied with the angle. Without
       // one, only the angle is stored.
       if (orientation.IsValid)
@@ -163,7 +163,7 @@ namespace ZenviNia {
       else
         elem.rfl = angle;
       elem.esd = mAttributes.mCardinal;
-      SAPSect sf = gModel.cqk.crr[loPropID];
+      SAPSect sf = gModel.ModelRegistry.crr[loPropID];
       // A centroid cardinal point is replaced by the one derived from the section's integration
       // points whenever those are not centroid.
       if (sf != null && mAttributes.mCardinal == SAPSect.Cardinal.CENTROID && sf.IP != ggPropSec.IntegrationPoints.CENTROID)
@@ -179,7 +179,7 @@ namespace ZenviNia {
     /// Copies the model's own frame when the ID is found, otherwise the passed element.
     /// </summary>
     public static IStructBeam duplicateBeam(IStructBeam elem) {
-      SAPFrame f = gModel.cqk.crx[elem.ID];
+      SAPFrame f = gModel.ModelRegistry.FrameManager[elem.ID];
       return f == null ? new SAPFrame(elem) : new SAPFrame((IStructBeam)f);
     }
     /// <summary>
@@ -195,7 +195,7 @@ namespace ZenviNia {
         throw new Exception(s + ahh.raj(25845) + ae.amh);
       }
       try {
-        SAPNode n = gModel.cqk.csb[node.ID];
+        SAPNode n = gModel.ModelRegistry.NodeManager[node.ID];
         Point3d p = n.rfb;
         p.Transform(GGRhino.GGRhino.mXformToCAD);
         p.Transform(xform);
@@ -216,11 +216,11 @@ namespace ZenviNia {
         throw new Exception(s + ahh.raj(25624) + ae.amh);
       }
       try {
-        SAPFrame elem = gModel.cqk.crx[id];
+        SAPFrame elem = gModel.ModelRegistry.FrameManager[id];
         if (elem == null)
           return null;
         SAPFrame nElem = new SAPFrame((IStructBeam)elem);
-        nElem.cxb = gModel.cqk.crx.cgu(loId);
+        nElem.cxb = gModel.ModelRegistry.FrameManager.cgu(loId);
         nElem.Guid = Guid.Empty;
         Transform t = GGRhino.GGRhino.mXformFromCAD * xform * GGRhino.GGRhino.mXformToCAD;
         nElem.mAxisCurve?.Transform(t);
@@ -228,7 +228,7 @@ namespace ZenviNia {
           nElem.esc.Transform(t);
         if (group > 0)
           nElem.cxc = group;
-        SAPNode n = gModel.cqk.csb[nElem.dih[0]];
+        SAPNode n = gModel.ModelRegistry.NodeManager[nElem.dih[0]];
         if (n == null)
           return null;
         Point3d p = n.rfb;
@@ -237,12 +237,12 @@ namespace ZenviNia {
         p.Transform(GGRhino.GGRhino.mXformFromCAD);
         Point3d pStart = p;
         nElem.dih[0] = TransformNode(n, loNode, xform, tol).ID;
-        n = gModel.cqk.csb[nElem.dih[1]];
+        n = gModel.ModelRegistry.NodeManager[nElem.dih[1]];
         if (n == null)
           return null;
         nElem.dih[1] = TransformNode(n, loNode, xform, tol).ID;
         if (nElem.dig > 0) {
-          n = gModel.cqk.csb[nElem.dig];
+          n = gModel.ModelRegistry.NodeManager[nElem.dig];
           nElem.dig = TransformNode(n, loNode, xform, tol).ID;
         } else {
           // Without an orientation node, the point one unit along the local Z axis is moved and
@@ -255,7 +255,7 @@ namespace ZenviNia {
           nElem.dfw(v, 0);
         }
         // The copy joins the model only once its orientation is moved too.
-        gModel.cqk.cua(nElem);
+        gModel.ModelRegistry.cua(nElem);
         return nElem;
       } catch (Exception) { }
       return null;
@@ -266,11 +266,11 @@ namespace ZenviNia {
     /// afterwards. A missing frame releases nothing.
     /// </summary>
     public static void releaseElement(int id) {
-      SAPFrame elem = gModel.cqk.crx[id];
+      SAPFrame elem = gModel.ModelRegistry.FrameManager[id];
       List<int> ids = new List<int>();
       if (elem != null) {
         ids.AddRange(elem.dih);
-        gModel.cqk.cuv(elem, false);
+        gModel.ModelRegistry.cuv(elem, false);
       }
       foreach (int i in ids)
         releaseNode(i);
@@ -291,20 +291,20 @@ namespace ZenviNia {
       try {
         double scale= GGRhino.GGRhino.convFromCAD();
         int oNodeID = nodeIDOne, tNodeID = nodeIDTwo, orientID = 0;
-        int loNode = gModel.cqk.csb.cgu(atts.mLoNodeID);
+        int loNode = gModel.ModelRegistry.NodeManager.cgu(atts.mLoNodeID);
         bool changed = false;
         // Nodes whose cnt is raised here give it back when no new line is made.
         List<SAPNode> raised = new List<SAPNode>();
         if (nodeIDOne <= 0 && nPt1 != Point3d.Unset) {
           Point3d np = new Point3d(nPt1.X * scale, nPt1.Y * scale, nPt1.Z * scale) ;
-          SAPNode nd = gModel.cqk.ctn(np, ref loNode, out changed);
+          SAPNode nd = gModel.ModelRegistry.ctn(np, ref loNode, out changed);
           oNodeID = nd.cxb;
           nd.cnt += 1;
           raised.Add(nd);
         }
         if (nodeIDTwo <= 0 && nPt2 != Point3d.Unset) {
           Point3d np = new Point3d(nPt2.X * scale, nPt2.Y * scale, nPt2.Z * scale);
-          SAPNode nd = gModel.cqk.ctn(np, ref loNode, out changed);
+          SAPNode nd = gModel.ModelRegistry.ctn(np, ref loNode, out changed);
           tNodeID = nd.cxb;
           nd.cnt += 1;
           raised.Add(nd);
@@ -312,11 +312,11 @@ namespace ZenviNia {
         if (cl != null) {
           Curve c = cl.DuplicateCurve();
           c.Transform(GGRhino.GGRhino.mXformFromCAD);
-          SAPNode nd = gModel.cqk.ctn(c.PointAtStart, ref loNode, out changed);
+          SAPNode nd = gModel.ModelRegistry.ctn(c.PointAtStart, ref loNode, out changed);
           oNodeID = nd.cxb;
           nd.cnt += 1;
           raised.Add(nd);
-          nd = gModel.cqk.ctn(c.PointAtEnd, ref loNode, out changed);
+          nd = gModel.ModelRegistry.ctn(c.PointAtEnd, ref loNode, out changed);
           tNodeID = nd.cxb;
           nd.cnt += 1;
           raised.Add(nd);
@@ -327,24 +327,24 @@ namespace ZenviNia {
         }
         if (orientID == oNodeID || orientID == tNodeID)
           return null;
-        ZenviNia.Structure.StructLine ret = gModel.cqk.csb[oNodeID].cnx(tNodeID);
+        ZenviNia.Structure.StructLine ret = gModel.ModelRegistry.NodeManager[oNodeID].cnx(tNodeID);
         if(ret!=null) {
           raised.ForEach(n => n.cnt -= 1);
           return ret;
         }
-        ret = new ZenviNia.Structure.StructLine(gModel.cqk.csc.cgu(Math.Max(1, atts.mLoID)));
+        ret = new ZenviNia.Structure.StructLine(gModel.ModelRegistry.csc.cgu(Math.Max(1, atts.mLoID)));
         ret.cms = new int[] { oNodeID, tNodeID };
-        gModel.cqk.ctz(ret);
+        gModel.ModelRegistry.ctz(ret);
         return ret;
       } catch (Exception err) { ggBasic.printMessage(err.Message); }
       return null;
     }
     public static IStructLine duplicateLine(IStructLine line) {
-      ZenviNia.Structure.StructLine l = gModel.cqk.csc[line.ID];
+      ZenviNia.Structure.StructLine l = gModel.ModelRegistry.csc[line.ID];
       return l == null ? new ZenviNia.Structure.StructLine(line) : new ZenviNia.Structure.StructLine(l);
     }
     public static void releaseCurve(int id) {
-      gModel.cqk.cuj(id);
+      gModel.ModelRegistry.cuj(id);
     }
     #endregion Line Regions
     #region Wall
@@ -354,7 +354,7 @@ namespace ZenviNia {
     /// </summary>
     public static Guid bakeArea(IStructArea area) {
       bool b = GGRhinoUtil.Instance.ank.aqw();
-      SAPArea c = gModel.cqk.csw[area.ID];
+      SAPArea c = gModel.ModelRegistry.PlateManager[area.ID];
       SAPArea elem = c;
       if (elem == null)
         return Guid.Empty;
@@ -364,9 +364,9 @@ namespace ZenviNia {
       return elem.Guid;
     }
     public static void releaseArea(int id) {
-      if (gModel.cqk.csi[id] != null)
-        gModel.cqk.cuu(gModel.cqk.csi[id], false);
-      gModel.cqk.csi.cgw(id, true);
+      if (gModel.ModelRegistry.PlateManager[id] != null)
+        gModel.ModelRegistry.cuu(gModel.ModelRegistry.PlateManager[id], false);
+      gModel.ModelRegistry.PlateManager.cgw(id, true);
     }
     #endregion Wall
     #region FiniteElement
@@ -376,17 +376,17 @@ namespace ZenviNia {
     /// </summary>
     public static Guid bakeFE(RhinoDoc rhinoDoc, IStructFiniteElement elem) {
       bool b = GGRhinoUtil.Instance.ank.aqw();
-      SAPArea c = gModel.cqk.csw[elem.ID];
+      SAPArea c = gModel.ModelRegistry.PlateManager[elem.ID];
       SAPArea f = c;
       if (f == null) {
         f = new SAPArea(elem);
-        gModel.cqk.cty(f);
+        gModel.ModelRegistry.cty(f);
       }
       if (!StructureModel.cqj.cvl)
         StructureModel.cqj.cvn(gModel, true, false);
       f.__nd569f65ac7be64108c26cf33(StructureModel.cqj.cvf.LayerIndex);
       foreach (int id in f.dih)
-        bakeNode(rhinoDoc, gModel.cqk.csb[id]);
+        bakeNode(rhinoDoc, gModel.ModelRegistry.NodeManager[id]);
       if (StructureModel.cqi.ain)
         f.__n63af4b98098c7671d356ce63(rhinoDoc);
       GGRhinoUtil.Instance.ank.aqr = b;
@@ -399,7 +399,7 @@ namespace ZenviNia {
     /// </summary>
     public static List<SAPArea> MeshGenFE(string prop, Mesh mesh, double tol, out List<StructNode> nodes, bool triangulate) {
       Mesh mesh2 = new Mesh();
-      Struct2DProp prop2d = gModel.cqk.crs.establishByName(prop);
+      Struct2DProp prop2d = gModel.ModelRegistry.crs.establishByName(prop);
       StructFiniteElemAtts atts = new StructFiniteElemAtts(1, "", 1, Color.Empty, false, 1, null, null, tol, 0);
       return MeshGenFE(new List<int>() { prop2d.cxb }, mesh, atts, out nodes, triangulate, null, null, null, out mesh2);
     }
@@ -437,7 +437,7 @@ namespace ZenviNia {
       // node is shared.
       for (int i = 0; i < nVertices; i++) {
         Rhino.Geometry.Point3f pntf = mesh.Vertices[i];
-        SAPNode newNode = gModel.cqk.cto(new Point3d(pntf.X * lenFactor, pntf.Y * lenFactor, pntf.Z * lenFactor), ref loNode, maxDistance, out changed);
+        SAPNode newNode = gModel.ModelRegistry.cto(new Point3d(pntf.X * lenFactor, pntf.Y * lenFactor, pntf.Z * lenFactor), ref loNode, maxDistance, out changed);
         if (changed)
           newNode.cxd = "MESH." + newNode.cxb.ToString();
         newNode.cnt++;
@@ -509,25 +509,25 @@ namespace ZenviNia {
     public static Guid bakeElement(RhinoDoc rhinoDoc, IStructElement elem) {
       bool b = GGRhinoUtil.Instance.ank.aqw();
       GGRhinoUtil.Instance.ank.arg();
-      SAPFrame elem2 = gModel.cqk.crx[elem.ID];
+      SAPFrame elem2 = gModel.ModelRegistry.FrameManager[elem.ID];
       if (elem2 == null) {
         elem2 = new SAPFrame(elem);
-        gModel.cqk.cua(elem2);
+        gModel.ModelRegistry.cua(elem2);
       }
       if (!StructureModel.cqj.cvl)
         StructureModel.cqj.cvn(gModel, true, false);
       // Only end nodes whose cnu flag is false are drawn.
-      SAPNode nd = gModel.cqk.csb[elem2.dih[0]];
+      SAPNode nd = gModel.ModelRegistry.NodeManager[elem2.dih[0]];
       if (nd != null && !nd.cnu)
         bakeNode(rhinoDoc, nd);
-      nd = gModel.cqk.csb[elem2.dih[1]];
+      nd = gModel.ModelRegistry.NodeManager[elem2.dih[1]];
       if (nd != null && !nd.cnu)
         bakeNode(rhinoDoc, nd);
       elem2.__nd569f65ac7be64108c26cf33(StructureModel.cqj.cvf.LayerIndex);
       if (StructureModel.cqi.aim) {
         // A section missing from this model is copied from the model the element came from.
-        if (gModel.cqk.crr[elem2.dif] == null)
-          gModel.cqk.crr.Add(new SAPSect((StructPropSec)((elem as StructElem)?.Registry ?? gModel.cqk).crr[elem2.dif]));
+        if (gModel.ModelRegistry.crr[elem2.dif] == null)
+          gModel.ModelRegistry.crr.Add(new SAPSect((StructPropSec)((elem as StructElem)?.Registry ?? gModel.ModelRegistry).crr[elem2.dif]));
         elem2.__n63af4b98098c7671d356ce63(rhinoDoc);
       }
       GGRhinoUtil.Instance.ank.aqr = b;
@@ -536,19 +536,19 @@ namespace ZenviNia {
     #region Line
     public static Guid bakeLine(RhinoDoc rhinoDoc, IStructLine elem) {
       bool b = GGRhinoUtil.Instance.ank.aqw();
-      StructLine c = gModel.cqk.csc[elem.ID];
+      StructLine c = gModel.ModelRegistry.csc[elem.ID];
       StructLine elem2 = c;
       if (elem2 == null) {
         elem2 = new ZenviNia.Structure.StructLine(elem);
-        gModel.cqk.ctz(elem2);
+        gModel.ModelRegistry.ctz(elem2);
       }
       if (!StructureModel.cqj.cvl)
         StructureModel.cqj.cvn(gModel, true, false);
       elem2.cng();
-      SAPNode nd = gModel.cqk.csb[elem2.cms[0]];
+      SAPNode nd = gModel.ModelRegistry.NodeManager[elem2.cms[0]];
       if (nd != null)
         bakeNode(rhinoDoc, nd);
-      nd = gModel.cqk.csb[elem2.cms[1]];
+      nd = gModel.ModelRegistry.NodeManager[elem2.cms[1]];
       if (nd != null)
         bakeNode(rhinoDoc, nd);
       GGRhinoUtil.Instance.ank.aqr = b;

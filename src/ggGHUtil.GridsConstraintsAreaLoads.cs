@@ -59,7 +59,7 @@ namespace ZenviNia
             {
                 // A positive ID refers to an existing node. Its cnt is raised for this cable end
                 // and lowered again if the ends turn out to coincide.
-                startNode = gModel.cqk.csb[nodeIDOne];
+                startNode = gModel.ModelRegistry.NodeManager[nodeIDOne];
                 if (startNode != null)
                     startNode.cnt++;
             }
@@ -77,7 +77,7 @@ namespace ZenviNia
             }
             else
             {
-                endNode = gModel.cqk.csb[nodeIDTwo];
+                endNode = gModel.ModelRegistry.NodeManager[nodeIDTwo];
                 if (endNode != null)
                     endNode.cnt++;
             }
@@ -106,7 +106,7 @@ namespace ZenviNia
             // for both ends are undone before throwing.
             if (nodeIDOne == nodeIDTwo)
             {
-                SAPNode nnn = gModel.cqk.csb[nodeIDOne];
+                SAPNode nnn = gModel.ModelRegistry.NodeManager[nodeIDOne];
                 string msg = "";
                 if (nnn != null)
                     msg = nnn.rfb.ToString();
@@ -117,12 +117,12 @@ namespace ZenviNia
                 throw new Exception("Nodes with " + nodeIDOne.ToString() + " are coincident...   node positions:  " + msg);
             }
             // The element ID is requested from loELemID upward, with a floor of 1.
-            int elemID = gModel.cqk.crx.cgu(Math.Max(1, loELemID));
+            int elemID = gModel.ModelRegistry.FrameManager.cgu(Math.Max(1, loELemID));
             SAPCable beamSAP = new SAPCable(elemID, nodeIDOne, nodeIDTwo, cableType, numSegs, addWeight, projLoad, shapeVal, useDeform, asFrame);
             beamSAP.Name = "Cable" + elemID.ToString();
             beamSAP.dif = prop.ID;
             beamSAP.dih = new int[2] { nodeIDOne, nodeIDTwo };
-            gModel.cqk.cua(beamSAP);
+            gModel.ModelRegistry.cua(beamSAP);
             return beamSAP;
         }
 
@@ -140,10 +140,10 @@ namespace ZenviNia
             }
             // The constraint ID is also put into its name, for example "ConLoc7 " followed by the
             // given name.
-            int loParentID = gModel.cqk.cth.cgu(1);
+            int loParentID = gModel.ModelRegistry.cth.cgu(1);
             SAPConstraintLocal constraint = new SAPConstraintLocal("ConLoc" + loParentID.ToString() + " " + name, group, x, y, z, xx, yy, zz);
             constraint.cxb = loParentID;
-            gModel.cqk.cth.Add(constraint);
+            gModel.ModelRegistry.cth.Add(constraint);
             return constraint;
         }
         public static StructConstraint allocateConstraint(string name, IStructList group, SAPConstraintDiaphragm.AXIS axis, IStructAxis coordSys, bool replace)
@@ -156,10 +156,10 @@ namespace ZenviNia
             }
             // The constraint ID is also put into its name, for example "ConDia7 " followed by the
             // given name.
-            int loParentID = gModel.cqk.cth.cgu(1);
+            int loParentID = gModel.ModelRegistry.cth.cgu(1);
             SAPConstraintDiaphragm constraint = new SAPConstraintDiaphragm("ConDia" + loParentID.ToString() + " " + name, group, axis, coordSys, replace);
             constraint.cxb = loParentID;
-            gModel.cqk.cth.Add(constraint);
+            gModel.ModelRegistry.cth.Add(constraint);
             return constraint;
         }
         #endregion
@@ -171,18 +171,18 @@ namespace ZenviNia
             int id = sectioncut.cxb;
             // The ID from the constructor is kept only when it is positive and not already taken
             // in ctd. Otherwise a new one is drawn starting from 1.
-            if (id <= 0 || gModel.cqk.ctd[sectioncut.ID] != null)
-                sectioncut.cxb = gModel.cqk.ctd.cgu(1);
+            if (id <= 0 || gModel.ModelRegistry.ctd[sectioncut.ID] != null)
+                sectioncut.cxb = gModel.ModelRegistry.ctd.cgu(1);
             // An invalid direction vector leaves the section cut at its default orientation.
             if(direction.IsValid)
             sectioncut.fan(direction, 0);
-            gModel.cqk.ctd.Add(sectioncut);
+            gModel.ModelRegistry.ctd.Add(sectioncut);
             return sectioncut;
 
         }
         public static void releaseSectionCut(int id)
         {
-            gModel.cqk.ctd.cgw(id);
+            gModel.ModelRegistry.ctd.cgw(id);
         }
         #endregion
         #region AreaElements
@@ -201,7 +201,7 @@ namespace ZenviNia
             }
 
             // Nodes for the area are allocated relative to the current last node ID.
-            int id = gModel.cqk.csb.Last;
+            int id = gModel.ModelRegistry.NodeManager.Last;
             List<int> nodeIDs = new List<int>();
 
             // Trailing perimeter points that coincide with the first point within tol are dropped.
@@ -236,13 +236,13 @@ namespace ZenviNia
                 return null;
 
             // A null property is stored as property ID 0.
-            SAPArea area = new SAPArea(gModel.cqk.csw.cgu(1), prop == null ? 0 : prop.cxb, nodeIDs.ToArray(), smo);
+            SAPArea area = new SAPArea(gModel.ModelRegistry.PlateManager.cgu(1), prop == null ? 0 : prop.cxb, nodeIDs.ToArray(), smo);
             area.cxk =gModel;
             if (direction.IsValid)
             {
                 area.dfw(direction);
             }
-            gModel.cqk.cty(area);
+            gModel.ModelRegistry.cty(area);
             // When bxp is set, the name is a leading space plus the ID and an optional " - name",
             // for example " 12 - Roof".
             if (gModel.bxp)
@@ -255,7 +255,7 @@ namespace ZenviNia
                 // If another area already has this name, the ID is prefixed to keep names
                 // distinct, for example "12 - Roof". If the found area is this one, its name is
                 // left as it is.
-                SAPArea test = gModel.cqk.csw.getByName(name);
+                SAPArea test = gModel.ModelRegistry.PlateManager.getByName(name);
                 if (test != null)
                 {
                     if (test == area)
@@ -277,7 +277,7 @@ namespace ZenviNia
         {
             // The property is looked up or created by name. The orientation vector is passed as
             // unset, so only orientNode and orientAngle orient the element.
-            Struct2DProp p = gModel.cqk.crs.establishByName(prop);
+            Struct2DProp p = gModel.ModelRegistry.crs.establishByName(prop);
             return allocateFE(p.cxb, groupID, nodeIDOne, nodeIDTwo, nodeIDThree, nodeIDFour,pt1,pt2,pt3,pt4, orientNode, Vector3d.Unset, orientAngle,ref triAdditional,lowNodeID,lowElemID,triangulate, dummy);
         }
         #endregion
@@ -289,14 +289,14 @@ namespace ZenviNia
             {
                 SAPGridLine line = null;
                 // The grid line ID is requested starting from loID.
-                int loInc = gModel.cqk.crz.cgu(loID);
+                int loInc = gModel.ModelRegistry.crz.cgu(loID);
                 // General grid lines are defined by the curve alone. The other types use the
                 // coordinate cOrd.
                 if (type == SAPGridLine.GRIDLINETYPE.General)
                     line = new SAPGridLine(loInc, name, axisID, curve);
                 else
                     line = new SAPGridLine(loInc, name, axisID, type, cOrd, curve);
-                gModel.cqk.crz.Add(line);
+                gModel.ModelRegistry.crz.Add(line);
                 return line;
             }
             catch (Exception e)
@@ -310,7 +310,7 @@ namespace ZenviNia
 
         public static void releaseGridLine(int id)
         {
-            gModel.cqk.crz.cgw(id);
+            gModel.ModelRegistry.crz.cgw(id);
         }
         /// <summary>
         /// Only SAP grid lines on the given axis are returned. Other grid line kinds in crz are
@@ -319,7 +319,7 @@ namespace ZenviNia
         public static List<SAPGridLine> retrieveGridLines(int axisID)
         {
             List<SAPGridLine> ret = new List<SAPGridLine>();
-            foreach (StructGridLine line in gModel.cqk.crz)
+            foreach (StructGridLine line in gModel.ModelRegistry.crz)
             {
                 SAPGridLine sapLine = line as SAPGridLine;
                 if (sapLine != null)
@@ -338,8 +338,8 @@ namespace ZenviNia
                 // whose message is printed.
                 if (plane.IsValid)
                 {
-                    SAPGridAxis axis = new SAPGridAxis(gModel.cqk.csf.cgu(loID), name, type, plane, upstory, lowstory);
-                    gModel.cqk.csf.Add(axis);
+                    SAPGridAxis axis = new SAPGridAxis(gModel.ModelRegistry.csf.cgu(loID), name, type, plane, upstory, lowstory);
+                    gModel.ModelRegistry.csf.Add(axis);
                     return axis;
                 }
             }
@@ -371,16 +371,16 @@ namespace ZenviNia
             allocateModel();
             // The mass source keeps its own ID as the lower bound, raised to at least 1, and the
             // ID actually assigned is written back and returned.
-            ms.cxb = gModel.cqk.ctc.cgu(Math.Max(ms.cxb, 1));
+            ms.cxb = gModel.ModelRegistry.ctc.cgu(Math.Max(ms.cxb, 1));
             // A mass source marked as a reference gets EXTERNAL status.
             if (isReference)
                 ms.Status = StructObj.STATUS.EXTERNAL;
-            gModel.cqk.ctc.Add(ms);
+            gModel.ModelRegistry.ctc.Add(ms);
             return ms.cxb;
         }
         public static void releaseMassSource(int id)
         {
-            gModel.cqk.ctc.cgw(id);
+            gModel.ModelRegistry.ctc.cgw(id);
         }
         #endregion
         #region Load
@@ -389,11 +389,11 @@ namespace ZenviNia
             allocateModel();
             // The ID is taken before the load is added. The call after the add advances the
             // counter, but its result is not used outside the loop versions.
-            int loParentIDInc = gModel.cqk.csp.cgu(1);
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
             StructLoad load = new SAPLoadAreaUniform(area.ID, lc.cxb, val, axisRef, projected, axis);
             load.cxb = loParentIDInc;
-            gModel.cqk.csp.Add(load);
-            loParentIDInc = gModel.cqk.csp.cgu(loParentIDInc);
+            gModel.ModelRegistry.LoadManager.Add(load);
+            loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
 
             return load;
         }
@@ -402,10 +402,10 @@ namespace ZenviNia
         {
             allocateModel();
             List<StructLoad> loads = new List<StructLoad>();
-            int loParentIDInc = gModel.cqk.csp.cgu(1);
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
             // The list definition is expanded into individual element IDs against cti. An empty
             // expansion returns an empty list and adds no loads.
-            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.cqk.cti);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.cti);
             for (int i = 0; i < ids.Count; i++)
             {
                 StructLoad load = new SAPLoadAreaUniform(ids[i], lc.cxb, val, axisRef, projected, axis);
@@ -413,8 +413,8 @@ namespace ZenviNia
                 // from the lowest free one.
                 load.cxb = loParentIDInc;
                 loads.Add(load);
-                gModel.cqk.csp.Add(load);
-                loParentIDInc = gModel.cqk.csp.cgu(loParentIDInc);
+                gModel.ModelRegistry.LoadManager.Add(load);
+                loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
             }
 
             return loads;
@@ -430,11 +430,11 @@ namespace ZenviNia
                     amo();
                 throw new Exception("License error: " + ae.amh);
             }
-            int loParentIDInc = gModel.cqk.csp.cgu(1);
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
             StructLoad load = new SAPLoadAreaToFrame(area.ID, lc.cxb, val, twoWay, axisRef, projected, axis);
             load.cxb = loParentIDInc;
-            gModel.cqk.csp.Add(load);
-            loParentIDInc = gModel.cqk.csp.cgu(loParentIDInc);
+            gModel.ModelRegistry.LoadManager.Add(load);
+            loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
 
             return load;
         }
@@ -448,15 +448,15 @@ namespace ZenviNia
                 throw new Exception("License error: " + ae.amh);
             }
             List<StructLoad> loads = new List<StructLoad>();
-            int loParentIDInc = gModel.cqk.csp.cgu(1);
-            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.cqk.cti);
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.cti);
             for (int i = 0; i < ids.Count; i++)
             {
                 StructLoad load = new SAPLoadAreaToFrame(ids[i], lc.cxb, val, twoWay, axisRef, projected, axis);
                 load.cxb = loParentIDInc;
                 loads.Add(load);
-                gModel.cqk.csp.Add(load);
-                loParentIDInc = gModel.cqk.csp.cgu(loParentIDInc);
+                gModel.ModelRegistry.LoadManager.Add(load);
+                loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
             }
 
             return loads;
@@ -466,11 +466,11 @@ namespace ZenviNia
         {
 
             // No licence check is made here, unlike the area-to-frame loads.
-            int loParentIDInc = gModel.cqk.csp.cgu(1);
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
             StructLoad load = new SAPLoadWindPressure(area.ID, lc.cxb, Cp, windward);
             load.cxb = loParentIDInc;
-            gModel.cqk.csp.Add(load);
-            loParentIDInc = gModel.cqk.csp.cgu(loParentIDInc);
+            gModel.ModelRegistry.LoadManager.Add(load);
+            loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
 
             return load;
         }
@@ -478,15 +478,15 @@ namespace ZenviNia
         public static List<StructLoad> allocateLoadWindPressure(IStructList elems, StructLoadCase lc, bool windward, double Cp)
         {
             List<StructLoad> loads = new List<StructLoad>();
-            int loParentIDInc = gModel.cqk.csp.cgu(1);
-            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.cqk.cti);
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.cti);
             for (int i = 0; i < ids.Count; i++)
             {
                 StructLoad load = new SAPLoadWindPressure(ids[i], lc.cxb, Cp, windward);
                 load.cxb = loParentIDInc;
                 loads.Add(load);
-                gModel.cqk.csp.Add(load);
-                loParentIDInc = gModel.cqk.csp.cgu(loParentIDInc);
+                gModel.ModelRegistry.LoadManager.Add(load);
+                loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
             }
 
             return loads;
@@ -497,16 +497,16 @@ namespace ZenviNia
         {
             allocateModel();
             // The existing ID is used as the lower bound, raised to at least 1.
-            rs.cxb = gModel.cqk.csn.cgu(Math.Max(rs.cxb, 1));
+            rs.cxb = gModel.ModelRegistry.ResponseSpectraManager.cgu(Math.Max(rs.cxb, 1));
             // An unnamed spectrum is named by its ID, for example "RespSpec3".
             if (string.IsNullOrEmpty(rs.Name))
                 rs.cxd = "RespSpec" + rs.cxb.ToString();
-            gModel.cqk.csn.Add(rs);
+            gModel.ModelRegistry.ResponseSpectraManager.Add(rs);
             return rs.cxb;
         }
         public static void releaseResponseFunction(int id)
         {
-            gModel.cqk.csn.cgw(id, true);
+            gModel.ModelRegistry.ResponseSpectraManager.cgw(id, true);
         }
         #endregion
         #region Property
@@ -518,27 +518,27 @@ namespace ZenviNia
 
             // Every existing section ID from 1 to the last one is scanned. A case-insensitive name
             // clash throws before any section is created.
-            int id = gModel.cqk.crr.Last + 1;
+            int id = gModel.ModelRegistry.crr.Last + 1;
 
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             double scale = GGRhino.GGRhino.mScaleFromCAD;
             for (int i = 1; i < id; i++)
             {
-                SAPSect sap = gModel.cqk.crr[i];
+                SAPSect sap = gModel.ModelRegistry.crr[i];
                 if (sap == null)
                     continue;
                 if (String.Compare(sap.cxd, name, true) == 0)
                     throw new Exception("SAPSection property number:  " + i.ToString() + " - equals name:  " + name);
             }
             // The section number is requested starting from prms.dsd.
-            int num = gModel.cqk.crr.chh(prms.dsd);
+            int num = gModel.ModelRegistry.crr.chh(prms.dsd);
             SAPSectDesignerProp sapsd = null;
             // Without shapes no section is made and null is returned.
             if (shapes.Count > 0)
             {
                 sapsd = new SAPSectDesignerProp(num, name, material, (SAPSectDesignerProp.DesignType)designtype, prms, shapes);
                 sapsd.drc.dvl =false ;
-                gModel.cqk.crr.Add(sapsd);
+                gModel.ModelRegistry.crr.Add(sapsd);
             }
             return sapsd;
         }
@@ -554,21 +554,21 @@ namespace ZenviNia
                 StructBaseProperties bp = StructBaseProperties.Parse(name);
                 if (bp != null) name = bp.Title;
             }
-            SAPSect sap = new SAPSect(gModel.cqk.crr.chh(1), name, material);
+            SAPSect sap = new SAPSect(gModel.ModelRegistry.crr.chh(1), name, material);
             sap.Status = StructObj.STATUS.EXTERNAL;
             // When drw accepts the profile, only the file name is stored. Otherwise the raw
             // profile is stored, unless it is null, in which case nothing is added.
             if (sap.drw(profile, name, 1))
             {
                 sap.fcf = filename;
-                gModel.cqk.crr.Add(sap);
+                gModel.ModelRegistry.crr.Add(sap);
                 return sap;
             }
             StructBaseProperties chkProfile = profile;
             if (chkProfile == null)
                 return null;
             sap.dqm = chkProfile;
-            gModel.cqk.crr.Add(sap);
+            gModel.ModelRegistry.crr.Add(sap);
             return sap;
             
         }
@@ -601,13 +601,13 @@ namespace ZenviNia
             if (chkProfile == null && string.IsNullOrEmpty(filename))
                 return null;
             
-            SAPSect sap = new SAPSect(gModel.cqk.crr.chh(1), name, material);
+            SAPSect sap = new SAPSect(gModel.ModelRegistry.crr.chh(1), name, material);
             sap.Name = name;
             sap.dqm = chkProfile;
             sap.dqt = false;
             sap.dqu = name;
             sap.fcf = filename;
-            gModel.cqk.crr.Add(sap);
+            gModel.ModelRegistry.crr.Add(sap);
             return sap;
         }
 

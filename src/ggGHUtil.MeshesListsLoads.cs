@@ -101,7 +101,7 @@ namespace ZenviNia
                         // ctn may return an existing node at this location instead of a new one,
                         // so shared corners between elements reuse one node. lowNode is advanced
                         // by ref, so later corners search from the updated value.
-                        var structNode = gModel.cqk.ctn(loc, ref lowNode, out added);
+                        var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
                         nodeID1 = structNode.cxb;
                         if (added)
                             structNode.cxd = "APINODE_" + structNode.cxb.ToString();
@@ -115,7 +115,7 @@ namespace ZenviNia
                 }
                 else
                 {
-                    var node = gModel.cqk.csb[nodeID1];
+                    var node = gModel.ModelRegistry.NodeManager[nodeID1];
                     if (node != null)
                         pt1 = node.rfb;
                     else
@@ -126,7 +126,7 @@ namespace ZenviNia
                     if (pt2 != Point3d.Unset)
                     {
                         Point3d loc = new Point3d(pt2.X * modelScale, pt2.Y * modelScale, pt2.Z * modelScale);
-                        var structNode = gModel.cqk.ctn(loc, ref lowNode, out added);
+                        var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
                         nodeID2 = structNode.cxb;
                         if (added)
                             structNode.cxd = "APINODE_" + structNode.cxb.ToString();
@@ -136,7 +136,7 @@ namespace ZenviNia
                 }
                 else
                 {
-                    var node = gModel.cqk.csb[nodeID2];
+                    var node = gModel.ModelRegistry.NodeManager[nodeID2];
                     if (node != null)
                         pt2 = node.rfb;
                     else
@@ -147,7 +147,7 @@ namespace ZenviNia
                     if (pt3 != Point3d.Unset)
                     {
                         Point3d loc = new Point3d(pt3.X * modelScale, pt3.Y * modelScale, pt3.Z * modelScale);
-                        var structNode = gModel.cqk.ctn(loc, ref lowNode, out added);
+                        var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
                         nodeID3 = structNode.cxb;
                         if (added)
                             structNode.cxd = "APINODE_" + structNode.cxb.ToString();
@@ -157,7 +157,7 @@ namespace ZenviNia
                 }
                 else
                 {
-                    var node = gModel.cqk.csb[nodeID3];
+                    var node = gModel.ModelRegistry.NodeManager[nodeID3];
                     if (node != null)
                         pt3 = node.rfb;
                     else
@@ -171,7 +171,7 @@ namespace ZenviNia
                     if (pt4 != Point3d.Unset)
                     {
                         Point3d loc = new Point3d(pt4.X * modelScale, pt4.Y * modelScale, pt4.Z * modelScale);
-                        var structNode = gModel.cqk.ctn(loc, ref lowNode, out added);
+                        var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
                         nodeID4 = structNode.cxb;
                         if (added)
                             structNode.cxd = "APINODE_" + structNode.cxb.ToString();
@@ -181,7 +181,7 @@ namespace ZenviNia
                 }
                 else
                 {
-                    var node = gModel.cqk.csb[nodeID4];
+                    var node = gModel.ModelRegistry.NodeManager[nodeID4];
                     if (node != null)
                         pt4 = node.rfb;
                     else
@@ -198,13 +198,13 @@ namespace ZenviNia
                         int[] given = { nodeIDOne, nodeIDTwo, nodeIDThree, nodeIDFour }, used = { nodeID1, nodeID2, nodeID3, nodeID4 };
                         for (int i = 0; i < 4; i++)
                             if (given[i] <= 0 && used[i] > 0)
-                                --gModel.cqk.csb[used[i]].cnt;
+                                --gModel.ModelRegistry.NodeManager[used[i]].cnt;
                         return null;
                     }
                     // Triangles take the first free ID from 1 upward, whereas quads start their
                     // search at lowElemID.
-                    fe = new SAP.SAPArea(gModel.cqk.csw.cgu(1), propID, new int[] { nodeID1, nodeID2, nodeID3 });
-                    gModel.cqk.cty(fe);
+                    fe = new SAP.SAPArea(gModel.ModelRegistry.PlateManager.cgu(1), propID, new int[] { nodeID1, nodeID2, nodeID3 });
+                    gModel.ModelRegistry.cty(fe);
                     if (orientNode != null)
                     {
                         fe.dig = orientNode.ID;
@@ -219,8 +219,8 @@ namespace ZenviNia
                 }
                 else if (!triangulate)
                 {
-                    fe = new SAP.SAPArea(gModel.cqk.csw.cgu(lowElemID), propID, new int[] { nodeID1, nodeID2, nodeID3, nodeID4 });
-                    gModel.cqk.cty(fe);
+                    fe = new SAP.SAPArea(gModel.ModelRegistry.PlateManager.cgu(lowElemID), propID, new int[] { nodeID1, nodeID2, nodeID3, nodeID4 });
+                    gModel.ModelRegistry.cty(fe);
                     if (orientNode != null)
                     {
                         fe.dig = orientNode.ID;
@@ -235,14 +235,14 @@ namespace ZenviNia
                 }
                 else
                 {
-                    int aNextID = gModel.cqk.csw.cgu(lowElemID);
+                    int aNextID = gModel.ModelRegistry.PlateManager.cgu(lowElemID);
                     // If any supplied node ID was not found, the corner points cannot be trusted
                     // for the geometry tests. A single quad is made from the IDs as given, without
                     // splitting.
                     if (!returnAll)
                     {
                         fe = new SAP.SAPArea(aNextID, propID, new int[] { nodeID1, nodeID2, nodeID3, nodeID4 });
-                        gModel.cqk.cty(fe);
+                        gModel.ModelRegistry.cty(fe);
                         if (orientNode != null)
                         {
                             fe.dig = orientNode.ID;
@@ -294,7 +294,7 @@ namespace ZenviNia
                     {
                         // The second triangle takes its ID from the next free ID after aNextID, so
                         // the two triangles never share an ID.
-                        int feTriNextID = gModel.cqk.csw.cgu(aNextID + 1);
+                        int feTriNextID = gModel.ModelRegistry.PlateManager.cgu(aNextID + 1);
                         // Splitting runs along the shorter diagonal, which avoids thin triangles.
                         // With 2-4 = 3.0 and 1-3 = 4.2, the triangles are (1,2,4) and (2,3,4).
                         if (pt2.DistanceTo(pt4) < pt1.DistanceTo(pt3))
@@ -307,8 +307,8 @@ namespace ZenviNia
                             fe = new SAP.SAPArea(aNextID, propID, new int[] { nodeID1, nodeID2, nodeID3 });
                             feTri = new SAP.SAPArea(feTriNextID, propID, new int[] { nodeID3, nodeID4, nodeID1 });
                         }
-                        gModel.cqk.cty(fe);
-                        gModel.cqk.cty(feTri);
+                        gModel.ModelRegistry.cty(fe);
+                        gModel.ModelRegistry.cty(feTri);
                         if (orientNode != null)
                         {
                             feTri.dig = orientNode.ID;
@@ -329,7 +329,7 @@ namespace ZenviNia
                     else
                     {
                         fe = new SAP.SAPArea(aNextID, propID, new int[] { nodeID1, nodeID2, nodeID3, nodeID4 });
-                        gModel.cqk.cty(fe);
+                        gModel.ModelRegistry.cty(fe);
                     }
                     if (orientNode != null)
                     {
@@ -356,7 +356,7 @@ namespace ZenviNia
         /// <param name="elem">2D finite element to duplicate</param>
         public static Structure.Elements.IStructFiniteElement duplicateFE(Structure.Elements.IStructFiniteElement elem)
         {
-            SAP.SAPArea sa = gModel.cqk.csw[elem.ID];
+            SAP.SAPArea sa = gModel.ModelRegistry.PlateManager[elem.ID];
             if (sa != null)
                 return new SAP.SAPArea((Structure.Elements.IStructFiniteElement)sa);
             return new SAP.SAPArea(elem);
@@ -368,7 +368,7 @@ namespace ZenviNia
         /// <param name="id">ID of the finite element to remove</param>
         public static void releaseFE(int id)
         {
-            SAP.SAPArea fe = gModel.cqk.csw[id];
+            SAP.SAPArea fe = gModel.ModelRegistry.PlateManager[id];
             if (fe != null)
             {
                 // The node IDs are copied before removal, because the element's own list might not
@@ -376,10 +376,10 @@ namespace ZenviNia
                 List<int> li = ((IEnumerable<int>)fe.dih).ToList<int>();
                 // Judging from the call order, the element is first removed with false, each
                 // corner node is released, and then the element is removed again with true.
-                gModel.cqk.cuu(fe, false);
+                gModel.ModelRegistry.cuu(fe, false);
                 foreach (int n in li)
                     releaseNode(n);
-                gModel.cqk.cuu(fe, true);
+                gModel.ModelRegistry.cuu(fe, true);
             }
         }
         /// <summary>
@@ -397,9 +397,9 @@ namespace ZenviNia
                 // argument is ignored, since every axis is made Cartesian.
                 if (plane.IsValid)
                 {
-                    int loC = gModel.cqk.csf.cgu(loID);
+                    int loC = gModel.ModelRegistry.csf.cgu(loID);
                     StructAxis axis = new StructAxis(loC, "Local axis " + loC.ToString() + " " + name, STRUCTAXISTYPE.CART, plane);
-                    gModel.cqk.csf.Add(axis);
+                    gModel.ModelRegistry.csf.Add(axis);
                     return axis;
                 }
             }
@@ -412,7 +412,7 @@ namespace ZenviNia
         /// <param name="id">ID of the axis to remove</param>
         public static void releaseAxis(int id)
         {
-            gModel.cqk.csf.cgw(id, false);
+            gModel.ModelRegistry.csf.cgw(id, false);
         }
 
         /// <summary>
@@ -425,9 +425,9 @@ namespace ZenviNia
             int index = st.cxb;
             // The stage keeps its own index only when that index is positive and no stage is
             // already stored under its ID. Otherwise it gets the first free index from 1 upward.
-            if (index <= 0 || gModel.cqk.csk[st.ID] != null)
-                st.cxb = gModel.cqk.csk.cgu(1);
-            gModel.cqk.csk.Add(st);
+            if (index <= 0 || gModel.ModelRegistry.csk[st.ID] != null)
+                st.cxb = gModel.ModelRegistry.csk.cgu(1);
+            gModel.ModelRegistry.csk.Add(st);
             return st.cxb;
         }
 
@@ -437,7 +437,7 @@ namespace ZenviNia
         /// <param name="id">ID of the stage to release</param>
         public static void releaseStage(int id)
         {
-            gModel.cqk.csk.cgw(id, false);
+            gModel.ModelRegistry.csk.cgw(id, false);
         }
         /// <summary>
         /// Allocates a StructList to the model
@@ -458,7 +458,7 @@ namespace ZenviNia
             {
                 // The search for a free index always starts at 1 or higher, even when loiD is zero
                 // or negative.
-                int index = gModel.cqk.cti.cgu(Math.Max(1, loiD));
+                int index = gModel.ModelRegistry.cti.cgu(Math.Max(1, loiD));
                 string title = name;
                 // An empty name is replaced with a generated title based on the allocated index,
                 // for example "Struct List 7".
@@ -469,7 +469,7 @@ namespace ZenviNia
                 sList.cxh = col;
                 if (slo != null)
                     sList.dcj = slo;
-                gModel.cqk.cti.Add(sList);
+                gModel.ModelRegistry.cti.Add(sList);
             }
             return sList;
         }
@@ -482,7 +482,7 @@ namespace ZenviNia
         public static List<int> expandList(Structure.StructLists.StructList list)
         {
             amp();
-            return list.dcu(gModel.cqk.cti);
+            return list.dcu(gModel.ModelRegistry.cti);
         }
 
         /// <summary>
@@ -491,7 +491,7 @@ namespace ZenviNia
         /// <param name="id">Id of the supplied struct list</param>
         public static void releaseList(int id)
         {
-            gModel.cqk.cti.cgw(id, false);
+            gModel.ModelRegistry.cti.cgw(id, false);
         }
         /// <summary>
         /// Adds a copy of the list with the supplied id to the model
@@ -499,9 +499,9 @@ namespace ZenviNia
         /// <param name="id">Id of the list to bake</param>
         public static void bakeList(int id)
         {
-            var list = gModel.cqk.cti[id];
+            var list = gModel.ModelRegistry.cti[id];
             if (list != null)
-                gModel.cqk.cti.Add(new Structure.StructLists.StructList(list.cxb, list.cxd, list.Type, list.dcf, gModel));
+                gModel.ModelRegistry.cti.Add(new Structure.StructLists.StructList(list.cxb, list.cxd, list.Type, list.dcf, gModel));
         }
         /// <summary>
         /// Opens the supplied path in the model
@@ -554,12 +554,12 @@ namespace ZenviNia
             List<Structure.StructLoads.StructLoad> loads = new List<Structure.StructLoads.StructLoad>(nodeLoads.Count);
             // Load IDs continue on from the highest current ID. For example, if Last is 40, the
             // new loads are numbered 41, 42, and so on.
-            int idLoad = gModel.cqk.csp.Last + 1;
+            int idLoad = gModel.ModelRegistry.LoadManager.Last + 1;
             for (int loadCount = 0; loadCount < nodeLoads.Count; loadCount++)
             {
                 Structure.StructLoads.StructLoad ld = nodeLoads[loadCount];
                 ld.cxb = idLoad++;
-                gModel.cqk.csp.Add(ld);
+                gModel.ModelRegistry.LoadManager.Add(ld);
                 loads.Add(ld);
             }
             // The perimeters come back in model coordinates and are transformed in place into
@@ -586,9 +586,9 @@ namespace ZenviNia
             SAP.SAPLoadPattern loadCase = lc;
             // The index search begins at the case's own index, or at 1 if that is lower, and the
             // case is renumbered to whatever free index is found.
-            int index = gModel.cqk.cso.cgu(Math.Max(lc.cxb, 1));
+            int index = gModel.ModelRegistry.LoadPatternManager.cgu(Math.Max(lc.cxb, 1));
             loadCase.cxb = index;
-            gModel.cqk.cso.Add(lc);
+            gModel.ModelRegistry.LoadPatternManager.Add(lc);
             return lc.cxb;
         }
 
@@ -600,13 +600,13 @@ namespace ZenviNia
         {
             amp();
             SAP.SAPLoadCase analysisCase = ac;
-            int index = gModel.cqk.csr.cgu(Math.Max(1, ac.cxb));
+            int index = gModel.ModelRegistry.LoadCaseManager.cgu(Math.Max(1, ac.cxb));
             analysisCase.cxb = index;
-            Structure.StructLoads.StructTask task = gModel.cqk.css[ac.egy];
+            Structure.StructLoads.StructTask task = gModel.ModelRegistry.css[ac.egy];
             // A case whose task cannot be found is still added to the model, just not to any task.
             if (task != null)
                 task.egg.Add(ac);
-            gModel.cqk.csr.Add(ac);
+            gModel.ModelRegistry.LoadCaseManager.Add(ac);
             return ac.cxb;
         }
 
@@ -616,7 +616,7 @@ namespace ZenviNia
         /// <param name="id">Index to remove</param>
         public static void releaseAnalysisCase(int id)
         {
-            gModel.cqk.csr.cgw(id, false);
+            gModel.ModelRegistry.LoadCaseManager.cgw(id, false);
         }
 
         /// <summary>
@@ -625,7 +625,7 @@ namespace ZenviNia
         /// <param name="id">Index to remove</param>
         public static void releaseLoadCase(int id)
         {
-            gModel.cqk.cso.cgw(id, false);
+            gModel.ModelRegistry.LoadPatternManager.cgw(id, false);
         }
         /// <summary>
         /// Allocates a load case combination to
@@ -634,8 +634,8 @@ namespace ZenviNia
         /// <param name="loID">Id to start from when allocating the combination</param>
         public static Structure.StructLoads.StructLoadCaseCombination allocateCaseCombination(int loID, string name, Structure.StructLoads.StructLoadCaseCombination.Type type, List<Structure.StructLoads.StructAnalysisCase> cases, List<double> casefactors, List<Structure.StructLoads.StructLoadCaseCombination> combos, List<double> comboFactors, string notes)
         {
-            Structure.StructLoads.StructLoadCaseCombination loadCombo = new Structure.StructLoads.StructLoadCaseCombination(gModel.cqk.csq.cgu(Math.Max(1, loID)), name, type, cases, casefactors, combos, comboFactors, notes);
-            gModel.cqk.csq.Add(loadCombo);
+            Structure.StructLoads.StructLoadCaseCombination loadCombo = new Structure.StructLoads.StructLoadCaseCombination(gModel.ModelRegistry.LoadCaseCombinationManager.cgu(Math.Max(1, loID)), name, type, cases, casefactors, combos, comboFactors, notes);
+            gModel.ModelRegistry.LoadCaseCombinationManager.Add(loadCombo);
             return loadCombo;
         }
 
@@ -646,14 +646,14 @@ namespace ZenviNia
         /// <param name="id">Id of the supplied load combo</param>
         public static void releaseCaseCombination(int id)
         {
-            gModel.cqk.csq.cgw(id, false);
+            gModel.ModelRegistry.LoadCaseCombinationManager.cgw(id, false);
         }
         /// <summary>
         /// Resets the model database
         /// </summary>
         public static void resetDatabase()
         {
-            gModel.cqk.ctl(false);
+            gModel.ModelRegistry.ctl(false);
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace ZenviNia
             // unchanged.
             while (index < existing.Count)
             {
-                gModel.cqk.csp.cgw(existing[index], false);
+                gModel.ModelRegistry.LoadManager.cgw(existing[index], false);
                 ++index;
             }
         }
@@ -681,9 +681,9 @@ namespace ZenviNia
         public static Structure.StructLoads.StructLoad allocateLoadGravity(string elems, Structure.StructLoads.StructLoadCase lc, Vector3d grav)
         {
             Structure.StructLoads.StructLoad load = new Structure.StructLoads.StructLoadGravity(elems, lc.ID, grav);
-            int index = gModel.cqk.csp.cgu(1);
+            int index = gModel.ModelRegistry.LoadManager.cgu(1);
             load.cxb = index;
-            gModel.cqk.csp.Add(load);
+            gModel.ModelRegistry.LoadManager.Add(load);
             return load;
         }
 
@@ -699,12 +699,12 @@ namespace ZenviNia
         {
             amp();
             List<Structure.StructLoads.StructLoad> loads = new List<Structure.StructLoads.StructLoad>();
-            int index = gModel.cqk.csp.cgu(1);
+            int index = gModel.ModelRegistry.LoadManager.cgu(1);
             hj ld = new hj(lc.cxb, node.ID, dir, moment);
             ld.cxb = index;
             ld.cxd = name;
             loads.Add(ld);
-            gModel.cqk.csp.Add(ld);
+            gModel.ModelRegistry.LoadManager.Add(ld);
             return loads;
         }
 
@@ -720,20 +720,20 @@ namespace ZenviNia
         {
             amp();
             List<Structure.StructLoads.StructLoad> loads = new List<Structure.StructLoads.StructLoad>();
-            int index = gModel.cqk.csp.cgu(1);
+            int index = gModel.ModelRegistry.LoadManager.cgu(1);
             // The list definition is expanded into plain node IDs using the model's lists, so
             // nested list references become individual nodes.
-            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def, gModel).dcu(gModel.cqk.cti);
+            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def, gModel).dcu(gModel.ModelRegistry.cti);
             foreach (int n in ids)
             {
                 hj ld = new hj(lc.cxb, n, dir, moment);
                 ld.cxb = index;
                 ld.cxd = name;
                 loads.Add(ld);
-                gModel.cqk.csp.Add(ld);
+                gModel.ModelRegistry.LoadManager.Add(ld);
                 // The next ID is searched from the one just used, which gives every load its own
                 // ID.
-                index = gModel.cqk.csp.cgu(index);
+                index = gModel.ModelRegistry.LoadManager.cgu(index);
             }
             return loads;
         }
@@ -749,12 +749,12 @@ namespace ZenviNia
         {
             // The index advanced after Add is never used again, so each call makes a fresh search
             // starting from 1.
-            int index = gModel.cqk.csp.cgu(1);
+            int index = gModel.ModelRegistry.LoadManager.cgu(1);
             Structure.StructLoads.StructLoad loadArea;
             loadArea = new hp(area.ID, lc.cxb, val, face);
             loadArea.cxb = index;
-            gModel.cqk.csp.Add(loadArea);
-            index = gModel.cqk.csp.cgu(index);
+            gModel.ModelRegistry.LoadManager.Add(loadArea);
+            index = gModel.ModelRegistry.LoadManager.cgu(index);
             return loadArea;
         }
 
@@ -768,15 +768,15 @@ namespace ZenviNia
         public static List<Structure.StructLoads.StructLoad> allocateLoad2dFace(Structure.StructLists.IStructList elems, Structure.StructLoads.StructLoadCase lc, SAP.AreaFace face, double val)
         {
             List<Structure.StructLoads.StructLoad> loadList = new List<Structure.StructLoads.StructLoad>();
-            int index = gModel.cqk.csp.cgu(1);
-            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.ELEMENT, elems.Def, gModel).dcu(gModel.cqk.cti);
+            int index = gModel.ModelRegistry.LoadManager.cgu(1);
+            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.ELEMENT, elems.Def, gModel).dcu(gModel.ModelRegistry.cti);
             foreach (int n in ids)
             {
                 Structure.StructLoads.StructLoad loadArea = new hp(n, lc.cxb, val, face);
                 loadArea.cxb = index;
                 loadList.Add(loadArea);
-                gModel.cqk.csp.Add(loadArea);
-                index = gModel.cqk.csp.cgu(index);
+                gModel.ModelRegistry.LoadManager.Add(loadArea);
+                index = gModel.ModelRegistry.LoadManager.cgu(index);
             }
             return loadList;
         }
@@ -791,7 +791,7 @@ namespace ZenviNia
         {
             amp();
             List<Structure.StructLoads.StructLoad> supps = new List<Structure.StructLoads.StructLoad>();
-            int lo = gModel.cqk.csp.cgu(1);
+            int lo = gModel.ModelRegistry.LoadManager.cgu(1);
             // All settlement components share one name, taken from the node list's name.
             string name = "Support settlements " + nodes.Name + "";
             Structure.StructLoads.StructLoadSettlement settlement;
@@ -801,24 +801,24 @@ namespace ZenviNia
             {
                 settlement = new Structure.StructLoads.StructLoadSettlement(name, lc.cxb, DIRECTION.X, dir.X);
                 settlement.cxb = lo;
-                gModel.cqk.csp.Add(settlement);
-                lo = gModel.cqk.csp.cgu(lo);
+                gModel.ModelRegistry.LoadManager.Add(settlement);
+                lo = gModel.ModelRegistry.LoadManager.cgu(lo);
                 supps.Add(settlement);
             }
             if (dir.Y != 0)
             {
                 settlement = new Structure.StructLoads.StructLoadSettlement(name, lc.cxb, DIRECTION.Y, dir.Y);
                 settlement.cxb = lo;
-                gModel.cqk.csp.Add(settlement);
-                lo = gModel.cqk.csp.cgu(lo);
+                gModel.ModelRegistry.LoadManager.Add(settlement);
+                lo = gModel.ModelRegistry.LoadManager.cgu(lo);
                 supps.Add(settlement);
             }
             if (dir.Z != 0)
             {
                 settlement = new Structure.StructLoads.StructLoadSettlement(name, lc.cxb, DIRECTION.Z, dir.Z);
                 settlement.cxb = lo;
-                gModel.cqk.csp.Add(settlement);
-                lo = gModel.cqk.csp.cgu(lo);
+                gModel.ModelRegistry.LoadManager.Add(settlement);
+                lo = gModel.ModelRegistry.LoadManager.cgu(lo);
                 supps.Add(settlement);
             }
             return supps;
@@ -835,17 +835,17 @@ namespace ZenviNia
         {
             amp();
             List<Structure.StructLoads.StructLoad> list = new List<Structure.StructLoads.StructLoad>();
-            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def).dcu(gModel.cqk.cti);
+            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def).dcu(gModel.ModelRegistry.cti);
             foreach (int n in ids)
             {
                 // Each displacement searches for a free ID from 1 again, after the previous one
                 // has been added, so the IDs stay unique.
-                int lo = gModel.cqk.csp.cgu(1);
+                int lo = gModel.ModelRegistry.LoadManager.cgu(1);
                 // The rotational part of the displacement is always zero. Only the translation dir
                 // is applied.
                 hk disp = new hk(lc.cxb, n, dir, new Vector3d());
                 disp.cxb = lo;
-                gModel.cqk.csp.Add(disp);
+                gModel.ModelRegistry.LoadManager.Add(disp);
                 list.Add(disp);
             }
             return list;

@@ -89,7 +89,7 @@ namespace ZenviNia {
     public static List<Rhino.Geometry.Plane> getOrientations(List<int> elements) {
       List<Rhino.Geometry.Plane> result = new List<Rhino.Geometry.Plane>(elements.Count);
       for (int i = 0; i < elements.Count; i++) {
-        Elements.StructElem se = gModel.cqk.crx[elements[i]];
+        Elements.StructElem se = gModel.ModelRegistry.FrameManager[elements[i]];
         // Ids with no element give Plane.Unset, so the result always has one entry per input id,
         // in the same order.
         Rhino.Geometry.Plane p = Rhino.Geometry.Plane.Unset;
@@ -104,7 +104,7 @@ namespace ZenviNia {
     /// Returns the StructObj objects of the StructureList with the id provided within the active Structure Model
     /// </summary>
     public static List<StructObj> GetListElements(int id) {
-      StructLists.StructList sl = gModel.cqk.cti[id];
+      StructLists.StructList sl = gModel.ModelRegistry.cti[id];
       if (sl == null) return new List<StructObj>();
       return sl.dct();
     }
@@ -144,7 +144,7 @@ namespace ZenviNia {
     /// Retrieve a node from the current analysis model
     /// </summary>
     public static StructNode RetrieveNode(int index) {
-      return gModel.cqk.csb[index];
+      return gModel.ModelRegistry.NodeManager[index];
     }
 
     /// <summary>
@@ -193,7 +193,7 @@ namespace ZenviNia {
       StructureAnalysisModel sam = gModel;
       // Both IFC imports set this value to 0.001 before extraction, so the extraction runs with
       // that setting.
-      sam.cqk.cry = 0.001;
+      sam.ModelRegistry.cry = 0.001;
       // Only a project context can be extracted; any other context leaves a message in log and
       // returns false.
       if (!(db.Context is Ifc.IfcProject proj)) {
@@ -218,7 +218,7 @@ namespace ZenviNia {
       // When independent is false, the model is built from the active model through the
       // constructor, and the active model itself is not used directly.
       StructureAnalysisModel sam = independent ? new StructureAnalysisModel() : new StructureAnalysisModel(gModel);
-      sam.cqk.cry = 0.001;
+      sam.ModelRegistry.cry = 0.001;
       if (!(db.Context is Ifc.IfcProject proj)) {
         log = ahh.raj(25583);
         return false;
@@ -244,7 +244,7 @@ namespace ZenviNia {
     /// uuid: unique ID
     /// </summary>
     public static void deleteRhinoStructureElement(Rhino.RhinoDoc doc, Guid uuid) {
-      gModel.cqk.cuo(doc, uuid);
+      gModel.ModelRegistry.cuo(doc, uuid);
     }
 
     public static void releaseNode(int id) {
@@ -252,12 +252,12 @@ namespace ZenviNia {
     }
     public static void releaseNode(StructureAnalysisModel model, int id) {
       // Ids with no node are ignored.
-      hr n = model.cqk.csb[id];
+      hr n = model.ModelRegistry.NodeManager[id];
       if (n != null)
-        model.cqk.cui(n);
+        model.ModelRegistry.cui(n);
     }
     public static IStructNode duplicateNode(IStructNode node) {
-      hr n = gModel.cqk.csb[node.ID];
+      hr n = gModel.ModelRegistry.NodeManager[node.ID];
       // When the id is not in the model, the copy is built from the caller's node instead.
       if (n == null)
         return new hr(node);
@@ -274,12 +274,12 @@ namespace ZenviNia {
       if (!StructureModel.cqj.cvl) {
         StructureModel.cqj.cvn(gModel, true, false);
       }
-      hr nod = gModel.cqk.csb[node.ID];
+      hr nod = gModel.ModelRegistry.NodeManager[node.ID];
       // A node not yet in the model is added before baking so the returned Guid belongs to a
       // stored node.
       if (nod == null) {
         nod = new hr(node);
-        gModel.cqk.cub(nod);
+        gModel.ModelRegistry.cub(nod);
       }
       nod.Point = node.Point;
       nod.__nffdd50dda2e596e1a951fe52(rhinoDoc);
@@ -287,22 +287,22 @@ namespace ZenviNia {
       return nod.Guid;
     }
     public static IStructNode Node(int index) {
-      return gModel.cqk.csb[index];
+      return gModel.ModelRegistry.NodeManager[index];
     }
     public static void releaseConstraint(List<int> ids) {
       // Each id is released in the order given; a null list throws.
       foreach (int i in ids)
-        gModel.cqk.cth.cgw(i, false);
+        gModel.ModelRegistry.cth.cgw(i, false);
     }
     public static void releaseConstraint(int id) {
-      gModel.cqk.cth.cgw(id, false);
+      gModel.ModelRegistry.cth.cgw(id, false);
     }
 
     /// <summary>
     /// Return Structure element based on integer ID 
     /// </summary>
     public static Elements.IStructFiniteElement FE(int index) {
-      return gModel.cqk.csw[index];
+      return gModel.ModelRegistry.PlateManager[index];
     }
     /// <summary>
     /// Convenience function, instantiate or retrieve StructNode at location pt with merge tolerance provided
@@ -328,7 +328,7 @@ namespace ZenviNia {
       // Negative tolerance is passed through unscaled as -1; only a non-negative tolerance is
       // multiplied by the CAD-to-SI factor when scaleToSI is true, so the merge search runs in the
       // same units as p.
-      hr n = sam.cqk.cto(p, ref lOwner, tol < 0 ? -1 : tol * (scaleToSI ? ZenviNia.GGRhino.GGRhino.mScaleFromCAD : 1), out newOwner);
+      hr n = sam.ModelRegistry.cto(p, ref lOwner, tol < 0 ? -1 : tol * (scaleToSI ? ZenviNia.GGRhino.GGRhino.mScaleFromCAD : 1), out newOwner);
       hr result = n;
       // Incremented for every allocation, including when an existing node at this location is
       // returned, so repeated calls on the same point accumulate.
@@ -343,7 +343,7 @@ namespace ZenviNia {
       if (gModel.bxp)
         n.cxd = ahh.raj(25218) + n.cxb.ToString() + (atts != null && !string.IsNullOrEmpty(atts.Name) ? ahh.raj(25274) + atts.Name : "");
       else if (atts != null && !string.IsNullOrEmpty(atts.Name)) {
-        hr nodeByName = gModel.cqk.csb.getByName(atts.Name);
+        hr nodeByName = gModel.ModelRegistry.NodeManager.getByName(atts.Name);
         // ReferenceEquals lets a node keep its own name when it is found again by location,
         // avoiding a needless numbered prefix.
         if (nodeByName != null && !object.ReferenceEquals(nodeByName, n))
@@ -361,18 +361,18 @@ namespace ZenviNia {
       return result;
     }
     public static void releasePoint(int id) {
-      StructNode n = gModel.cqk.csd[id];
+      StructNode n = gModel.ModelRegistry.csd[id];
       // A point is removed only when both of its reference collections are empty; points still in
       // use are left untouched.
       if (n != null && n.cnp.Count == 0 && n.cns.Count == 0)
-        gModel.cqk.cuf(n, false);
+        gModel.ModelRegistry.cuf(n, false);
     }
     private static void releaseNodePoint(StructNode n) {
       if (n != null && n.cnp.Count == 0 && n.cns.Count == 0)
-        gModel.cqk.cuf(n, false);
+        gModel.ModelRegistry.cuf(n, false);
     }
     public static IStructNode duplicatePoint(IStructNode node) {
-      StructNode n = gModel.cqk.csd[node.ID];
+      StructNode n = gModel.ModelRegistry.csd[node.ID];
       if (n == null)
         return new StructNode(node);
       return new StructNode(n);
@@ -380,10 +380,10 @@ namespace ZenviNia {
     public static Guid bakePoint(Rhino.RhinoDoc rhinoDoc, IStructNode node) {
       bool changesSuppressed = GGRhinoUtil.Instance.ank.aqw();
       GGRhinoUtil.Instance.ank.arg();
-      StructNode n = gModel.cqk.csd[node.ID];
+      StructNode n = gModel.ModelRegistry.csd[node.ID];
       if (n == null) {
         n = new StructNode(node);
-        gModel.cqk.cuc(n);
+        gModel.ModelRegistry.cuc(n);
       }
       n.Point = node.Point;
       if (!StructureModel.cqj.cvl) {
@@ -401,7 +401,7 @@ namespace ZenviNia {
       cnPt.Transform(ZenviNia.GGRhino.GGRhino.mXformFromCAD);
       int lOwner = Math.Max(1, loID);
       bool newOwner = false;
-      StructNode n = gModel.cqk.ctt(cnPt, ref lOwner, tol, out newOwner);
+      StructNode n = gModel.ModelRegistry.ctt(cnPt, ref lOwner, tol, out newOwner);
       n.coa(atts);
       if (atts != null && !string.IsNullOrEmpty(atts.Name))
         n.cxd = atts.Name;

@@ -190,7 +190,7 @@ namespace ZenviNia.Ifc
 
         internal void extractStructureAnalysis(StructureAnalysisModel model, IfcStructuralAnalysisModel.ConvertFromIfcOptions options)
         {
-            StructRegistry r = model.cqk;
+            StructRegistry r = model.ModelRegistry;
             double s = 1 / model.LengthToMeters;
             foreach (IfcStructuralAnalysisModel m in Models)
             {
@@ -210,15 +210,15 @@ namespace ZenviNia.Ifc
                     if (a == b) continue;
                     a.cnt++;
                     b.cnt++;
-                    r.cua(new SAPFrame(r.crx.cgu(1), section(r, cm.Profile, cm.Material, s), a.cxb, b.cxb) { Name = cm.Name ?? "" });
+                    r.cua(new SAPFrame(r.FrameManager.cgu(1), section(r, cm.Profile, cm.Material, s), a.cxb, b.cxb) { Name = cm.Name ?? "" });
                 }
                 foreach (IfcStructuralSurfaceMember sm in m.Items.OfType<IfcStructuralSurfaceMember>())
                 {
                     int[] ids = sm.Corners.Select(c => nodes[c].cxb).Distinct().ToArray();
                     if (ids.Length < 3) continue;
-                    foreach (int id in ids) r.csb[id].cnt++;
+                    foreach (int id in ids) r.NodeManager[id].cnt++;
                     int prop = sm.Prop == null ? 0 : r.crs.establishByName(sm.Prop).cxb;
-                    r.cty(new SAPArea(r.csw.cgu(1), prop, ids) { Name = sm.Name ?? "" });
+                    r.cty(new SAPArea(r.PlateManager.cgu(1), prop, ids) { Name = sm.Name ?? "" });
                 }
             }
         }

@@ -86,8 +86,8 @@ namespace ZenviNia.Structure
         }
         public void cng()
         {
-            StructRegistry r = (cxk ?? ggGHUtil.gModel).cqk;
-            StructNode a = r.csb[cms[0]], b = r.csb[cms[1]];
+            StructRegistry r = (cxk ?? ggGHUtil.gModel).ModelRegistry;
+            StructNode a = r.NodeManager[cms[0]], b = r.NodeManager[cms[1]];
             if (a == null || b == null) return;
             double s = GGRhino.GGRhino.mScaleToCAD;
             Guid = StructureModel.cqj.Bake(RhinoDoc.ActiveDoc, Guid, new LineCurve(a.Point * s, b.Point * s));

@@ -21,11 +21,11 @@ namespace ZenviNia.Structure
         internal StructureAnalysisModel mModel;
         readonly List<StructMgr> all = new List<StructMgr>();
         public double cry = 0.001;
-        public readonly StructMgr<SAPNode> csb;
+        public readonly StructMgr<SAPNode> NodeManager;
         public readonly StructMgr<StructNode> csd;
         public readonly StructMgr<StructLine> csc;
-        public readonly StructMgr<SAPFrame> crx;
-        public readonly StructMgr<SAPArea> csw;
+        public readonly StructMgr<SAPFrame> FrameManager;
+        public readonly StructMgr<SAPArea> PlateManager;
         public readonly StructMgr<SAPSolid> cta;
         public readonly StructMgr<StructObj> ctb;
         public readonly StructMgr<SAPSect> crr;
@@ -38,31 +38,22 @@ namespace ZenviNia.Structure
         public readonly StructMgr<StructGridLine> crz;
         public readonly StructMgr<StructStage> csk;
         public readonly StructMgr<SAPMassSource> ctc;
-        public readonly StructMgr<ResponseSpectra> csn;
+        public readonly StructMgr<ResponseSpectra> ResponseSpectraManager;
         public readonly StructMgr<SAPSectionCut> ctd;
-        public readonly StructMgr<SAPLoadPattern> cso;
-        public readonly StructMgr<SAPLoadCase> csr;
+        public readonly StructMgr<SAPLoadPattern> LoadPatternManager;
+        public readonly StructMgr<SAPLoadCase> LoadCaseManager;
         public readonly StructMgr<StructTask> css;
-        public readonly StructMgr<StructLoadCaseCombination> csq;
-        public readonly StructMgr<StructLoad> csp;
-        public StructMgr<SAPArea> csi => csw;
-        public StructMgr<SAPNode> NodeManager => csb;
-        public StructMgr<SAPFrame> FrameManager => crx;
-        public StructMgr<SAPArea> PlateManager => csw;
-        public StructMgr<SAPLoadPattern> LoadPatternManager => cso;
-        public StructMgr<SAPLoadCase> LoadCaseManager => csr;
-        public StructMgr<StructLoadCaseCombination> LoadCaseCombinationManager => csq;
-        public StructMgr<ResponseSpectra> ResponseSpectraManager => csn;
-        public StructMgr<StructLoad> LoadManager => csp;
+        public readonly StructMgr<StructLoadCaseCombination> LoadCaseCombinationManager;
+        public readonly StructMgr<StructLoad> LoadManager;
 
         public StructRegistry(StructureAnalysisModel model, StructRegistry src = null)
         {
             mModel = model;
-            csb = mk<SAPNode>();
+            NodeManager = mk<SAPNode>();
             csd = mk<StructNode>();
             csc = mk<StructLine>();
-            crx = mk<SAPFrame>();
-            csw = mk<SAPArea>();
+            FrameManager = mk<SAPFrame>();
+            PlateManager = mk<SAPArea>();
             cta = mk<SAPSolid>();
             ctb = mk<StructObj>();
             crr = mk<SAPSect>();
@@ -75,13 +66,13 @@ namespace ZenviNia.Structure
             crz = mk<StructGridLine>();
             csk = mk<StructStage>();
             ctc = mk<SAPMassSource>();
-            csn = mk<ResponseSpectra>();
+            ResponseSpectraManager = mk<ResponseSpectra>();
             ctd = mk<SAPSectionCut>();
-            cso = mk<SAPLoadPattern>();
-            csr = mk<SAPLoadCase>();
+            LoadPatternManager = mk<SAPLoadPattern>();
+            LoadCaseManager = mk<SAPLoadCase>();
             css = mk<StructTask>();
-            csq = mk<StructLoadCaseCombination>((id, name) => new StructLoadCaseCombination(id, name, default(StructLoadCaseCombination.Type), new List<StructAnalysisCase>(), new List<double>(), new List<StructLoadCaseCombination>(), new List<double>(), ""));
-            csp = mk<StructLoad>();
+            LoadCaseCombinationManager = mk<StructLoadCaseCombination>((id, name) => new StructLoadCaseCombination(id, name, default(StructLoadCaseCombination.Type), new List<StructAnalysisCase>(), new List<double>(), new List<StructLoadCaseCombination>(), new List<double>(), ""));
+            LoadManager = mk<StructLoad>();
             if (src != null)
             {
                 cry = src.cry;
@@ -99,7 +90,7 @@ namespace ZenviNia.Structure
             foreach (StructMgr m in all) m.Clear();
         }
 
-        public SAPNode cto(Point3d p, ref int lo, double tol, out bool isNew) => find(csb, p, ref lo, tol, out isNew, (id, q) => new SAPNode(id, q));
+        public SAPNode cto(Point3d p, ref int lo, double tol, out bool isNew) => find(NodeManager, p, ref lo, tol, out isNew, (id, q) => new SAPNode(id, q));
         public SAPNode ctn(Point3d p, ref int lo, out bool isNew) => cto(p, ref lo, mModel.cqe, out isNew);
         public StructNode ctt(Point3d p, ref int lo, double tol, out bool isNew) => find(csd, p, ref lo, tol, out isNew, (id, q) => new StructNode(id, q));
         static T find<T>(StructMgr<T> m, Point3d p, ref int lo, double tol, out bool isNew, Func<int, Point3d, T> make) where T : StructNode
@@ -125,32 +116,32 @@ namespace ZenviNia.Structure
                 }
             return best;
         }
-        public void cub(SAPNode n) => csb.Add(n);
+        public void cub(SAPNode n) => NodeManager.Add(n);
         public void cuc(StructNode p) => csd.Add(p);
         public void cuf(StructNode p, bool b) => csd.cgw(p.cxb);
         public void cui(SAPNode n)
         {
             n.cnt--;
-            if (n.cnt <= 0 && n.cnp.Count == 0 && n.cns.Count == 0) csb.cgw(n.cxb);
+            if (n.cnt <= 0 && n.cnp.Count == 0 && n.cns.Count == 0) NodeManager.cgw(n.cxb);
         }
         internal void reg(StructObj o, int[] ids, bool add)
         {
             if (ids == null) return;
             foreach (int id in ids)
             {
-                SAPNode n = csb[id];
+                SAPNode n = NodeManager[id];
                 if (n == null) continue;
                 n.cnp.Remove(o);
                 if (add) n.cnp.Add(o);
             }
         }
-        public void cua(SAPFrame f) { crx.Add(f); reg(f, f.dih, true); }
-        public void cuv(SAPFrame f, bool b) { reg(f, f.dih, false); crx.cgw(f.cxb); }
-        public void cty(SAPArea a) { csw.Add(a); reg(a, a.dih, true); }
+        public void cua(SAPFrame f) { FrameManager.Add(f); reg(f, f.dih, true); }
+        public void cuv(SAPFrame f, bool b) { reg(f, f.dih, false); FrameManager.cgw(f.cxb); }
+        public void cty(SAPArea a) { PlateManager.Add(a); reg(a, a.dih, true); }
         public void cuu(SAPArea a, bool remove)
         {
             reg(a, a.dih, false);
-            if (remove) csw.cgw(a.cxb);
+            if (remove) PlateManager.cgw(a.cxb);
         }
         public void cup(SAPSolid s, bool remove)
         {
@@ -163,7 +154,7 @@ namespace ZenviNia.Structure
             csc.Add(l);
             foreach (int id in l.cms)
             {
-                SAPNode n = csb[id];
+                SAPNode n = NodeManager[id];
                 if (n != null && !n.cns.Contains(l)) n.cns.Add(l);
             }
         }
@@ -174,7 +165,7 @@ namespace ZenviNia.Structure
             csc.cgw(id);
             foreach (int i in l.cms)
             {
-                SAPNode n = csb[i];
+                SAPNode n = NodeManager[i];
                 if (n == null) continue;
                 n.cns.Remove(l);
                 cui(n);
@@ -184,10 +175,10 @@ namespace ZenviNia.Structure
         {
             doc.Objects.Delete(g);
             if (g == Guid.Empty) return;
-            foreach (SAPFrame f in crx.Where(x => x.Guid == g).ToList()) cuv(f, true);
-            foreach (SAPArea a in csw.Where(x => x.Guid == g).ToList()) cuu(a, true);
+            foreach (SAPFrame f in FrameManager.Where(x => x.Guid == g).ToList()) cuv(f, true);
+            foreach (SAPArea a in PlateManager.Where(x => x.Guid == g).ToList()) cuu(a, true);
             foreach (StructLine l in csc.Where(x => x.Guid == g).ToList()) cuj(l.cxb);
-            foreach (SAPNode n in csb.Where(x => x.Guid == g).ToList()) csb.cgw(n.cxb);
+            foreach (SAPNode n in NodeManager.Where(x => x.Guid == g).ToList()) NodeManager.cgw(n.cxb);
             foreach (StructNode p in csd.Where(x => x.Guid == g).ToList()) csd.cgw(p.cxb);
         }
     }

@@ -8,19 +8,18 @@ namespace ZenviNia.Structure
         internal bool bxp;
         internal UNITS bxm;
         internal double cqe = 0.001;
-        internal StructRegistry cqk;
-        internal StructRegistry ModelRegistry => cqk;
+        internal StructRegistry ModelRegistry;
         internal double LengthToMeters => bxm == UNITS.N_mm_C || bxm == UNITS.kN_mm_C ? 0.001 : 1;
         internal double ForceToNewtons => bxm == UNITS.kN_m_C || bxm == UNITS.kN_mm_C ? 1000 : 1;
-        public StructureAnalysisModel() { cqk = new StructRegistry(this); }
+        public StructureAnalysisModel() { ModelRegistry = new StructRegistry(this); }
         public StructureAnalysisModel(StructureAnalysisModel src)
         {
             bxm = src.bxm;
             bxp = src.bxp;
             cqe = src.cqe;
             bxr = src.bxr;
-            cqk = new StructRegistry(this, src.cqk);
+            ModelRegistry = new StructRegistry(this, src.ModelRegistry);
         }
-        internal void cal(bool b) => cqk.ctl(b);
+        internal void cal(bool b) => ModelRegistry.ctl(b);
     }
 }

@@ -18,8 +18,8 @@ namespace ZenviNia.Structure
 
         public List<List<string>> cbf(List<StructNode> nodes, List<IStructBeam> linElems, List<SAPArea> finElems, List<StructMaterial> mats, List<StructPropSec> sps, List<Struct2DProp> aps, List<StructList> lists, List<SAPLoadPattern> patterns, List<SAPLoadCase> tasks, List<StructLoadCaseCombination> combinations)
         {
-            return new List<List<string>> { fill(nodes, cqk.csb), fill(linElems, cqk.crx), fill(finElems, cqk.csw), fill(mats, cqk.csj), fill(sps, cqk.crr),
-                fill(aps, cqk.crs), fill(lists, cqk.cti), fill(patterns, cqk.cso), fill(tasks, cqk.csr), fill(combinations, cqk.csq) };
+            return new List<List<string>> { fill(nodes, ModelRegistry.NodeManager), fill(linElems, ModelRegistry.FrameManager), fill(finElems, ModelRegistry.PlateManager), fill(mats, ModelRegistry.csj), fill(sps, ModelRegistry.crr),
+                fill(aps, ModelRegistry.crs), fill(lists, ModelRegistry.cti), fill(patterns, ModelRegistry.LoadPatternManager), fill(tasks, ModelRegistry.LoadCaseManager), fill(combinations, ModelRegistry.LoadCaseCombinationManager) };
         }
 
         static List<string> fill<T, S>(List<T> list, IEnumerable<S> objs) where S : StructObj, T
@@ -42,14 +42,14 @@ namespace ZenviNia.Structure
             IfcStructuralAnalysisModel sam = new IfcStructuralAnalysisModel(proj, bxs.Title);
             double s = LengthToMeters;
             Dictionary<int, IfcStructuralPointConnection> conns = new Dictionary<int, IfcStructuralPointConnection>();
-            foreach (SAPNode n in cqk.csb)
+            foreach (SAPNode n in ModelRegistry.NodeManager)
                 conns[n.cxb] = new IfcStructuralPointConnection(sam, n.cxd, n.Point * s, n.cnk);
-            foreach (SAPFrame f in cqk.crx)
+            foreach (SAPFrame f in ModelRegistry.FrameManager)
             {
                 if (f.dih == null || f.dih.Length < 2 || !conns.ContainsKey(f.dih[0]) || !conns.ContainsKey(f.dih[1]))
                     continue;
                 IfcStructuralCurveMember m = new IfcStructuralCurveMember(sam, f.cxd, conns[f.dih[0]], conns[f.dih[1]], f is SAPCable);
-                SAPSect sec = cqk.crr[f.dif];
+                SAPSect sec = ModelRegistry.crr[f.dif];
                 if (sec == null)
                     continue;
                 m.Profile = db.Profile(sec.cxd, sec.dqm, s);
@@ -57,12 +57,12 @@ namespace ZenviNia.Structure
                 db.Associate("P" + sec.cxb, () => new IfcBase(db, "IFCMATERIALPROFILESET", sec.cxd, null, new object[] {
                     new IfcBase(db, "IFCMATERIALPROFILE", sec.cxd, null, db.Material(m.Material), m.Profile, null, null) }, null), m);
             }
-            foreach (SAPArea a in cqk.csw)
+            foreach (SAPArea a in ModelRegistry.PlateManager)
             {
                 if (a.dih == null || a.dih.Any(id => !conns.ContainsKey(id)))
                     continue;
                 IfcStructuralSurfaceMember m = new IfcStructuralSurfaceMember(sam, a.cxd, a.dih.Select(id => conns[id]).ToArray());
-                Struct2DProp p = cqk.crs[a.dif];
+                Struct2DProp p = ModelRegistry.crs[a.dif];
                 if (p == null)
                     continue;
                 m.Prop = p.cxd;
@@ -75,11 +75,11 @@ namespace ZenviNia.Structure
         public DSTV.DatabaseDSTV cby()
         {
             DSTV.DatabaseDSTV db = new DSTV.DatabaseDSTV();
-            foreach (SAPFrame f in cqk.crx)
+            foreach (SAPFrame f in ModelRegistry.FrameManager)
             {
-                SAPSect sec = cqk.crr[f.dif];
-                SAPNode a = f.dih == null || f.dih.Length < 2 ? null : cqk.csb[f.dih[0]];
-                SAPNode b = a == null ? null : cqk.csb[f.dih[1]];
+                SAPSect sec = ModelRegistry.crr[f.dif];
+                SAPNode a = f.dih == null || f.dih.Length < 2 ? null : ModelRegistry.NodeManager[f.dih[0]];
+                SAPNode b = a == null ? null : ModelRegistry.NodeManager[f.dih[1]];
                 if (sec == null || b == null)
                     continue;
                 db.Parts.Add(new DSTV.DatabaseDSTV.Part
@@ -95,7 +95,7 @@ namespace ZenviNia.Structure
             return db;
         }
 
-        string matName(StructPropSec p) => cqk.csj[p.MATERIALID]?.cxd;
-        string matName(Struct2DProp p) => cqk.csj[p.MATERIALID]?.cxd;
+        string matName(StructPropSec p) => ModelRegistry.csj[p.MATERIALID]?.cxd;
+        string matName(Struct2DProp p) => ModelRegistry.csj[p.MATERIALID]?.cxd;
     }
 }

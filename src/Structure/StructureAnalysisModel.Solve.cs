@@ -70,7 +70,7 @@ namespace ZenviNia.Structure {
       foreach (StructDesign t in tasks) {
         bzc(t.Code, t.Inputs);
         foreach (IStructBeam b in t.Members) {
-          StructObj f = b as StructObj ?? cqk.crx[b.ID];
+          StructObj f = b as StructObj ?? ModelRegistry.FrameManager[b.ID];
           string nm = f == null ? b.ID.ToString() : SapNm(f);
           int n = 0;
           string[] fr = null, combo = null, err = null, warn = null;

@@ -16,7 +16,7 @@ namespace ZenviNia.Tests
         {
             ggGHUtil.changeDatabase(id);
             ggGHUtil.resetDatabase();
-            StructRegistry q = ggGHUtil.gModel.cqk;
+            StructRegistry q = ggGHUtil.gModel.ModelRegistry;
             int lo = 1;
             foreach (Point3d p in pts)
                 q.cto(p, ref lo, -1, out bool _);
@@ -44,7 +44,7 @@ namespace ZenviNia.Tests
             IStructBeam c = cable(1, 2);
             cable(2, 3);
             Assert.Equal("Cable1", ((SAPCable)c).Name);
-            Assert.Same(c, q.csb[1].con(2));
+            Assert.Same(c, q.NodeManager[1].con(2));
 
             List<Plane> o = ggGHUtil.getOrientations(new List<int> { c.ID, 99 });
             Near(Vector3d.ZAxis, o[0].Normal);
@@ -55,9 +55,9 @@ namespace ZenviNia.Tests
             Assert.Equal(new[] { 1, 2 }, d.dih);
 
             ggGHUtil.releaseElement(c.ID);
-            Assert.Null(q.crx[c.ID]);
-            Assert.Null(q.csb[1]);
-            Assert.NotNull(q.csb[2]);
+            Assert.Null(q.FrameManager[c.ID]);
+            Assert.Null(q.NodeManager[1]);
+            Assert.NotNull(q.NodeManager[2]);
         }
 
         [Fact]
@@ -85,34 +85,34 @@ namespace ZenviNia.Tests
             q.cty(a1);
             q.cty(new SAPArea(2, 0, new[] { 2, 5, 3 }));
             var copy = ggGHUtil.duplicateFE(ggGHUtil.FE(1));
-            Assert.NotSame(q.csw[1], copy);
-            Assert.Equal(q.csw[1].dih, ((SAPArea)copy).dih);
+            Assert.NotSame(q.PlateManager[1], copy);
+            Assert.Equal(q.PlateManager[1].dih, ((SAPArea)copy).dih);
             Guid g = ggGHUtil.bakeFE(RhinoDoc.ActiveDoc, copy);
             Assert.Equal(4, ((Mesh)RhinoDoc.ActiveDoc.Objects.FindId(g).Geometry).Vertices.Count);
 
             ggGHUtil.releaseFE(1);
-            Assert.Null(q.csw[1]);
-            Assert.Null(q.csb[1]);
-            Assert.Null(q.csb[4]);
-            Assert.NotNull(q.csb[2]);
-            Assert.DoesNotContain(a1, q.csb[2].cnp);
+            Assert.Null(q.PlateManager[1]);
+            Assert.Null(q.NodeManager[1]);
+            Assert.Null(q.NodeManager[4]);
+            Assert.NotNull(q.NodeManager[2]);
+            Assert.DoesNotContain(a1, q.NodeManager[2].cnp);
 
             q.cta.Add(new SAPSolid(1, 0, new[] { 2, 3, 5 }));
             ggGHUtil.releaseSolid(1);
             ggGHUtil.releaseSolid(7);
             Assert.Null(q.cta[1]);
-            Assert.Equal(3, q.csb.Count);
+            Assert.Equal(3, q.NodeManager.Count);
             ggGHUtil.releaseArea(2);
             ggGHUtil.releaseNode(5);
-            Assert.Null(q.csb[5]);
+            Assert.Null(q.NodeManager[5]);
 
             int lo = 1;
             SAPNode held = q.cto(P(3, 3, 0), ref lo, -1, out bool _);
             held.cnt = 2; // held by two allocations
             ggGHUtil.releaseNode(held.cxb);
-            Assert.NotNull(q.csb[held.cxb]);
+            Assert.NotNull(q.NodeManager[held.cxb]);
             ggGHUtil.releaseNode(held.cxb);
-            Assert.Null(q.csb[held.cxb]);
+            Assert.Null(q.NodeManager[held.cxb]);
         }
     }
 }

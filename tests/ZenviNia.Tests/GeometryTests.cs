@@ -59,7 +59,7 @@ namespace ZenviNia.Tests
             ggGHUtil.resetDatabase();
             StructureAnalysisModel model = ggGHUtil.gModel;
             model.bxm = StructureAnalysisModel.UNITS.N_m_C;
-            StructRegistry r = model.cqk;
+            StructRegistry r = model.ModelRegistry;
             int lo = 1;
             SAPFrame Beam(int id, double y)
             {
@@ -89,7 +89,7 @@ namespace ZenviNia.Tests
             ggGHUtil.changeDatabase(903);
             ggGHUtil.resetDatabase();
             ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.N_m_C;
-            StructRegistry r = ggGHUtil.gModel.cqk;
+            StructRegistry r = ggGHUtil.gModel.ModelRegistry;
             int lo = 1, id = 1;
             double[][] xy = { new double[] { 0, 0, 4, 0 }, new double[] { 4, 0, 4, 2 }, new double[] { 4, 2, 0, 2 }, new double[] { 0, 2, 0, 0 }, new double[] { 2, 0, 2, 2 } };
             List<IStructBeam> beams = xy.Select(c =>

@@ -17,7 +17,7 @@ namespace ZenviNia.Tests
         {
             ggGHUtil.changeDatabase(id);
             ggGHUtil.resetDatabase();
-            return ggGHUtil.gModel.cqk;
+            return ggGHUtil.gModel.ModelRegistry;
         }
 
         [Fact]
@@ -79,9 +79,9 @@ namespace ZenviNia.Tests
         {
             StructRegistry q = Reg(7006);
             int id = ggGHUtil.allocateResponseFunction(new ResponseSpectra());
-            Assert.Equal("RespSpec" + id, q.csn[id].Name);
+            Assert.Equal("RespSpec" + id, q.ResponseSpectraManager[id].Name);
             ggGHUtil.releaseResponseFunction(id);
-            Assert.Null(q.csn[id]);
+            Assert.Null(q.ResponseSpectraManager[id]);
 
             var s1 = ggGHUtil.allocateSectionCut("s1", "g", null, Plane.WorldXY, Vector3d.Unset);
             var s2 = ggGHUtil.allocateSectionCut("s2", "g", null, Plane.WorldXY, new Vector3d(0, 1, 1));

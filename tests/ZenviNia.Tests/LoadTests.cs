@@ -17,7 +17,7 @@ namespace ZenviNia.Tests
         {
             ggGHUtil.changeDatabase(id);
             ggGHUtil.resetDatabase();
-            return ggGHUtil.gModel.cqk;
+            return ggGHUtil.gModel.ModelRegistry;
         }
 
         static StructList Ids(params int[] ids)
@@ -31,16 +31,16 @@ namespace ZenviNia.Tests
         public void PatternsCasesAndCombinationsTakeLowestFreeIdsAndRelease()
         {
             StructRegistry r = Fresh(801);
-            r.cso.Add(new SAPLoadPattern(1, "DEAD"));
-            r.cso.Add(new SAPLoadPattern(2, "LIVE"));
+            r.LoadPatternManager.Add(new SAPLoadPattern(1, "DEAD"));
+            r.LoadPatternManager.Add(new SAPLoadPattern(2, "LIVE"));
             ggGHUtil.releaseLoadCase(1);
-            Assert.Null(r.cso[1]);
-            Assert.Equal(1, r.cso.cgu(1));
+            Assert.Null(r.LoadPatternManager[1]);
+            Assert.Equal(1, r.LoadPatternManager.cgu(1));
 
-            SAPLoadCase c1 = new SAPLoadCaseStatic("C1", new List<SAPLoadPattern> { r.cso[2] }, new List<double> { 1.5 }) { cxb = 1 };
+            SAPLoadCase c1 = new SAPLoadCaseStatic("C1", new List<SAPLoadPattern> { r.LoadPatternManager[2] }, new List<double> { 1.5 }) { cxb = 1 };
             SAPLoadCase c2 = new SAPLoadCaseStatic("C2", null, null) { cxb = 2 };
-            r.csr.Add(c1);
-            r.csr.Add(c2);
+            r.LoadCaseManager.Add(c1);
+            r.LoadCaseManager.Add(c2);
             var cases = new List<StructAnalysisCase> { c1, c2 };
             StructLoadCaseCombination a = ggGHUtil.allocateCaseCombination(0, "A", StructLoadCaseCombination.Type.Envelope, cases, new List<double> { 1.2, 1.6 }, null, null, "n");
             StructLoadCaseCombination b = ggGHUtil.allocateCaseCombination(0, "B", StructLoadCaseCombination.Type.SRSS, cases, new List<double> { 1, 1 }, new List<StructLoadCaseCombination> { a }, new List<double> { 2 }, "");
@@ -49,13 +49,13 @@ namespace ZenviNia.Tests
             Assert.Equal(new[] { 1, 2 }, b.ehi);
             Assert.Equal(new[] { 1 }, b.mSAPLoadCasesCombinations);
             ggGHUtil.releaseCaseCombination(1);
-            Assert.Null(r.csq[1]);
+            Assert.Null(r.LoadCaseCombinationManager[1]);
             Assert.Equal(1, ggGHUtil.allocateCaseCombination(0, "C", default(StructLoadCaseCombination.Type), null, null, null, null, "").cxb);
             Assert.Equal(3, ggGHUtil.allocateCaseCombination(2, "D", default(StructLoadCaseCombination.Type), null, null, null, null, "").cxb);
 
             ggGHUtil.releaseAnalysisCase(1);
-            Assert.Null(r.csr[1]);
-            Assert.Same(c2, r.csr[2]);
+            Assert.Null(r.LoadCaseManager[1]);
+            Assert.Same(c2, r.LoadCaseManager[2]);
         }
 
         [Fact]
@@ -63,7 +63,7 @@ namespace ZenviNia.Tests
         {
             StructRegistry r = Fresh(802);
             SAPLoadPattern lc = new SAPLoadPattern(3, "DEAD");
-            r.cso.Add(lc);
+            r.LoadPatternManager.Add(lc);
             StructLoad g = ggGHUtil.allocateLoadGravity("ALL", lc, new Vector3d(0, 0, -1));
             List<StructLoad> faces = ggGHUtil.allocateLoad2dFace(Ids(4, 5, 6), lc, AreaFace.Top, 2.5);
             List<StructLoad> uni = ggGHUtil.allocateLoadAreaUniform(Ids(7, 8), lc, AxisReference.GLOBAL, false, CARTAXIS.Z, -1);
@@ -71,7 +71,7 @@ namespace ZenviNia.Tests
 
             List<StructLoad> all = new[] { g }.Concat(faces).Concat(uni).Concat(wind).ToList();
             Assert.Equal(Enumerable.Range(1, 7), all.Select(l => l.cxb));
-            Assert.Equal(7, r.csp.Count);
+            Assert.Equal(7, r.LoadManager.Count);
             Assert.All(all, l => Assert.Equal(3, l.LoadCase));
             Assert.Equal(new[] { 4, 5, 6 }, faces.Select(l => l.Target));
             Assert.Equal(AreaFace.Top, ((hp)faces[0]).Face);
@@ -79,9 +79,9 @@ namespace ZenviNia.Tests
             Assert.Equal(9, wind[0].Target);
 
             ggGHUtil.clearLoads(new List<int> { 2, 5, 99 });
-            Assert.Equal(5, r.csp.Count);
-            Assert.Null(r.csp[2]);
-            Assert.Null(r.csp[5]);
+            Assert.Equal(5, r.LoadManager.Count);
+            Assert.Null(r.LoadManager[2]);
+            Assert.Null(r.LoadManager[5]);
             StructLoad f = ggGHUtil.allocateLoad2dFace(new SAPArea(11, 1, new[] { 1, 2, 3 }), lc, AreaFace.Bottom, 1);
             Assert.Equal(2, f.cxb);
             Assert.Equal(11, f.Target);

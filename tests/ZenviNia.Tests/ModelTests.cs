@@ -20,7 +20,7 @@ namespace ZenviNia.Tests
         {
             ggGHUtil.changeDatabase(id);
             ggGHUtil.resetDatabase();
-            return ggGHUtil.gModel.cqk;
+            return ggGHUtil.gModel.ModelRegistry;
         }
 
         [Fact]
@@ -35,9 +35,9 @@ namespace ZenviNia.Tests
             Assert.Equal(count + 1, ggGHUtil.gModels.Count);
             bool added;
             int lo = 1;
-            first.cqk.cto(new Point3d(1, 2, 3), ref lo, 0.01, out added);
+            first.ModelRegistry.cto(new Point3d(1, 2, 3), ref lo, 0.01, out added);
             ggGHUtil.resetDatabase();
-            Assert.Equal(0, first.cqk.csb.Count);
+            Assert.Equal(0, first.ModelRegistry.NodeManager.Count);
             ggGHUtil.closeDatabase(102);
             Assert.DoesNotContain(ggGHUtil.gModels, m => m.cqg == 102);
         }
@@ -69,7 +69,7 @@ namespace ZenviNia.Tests
             Assert.False(ggGHUtil.ConvertFromIFC(ggGHUtil.ExportToIFC(Ifc.ModelView.Ifc4DesignTransfer), true, null, ref log));
             Assert.Null(ggGHUtil.allocateArea(null, new Polyline(new[] { Point3d.Origin, new Point3d(1, 0, 0), new Point3d(1, 1, 0), Point3d.Origin }), "", Vector3d.Unset, null, out _));
             Assert.Null(ggGHUtil.ModelToIFC("model.sdb"));
-            Assert.Equal(0, r.csb.Count + r.csd.Count + r.crr.Count + r.csw.Count);
+            Assert.Equal(0, r.NodeManager.Count + r.csd.Count + r.crr.Count + r.PlateManager.Count);
         }
 
         [Fact]
@@ -88,7 +88,7 @@ namespace ZenviNia.Tests
             Assert.Equal(2, lo);
             lo = 5;
             Assert.Equal(5, r.ctn(new Point3d(9, 0, 0), ref lo, out added).cxb);
-            r.csb.cgw(2);
+            r.NodeManager.cgw(2);
             lo = 1;
             Assert.Equal(2, r.cto(new Point3d(7, 0, 0), ref lo, 0.01, out added).cxb);
             Assert.Same(a, ggGHUtil.RetrieveNode(a.cxb));
@@ -107,7 +107,7 @@ namespace ZenviNia.Tests
             m.cxd = "M";
             lo = 1;
             r.ctn(new Point3d(1, 0, 0), ref lo, out added).coa(new StructNodeAttributes(System.Drawing.Color.Empty, null, 0, "M", 0, 1));
-            Assert.Same(m, r.csb.getByName("M"));
+            Assert.Same(m, r.NodeManager.getByName("M"));
         }
 
         [Fact]
@@ -127,14 +127,14 @@ namespace ZenviNia.Tests
             Assert.Same(r.csc[1], mid.cnx(ends[0].cxb));
             Assert.NotSame(r.csc[1], ggGHUtil.duplicateLine(r.csc[1]));
             ggGHUtil.releaseCurve(1);
-            Assert.Same(mid, r.csb[mid.cxb]);
-            Assert.Null(r.csb[ends[0].cxb]);
+            Assert.Same(mid, r.NodeManager[mid.cxb]);
+            Assert.Null(r.NodeManager[ends[0].cxb]);
             ggGHUtil.releaseCurve(2);
-            Assert.Null(r.csb[mid.cxb]);
+            Assert.Null(r.NodeManager[mid.cxb]);
             SAPNode n = r.ctn(new Point3d(5, 0, 0), ref lo, out added);
             n.cnt = 1;
             ggGHUtil.releaseNode(n.cxb);
-            Assert.Null(r.csb[n.cxb]);
+            Assert.Null(r.NodeManager[n.cxb]);
         }
 
         [Fact]
@@ -184,8 +184,8 @@ namespace ZenviNia.Tests
             Assert.Equal(count, doc.Objects.Count);
             ggGHUtil.deleteRhinoStructureElement(doc, cable.Guid);
             ggGHUtil.deleteRhinoStructureElement(doc, n[2].Guid);
-            Assert.Null(r.crx[1]);
-            Assert.Null(r.csb[3]);
+            Assert.Null(r.FrameManager[1]);
+            Assert.Null(r.NodeManager[3]);
             Assert.Equal(count - 2, doc.Objects.Count);
 
             // A frame from another model brings its section along.

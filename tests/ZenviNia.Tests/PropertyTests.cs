@@ -17,7 +17,7 @@ namespace ZenviNia.Tests
         {
             ggGHUtil.changeDatabase(id);
             ggGHUtil.resetDatabase();
-            return ggGHUtil.gModel.cqk;
+            return ggGHUtil.gModel.ModelRegistry;
         }
 
         [Fact]

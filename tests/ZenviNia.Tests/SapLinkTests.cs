@@ -33,7 +33,7 @@ namespace ZenviNia.Tests
         {
             ggGHUtil.changeDatabase(id);
             ggGHUtil.resetDatabase();
-            return ggGHUtil.gModel.cqk;
+            return ggGHUtil.gModel.ModelRegistry;
         }
         static void Exit()
         {
@@ -59,17 +59,17 @@ namespace ZenviNia.Tests
             q.cua(new SAPFrame(1, 1, a.cxb, b.cxb));
             q.cty(new SAPArea(1, 1, new[] { a.cxb, b.cxb, c.cxb }));
             q.cti.Add(new StructList(1, "Ends", StructListType.NODE, "1 2"));
-            q.cso.Add(new SAPLoadPattern(1, "Dead", 1));
-            q.csr.Add(new SAPLoadCaseStatic("DL", new List<SAPLoadPattern> { q.cso[1] }, new List<double> { 1 }) { cxb = 1 });
-            q.csq.Add(new StructLoadCaseCombination(1, "ULS", StructLoadCaseCombination.Type.Envelope, new List<StructAnalysisCase> { q.csr[1] }, new List<double> { 1.35 }, null, null, "uls"));
-            q.csp.Add(new StructLoadNode(1, b.cxb, new Vector3d(0, 0, -10), Vector3d.Zero) { cxb = 1 });
+            q.LoadPatternManager.Add(new SAPLoadPattern(1, "Dead", 1));
+            q.LoadCaseManager.Add(new SAPLoadCaseStatic("DL", new List<SAPLoadPattern> { q.LoadPatternManager[1] }, new List<double> { 1 }) { cxb = 1 });
+            q.LoadCaseCombinationManager.Add(new StructLoadCaseCombination(1, "ULS", StructLoadCaseCombination.Type.Envelope, new List<StructAnalysisCase> { q.LoadCaseManager[1] }, new List<double> { 1.35 }, null, null, "uls"));
+            q.LoadManager.Add(new StructLoadNode(1, b.cxb, new Vector3d(0, 0, -10), Vector3d.Zero) { cxb = 1 });
             string path = Temp("saplink.sdb");
             ggGHUtil.bakeVirtual(new StructureAnalysisModel.BakeOptions { DocumentPath = path });
             Assert.True(File.Exists(path));
 
             Reg(11002);
             ggGHUtil.extractModel(path, true, nodes, beams, areas, mats, secs, shells, lists, pats, cases, combos);
-            Assert.Equal(q.csb.Select(n => n.cxb + " " + n.Point), nodes.Select(n => n.cxb + " " + n.Point));
+            Assert.Equal(q.NodeManager.Select(n => n.cxb + " " + n.Point), nodes.Select(n => n.cxb + " " + n.Point));
             Assert.Equal(a.cnk, nodes[0].cnk);
             SAPFrame f = Assert.IsType<SAPFrame>(Assert.Single(beams));
             Assert.Equal(new[] { 1, 2 }, f.dih);
@@ -128,7 +128,7 @@ namespace ZenviNia.Tests
             m.PointObj.GetNameList(ref n, ref names);
             Assert.Equal(0, n);
             ggGHUtil.comExtract(path);
-            Assert.Equal(new Point3d(1, 2, 3), Assert.Single(ggGHUtil.gModel.cqk.csb).Point);
+            Assert.Equal(new Point3d(1, 2, 3), Assert.Single(ggGHUtil.gModel.ModelRegistry.NodeManager).Point);
             Assert.Same(m, ggGHUtil.gModel.ApiHandle.SapModel);
             ggGHUtil.comRemove();
             Assert.Null(ggGHUtil.gModel.ApiHandle);
@@ -154,12 +154,12 @@ namespace ZenviNia.Tests
             q.cua(new SAPFrame(1, 0, 1, 2) { rfl = Math.PI / 2, dik = new[] { Vector3d.ZAxis, default } });
             q.cua(new SAPLink(2, 2, 2, 3)); q.cua(new SAPTendon(4, 3, 3, 2));
             q.cua(new SAPCable(3, 1, 3, SAPCableType.MaxSag, 4, 0, 0, 150, false, false));
-            q.cty(new SAPArea(1, 1, new[] { 1, 2, 3 })); q.cso.Add(new SAPLoadPattern(1, "P"));
+            q.cty(new SAPArea(1, 1, new[] { 1, 2, 3 })); q.LoadPatternManager.Add(new SAPLoadPattern(1, "P"));
             StructLoad[] ls = { new StructLoadNode(1, 2, -Vector3d.ZAxis, 2000 * Vector3d.ZAxis), new SAPLoadAreaUniform(1, 1, -1, 0, false, CARTAXIS.Z),
-                new StructLoadBeamUDL(1, q.cso[1], 0, false, DIRECTION.Z, -2), new StructLoadBeamPoint(1, 1, 0, false, DIRECTION.YY, 1000, -5), new StructLoadBeamTemp(1, 1, 20, 0),
+                new StructLoadBeamUDL(1, q.LoadPatternManager[1], 0, false, DIRECTION.Z, -2), new StructLoadBeamPoint(1, 1, 0, false, DIRECTION.YY, 1000, -5), new StructLoadBeamTemp(1, 1, 20, 0),
                 new hp(1, 1, 1, AreaFace.Top), new SAPLoadWindPressure(1, 1, 0.8, true), new SAPLoadAreaToFrame(1, 1, -2, true, 0, false, CARTAXIS.Z),
                 new StructLoadGravity("1", 1, -Vector3d.ZAxis), new hk(1, 3, -5 * Vector3d.ZAxis, default), new StructLoadSettlement("s", 1, DIRECTION.Z, -10) };
-            for (int i = 0; i < ls.Length; i++) { ls[i].cxb = i + 1; q.csp.Add(ls[i]); }
+            for (int i = 0; i < ls.Length; i++) { ls[i].cxb = i + 1; q.LoadManager.Add(ls[i]); }
             ggGHUtil.gModel.cbh(new StructureAnalysisModel.BakeOptions());
             cSapModel m = ggGHUtil.gModel.ApiHandle.SapModel;
             Assert.Equal("1|1|1|1|90|0 0 1|L|T|150|D|0 0 -5 0 0 0|0 0 -10 0 0 0|5 0 0 0 0 0|90 0 0", string.Join("|",
@@ -170,9 +170,9 @@ namespace ZenviNia.Tests
             m.FrameObj.SetLoadPoint("1", "P", 1, 11, 0.5, 3);
             q = Reg(11007);
             ggGHUtil.gModel.bzl(StructObj.STATUS.ACTIVE);
-            Assert.Equal(5, q.csp.Select(l => l.GetType()).Distinct().Count());
-            Assert.Equal(2000, ((StructLoadNode)q.csp.First()).Moment.Z);
-            Assert.Equal(new[] { -5.0, -3000 }, q.csp.OfType<StructLoadBeamPoint>().Select(l => Math.Round(l.Value, 9)));
+            Assert.Equal(5, q.LoadManager.Select(l => l.GetType()).Distinct().Count());
+            Assert.Equal(2000, ((StructLoadNode)q.LoadManager.First()).Moment.Z);
+            Assert.Equal(new[] { -5.0, -3000 }, q.LoadManager.OfType<StructLoadBeamPoint>().Select(l => Math.Round(l.Value, 9)));
             Assert.Equal("C30", q.csj[q.crs.First().MATERIALID].cxd);
             Exit();
         }

@@ -30,16 +30,16 @@ namespace ZenviNia.Tests
         {
             ggGHUtil.changeDatabase(id);
             ggGHUtil.resetDatabase();
-            StructRegistry q = ggGHUtil.gModel.cqk;
+            StructRegistry q = ggGHUtil.gModel.ModelRegistry;
             int lo = 1;
             SAPNode a = q.cto(new Point3d(0, 0, 0), ref lo, 0.001, out _), b = q.cto(new Point3d(4, 0, 0), ref lo, 0.001, out _);
             q.cua(new SAPFrame(1, 1, a.cxb, b.cxb));
             for (int i = 1; i < 3; i++)
             {
-                q.cso.Add(new SAPLoadPattern(i, "P" + i, 2 - i));
-                q.csr.Add(new SAPLoadCaseStatic(i == 1 ? "DL" : "LL", new List<SAPLoadPattern> { q.cso[i] }, new List<double> { 1 }) { cxb = i });
+                q.LoadPatternManager.Add(new SAPLoadPattern(i, "P" + i, 2 - i));
+                q.LoadCaseManager.Add(new SAPLoadCaseStatic(i == 1 ? "DL" : "LL", new List<SAPLoadPattern> { q.LoadPatternManager[i] }, new List<double> { 1 }) { cxb = i });
             }
-            q.csq.Add(new StructLoadCaseCombination(1, "ULS", StructLoadCaseCombination.Type.LinearAdditive, new List<StructAnalysisCase> { q.csr[1] }, new List<double> { 1.35 }, null, null, ""));
+            q.LoadCaseCombinationManager.Add(new StructLoadCaseCombination(1, "ULS", StructLoadCaseCombination.Type.LinearAdditive, new List<StructAnalysisCase> { q.LoadCaseManager[1] }, new List<double> { 1.35 }, null, null, ""));
             return q;
         }
 
@@ -51,7 +51,7 @@ namespace ZenviNia.Tests
             var want = new[] { "1 DL U1 U2 U3 R1 R2 R3,2 DL U1 U2 U3 R1 R2 R3", "1 ULS P M3" };
             Ex ex = new() { ggGHUtil.createResultNodeDisp(I(1, 2), 1, false), ggGHUtil.createResultForce1d(I(1), 1, true, false, false, false, false, true, Results1DOption.Stations, true) };
             Res res = new(), again = new();
-            Assert.True(ggGHUtil.solve(new Bake { DocumentPath = Temp("solve.sdb") }, true, new Opts { ccy = { q.csr[1] } }, ex, res, ref log));
+            Assert.True(ggGHUtil.solve(new Bake { DocumentPath = Temp("solve.sdb") }, true, new Opts { ccy = { q.LoadCaseManager[1] } }, ex, res, ref log));
             Assert.Equal(want, res.Select(Rows));
             ggGHUtil.query(ex, again, ref log);
             Assert.Equal(want, again.Select(Rows));
@@ -70,7 +70,7 @@ namespace ZenviNia.Tests
         {
             StructRegistry q = Model(12002);
             string log = "";
-            var inputs = new SAPDesignCode.SAPDesignInputs { StrengthCombinations = { q.csq[1] } };
+            var inputs = new SAPDesignCode.SAPDesignInputs { StrengthCombinations = { q.LoadCaseCombinationManager[1] } };
             Opts opts = new();
             Res res = new(), resD = new();
             Assert.True(ggGHUtil.Design(Temp("design.sdb"), true, true, opts, new Ex { ggGHUtil.createResultNodeDisp(I(2), 1, false) }, res,
@@ -81,11 +81,11 @@ namespace ZenviNia.Tests
 
             List<string> failed = new(), notChecked = new();
             List<IStructBeam> designed = new();
-            var task = new StructDesign(new SAPDesignCode("ACI 318-19", true), inputs, new List<IStructBeam> { q.crx[1], new SAPFrame(5, 1, 1, 2) });
+            var task = new StructDesign(new SAPDesignCode("ACI 318-19", true), inputs, new List<IStructBeam> { q.FrameManager[1], new SAPFrame(5, 1, 1, 2) });
             res = new();
             Assert.True(ggGHUtil.Design(new Bake { DocumentPath = Temp("design2.sdb") }, true, opts, new Ex { ggGHUtil.createResultNodeDisp(I(2), 1, false) }, res, ref log, new List<StructDesign> { task }, failed, notChecked, designed));
             Assert.Equal("2 DL U1 U2 U3 R1 R2 R3", Rows(res.Single()));
-            Assert.Equal(new object[] { q.crx[1] }, designed);
+            Assert.Equal(new object[] { q.FrameManager[1] }, designed);
             Assert.Equal(new[] { "5" }, notChecked);
             Assert.Empty(failed);
         }

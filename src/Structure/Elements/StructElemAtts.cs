@@ -49,13 +49,13 @@ namespace ZenviNia.Structure.Elements
         public Plane OrientationPlane()
         {
             var r = Registry;
-            StructNode a = dih == null || dih.Length < 2 ? null : r.csb[dih[0]], b = a == null ? null : r.csb[dih[1]];
+            StructNode a = dih == null || dih.Length < 2 ? null : r.NodeManager[dih[0]], b = a == null ? null : r.NodeManager[dih[1]];
             if (b == null)
                 return Plane.Unset;
             Vector3d x = b.Point - a.Point;
             if (!x.Unitize())
                 return Plane.Unset;
-            StructNode o = dig > 0 ? r.csb[dig] : null;
+            StructNode o = dig > 0 ? r.NodeManager[dig] : null;
             Vector3d v = o != null ? o.Point - a.Point : dfv.IsValid ? dfv - a.Point : dfx.IsValid ? dfx : Vector3d.Zero;
             v -= (v * x) * x;
             if (v.Length < 1e-9)

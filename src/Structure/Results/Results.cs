@@ -34,10 +34,10 @@ namespace ZenviNia.Structure.Results {
 
     internal ResultsExtract(List<int> ids, int rc, string cs, bool combo, StructureAnalysisModel m, object opt, int api, string nm, int[] cs2, params bool[] on) {
       mIds = ids ?? new List<int>(); mCombo = combo; mModel = m; mOpt = opt; this.api = api; dzm = rc;
-      StructRegistry r = m.cqk;
-      StructObj c0 = combo ? (StructObj)r.csq[rc] : r.csr[rc];
+      StructRegistry r = m.ModelRegistry;
+      StructObj c0 = combo ? (StructObj)r.LoadCaseCombinationManager[rc] : r.LoadCaseManager[rc];
       if (cs == null) mCase = c0 == null ? null : m.SapNm(c0);
-      else { mCase = cs; dzm = cs == "" ? 0 : (combo ? (StructObj)r.csq.getByName(cs) : r.csr.getByName(cs))?.cxb ?? 0; }
+      else { mCase = cs; dzm = cs == "" ? 0 : (combo ? (StructObj)r.LoadCaseCombinationManager.getByName(cs) : r.LoadCaseManager.getByName(cs))?.cxb ?? 0; }
       var n = new List<string>(); var c = new List<int>(); string[] all = nm.Split(' ');
       for (int i = 0; i < all.Length; i++)
         if (on.Length == 0 || on[i]) { n.Add(all[i]); c.Add(cs2?[i] ?? i); }
@@ -45,8 +45,8 @@ namespace ZenviNia.Structure.Results {
     }
 
     StructObj Obj(int id) {
-      StructRegistry r = mModel.cqk;
-      return api < 4 ? r.csb[id] : api == 5 || api > 9 ? r.crx[id] : api == 9 ? r.ctd[id] : (StructObj)r.csw[id];
+      StructRegistry r = mModel.ModelRegistry;
+      return api < 4 ? r.NodeManager[id] : api == 5 || api > 9 ? r.FrameManager[id] : api == 9 ? r.ctd[id] : (StructObj)r.PlateManager[id];
     }
 
     internal virtual ResultRow Make(StructObj o) => new ResultRow();
@@ -147,7 +147,7 @@ namespace ZenviNia.Structure.Results {
     internal override ResultRow Make(StructObj o) {
       var set = new ResultSet2dElementsPrincipalStress();
       foreach (int n in (o as Elements.StructElem)?.dih ?? new int[0])
-        if (mModel.cqk.csb[n] != null) set.mLocations.Add(mModel.cqk.csb[n].Point);
+        if (mModel.ModelRegistry.NodeManager[n] != null) set.mLocations.Add(mModel.ModelRegistry.NodeManager[n].Point);
       return set;
     }
   }

@@ -21,7 +21,7 @@ namespace ZenviNia.Structure.SAP
             Mesh m = new Mesh();
             foreach (int id in dih)
             {
-                StructNode n = Registry.csb[id];
+                StructNode n = Registry.NodeManager[id];
                 if (n == null)
                     return null;
                 m.Vertices.Add(n.Point * GGRhino.GGRhino.mScaleToCAD);

@@ -36,7 +36,7 @@ namespace ZenviNia.Structure.SAP
         // The axis in CAD units: the stored arc, else the line between the ends (nodes plus offsets).
         internal override GeometryBase dfz()
         {
-            StructNode a = Registry.csb[dih[0]], b = Registry.csb[dih[1]];
+            StructNode a = Registry.NodeManager[dih[0]], b = Registry.NodeManager[dih[1]];
             Curve c = mAxisCurve?.DuplicateCurve();
             if (c == null && a != null && b != null)
                 c = new LineCurve(a.Point + end(0), b.Point + end(1));

@@ -62,16 +62,16 @@ namespace ZenviNia.Structure.StructLists
             List<StructObj> r = new List<StructObj>();
             StructureAnalysisModel m = cxk ?? ggGHUtil.gModel;
             if (m == null) return r;
-            StructRegistry q = m.cqk;
+            StructRegistry q = m.ModelRegistry;
             List<int> ids = dcu(q.cti);
             void add<T>(StructMgr<T> mgr) where T : StructObj
             {
                 foreach (int i in ids)
                     if (mgr[i] != null) r.Add(mgr[i]);
             }
-            if (Type == StructListType.NODE) add(q.csb);
-            if (Type == StructListType.ELEMENT || Type == StructListType.MEMBER) add(q.crx);
-            if (Type == StructListType.ELEMENT || Type == StructListType.AREA) add(q.csw);
+            if (Type == StructListType.NODE) add(q.NodeManager);
+            if (Type == StructListType.ELEMENT || Type == StructListType.MEMBER) add(q.FrameManager);
+            if (Type == StructListType.ELEMENT || Type == StructListType.AREA) add(q.PlateManager);
             if (Type == StructListType.LINE) add(q.csc);
             return r;
         }
