@@ -30,8 +30,8 @@ namespace ZenviNia {
       SAPFrame elem;
       double scale = GGRhino.GGRhino.convFromCAD();
       int loFrameID = gModel.ModelRegistry.FrameManager.cgu(Math.Max(1, mAttributes.mLowID));
-      SAPSectLink secl = gModel.ModelRegistry.crr[loPropID] as SAPSectLink;
-      SAPSectTendon sect = gModel.ModelRegistry.crr[loPropID] as SAPSectTendon;
+      SAPSectLink secl = gModel.ModelRegistry.SectionManager[loPropID] as SAPSectLink;
+      SAPSectTendon sect = gModel.ModelRegistry.SectionManager[loPropID] as SAPSectTendon;
       bool isLink = secl != null;
       bool isTendon = sect != null;
       if (isLink)
@@ -163,7 +163,7 @@ namespace ZenviNia {
       else
         elem.rfl = angle;
       elem.esd = mAttributes.mCardinal;
-      SAPSect sf = gModel.ModelRegistry.crr[loPropID];
+      SAPSect sf = gModel.ModelRegistry.SectionManager[loPropID];
       // A centroid cardinal point is replaced by the one derived from the section's integration
       // points whenever those are not centroid.
       if (sf != null && mAttributes.mCardinal == SAPSect.Cardinal.CENTROID && sf.IP != ggPropSec.IntegrationPoints.CENTROID)
@@ -332,7 +332,7 @@ namespace ZenviNia {
           raised.ForEach(n => n.cnt -= 1);
           return ret;
         }
-        ret = new ZenviNia.Structure.StructLine(gModel.ModelRegistry.csc.cgu(Math.Max(1, atts.mLoID)));
+        ret = new ZenviNia.Structure.StructLine(gModel.ModelRegistry.LineManager.cgu(Math.Max(1, atts.mLoID)));
         ret.cms = new int[] { oNodeID, tNodeID };
         gModel.ModelRegistry.ctz(ret);
         return ret;
@@ -340,7 +340,7 @@ namespace ZenviNia {
       return null;
     }
     public static IStructLine duplicateLine(IStructLine line) {
-      ZenviNia.Structure.StructLine l = gModel.ModelRegistry.csc[line.ID];
+      ZenviNia.Structure.StructLine l = gModel.ModelRegistry.LineManager[line.ID];
       return l == null ? new ZenviNia.Structure.StructLine(line) : new ZenviNia.Structure.StructLine(l);
     }
     public static void releaseCurve(int id) {
@@ -399,7 +399,7 @@ namespace ZenviNia {
     /// </summary>
     public static List<SAPArea> MeshGenFE(string prop, Mesh mesh, double tol, out List<StructNode> nodes, bool triangulate) {
       Mesh mesh2 = new Mesh();
-      Struct2DProp prop2d = gModel.ModelRegistry.crs.establishByName(prop);
+      Struct2DProp prop2d = gModel.ModelRegistry.Prop2DManager.establishByName(prop);
       StructFiniteElemAtts atts = new StructFiniteElemAtts(1, "", 1, Color.Empty, false, 1, null, null, tol, 0);
       return MeshGenFE(new List<int>() { prop2d.cxb }, mesh, atts, out nodes, triangulate, null, null, null, out mesh2);
     }
@@ -526,8 +526,8 @@ namespace ZenviNia {
       elem2.__nd569f65ac7be64108c26cf33(StructureModel.cqj.cvf.LayerIndex);
       if (StructureModel.cqi.aim) {
         // A section missing from this model is copied from the model the element came from.
-        if (gModel.ModelRegistry.crr[elem2.dif] == null)
-          gModel.ModelRegistry.crr.Add(new SAPSect((StructPropSec)((elem as StructElem)?.Registry ?? gModel.ModelRegistry).crr[elem2.dif]));
+        if (gModel.ModelRegistry.SectionManager[elem2.dif] == null)
+          gModel.ModelRegistry.SectionManager.Add(new SAPSect((StructPropSec)((elem as StructElem)?.Registry ?? gModel.ModelRegistry).SectionManager[elem2.dif]));
         elem2.__n63af4b98098c7671d356ce63(rhinoDoc);
       }
       GGRhinoUtil.Instance.ank.aqr = b;
@@ -536,7 +536,7 @@ namespace ZenviNia {
     #region Line
     public static Guid bakeLine(RhinoDoc rhinoDoc, IStructLine elem) {
       bool b = GGRhinoUtil.Instance.ank.aqw();
-      StructLine c = gModel.ModelRegistry.csc[elem.ID];
+      StructLine c = gModel.ModelRegistry.LineManager[elem.ID];
       StructLine elem2 = c;
       if (elem2 == null) {
         elem2 = new ZenviNia.Structure.StructLine(elem);

@@ -140,10 +140,10 @@ namespace ZenviNia
             }
             // The constraint ID is also put into its name, for example "ConLoc7 " followed by the
             // given name.
-            int loParentID = gModel.ModelRegistry.cth.cgu(1);
+            int loParentID = gModel.ModelRegistry.ConstraintManager.cgu(1);
             SAPConstraintLocal constraint = new SAPConstraintLocal("ConLoc" + loParentID.ToString() + " " + name, group, x, y, z, xx, yy, zz);
             constraint.cxb = loParentID;
-            gModel.ModelRegistry.cth.Add(constraint);
+            gModel.ModelRegistry.ConstraintManager.Add(constraint);
             return constraint;
         }
         public static StructConstraint allocateConstraint(string name, IStructList group, SAPConstraintDiaphragm.AXIS axis, IStructAxis coordSys, bool replace)
@@ -156,10 +156,10 @@ namespace ZenviNia
             }
             // The constraint ID is also put into its name, for example "ConDia7 " followed by the
             // given name.
-            int loParentID = gModel.ModelRegistry.cth.cgu(1);
+            int loParentID = gModel.ModelRegistry.ConstraintManager.cgu(1);
             SAPConstraintDiaphragm constraint = new SAPConstraintDiaphragm("ConDia" + loParentID.ToString() + " " + name, group, axis, coordSys, replace);
             constraint.cxb = loParentID;
-            gModel.ModelRegistry.cth.Add(constraint);
+            gModel.ModelRegistry.ConstraintManager.Add(constraint);
             return constraint;
         }
         #endregion
@@ -170,19 +170,19 @@ namespace ZenviNia
             SAPSectionCut sectioncut = new SAPSectionCut(0, name, group, cutsurface, localaxis);
             int id = sectioncut.cxb;
             // The ID from the constructor is kept only when it is positive and not already taken
-            // in ctd. Otherwise a new one is drawn starting from 1.
-            if (id <= 0 || gModel.ModelRegistry.ctd[sectioncut.ID] != null)
-                sectioncut.cxb = gModel.ModelRegistry.ctd.cgu(1);
+            // in SectionCutManager. Otherwise a new one is drawn starting from 1.
+            if (id <= 0 || gModel.ModelRegistry.SectionCutManager[sectioncut.ID] != null)
+                sectioncut.cxb = gModel.ModelRegistry.SectionCutManager.cgu(1);
             // An invalid direction vector leaves the section cut at its default orientation.
             if(direction.IsValid)
             sectioncut.fan(direction, 0);
-            gModel.ModelRegistry.ctd.Add(sectioncut);
+            gModel.ModelRegistry.SectionCutManager.Add(sectioncut);
             return sectioncut;
 
         }
         public static void releaseSectionCut(int id)
         {
-            gModel.ModelRegistry.ctd.cgw(id);
+            gModel.ModelRegistry.SectionCutManager.cgw(id);
         }
         #endregion
         #region AreaElements
@@ -277,7 +277,7 @@ namespace ZenviNia
         {
             // The property is looked up or created by name. The orientation vector is passed as
             // unset, so only orientNode and orientAngle orient the element.
-            Struct2DProp p = gModel.ModelRegistry.crs.establishByName(prop);
+            Struct2DProp p = gModel.ModelRegistry.Prop2DManager.establishByName(prop);
             return allocateFE(p.cxb, groupID, nodeIDOne, nodeIDTwo, nodeIDThree, nodeIDFour,pt1,pt2,pt3,pt4, orientNode, Vector3d.Unset, orientAngle,ref triAdditional,lowNodeID,lowElemID,triangulate, dummy);
         }
         #endregion
@@ -289,14 +289,14 @@ namespace ZenviNia
             {
                 SAPGridLine line = null;
                 // The grid line ID is requested starting from loID.
-                int loInc = gModel.ModelRegistry.crz.cgu(loID);
+                int loInc = gModel.ModelRegistry.GridLineManager.cgu(loID);
                 // General grid lines are defined by the curve alone. The other types use the
                 // coordinate cOrd.
                 if (type == SAPGridLine.GRIDLINETYPE.General)
                     line = new SAPGridLine(loInc, name, axisID, curve);
                 else
                     line = new SAPGridLine(loInc, name, axisID, type, cOrd, curve);
-                gModel.ModelRegistry.crz.Add(line);
+                gModel.ModelRegistry.GridLineManager.Add(line);
                 return line;
             }
             catch (Exception e)
@@ -310,16 +310,16 @@ namespace ZenviNia
 
         public static void releaseGridLine(int id)
         {
-            gModel.ModelRegistry.crz.cgw(id);
+            gModel.ModelRegistry.GridLineManager.cgw(id);
         }
         /// <summary>
-        /// Only SAP grid lines on the given axis are returned. Other grid line kinds in crz are
+        /// Only SAP grid lines on the given axis are returned. Other grid line kinds in GridLineManager are
         /// ignored.
         /// </summary>
         public static List<SAPGridLine> retrieveGridLines(int axisID)
         {
             List<SAPGridLine> ret = new List<SAPGridLine>();
-            foreach (StructGridLine line in gModel.ModelRegistry.crz)
+            foreach (StructGridLine line in gModel.ModelRegistry.GridLineManager)
             {
                 SAPGridLine sapLine = line as SAPGridLine;
                 if (sapLine != null)
@@ -338,8 +338,8 @@ namespace ZenviNia
                 // whose message is printed.
                 if (plane.IsValid)
                 {
-                    SAPGridAxis axis = new SAPGridAxis(gModel.ModelRegistry.csf.cgu(loID), name, type, plane, upstory, lowstory);
-                    gModel.ModelRegistry.csf.Add(axis);
+                    SAPGridAxis axis = new SAPGridAxis(gModel.ModelRegistry.AxisManager.cgu(loID), name, type, plane, upstory, lowstory);
+                    gModel.ModelRegistry.AxisManager.Add(axis);
                     return axis;
                 }
             }
@@ -371,16 +371,16 @@ namespace ZenviNia
             allocateModel();
             // The mass source keeps its own ID as the lower bound, raised to at least 1, and the
             // ID actually assigned is written back and returned.
-            ms.cxb = gModel.ModelRegistry.ctc.cgu(Math.Max(ms.cxb, 1));
+            ms.cxb = gModel.ModelRegistry.MassSourceManager.cgu(Math.Max(ms.cxb, 1));
             // A mass source marked as a reference gets EXTERNAL status.
             if (isReference)
                 ms.Status = StructObj.STATUS.EXTERNAL;
-            gModel.ModelRegistry.ctc.Add(ms);
+            gModel.ModelRegistry.MassSourceManager.Add(ms);
             return ms.cxb;
         }
         public static void releaseMassSource(int id)
         {
-            gModel.ModelRegistry.ctc.cgw(id);
+            gModel.ModelRegistry.MassSourceManager.cgw(id);
         }
         #endregion
         #region Load
@@ -403,9 +403,9 @@ namespace ZenviNia
             allocateModel();
             List<StructLoad> loads = new List<StructLoad>();
             int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
-            // The list definition is expanded into individual element IDs against cti. An empty
+            // The list definition is expanded into individual element IDs against ListManager. An empty
             // expansion returns an empty list and adds no loads.
-            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.cti);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.ListManager);
             for (int i = 0; i < ids.Count; i++)
             {
                 StructLoad load = new SAPLoadAreaUniform(ids[i], lc.cxb, val, axisRef, projected, axis);
@@ -449,7 +449,7 @@ namespace ZenviNia
             }
             List<StructLoad> loads = new List<StructLoad>();
             int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
-            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.cti);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.ListManager);
             for (int i = 0; i < ids.Count; i++)
             {
                 StructLoad load = new SAPLoadAreaToFrame(ids[i], lc.cxb, val, twoWay, axisRef, projected, axis);
@@ -479,7 +479,7 @@ namespace ZenviNia
         {
             List<StructLoad> loads = new List<StructLoad>();
             int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
-            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.cti);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.ListManager);
             for (int i = 0; i < ids.Count; i++)
             {
                 StructLoad load = new SAPLoadWindPressure(ids[i], lc.cxb, Cp, windward);
@@ -518,27 +518,27 @@ namespace ZenviNia
 
             // Every existing section ID from 1 to the last one is scanned. A case-insensitive name
             // clash throws before any section is created.
-            int id = gModel.ModelRegistry.crr.Last + 1;
+            int id = gModel.ModelRegistry.SectionManager.Last + 1;
 
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             double scale = GGRhino.GGRhino.mScaleFromCAD;
             for (int i = 1; i < id; i++)
             {
-                SAPSect sap = gModel.ModelRegistry.crr[i];
+                SAPSect sap = gModel.ModelRegistry.SectionManager[i];
                 if (sap == null)
                     continue;
                 if (String.Compare(sap.cxd, name, true) == 0)
                     throw new Exception("SAPSection property number:  " + i.ToString() + " - equals name:  " + name);
             }
             // The section number is requested starting from prms.dsd.
-            int num = gModel.ModelRegistry.crr.chh(prms.dsd);
+            int num = gModel.ModelRegistry.SectionManager.chh(prms.dsd);
             SAPSectDesignerProp sapsd = null;
             // Without shapes no section is made and null is returned.
             if (shapes.Count > 0)
             {
                 sapsd = new SAPSectDesignerProp(num, name, material, (SAPSectDesignerProp.DesignType)designtype, prms, shapes);
                 sapsd.drc.dvl =false ;
-                gModel.ModelRegistry.crr.Add(sapsd);
+                gModel.ModelRegistry.SectionManager.Add(sapsd);
             }
             return sapsd;
         }
@@ -554,21 +554,21 @@ namespace ZenviNia
                 StructBaseProperties bp = StructBaseProperties.Parse(name);
                 if (bp != null) name = bp.Title;
             }
-            SAPSect sap = new SAPSect(gModel.ModelRegistry.crr.chh(1), name, material);
+            SAPSect sap = new SAPSect(gModel.ModelRegistry.SectionManager.chh(1), name, material);
             sap.Status = StructObj.STATUS.EXTERNAL;
             // When drw accepts the profile, only the file name is stored. Otherwise the raw
             // profile is stored, unless it is null, in which case nothing is added.
             if (sap.drw(profile, name, 1))
             {
                 sap.fcf = filename;
-                gModel.ModelRegistry.crr.Add(sap);
+                gModel.ModelRegistry.SectionManager.Add(sap);
                 return sap;
             }
             StructBaseProperties chkProfile = profile;
             if (chkProfile == null)
                 return null;
             sap.dqm = chkProfile;
-            gModel.ModelRegistry.crr.Add(sap);
+            gModel.ModelRegistry.SectionManager.Add(sap);
             return sap;
             
         }
@@ -601,13 +601,13 @@ namespace ZenviNia
             if (chkProfile == null && string.IsNullOrEmpty(filename))
                 return null;
             
-            SAPSect sap = new SAPSect(gModel.ModelRegistry.crr.chh(1), name, material);
+            SAPSect sap = new SAPSect(gModel.ModelRegistry.SectionManager.chh(1), name, material);
             sap.Name = name;
             sap.dqm = chkProfile;
             sap.dqt = false;
             sap.dqu = name;
             sap.fcf = filename;
-            gModel.ModelRegistry.crr.Add(sap);
+            gModel.ModelRegistry.SectionManager.Add(sap);
             return sap;
         }
 

@@ -397,9 +397,9 @@ namespace ZenviNia
                 // argument is ignored, since every axis is made Cartesian.
                 if (plane.IsValid)
                 {
-                    int loC = gModel.ModelRegistry.csf.cgu(loID);
+                    int loC = gModel.ModelRegistry.AxisManager.cgu(loID);
                     StructAxis axis = new StructAxis(loC, "Local axis " + loC.ToString() + " " + name, STRUCTAXISTYPE.CART, plane);
-                    gModel.ModelRegistry.csf.Add(axis);
+                    gModel.ModelRegistry.AxisManager.Add(axis);
                     return axis;
                 }
             }
@@ -412,7 +412,7 @@ namespace ZenviNia
         /// <param name="id">ID of the axis to remove</param>
         public static void releaseAxis(int id)
         {
-            gModel.ModelRegistry.csf.cgw(id, false);
+            gModel.ModelRegistry.AxisManager.cgw(id, false);
         }
 
         /// <summary>
@@ -425,9 +425,9 @@ namespace ZenviNia
             int index = st.cxb;
             // The stage keeps its own index only when that index is positive and no stage is
             // already stored under its ID. Otherwise it gets the first free index from 1 upward.
-            if (index <= 0 || gModel.ModelRegistry.csk[st.ID] != null)
-                st.cxb = gModel.ModelRegistry.csk.cgu(1);
-            gModel.ModelRegistry.csk.Add(st);
+            if (index <= 0 || gModel.ModelRegistry.StageManager[st.ID] != null)
+                st.cxb = gModel.ModelRegistry.StageManager.cgu(1);
+            gModel.ModelRegistry.StageManager.Add(st);
             return st.cxb;
         }
 
@@ -437,7 +437,7 @@ namespace ZenviNia
         /// <param name="id">ID of the stage to release</param>
         public static void releaseStage(int id)
         {
-            gModel.ModelRegistry.csk.cgw(id, false);
+            gModel.ModelRegistry.StageManager.cgw(id, false);
         }
         /// <summary>
         /// Allocates a StructList to the model
@@ -458,7 +458,7 @@ namespace ZenviNia
             {
                 // The search for a free index always starts at 1 or higher, even when loiD is zero
                 // or negative.
-                int index = gModel.ModelRegistry.cti.cgu(Math.Max(1, loiD));
+                int index = gModel.ModelRegistry.ListManager.cgu(Math.Max(1, loiD));
                 string title = name;
                 // An empty name is replaced with a generated title based on the allocated index,
                 // for example "Struct List 7".
@@ -469,7 +469,7 @@ namespace ZenviNia
                 sList.cxh = col;
                 if (slo != null)
                     sList.dcj = slo;
-                gModel.ModelRegistry.cti.Add(sList);
+                gModel.ModelRegistry.ListManager.Add(sList);
             }
             return sList;
         }
@@ -482,7 +482,7 @@ namespace ZenviNia
         public static List<int> expandList(Structure.StructLists.StructList list)
         {
             amp();
-            return list.dcu(gModel.ModelRegistry.cti);
+            return list.dcu(gModel.ModelRegistry.ListManager);
         }
 
         /// <summary>
@@ -491,7 +491,7 @@ namespace ZenviNia
         /// <param name="id">Id of the supplied struct list</param>
         public static void releaseList(int id)
         {
-            gModel.ModelRegistry.cti.cgw(id, false);
+            gModel.ModelRegistry.ListManager.cgw(id, false);
         }
         /// <summary>
         /// Adds a copy of the list with the supplied id to the model
@@ -499,9 +499,9 @@ namespace ZenviNia
         /// <param name="id">Id of the list to bake</param>
         public static void bakeList(int id)
         {
-            var list = gModel.ModelRegistry.cti[id];
+            var list = gModel.ModelRegistry.ListManager[id];
             if (list != null)
-                gModel.ModelRegistry.cti.Add(new Structure.StructLists.StructList(list.cxb, list.cxd, list.Type, list.dcf, gModel));
+                gModel.ModelRegistry.ListManager.Add(new Structure.StructLists.StructList(list.cxb, list.cxd, list.Type, list.dcf, gModel));
         }
         /// <summary>
         /// Opens the supplied path in the model
@@ -602,7 +602,7 @@ namespace ZenviNia
             SAP.SAPLoadCase analysisCase = ac;
             int index = gModel.ModelRegistry.LoadCaseManager.cgu(Math.Max(1, ac.cxb));
             analysisCase.cxb = index;
-            Structure.StructLoads.StructTask task = gModel.ModelRegistry.css[ac.egy];
+            Structure.StructLoads.StructTask task = gModel.ModelRegistry.TaskManager[ac.egy];
             // A case whose task cannot be found is still added to the model, just not to any task.
             if (task != null)
                 task.egg.Add(ac);
@@ -723,7 +723,7 @@ namespace ZenviNia
             int index = gModel.ModelRegistry.LoadManager.cgu(1);
             // The list definition is expanded into plain node IDs using the model's lists, so
             // nested list references become individual nodes.
-            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def, gModel).dcu(gModel.ModelRegistry.cti);
+            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def, gModel).dcu(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
                 hj ld = new hj(lc.cxb, n, dir, moment);
@@ -769,7 +769,7 @@ namespace ZenviNia
         {
             List<Structure.StructLoads.StructLoad> loadList = new List<Structure.StructLoads.StructLoad>();
             int index = gModel.ModelRegistry.LoadManager.cgu(1);
-            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.ELEMENT, elems.Def, gModel).dcu(gModel.ModelRegistry.cti);
+            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.ELEMENT, elems.Def, gModel).dcu(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
                 Structure.StructLoads.StructLoad loadArea = new hp(n, lc.cxb, val, face);
@@ -835,7 +835,7 @@ namespace ZenviNia
         {
             amp();
             List<Structure.StructLoads.StructLoad> list = new List<Structure.StructLoads.StructLoad>();
-            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def).dcu(gModel.ModelRegistry.cti);
+            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def).dcu(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
                 // Each displacement searches for a free ID from 1 again, after the previous one

@@ -39,11 +39,11 @@ namespace ZenviNia
          initialiseConfig();
          // cgu picks a free id starting from the preferred one, so the returned property may carry
          // a different id from loid.
-         int id = gModel.ModelRegistry.cse.cgu(loid);
+         int id = gModel.ModelRegistry.SpringManager.cgu(loid);
          // The three-way AXIALTYPE choice maps to the matching TYPE; any value other than LINEAR
          // or COMPRESSION becomes TENSION.
          StructPropSpring p = new StructPropSpring(id, string.IsNullOrEmpty(name) ? "SpringProp" + id.ToString() : name, col, axis, type == StructPropSpring.AXIALTYPE.LINEAR ? StructPropSpring.TYPE.LINEAR : (type == StructPropSpring.AXIALTYPE.COMPRESSION ? StructPropSpring.TYPE.COMPRESSION : StructPropSpring.TYPE.TENSION), stiffness, damping);
-         gModel.ModelRegistry.cse.Add(p);
+         gModel.ModelRegistry.SpringManager.Add(p);
          return p;
       }
       /// <summary>
@@ -61,11 +61,11 @@ namespace ZenviNia
       public static StructObj allocateSpringProp(int loid, string name, Color col, int axis, bool translational, double x, double y, double z, double damping)
       {
          initialiseConfig();
-         int id = gModel.ModelRegistry.cse.cgu(loid);
+         int id = gModel.ModelRegistry.SpringManager.cgu(loid);
          // Zeros are passed into the alternating slots next to each stiffness, so only x, y and z
          // are set.
          StructPropSpring p = new StructPropSpring(id, string.IsNullOrEmpty(name) ? "SpringProp" + id.ToString() : name, col, axis, translational, 0, x, 0, y, 0, z, damping);
-         gModel.ModelRegistry.cse.Add(p);
+         gModel.ModelRegistry.SpringManager.Add(p);
          return p;
       }
       /// <summary>
@@ -84,11 +84,11 @@ namespace ZenviNia
       public static StructObj allocateSpringPropGeneral(int loid, string name, Color col, int axis, double x, double y, double z, double xx, double yy, double zz, double damping)
       {
          initialiseConfig();
-         int id = gModel.ModelRegistry.cse.cgu(loid);
+         int id = gModel.ModelRegistry.SpringManager.cgu(loid);
          // Only the six main stiffnesses are set; each alternating slot is zero, so there is no
          // coupling between directions.
          StructPropSpring p = new StructPropSpring(id, string.IsNullOrEmpty(name) ? "SpringProp" + id.ToString() : name, col, axis, StructPropSpring.TYPE.GENERAL, x, 0, y, 0, z, 0, xx, 0, yy, 0, zz, 0, damping);
-         gModel.ModelRegistry.cse.Add(p);
+         gModel.ModelRegistry.SpringManager.Add(p);
          return p;
       }
       /// <summary>
@@ -97,7 +97,7 @@ namespace ZenviNia
       /// <param name="id">ID of the SpringProp to release</param>
       public static void releaseSpringProperty(int id)
       {
-         gModel.ModelRegistry.cse.cgw(id, false);
+         gModel.ModelRegistry.SpringManager.cgw(id, false);
       }
       /// <summary>
       /// Allocates a StructMaterial to the model, the ID of the StructMaterial will be changed if the ID is already in use
@@ -111,8 +111,8 @@ namespace ZenviNia
          // An id of 0 means no id was chosen, and a free one is found starting from 1; a non-zero
          // id is added unchanged.
          if (id == 0)
-            sm.cxb = gModel.ModelRegistry.csj.cgu(1);
-         gModel.ModelRegistry.csj.Add(sm);
+            sm.cxb = gModel.ModelRegistry.MaterialManager.cgu(1);
+         gModel.ModelRegistry.MaterialManager.Add(sm);
          if (isReference)
              sm.Status = StructObj.STATUS.EXTERNAL;
           return sm.cxb;
@@ -124,15 +124,15 @@ namespace ZenviNia
       /// <param name="id">ID of the StructMaterial to release</param>
       public static void releaseMaterial(int id)
       {
-         gModel.ModelRegistry.csj.cgw(id, false);
+         gModel.ModelRegistry.MaterialManager.cgw(id, false);
       }
       public static int allocate2dProp(SAPShell p, int loID)
       {
          initialiseConfig();
          // The preferred id is replaced by a free one, and the shell's own id is overwritten.
-         int id = gModel.ModelRegistry.crs.cgu(loID);
+         int id = gModel.ModelRegistry.Prop2DManager.cgu(loID);
          p.cxb = id;
-         gModel.ModelRegistry.crs.Add(p);
+         gModel.ModelRegistry.Prop2DManager.Add(p);
          return id;
       }
       public static void allocate2dProp(SAPShell p)
@@ -141,8 +141,8 @@ namespace ZenviNia
          int id = p.cxb;
          // Same rule as allocateMaterial: only an id of 0 gets a new one.
          if (id == 0)
-            p.cxb = gModel.ModelRegistry.crs.cgu(1);
-         gModel.ModelRegistry.crs.Add(p);
+            p.cxb = gModel.ModelRegistry.Prop2DManager.cgu(1);
+         gModel.ModelRegistry.Prop2DManager.Add(p);
       }
       /// <summary>
       /// Creates a reference 2dProp
@@ -151,11 +151,11 @@ namespace ZenviNia
       public static SAPShell allocate2dPropByRef(string name)
       {
          initialiseConfig();
-         SAPShell p = new SAPShell(gModel.ModelRegistry.crs.cgu(1), name);
+         SAPShell p = new SAPShell(gModel.ModelRegistry.Prop2DManager.cgu(1), name);
          // Marked external so the property refers to a definition in the analysis model rather
          // than one generated here.
          p.Status = StructObj.STATUS.EXTERNAL;
-         gModel.ModelRegistry.crs.Add(p);
+         gModel.ModelRegistry.Prop2DManager.Add(p);
          return p;
       }
       /// <summary>
@@ -164,7 +164,7 @@ namespace ZenviNia
       /// <param name="id">ID of the SAP2dProp to release</param>
       public static void release2dProp(int id)
       {
-         gModel.ModelRegistry.crs.cgw(id, false);
+         gModel.ModelRegistry.Prop2DManager.cgw(id, false);
       }
       /// <summary>
       /// Releases a SAP3dProp from the model
@@ -172,7 +172,7 @@ namespace ZenviNia
       /// <param name="id">ID of the SAP3dProp to release</param>
       public static void release3dProp(int id)
       {
-         gModel.ModelRegistry.ctb.cgw(id, false);
+         gModel.ModelRegistry.SolidPropManager.cgw(id, false);
       }
       /// <summary>
       /// Releases a SAPSolid from the model
@@ -182,7 +182,7 @@ namespace ZenviNia
       {
          // Indexer lookup may return null for an unknown id; the null check below covers that
          // case, so a missing solid is not an error here.
-         SAPSolid s = gModel.ModelRegistry.cta[id];
+         SAPSolid s = gModel.ModelRegistry.SolidManager[id];
          List<int> ids = new List<int>();
          if (s != null)
          {
@@ -587,10 +587,10 @@ namespace ZenviNia
                amo();
             throw new Exception("Not available under ETABS " + ae.amh);
          }
-         int id = gModel.ModelRegistry.crr.chh(1);
+         int id = gModel.ModelRegistry.SectionManager.chh(1);
          SAPAutoSelect asp = new SAPAutoSelect(name, candidates, initialIndex, notes, type);
          asp.cxb = id;
-         gModel.ModelRegistry.crr.Add(asp);
+         gModel.ModelRegistry.SectionManager.Add(asp);
          return asp;
       }
 

@@ -104,7 +104,7 @@ namespace ZenviNia {
     /// Returns the StructObj objects of the StructureList with the id provided within the active Structure Model
     /// </summary>
     public static List<StructObj> GetListElements(int id) {
-      StructLists.StructList sl = gModel.ModelRegistry.cti[id];
+      StructLists.StructList sl = gModel.ModelRegistry.ListManager[id];
       if (sl == null) return new List<StructObj>();
       return sl.dct();
     }
@@ -292,10 +292,10 @@ namespace ZenviNia {
     public static void releaseConstraint(List<int> ids) {
       // Each id is released in the order given; a null list throws.
       foreach (int i in ids)
-        gModel.ModelRegistry.cth.cgw(i, false);
+        gModel.ModelRegistry.ConstraintManager.cgw(i, false);
     }
     public static void releaseConstraint(int id) {
-      gModel.ModelRegistry.cth.cgw(id, false);
+      gModel.ModelRegistry.ConstraintManager.cgw(id, false);
     }
 
     /// <summary>
@@ -361,7 +361,7 @@ namespace ZenviNia {
       return result;
     }
     public static void releasePoint(int id) {
-      StructNode n = gModel.ModelRegistry.csd[id];
+      StructNode n = gModel.ModelRegistry.PointManager[id];
       // A point is removed only when both of its reference collections are empty; points still in
       // use are left untouched.
       if (n != null && n.cnp.Count == 0 && n.cns.Count == 0)
@@ -372,7 +372,7 @@ namespace ZenviNia {
         gModel.ModelRegistry.cuf(n, false);
     }
     public static IStructNode duplicatePoint(IStructNode node) {
-      StructNode n = gModel.ModelRegistry.csd[node.ID];
+      StructNode n = gModel.ModelRegistry.PointManager[node.ID];
       if (n == null)
         return new StructNode(node);
       return new StructNode(n);
@@ -380,7 +380,7 @@ namespace ZenviNia {
     public static Guid bakePoint(Rhino.RhinoDoc rhinoDoc, IStructNode node) {
       bool changesSuppressed = GGRhinoUtil.Instance.ank.aqw();
       GGRhinoUtil.Instance.ank.arg();
-      StructNode n = gModel.ModelRegistry.csd[node.ID];
+      StructNode n = gModel.ModelRegistry.PointManager[node.ID];
       if (n == null) {
         n = new StructNode(node);
         gModel.ModelRegistry.cuc(n);

@@ -217,7 +217,7 @@ namespace ZenviNia.Ifc
                     int[] ids = sm.Corners.Select(c => nodes[c].cxb).Distinct().ToArray();
                     if (ids.Length < 3) continue;
                     foreach (int id in ids) r.NodeManager[id].cnt++;
-                    int prop = sm.Prop == null ? 0 : r.crs.establishByName(sm.Prop).cxb;
+                    int prop = sm.Prop == null ? 0 : r.Prop2DManager.establishByName(sm.Prop).cxb;
                     r.cty(new SAPArea(r.PlateManager.cgu(1), prop, ids) { Name = sm.Name ?? "" });
                 }
             }
@@ -227,13 +227,13 @@ namespace ZenviNia.Ifc
         {
             if (profile == null) return 0;
             string name = (string)profile.Attributes()[1];
-            SAPSect sec = r.crr.getByName(name);
+            SAPSect sec = r.SectionManager.getByName(name);
             if (sec == null)
             {
-                StructMaterial mat = material == null ? null : r.csj.getByName(material);
+                StructMaterial mat = material == null ? null : r.MaterialManager.getByName(material);
                 if (mat == null && material != null)
-                    r.csj.Add(mat = new StructMaterial(r.csj.cgu(1), material));
-                r.crr.Add(sec = new SAPSect(r.crr.chh(1), name, mat) { dqm = DatabaseIfc.Profile(profile, s) });
+                    r.MaterialManager.Add(mat = new StructMaterial(r.MaterialManager.cgu(1), material));
+                r.SectionManager.Add(sec = new SAPSect(r.SectionManager.chh(1), name, mat) { dqm = DatabaseIfc.Profile(profile, s) });
                 sec.dqt = sec.dqm != null;
             }
             return sec.cxb;

@@ -22,27 +22,27 @@ namespace ZenviNia.Structure
         readonly List<StructMgr> all = new List<StructMgr>();
         public double cry = 0.001;
         public readonly StructMgr<SAPNode> NodeManager;
-        public readonly StructMgr<StructNode> csd;
-        public readonly StructMgr<StructLine> csc;
+        public readonly StructMgr<StructNode> PointManager;
+        public readonly StructMgr<StructLine> LineManager;
         public readonly StructMgr<SAPFrame> FrameManager;
         public readonly StructMgr<SAPArea> PlateManager;
-        public readonly StructMgr<SAPSolid> cta;
-        public readonly StructMgr<StructObj> ctb;
-        public readonly StructMgr<SAPSect> crr;
-        public readonly StructMgr<Struct2DProp> crs;
-        public readonly StructMgr<StructPropSpring> cse;
-        public readonly StructMgr<StructMaterial> csj;
-        public readonly StructMgr<StructList> cti;
-        public readonly StructMgr<StructConstraint> cth;
-        public readonly StructMgr<StructAxis> csf;
-        public readonly StructMgr<StructGridLine> crz;
-        public readonly StructMgr<StructStage> csk;
-        public readonly StructMgr<SAPMassSource> ctc;
+        public readonly StructMgr<SAPSolid> SolidManager;
+        public readonly StructMgr<StructObj> SolidPropManager;
+        public readonly StructMgr<SAPSect> SectionManager;
+        public readonly StructMgr<Struct2DProp> Prop2DManager;
+        public readonly StructMgr<StructPropSpring> SpringManager;
+        public readonly StructMgr<StructMaterial> MaterialManager;
+        public readonly StructMgr<StructList> ListManager;
+        public readonly StructMgr<StructConstraint> ConstraintManager;
+        public readonly StructMgr<StructAxis> AxisManager;
+        public readonly StructMgr<StructGridLine> GridLineManager;
+        public readonly StructMgr<StructStage> StageManager;
+        public readonly StructMgr<SAPMassSource> MassSourceManager;
         public readonly StructMgr<ResponseSpectra> ResponseSpectraManager;
-        public readonly StructMgr<SAPSectionCut> ctd;
+        public readonly StructMgr<SAPSectionCut> SectionCutManager;
         public readonly StructMgr<SAPLoadPattern> LoadPatternManager;
         public readonly StructMgr<SAPLoadCase> LoadCaseManager;
-        public readonly StructMgr<StructTask> css;
+        public readonly StructMgr<StructTask> TaskManager;
         public readonly StructMgr<StructLoadCaseCombination> LoadCaseCombinationManager;
         public readonly StructMgr<StructLoad> LoadManager;
 
@@ -50,27 +50,27 @@ namespace ZenviNia.Structure
         {
             mModel = model;
             NodeManager = mk<SAPNode>();
-            csd = mk<StructNode>();
-            csc = mk<StructLine>();
+            PointManager = mk<StructNode>();
+            LineManager = mk<StructLine>();
             FrameManager = mk<SAPFrame>();
             PlateManager = mk<SAPArea>();
-            cta = mk<SAPSolid>();
-            ctb = mk<StructObj>();
-            crr = mk<SAPSect>();
-            crs = mk<Struct2DProp>((id, name) => new SAPShell(id, name));
-            cse = mk<StructPropSpring>();
-            csj = mk<StructMaterial>();
-            cti = mk<StructList>();
-            cth = mk<StructConstraint>();
-            csf = mk<StructAxis>();
-            crz = mk<StructGridLine>();
-            csk = mk<StructStage>();
-            ctc = mk<SAPMassSource>();
+            SolidManager = mk<SAPSolid>();
+            SolidPropManager = mk<StructObj>();
+            SectionManager = mk<SAPSect>();
+            Prop2DManager = mk<Struct2DProp>((id, name) => new SAPShell(id, name));
+            SpringManager = mk<StructPropSpring>();
+            MaterialManager = mk<StructMaterial>();
+            ListManager = mk<StructList>();
+            ConstraintManager = mk<StructConstraint>();
+            AxisManager = mk<StructAxis>();
+            GridLineManager = mk<StructGridLine>();
+            StageManager = mk<StructStage>();
+            MassSourceManager = mk<SAPMassSource>();
             ResponseSpectraManager = mk<ResponseSpectra>();
-            ctd = mk<SAPSectionCut>();
+            SectionCutManager = mk<SAPSectionCut>();
             LoadPatternManager = mk<SAPLoadPattern>();
             LoadCaseManager = mk<SAPLoadCase>();
-            css = mk<StructTask>();
+            TaskManager = mk<StructTask>();
             LoadCaseCombinationManager = mk<StructLoadCaseCombination>((id, name) => new StructLoadCaseCombination(id, name, default(StructLoadCaseCombination.Type), new List<StructAnalysisCase>(), new List<double>(), new List<StructLoadCaseCombination>(), new List<double>(), ""));
             LoadManager = mk<StructLoad>();
             if (src != null)
@@ -92,7 +92,7 @@ namespace ZenviNia.Structure
 
         public SAPNode cto(Point3d p, ref int lo, double tol, out bool isNew) => find(NodeManager, p, ref lo, tol, out isNew, (id, q) => new SAPNode(id, q));
         public SAPNode ctn(Point3d p, ref int lo, out bool isNew) => cto(p, ref lo, mModel.cqe, out isNew);
-        public StructNode ctt(Point3d p, ref int lo, double tol, out bool isNew) => find(csd, p, ref lo, tol, out isNew, (id, q) => new StructNode(id, q));
+        public StructNode ctt(Point3d p, ref int lo, double tol, out bool isNew) => find(PointManager, p, ref lo, tol, out isNew, (id, q) => new StructNode(id, q));
         static T find<T>(StructMgr<T> m, Point3d p, ref int lo, double tol, out bool isNew, Func<int, Point3d, T> make) where T : StructNode
         {
             T n = near(m, p, tol);
@@ -117,8 +117,8 @@ namespace ZenviNia.Structure
             return best;
         }
         public void cub(SAPNode n) => NodeManager.Add(n);
-        public void cuc(StructNode p) => csd.Add(p);
-        public void cuf(StructNode p, bool b) => csd.cgw(p.cxb);
+        public void cuc(StructNode p) => PointManager.Add(p);
+        public void cuf(StructNode p, bool b) => PointManager.cgw(p.cxb);
         public void cui(SAPNode n)
         {
             n.cnt--;
@@ -147,11 +147,11 @@ namespace ZenviNia.Structure
         {
             if (s == null) return;
             reg(s, s.dih, false);
-            if (remove) cta.cgw(s.cxb);
+            if (remove) SolidManager.cgw(s.cxb);
         }
         public void ctz(StructLine l)
         {
-            csc.Add(l);
+            LineManager.Add(l);
             foreach (int id in l.cms)
             {
                 SAPNode n = NodeManager[id];
@@ -160,9 +160,9 @@ namespace ZenviNia.Structure
         }
         public void cuj(int id)
         {
-            StructLine l = csc[id];
+            StructLine l = LineManager[id];
             if (l == null) return;
-            csc.cgw(id);
+            LineManager.cgw(id);
             foreach (int i in l.cms)
             {
                 SAPNode n = NodeManager[i];
@@ -177,9 +177,9 @@ namespace ZenviNia.Structure
             if (g == Guid.Empty) return;
             foreach (SAPFrame f in FrameManager.Where(x => x.Guid == g).ToList()) cuv(f, true);
             foreach (SAPArea a in PlateManager.Where(x => x.Guid == g).ToList()) cuu(a, true);
-            foreach (StructLine l in csc.Where(x => x.Guid == g).ToList()) cuj(l.cxb);
+            foreach (StructLine l in LineManager.Where(x => x.Guid == g).ToList()) cuj(l.cxb);
             foreach (SAPNode n in NodeManager.Where(x => x.Guid == g).ToList()) NodeManager.cgw(n.cxb);
-            foreach (StructNode p in csd.Where(x => x.Guid == g).ToList()) csd.cgw(p.cxb);
+            foreach (StructNode p in PointManager.Where(x => x.Guid == g).ToList()) PointManager.cgw(p.cxb);
         }
     }
 }

@@ -18,8 +18,8 @@ namespace ZenviNia.Structure
 
         public List<List<string>> cbf(List<StructNode> nodes, List<IStructBeam> linElems, List<SAPArea> finElems, List<StructMaterial> mats, List<StructPropSec> sps, List<Struct2DProp> aps, List<StructList> lists, List<SAPLoadPattern> patterns, List<SAPLoadCase> tasks, List<StructLoadCaseCombination> combinations)
         {
-            return new List<List<string>> { fill(nodes, ModelRegistry.NodeManager), fill(linElems, ModelRegistry.FrameManager), fill(finElems, ModelRegistry.PlateManager), fill(mats, ModelRegistry.csj), fill(sps, ModelRegistry.crr),
-                fill(aps, ModelRegistry.crs), fill(lists, ModelRegistry.cti), fill(patterns, ModelRegistry.LoadPatternManager), fill(tasks, ModelRegistry.LoadCaseManager), fill(combinations, ModelRegistry.LoadCaseCombinationManager) };
+            return new List<List<string>> { fill(nodes, ModelRegistry.NodeManager), fill(linElems, ModelRegistry.FrameManager), fill(finElems, ModelRegistry.PlateManager), fill(mats, ModelRegistry.MaterialManager), fill(sps, ModelRegistry.SectionManager),
+                fill(aps, ModelRegistry.Prop2DManager), fill(lists, ModelRegistry.ListManager), fill(patterns, ModelRegistry.LoadPatternManager), fill(tasks, ModelRegistry.LoadCaseManager), fill(combinations, ModelRegistry.LoadCaseCombinationManager) };
         }
 
         static List<string> fill<T, S>(List<T> list, IEnumerable<S> objs) where S : StructObj, T
@@ -49,7 +49,7 @@ namespace ZenviNia.Structure
                 if (f.dih == null || f.dih.Length < 2 || !conns.ContainsKey(f.dih[0]) || !conns.ContainsKey(f.dih[1]))
                     continue;
                 IfcStructuralCurveMember m = new IfcStructuralCurveMember(sam, f.cxd, conns[f.dih[0]], conns[f.dih[1]], f is SAPCable);
-                SAPSect sec = ModelRegistry.crr[f.dif];
+                SAPSect sec = ModelRegistry.SectionManager[f.dif];
                 if (sec == null)
                     continue;
                 m.Profile = db.Profile(sec.cxd, sec.dqm, s);
@@ -62,7 +62,7 @@ namespace ZenviNia.Structure
                 if (a.dih == null || a.dih.Any(id => !conns.ContainsKey(id)))
                     continue;
                 IfcStructuralSurfaceMember m = new IfcStructuralSurfaceMember(sam, a.cxd, a.dih.Select(id => conns[id]).ToArray());
-                Struct2DProp p = ModelRegistry.crs[a.dif];
+                Struct2DProp p = ModelRegistry.Prop2DManager[a.dif];
                 if (p == null)
                     continue;
                 m.Prop = p.cxd;
@@ -77,7 +77,7 @@ namespace ZenviNia.Structure
             DSTV.DatabaseDSTV db = new DSTV.DatabaseDSTV();
             foreach (SAPFrame f in ModelRegistry.FrameManager)
             {
-                SAPSect sec = ModelRegistry.crr[f.dif];
+                SAPSect sec = ModelRegistry.SectionManager[f.dif];
                 SAPNode a = f.dih == null || f.dih.Length < 2 ? null : ModelRegistry.NodeManager[f.dih[0]];
                 SAPNode b = a == null ? null : ModelRegistry.NodeManager[f.dih[1]];
                 if (sec == null || b == null)
@@ -95,7 +95,7 @@ namespace ZenviNia.Structure
             return db;
         }
 
-        string matName(StructPropSec p) => ModelRegistry.csj[p.MATERIALID]?.cxd;
-        string matName(Struct2DProp p) => ModelRegistry.csj[p.MATERIALID]?.cxd;
+        string matName(StructPropSec p) => ModelRegistry.MaterialManager[p.MATERIALID]?.cxd;
+        string matName(Struct2DProp p) => ModelRegistry.MaterialManager[p.MATERIALID]?.cxd;
     }
 }

@@ -39,7 +39,7 @@ namespace ZenviNia.Tests
         {
             StructRegistry q = Reg(4101, P(0, 0, 0), P(2, 0, 0), P(2, 0, 3));
             SAPSect s = new SAPSect(5, "C", null);
-            q.crr.Add(s);
+            q.SectionManager.Add(s);
             Func<int, int, IStructBeam> cable = (a, b) => ggGHUtil.allocateCable(s, a, b, U, U, null, SAPCableType.MaxSag, 4, 0, 0, 0.1, false, false, 1, 1, 0.001);
             IStructBeam c = cable(1, 2);
             cable(2, 3);
@@ -97,10 +97,10 @@ namespace ZenviNia.Tests
             Assert.NotNull(q.NodeManager[2]);
             Assert.DoesNotContain(a1, q.NodeManager[2].cnp);
 
-            q.cta.Add(new SAPSolid(1, 0, new[] { 2, 3, 5 }));
+            q.SolidManager.Add(new SAPSolid(1, 0, new[] { 2, 3, 5 }));
             ggGHUtil.releaseSolid(1);
             ggGHUtil.releaseSolid(7);
-            Assert.Null(q.cta[1]);
+            Assert.Null(q.SolidManager[1]);
             Assert.Equal(3, q.NodeManager.Count);
             ggGHUtil.releaseArea(2);
             ggGHUtil.releaseNode(5);

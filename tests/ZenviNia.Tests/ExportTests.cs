@@ -33,10 +33,10 @@ namespace ZenviNia.Tests
             SAPNode a = Node(r, 0, 0), b = Node(r, 3, 0), c = Node(r, 3, 2), d = Node(r, 0, 2);
             a.cxd = "N1";
             a.cnk = new[] { true, true, true, false, false, false };
-            r.csj.Add(new StructMaterial(1, "S355"));
-            r.crr.Add(new SAPSect(1, "IPE200", r.csj[1]));
-            ggGHUtil.allocateCable(r.crr[1], a.cxb, b.cxb, Point3d.Unset, Point3d.Unset, null, default(SAPCableType), 1, 0, 0, 0, false, false, 1, 1, 0.001);
-            r.cty(new SAPArea(r.PlateManager.cgu(1), r.crs.establishByName("Slab").cxb, new[] { a.cxb, b.cxb, c.cxb, d.cxb }));
+            r.MaterialManager.Add(new StructMaterial(1, "S355"));
+            r.SectionManager.Add(new SAPSect(1, "IPE200", r.MaterialManager[1]));
+            ggGHUtil.allocateCable(r.SectionManager[1], a.cxb, b.cxb, Point3d.Unset, Point3d.Unset, null, default(SAPCableType), 1, 0, 0, 0, false, false, 1, 1, 0.001);
+            r.cty(new SAPArea(r.PlateManager.cgu(1), r.Prop2DManager.establishByName("Slab").cxb, new[] { a.cxb, b.cxb, c.cxb, d.cxb }));
             return r;
         }
 
@@ -53,7 +53,7 @@ namespace ZenviNia.Tests
             Assert.Equal(new[] { 4, 1, 1, 1, 1, 1, 0, 0, 0, 0 }, names.Select(l => l.Count));
             Assert.Equal(new[] { "N1", "Cable1", "S355", "IPE200", "Slab" }, new[] { names[0][0], names[1][0], names[3][0], names[4][0], names[5][0] });
             Assert.IsType<SAPCable>(Assert.Single(beams));
-            Assert.Same(ggGHUtil.gModel.ModelRegistry.crr[1], Assert.Single(secs));
+            Assert.Same(ggGHUtil.gModel.ModelRegistry.SectionManager[1], Assert.Single(secs));
         }
 
         [Fact]
@@ -91,7 +91,7 @@ namespace ZenviNia.Tests
         [Fact]
         public void DstvHeaderHoldsSectionDimensions()
         {
-            SAPSect s = Model(6606).crr[1];
+            SAPSect s = Model(6606).SectionManager[1];
             s.dqm = new StructBaseProperties("IPE200");
             s.cxd = "Column"; // the name tells no shape
             string path = Path.GetTempFileName();
@@ -106,10 +106,10 @@ namespace ZenviNia.Tests
         {
             StructRegistry r = Model(6607);
             ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.N_mm_C;
-            r.crr[1].dqm = StructBaseProperties.Parse("P:BOX 200 100 8");
+            r.SectionManager[1].dqm = StructBaseProperties.Parse("P:BOX 200 100 8");
             var back = new StructureAnalysisModel();
             ggGHUtil.gModel.cbx(ModelView.Ifc4DesignTransfer, null).Project.extractStructureAnalysis(back, null);
-            StructBaseProperties p = back.ModelRegistry.crr.getByName("IPE200").dqm;
+            StructBaseProperties p = back.ModelRegistry.SectionManager.getByName("IPE200").dqm;
             Assert.Equal(StructBaseProperties.Shape.BOX, p.Type);
             Assert.Equal(new[] { 0.2, 0.1, 0.008 }, p.Dims.Select(d => System.Math.Round(d, 9)));
         }
@@ -127,11 +127,11 @@ namespace ZenviNia.Tests
             Assert.Equal(4, r.NodeManager.Count);
             Assert.Equal(new[] { true, true, true, false, false, false }, r.NodeManager.getByName("N1").cnk);
             SAPFrame f = Assert.Single(r.FrameManager);
-            Assert.Equal(new[] { "Cable1", "IPE200" }, new[] { f.cxd, r.crr[f.dif].cxd });
+            Assert.Equal(new[] { "Cable1", "IPE200" }, new[] { f.cxd, r.SectionManager[f.dif].cxd });
             Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(3, 0, 0) }, f.dih.Select(i => r.NodeManager[i].Point));
             SAPArea a = Assert.Single(r.PlateManager);
             Assert.Equal(src.PlateManager.First().dih.Select(i => src.NodeManager[i].Point), a.dih.Select(i => r.NodeManager[i].Point));
-            Assert.Equal("Slab", r.crs[a.dif].cxd);
+            Assert.Equal("Slab", r.Prop2DManager[a.dif].cxd);
         }
     }
 }

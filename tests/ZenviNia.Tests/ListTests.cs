@@ -26,21 +26,21 @@ namespace ZenviNia.Tests
             StructRegistry q = Reg(7002);
             var ids = new StructList(1, "A", StructListType.NODE, new List<int> { 1, 2, 5, 6, 7 });
             ids.ddm();
-            q.cti.Add(new StructList(1, "Base list", StructListType.NODE, "1 2 5 to 7"));
-            q.cti.Add(new StructList(2, "B", StructListType.NODE, "\"Base list\" 9, 3 12 to 10"));
-            Assert.Equal(new[] { 1, 2, 5, 6, 7 }, q.cti[1].dcu(q.cti));
-            Assert.Equal(new[] { 1, 2, 5, 6, 7, 9, 3, 10, 11, 12 }, q.cti[2].dcu(q.cti));
-            Assert.Equal(q.cti[1].dcu(q.cti), new StructList(3, "", StructListType.NODE, ids.Def).dcu(q.cti));
+            q.ListManager.Add(new StructList(1, "Base list", StructListType.NODE, "1 2 5 to 7"));
+            q.ListManager.Add(new StructList(2, "B", StructListType.NODE, "\"Base list\" 9, 3 12 to 10"));
+            Assert.Equal(new[] { 1, 2, 5, 6, 7 }, q.ListManager[1].dcu(q.ListManager));
+            Assert.Equal(new[] { 1, 2, 5, 6, 7, 9, 3, 10, 11, 12 }, q.ListManager[2].dcu(q.ListManager));
+            Assert.Equal(q.ListManager[1].dcu(q.ListManager), new StructList(3, "", StructListType.NODE, ids.Def).dcu(q.ListManager));
         }
 
         [Fact]
         public void SelfReferencingListsDoNotLoop()
         {
             StructRegistry q = Reg(7003);
-            q.cti.Add(new StructList(1, "C", StructListType.NODE, "C 4 D"));
-            q.cti.Add(new StructList(2, "D", StructListType.NODE, "8 C"));
-            Assert.Equal(new[] { 4, 8 }, q.cti[1].dcu(q.cti));
-            Assert.Equal(new[] { 8, 4 }, q.cti[2].dcu(q.cti));
+            q.ListManager.Add(new StructList(1, "C", StructListType.NODE, "C 4 D"));
+            q.ListManager.Add(new StructList(2, "D", StructListType.NODE, "8 C"));
+            Assert.Equal(new[] { 4, 8 }, q.ListManager[1].dcu(q.ListManager));
+            Assert.Equal(new[] { 8, 4 }, q.ListManager[2].dcu(q.ListManager));
         }
 
         [Fact]
@@ -50,14 +50,14 @@ namespace ZenviNia.Tests
             int lo = 1;
             SAPNode n1 = q.cto(new Point3d(0, 0, 0), ref lo, 0.001, out bool b);
             SAPNode n2 = q.cto(new Point3d(1, 0, 0), ref lo, 0.001, out b);
-            q.cti.Add(new StructList(1, "N", StructListType.NODE, "1 to 3"));
-            q.cti.Add(new SAPGroup(2, "G", new List<StructObj> { n2 }));
-            q.cti.Add(new StructList(3, "R", StructListType.NODE, "G"));
+            q.ListManager.Add(new StructList(1, "N", StructListType.NODE, "1 to 3"));
+            q.ListManager.Add(new SAPGroup(2, "G", new List<StructObj> { n2 }));
+            q.ListManager.Add(new StructList(3, "R", StructListType.NODE, "G"));
             Assert.Equal(new StructObj[] { n1, n2 }, ggGHUtil.GetListElements(1));
             Assert.Equal(new StructObj[] { n2 }, ggGHUtil.GetListElements(2));
             Assert.Equal(new StructObj[] { n2 }, ggGHUtil.GetListElements(3));
             ggGHUtil.bakeList(1);
-            Assert.Equal("1 to 3", q.cti[1].dcf);
+            Assert.Equal("1 to 3", q.ListManager[1].dcf);
         }
 
         [Fact]
@@ -89,26 +89,26 @@ namespace ZenviNia.Tests
             Assert.Equal(new Vector3d(1, 0, 0), s1.Axis.XAxis);
             Assert.True(s2.Axis.XAxis.EpsilonEquals(new Vector3d(0, 1, 0), 1e-9) && s2.Axis.ZAxis.EpsilonEquals(Vector3d.ZAxis, 1e-9));
             ggGHUtil.releaseSectionCut(s1.cxb);
-            Assert.Null(q.ctd[s1.cxb]);
+            Assert.Null(q.SectionCutManager[s1.cxb]);
         }
 
         [Fact]
         public void ReleasesRemove()
         {
             StructRegistry q = Reg(7007);
-            q.csf.Add(new StructAxis(1, "x", STRUCTAXISTYPE.CART, Plane.WorldXY));
-            q.csk.Add(new StructStage { cxb = 1 });
-            q.cti.Add(new StructList(1, "L", StructListType.NODE, "1"));
-            q.cth.Add(new StructConstraint("c", null) { cxb = 1 });
-            q.cth.Add(new StructConstraint("d", null) { cxb = 2 });
+            q.AxisManager.Add(new StructAxis(1, "x", STRUCTAXISTYPE.CART, Plane.WorldXY));
+            q.StageManager.Add(new StructStage { cxb = 1 });
+            q.ListManager.Add(new StructList(1, "L", StructListType.NODE, "1"));
+            q.ConstraintManager.Add(new StructConstraint("c", null) { cxb = 1 });
+            q.ConstraintManager.Add(new StructConstraint("d", null) { cxb = 2 });
             int ms = ggGHUtil.allocateMassSource(new SAPMassSource(), true);
-            Assert.Equal(StructObj.STATUS.EXTERNAL, q.ctc[ms].Status);
+            Assert.Equal(StructObj.STATUS.EXTERNAL, q.MassSourceManager[ms].Status);
             ggGHUtil.releaseAxis(1);
             ggGHUtil.releaseStage(1);
             ggGHUtil.releaseList(1);
             ggGHUtil.releaseConstraint(new List<int> { 1, 2 });
             ggGHUtil.releaseMassSource(ms);
-            Assert.Equal(0, q.csf.Count + q.csk.Count + q.cti.Count + q.cth.Count + q.ctc.Count);
+            Assert.Equal(0, q.AxisManager.Count + q.StageManager.Count + q.ListManager.Count + q.ConstraintManager.Count + q.MassSourceManager.Count);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace ZenviNia.Tests
             Assert.False(ggGHUtil.ConvertFromIFC(ggGHUtil.ExportToIFC(Ifc.ModelView.Ifc4DesignTransfer), true, null, ref log));
             Assert.Null(ggGHUtil.allocateArea(null, new Polyline(new[] { Point3d.Origin, new Point3d(1, 0, 0), new Point3d(1, 1, 0), Point3d.Origin }), "", Vector3d.Unset, null, out _));
             Assert.Null(ggGHUtil.ModelToIFC("model.sdb"));
-            Assert.Equal(0, r.NodeManager.Count + r.csd.Count + r.crr.Count + r.PlateManager.Count);
+            Assert.Equal(0, r.NodeManager.Count + r.PointManager.Count + r.SectionManager.Count + r.PlateManager.Count);
         }
 
         [Fact]
@@ -124,8 +124,8 @@ namespace ZenviNia.Tests
                 mid.cnt++; ends[i].cnt++;
                 r.ctz(l);
             }
-            Assert.Same(r.csc[1], mid.cnx(ends[0].cxb));
-            Assert.NotSame(r.csc[1], ggGHUtil.duplicateLine(r.csc[1]));
+            Assert.Same(r.LineManager[1], mid.cnx(ends[0].cxb));
+            Assert.NotSame(r.LineManager[1], ggGHUtil.duplicateLine(r.LineManager[1]));
             ggGHUtil.releaseCurve(1);
             Assert.Same(mid, r.NodeManager[mid.cxb]);
             Assert.Null(r.NodeManager[ends[0].cxb]);
@@ -147,10 +147,10 @@ namespace ZenviNia.Tests
             Assert.Equal(p.Point, ggGHUtil.duplicatePoint(p).Point);
             p.cns.Add(new StructLine(9));
             ggGHUtil.releasePoint(p.cxb);
-            Assert.Same(p, r.csd[p.cxb]);
+            Assert.Same(p, r.PointManager[p.cxb]);
             p.cns.Clear();
             ggGHUtil.releasePoint(p.cxb);
-            Assert.Null(r.csd[p.cxb]);
+            Assert.Null(r.PointManager[p.cxb]);
         }
 
         [Fact]
@@ -190,12 +190,12 @@ namespace ZenviNia.Tests
 
             // A frame from another model brings its section along.
             StructRegistry other = Fresh(117);
-            other.crr.Add(new SAPSect(4, "Beam", null));
+            other.SectionManager.Add(new SAPSect(4, "Beam", null));
             SAPFrame beam = new SAPFrame(2, 4, 1, 2);
             other.cua(beam);
             ggGHUtil.changeDatabase(107);
             ggGHUtil.bakeElement(doc, beam);
-            Assert.Equal("Beam", r.crr[4]?.Name);
+            Assert.Equal("Beam", r.SectionManager[4]?.Name);
         }
     }
 }

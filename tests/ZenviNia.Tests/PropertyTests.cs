@@ -24,15 +24,15 @@ namespace ZenviNia.Tests
         public void MaterialTakesLowestFreeIdAndIsReleased()
         {
             StructRegistry r = Fresh(601);
-            r.csj.Add(new StructMaterial(1, "Taken"));
+            r.MaterialManager.Add(new StructMaterial(1, "Taken"));
             StructMaterial m = new StructMaterial(0, "S355");
             Assert.Equal(2, ggGHUtil.allocateMaterial(m));
-            Assert.Same(m, r.csj.getByName("S355"));
+            Assert.Same(m, r.MaterialManager.getByName("S355"));
             StructMaterial x = new StructMaterial(7, "C30");
             Assert.Equal(7, ggGHUtil.allocateMaterial(x, true));
             Assert.Equal(StructObj.STATUS.EXTERNAL, x.Status);
             ggGHUtil.releaseMaterial(2);
-            Assert.Null(r.csj[2]);
+            Assert.Null(r.MaterialManager[2]);
         }
 
         [Fact]
@@ -44,9 +44,9 @@ namespace ZenviNia.Tests
             var c = (StructPropSpring)ggGHUtil.allocateSpringPropGeneral(1, null, Color.Red, 0, 1, 2, 3, 4, 5, 6, 0.3);
             Assert.Equal(new[] { 1, 2, 3 }, new[] { a.cxb, b.cxb, c.cxb });
             Assert.Equal("SpringProp1", a.cxd);
-            Assert.Same(b, r.cse[2]);
+            Assert.Same(b, r.SpringManager[2]);
             ggGHUtil.releaseSpringProperty(2);
-            Assert.Null(r.cse[2]);
+            Assert.Null(r.SpringManager[2]);
         }
 
         [Fact]
@@ -60,9 +60,9 @@ namespace ZenviNia.Tests
             SAPShell e = ggGHUtil.allocate2dPropByRef("Ext");
             Assert.Equal(3, e.cxb);
             Assert.Equal(StructObj.STATUS.EXTERNAL, e.Status);
-            Assert.Same(s, r.crs.getByName("Slab"));
+            Assert.Same(s, r.Prop2DManager.getByName("Slab"));
             ggGHUtil.release2dProp(1);
-            Assert.Null(r.crs[1]);
+            Assert.Null(r.Prop2DManager[1]);
         }
 
         [Fact]
@@ -74,10 +74,10 @@ namespace ZenviNia.Tests
             var prms = new StructPropSec.Parameters { dsd = 1 };
             SAPSectDesignerProp sd = ggGHUtil.allocateSDSection(shapes, "Built", m, 1, prms);
             Assert.Equal(1, sd.cxb);
-            Assert.Same(sd, r.crr[1]);
+            Assert.Same(sd, r.SectionManager[1]);
             Assert.Throws<Exception>(() => ggGHUtil.allocateSDSection(shapes, "BUILT", m, 0, prms));
             Assert.Null(ggGHUtil.allocateSDSection(new List<SAPSectDesignerShape>(), "Empty", m, 1, prms));
-            Assert.Null(r.crr.getByName("Empty"));
+            Assert.Null(r.SectionManager.getByName("Empty"));
 
             SAPSect cat = ggGHUtil.allocateSDShape(new StructBaseProperties("hea100"), "", m, "EURO.PRO");
             Assert.Equal(2, cat.cxb);

@@ -54,11 +54,11 @@ namespace ZenviNia.Tests
             SAPNode a = q.cto(new Point3d(0, 0, 0), ref lo, 0.001, out _), b = q.cto(new Point3d(4, 0, 3), ref lo, 0.001, out _), c = q.cto(new Point3d(0, 3, 0), ref lo, 0.001, out _);
             a.cnk = new[] { true, true, true, false, false, false };
             ggGHUtil.allocateMaterial(new StructMaterial(0, "S355"));
-            q.crr.Add(new SAPSect(1, "I200", q.csj[1]) { dqm = StructBaseProperties.Parse("P:I 0.2 0.1 0.0085 0.0056"), dqt = true });
+            q.SectionManager.Add(new SAPSect(1, "I200", q.MaterialManager[1]) { dqm = StructBaseProperties.Parse("P:I 0.2 0.1 0.0085 0.0056"), dqt = true });
             ggGHUtil.allocate2dProp(new SAPShell(0, "Slab"));
             q.cua(new SAPFrame(1, 1, a.cxb, b.cxb));
             q.cty(new SAPArea(1, 1, new[] { a.cxb, b.cxb, c.cxb }));
-            q.cti.Add(new StructList(1, "Ends", StructListType.NODE, "1 2"));
+            q.ListManager.Add(new StructList(1, "Ends", StructListType.NODE, "1 2"));
             q.LoadPatternManager.Add(new SAPLoadPattern(1, "Dead", 1));
             q.LoadCaseManager.Add(new SAPLoadCaseStatic("DL", new List<SAPLoadPattern> { q.LoadPatternManager[1] }, new List<double> { 1 }) { cxb = 1 });
             q.LoadCaseCombinationManager.Add(new StructLoadCaseCombination(1, "ULS", StructLoadCaseCombination.Type.Envelope, new List<StructAnalysisCase> { q.LoadCaseManager[1] }, new List<double> { 1.35 }, null, null, "uls"));
@@ -147,10 +147,10 @@ namespace ZenviNia.Tests
             SAPNode a = N(0, 0), b = N(4, 0), c = N(0, 3);
             a.cnk = new[] { true, true, true, false, false, false }; a.cnl = b.cno = 1;
             b.cnv = new Plane(Point3d.Origin, Vector3d.YAxis, -Vector3d.XAxis);
-            q.cse.Add(new StructPropSpring(1, "K", default, 0, 0, 5, 0));
-            q.cth.Add(new SAPConstraintDiaphragm("D", null, SAPConstraintDiaphragm.AXIS.Z, null, true) { cxb = 1 });
-            q.csj.Add(new StructMaterial(1, "C30")); q.crs.Add(new SAPShell(1, "S") { MATERIALID = 1 });
-            q.crr.Add(new SAPSectLink(2, "L")); q.crr.Add(new SAPSectTendon(3, "T"));
+            q.SpringManager.Add(new StructPropSpring(1, "K", default, 0, 0, 5, 0));
+            q.ConstraintManager.Add(new SAPConstraintDiaphragm("D", null, SAPConstraintDiaphragm.AXIS.Z, null, true) { cxb = 1 });
+            q.MaterialManager.Add(new StructMaterial(1, "C30")); q.Prop2DManager.Add(new SAPShell(1, "S") { MATERIALID = 1 });
+            q.SectionManager.Add(new SAPSectLink(2, "L")); q.SectionManager.Add(new SAPSectTendon(3, "T"));
             q.cua(new SAPFrame(1, 0, 1, 2) { rfl = Math.PI / 2, dik = new[] { Vector3d.ZAxis, default } });
             q.cua(new SAPLink(2, 2, 2, 3)); q.cua(new SAPTendon(4, 3, 3, 2));
             q.cua(new SAPCable(3, 1, 3, SAPCableType.MaxSag, 4, 0, 0, 150, false, false));
@@ -173,7 +173,7 @@ namespace ZenviNia.Tests
             Assert.Equal(5, q.LoadManager.Select(l => l.GetType()).Distinct().Count());
             Assert.Equal(2000, ((StructLoadNode)q.LoadManager.First()).Moment.Z);
             Assert.Equal(new[] { -5.0, -3000 }, q.LoadManager.OfType<StructLoadBeamPoint>().Select(l => Math.Round(l.Value, 9)));
-            Assert.Equal("C30", q.csj[q.crs.First().MATERIALID].cxd);
+            Assert.Equal("C30", q.MaterialManager[q.Prop2DManager.First().MATERIALID].cxd);
             Exit();
         }
     }

@@ -46,7 +46,7 @@ namespace ZenviNia.Structure.Results {
 
     StructObj Obj(int id) {
       StructRegistry r = mModel.ModelRegistry;
-      return api < 4 ? r.NodeManager[id] : api == 5 || api > 9 ? r.FrameManager[id] : api == 9 ? r.ctd[id] : (StructObj)r.PlateManager[id];
+      return api < 4 ? r.NodeManager[id] : api == 5 || api > 9 ? r.FrameManager[id] : api == 9 ? r.SectionCutManager[id] : (StructObj)r.PlateManager[id];
     }
 
     internal virtual ResultRow Make(StructObj o) => new ResultRow();

@@ -63,7 +63,7 @@ namespace ZenviNia.Structure.StructLists
             StructureAnalysisModel m = cxk ?? ggGHUtil.gModel;
             if (m == null) return r;
             StructRegistry q = m.ModelRegistry;
-            List<int> ids = dcu(q.cti);
+            List<int> ids = dcu(q.ListManager);
             void add<T>(StructMgr<T> mgr) where T : StructObj
             {
                 foreach (int i in ids)
@@ -72,7 +72,7 @@ namespace ZenviNia.Structure.StructLists
             if (Type == StructListType.NODE) add(q.NodeManager);
             if (Type == StructListType.ELEMENT || Type == StructListType.MEMBER) add(q.FrameManager);
             if (Type == StructListType.ELEMENT || Type == StructListType.AREA) add(q.PlateManager);
-            if (Type == StructListType.LINE) add(q.csc);
+            if (Type == StructListType.LINE) add(q.LineManager);
             return r;
         }
     }
