@@ -21,7 +21,7 @@ namespace ZenviNia {
       foreach (StructElem e in elements.OfType<StructElem>()) {
         if (e.dih == null || e.dih.Length < 2) continue;
         StructNode p = model.ModelRegistry.NodeManager[e.dih[0]], q = model.ModelRegistry.NodeManager[e.dih[e.dih.Length - 1]];
-        if (p != null && q != null) beams.Add((p.cxb, q.cxb, p.rfb, q.rfb));
+        if (p != null && q != null) beams.Add((p.cGUID, q.cGUID, p.Point, q.Point));
       }
     }
 
@@ -107,8 +107,8 @@ namespace ZenviNia {
         for (int i = 0; i < beams.Count; i++)
           if (share[i] > 0) {
             double s = Math.Max(0, Math.Min(1, sup[i].ClosestParameter(new Point3d(mom[i] / share[i]))));
-            loads.Add(new StructLoadNode(c.cxb, beams[i].n0, dir * (share[i] * (1 - s)), Vector3d.Zero));
-            loads.Add(new StructLoadNode(c.cxb, beams[i].n1, dir * (share[i] * s), Vector3d.Zero));
+            loads.Add(new StructLoadNode(c.cGUID, beams[i].n0, dir * (share[i] * (1 - s)), Vector3d.Zero));
+            loads.Add(new StructLoadNode(c.cGUID, beams[i].n1, dir * (share[i] * s), Vector3d.Zero));
           }
       return loads;
     }

@@ -29,7 +29,7 @@ namespace ZenviNia {
       amq();
       SAPFrame elem;
       double scale = GGRhino.GGRhino.convFromCAD();
-      int loFrameID = gModel.ModelRegistry.FrameManager.cgu(Math.Max(1, mAttributes.mLowID));
+      int loFrameID = gModel.ModelRegistry.FrameManager.generateNewGuid(Math.Max(1, mAttributes.mLowID));
       SAPSectLink secl = gModel.ModelRegistry.SectionManager[loPropID] as SAPSectLink;
       SAPSectTendon sect = gModel.ModelRegistry.SectionManager[loPropID] as SAPSectTendon;
       bool isLink = secl != null;
@@ -50,8 +50,8 @@ namespace ZenviNia {
         if (nPt1 != Point3d.Unset) {
           Point3d np = scale * nPt1;
           nOne = allocateNode(nPt1, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
-          onRef = nOne.cxb;
-          Point3d np2 = nOne.rfb;
+          onRef = nOne.cGUID;
+          Point3d np2 = nOne.Point;
           if (np2.DistanceTo(np) > 0.001)
             pOne = np - np2;
         }
@@ -64,8 +64,8 @@ namespace ZenviNia {
         if (nPt2 != Point3d.Unset) {
           Point3d np = scale * nPt2;
           nTwo = allocateNode(nPt2, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
-          otRef = nTwo.cxb;
-          Point3d np2 = nTwo.rfb;
+          otRef = nTwo.cGUID;
+          Point3d np2 = nTwo.Point;
           if (np2.DistanceTo(np) > tol * GGRhino.GGRhino.mScaleFromCAD)
             eOne = np - np2;
         }
@@ -86,8 +86,8 @@ namespace ZenviNia {
           nTwo.cnt -= 1;
         Point3d ptOne = cl.PointAtStart;
         nOne = allocateNode(ptOne, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
-        onRef = nOne.cxb;
-        Point3d np2 = nOne.rfb;
+        onRef = nOne.cGUID;
+        Point3d np2 = nOne.Point;
         // Curve ends are in CAD units. They are scaled to model units before being compared with
         // the node position.
         ptOne *= GGRhino.GGRhino.mScaleFromCAD;
@@ -95,8 +95,8 @@ namespace ZenviNia {
           pOne = ptOne - np2;
         Point3d ptTwo = cl.PointAtEnd;
         nTwo = allocateNode(ptTwo, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
-        otRef = nTwo.cxb;
-        np2 = nTwo.rfb;
+        otRef = nTwo.cGUID;
+        np2 = nTwo.Point;
         ptTwo *= GGRhino.GGRhino.mScaleFromCAD;
         if (np2.DistanceTo(ptTwo) > tol * GGRhino.GGRhino.mScaleFromCAD)
           eOne = ptTwo - np2;
@@ -113,7 +113,7 @@ namespace ZenviNia {
         StructNode n = gModel.ModelRegistry.NodeManager[onRef];
         string ts = "";
         if (n != null)
-          ts = n.rfb.ToString();
+          ts = n.Point.ToString();
         if (nOne != null)
           nOne.cnt -= 1;
         if (nTwo != null)
@@ -123,7 +123,7 @@ namespace ZenviNia {
       // Except for tendons, a frame already joining these two nodes is returned instead of a new
       // one, and cnt is lowered on both nodes.
       if (!isTendon) {
-        SAPFrame sec = nOne.con(nTwo.cxb) as SAPFrame;
+        SAPFrame sec = nOne.con(nTwo.cGUID) as SAPFrame;
         if (sec != null) {
           nOne.cnt -= 1;
           nTwo.cnt -= 1;
@@ -196,11 +196,11 @@ namespace ZenviNia {
       }
       try {
         SAPNode n = gModel.ModelRegistry.NodeManager[node.ID];
-        Point3d p = n.rfb;
+        Point3d p = n.Point;
         p.Transform(GGRhino.GGRhino.mXformToCAD);
         p.Transform(xform);
         p.Transform(GGRhino.GGRhino.mXformFromCAD);
-        return allocateNode(p, new StructNodeAttributes(n.cxh, n.cnk, n.cnl, n.cxd, n.cno, loNode), loNode, tol, false);
+        return allocateNode(p, new StructNodeAttributes(n.Colour, n.cnk, n.cnl, n.Name, n.cno, loNode), loNode, tol, false);
       } catch (Exception) { }
       return null;
     }
@@ -220,18 +220,18 @@ namespace ZenviNia {
         if (elem == null)
           return null;
         SAPFrame nElem = new SAPFrame((IStructBeam)elem);
-        nElem.cxb = gModel.ModelRegistry.FrameManager.cgu(loId);
+        nElem.cGUID = gModel.ModelRegistry.FrameManager.generateNewGuid(loId);
         nElem.Guid = Guid.Empty;
         Transform t = GGRhino.GGRhino.mXformFromCAD * xform * GGRhino.GGRhino.mXformToCAD;
         nElem.mAxisCurve?.Transform(t);
         if (nElem.esc.IsValid)
           nElem.esc.Transform(t);
         if (group > 0)
-          nElem.cxc = group;
+          nElem.GroupID = group;
         SAPNode n = gModel.ModelRegistry.NodeManager[nElem.dih[0]];
         if (n == null)
           return null;
-        Point3d p = n.rfb;
+        Point3d p = n.Point;
         p.Transform(GGRhino.GGRhino.mXformToCAD);
         p.Transform(xform);
         p.Transform(GGRhino.GGRhino.mXformFromCAD);
@@ -291,21 +291,21 @@ namespace ZenviNia {
       try {
         double scale= GGRhino.GGRhino.convFromCAD();
         int oNodeID = nodeIDOne, tNodeID = nodeIDTwo, orientID = 0;
-        int loNode = gModel.ModelRegistry.NodeManager.cgu(atts.mLoNodeID);
+        int loNode = gModel.ModelRegistry.NodeManager.generateNewGuid(atts.mLoNodeID);
         bool changed = false;
         // Nodes whose cnt is raised here give it back when no new line is made.
         List<SAPNode> raised = new List<SAPNode>();
         if (nodeIDOne <= 0 && nPt1 != Point3d.Unset) {
           Point3d np = new Point3d(nPt1.X * scale, nPt1.Y * scale, nPt1.Z * scale) ;
           SAPNode nd = gModel.ModelRegistry.ctn(np, ref loNode, out changed);
-          oNodeID = nd.cxb;
+          oNodeID = nd.cGUID;
           nd.cnt += 1;
           raised.Add(nd);
         }
         if (nodeIDTwo <= 0 && nPt2 != Point3d.Unset) {
           Point3d np = new Point3d(nPt2.X * scale, nPt2.Y * scale, nPt2.Z * scale);
           SAPNode nd = gModel.ModelRegistry.ctn(np, ref loNode, out changed);
-          tNodeID = nd.cxb;
+          tNodeID = nd.cGUID;
           nd.cnt += 1;
           raised.Add(nd);
         }
@@ -313,11 +313,11 @@ namespace ZenviNia {
           Curve c = cl.DuplicateCurve();
           c.Transform(GGRhino.GGRhino.mXformFromCAD);
           SAPNode nd = gModel.ModelRegistry.ctn(c.PointAtStart, ref loNode, out changed);
-          oNodeID = nd.cxb;
+          oNodeID = nd.cGUID;
           nd.cnt += 1;
           raised.Add(nd);
           nd = gModel.ModelRegistry.ctn(c.PointAtEnd, ref loNode, out changed);
-          tNodeID = nd.cxb;
+          tNodeID = nd.cGUID;
           nd.cnt += 1;
           raised.Add(nd);
         }
@@ -332,7 +332,7 @@ namespace ZenviNia {
           raised.ForEach(n => n.cnt -= 1);
           return ret;
         }
-        ret = new ZenviNia.Structure.StructLine(gModel.ModelRegistry.LineManager.cgu(Math.Max(1, atts.mLoID)));
+        ret = new ZenviNia.Structure.StructLine(gModel.ModelRegistry.LineManager.generateNewGuid(Math.Max(1, atts.mLoID)));
         ret.cms = new int[] { oNodeID, tNodeID };
         gModel.ModelRegistry.ctz(ret);
         return ret;
@@ -366,7 +366,7 @@ namespace ZenviNia {
     public static void releaseArea(int id) {
       if (gModel.ModelRegistry.PlateManager[id] != null)
         gModel.ModelRegistry.cuu(gModel.ModelRegistry.PlateManager[id], false);
-      gModel.ModelRegistry.PlateManager.cgw(id, true);
+      gModel.ModelRegistry.PlateManager.Remove(id, true);
     }
     #endregion Wall
     #region FiniteElement
@@ -401,7 +401,7 @@ namespace ZenviNia {
       Mesh mesh2 = new Mesh();
       Struct2DProp prop2d = gModel.ModelRegistry.Prop2DManager.establishByName(prop);
       StructFiniteElemAtts atts = new StructFiniteElemAtts(1, "", 1, Color.Empty, false, 1, null, null, tol, 0);
-      return MeshGenFE(new List<int>() { prop2d.cxb }, mesh, atts, out nodes, triangulate, null, null, null, out mesh2);
+      return MeshGenFE(new List<int>() { prop2d.cGUID }, mesh, atts, out nodes, triangulate, null, null, null, out mesh2);
     }
     public static List<SAPArea> MeshGenFE(List<int> propIDs, Mesh mesh, StructFiniteElemAtts atts, out List<StructNode> nodes, bool triangulate, List<Vector3d> orientations, List<double> rotAngles, IStructNode orientNode, out Rhino.Geometry.Mesh reshapedFaces) {
       string s = "";
@@ -439,7 +439,7 @@ namespace ZenviNia {
         Rhino.Geometry.Point3f pntf = mesh.Vertices[i];
         SAPNode newNode = gModel.ModelRegistry.cto(new Point3d(pntf.X * lenFactor, pntf.Y * lenFactor, pntf.Z * lenFactor), ref loNode, maxDistance, out changed);
         if (changed)
-          newNode.cxd = "MESH." + newNode.cxb.ToString();
+          newNode.Name = "MESH." + newNode.cGUID.ToString();
         newNode.cnt++;
         nodes.Add(newNode);
         nodeIDs[i] = newNode.ID;

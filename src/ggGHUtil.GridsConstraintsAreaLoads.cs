@@ -43,11 +43,11 @@ namespace ZenviNia
                 if (nPt1 != Point3d.Unset)
                 {
                     // The requested point is scaled before the comparison because the node
-                    // position rfb is compared in scaled units.
+                    // position Point is compared in scaled units.
                     Point3d nScaled = new Point3d(nPt1.X, nPt1.Y, nPt1.Z) * scale;
                     startNode = (SAPNode)allocateNode(nPt1, null, Plane.Unset, loN, 0, coincNodeTol);
-                    nodeIDOne = startNode.cxb;
-                    Point3d pnt = startNode.rfb;
+                    nodeIDOne = startNode.cGUID;
+                    Point3d pnt = startNode.Point;
                     // When the allocated node lies more than TOL from the requested point, the
                     // offset is kept in error1. This happens, for example, when an existing node
                     // within coincNodeTol is reused.
@@ -69,8 +69,8 @@ namespace ZenviNia
                 {
                     Point3d nScaled = new Point3d(nPt2.X * scale, nPt2.Y * scale, nPt2.Z * scale);
                     endNode = (SAPNode)allocateNode(nPt2, null, Plane.Unset, loN, 0, coincNodeTol);
-                    nodeIDTwo = endNode.cxb;
-                    Point3d pnt = endNode.rfb;
+                    nodeIDTwo = endNode.cGUID;
+                    Point3d pnt = endNode.Point;
                     if (pnt.DistanceTo(nScaled) > TOL)
                         error2 = nScaled - pnt;
                 }
@@ -91,14 +91,14 @@ namespace ZenviNia
                     endNode.cnt--;
                 end = cl.PointAtStart;
                 startNode = (SAPNode)allocateNode(end, null, Plane.Unset, loN, 0, coincNodeTol);
-                nodeIDOne = startNode.cxb;
-                Point3d pnt = startNode.rfb;
+                nodeIDOne = startNode.cGUID;
+                Point3d pnt = startNode.Point;
                 if (pnt.DistanceTo(end) > TOL)
                     error1 = end - pnt;
                 end = cl.PointAtEnd;
                 endNode = (SAPNode)allocateNode(end, null, Plane.Unset, loN, 0, coincNodeTol);
-                nodeIDTwo = endNode.cxb;
-                pnt = endNode.rfb;
+                nodeIDTwo = endNode.cGUID;
+                pnt = endNode.Point;
                 if (pnt.DistanceTo(end) > TOL)
                     error2 = end - pnt;
             }
@@ -109,7 +109,7 @@ namespace ZenviNia
                 SAPNode nnn = gModel.ModelRegistry.NodeManager[nodeIDOne];
                 string msg = "";
                 if (nnn != null)
-                    msg = nnn.rfb.ToString();
+                    msg = nnn.Point.ToString();
                 if (startNode != null)
                     startNode.cnt--;
                 if (endNode != null)
@@ -117,7 +117,7 @@ namespace ZenviNia
                 throw new Exception("Nodes with " + nodeIDOne.ToString() + " are coincident...   node positions:  " + msg);
             }
             // The element ID is requested from loELemID upward, with a floor of 1.
-            int elemID = gModel.ModelRegistry.FrameManager.cgu(Math.Max(1, loELemID));
+            int elemID = gModel.ModelRegistry.FrameManager.generateNewGuid(Math.Max(1, loELemID));
             SAPCable beamSAP = new SAPCable(elemID, nodeIDOne, nodeIDTwo, cableType, numSegs, addWeight, projLoad, shapeVal, useDeform, asFrame);
             beamSAP.Name = "Cable" + elemID.ToString();
             beamSAP.dif = prop.ID;
@@ -140,9 +140,9 @@ namespace ZenviNia
             }
             // The constraint ID is also put into its name, for example "ConLoc7 " followed by the
             // given name.
-            int loParentID = gModel.ModelRegistry.ConstraintManager.cgu(1);
+            int loParentID = gModel.ModelRegistry.ConstraintManager.generateNewGuid(1);
             SAPConstraintLocal constraint = new SAPConstraintLocal("ConLoc" + loParentID.ToString() + " " + name, group, x, y, z, xx, yy, zz);
-            constraint.cxb = loParentID;
+            constraint.cGUID = loParentID;
             gModel.ModelRegistry.ConstraintManager.Add(constraint);
             return constraint;
         }
@@ -156,9 +156,9 @@ namespace ZenviNia
             }
             // The constraint ID is also put into its name, for example "ConDia7 " followed by the
             // given name.
-            int loParentID = gModel.ModelRegistry.ConstraintManager.cgu(1);
+            int loParentID = gModel.ModelRegistry.ConstraintManager.generateNewGuid(1);
             SAPConstraintDiaphragm constraint = new SAPConstraintDiaphragm("ConDia" + loParentID.ToString() + " " + name, group, axis, coordSys, replace);
-            constraint.cxb = loParentID;
+            constraint.cGUID = loParentID;
             gModel.ModelRegistry.ConstraintManager.Add(constraint);
             return constraint;
         }
@@ -168,11 +168,11 @@ namespace ZenviNia
         {
             allocateModel();
             SAPSectionCut sectioncut = new SAPSectionCut(0, name, group, cutsurface, localaxis);
-            int id = sectioncut.cxb;
+            int id = sectioncut.cGUID;
             // The ID from the constructor is kept only when it is positive and not already taken
             // in SectionCutManager. Otherwise a new one is drawn starting from 1.
             if (id <= 0 || gModel.ModelRegistry.SectionCutManager[sectioncut.ID] != null)
-                sectioncut.cxb = gModel.ModelRegistry.SectionCutManager.cgu(1);
+                sectioncut.cGUID = gModel.ModelRegistry.SectionCutManager.generateNewGuid(1);
             // An invalid direction vector leaves the section cut at its default orientation.
             if(direction.IsValid)
             sectioncut.fan(direction, 0);
@@ -182,7 +182,7 @@ namespace ZenviNia
         }
         public static void releaseSectionCut(int id)
         {
-            gModel.ModelRegistry.SectionCutManager.cgw(id);
+            gModel.ModelRegistry.SectionCutManager.Remove(id);
         }
         #endregion
         #region AreaElements
@@ -236,8 +236,8 @@ namespace ZenviNia
                 return null;
 
             // A null property is stored as property ID 0.
-            SAPArea area = new SAPArea(gModel.ModelRegistry.PlateManager.cgu(1), prop == null ? 0 : prop.cxb, nodeIDs.ToArray(), smo);
-            area.cxk =gModel;
+            SAPArea area = new SAPArea(gModel.ModelRegistry.PlateManager.generateNewGuid(1), prop == null ? 0 : prop.cGUID, nodeIDs.ToArray(), smo);
+            area.Model =gModel;
             if (direction.IsValid)
             {
                 area.dfw(direction);
@@ -247,7 +247,7 @@ namespace ZenviNia
             // for example " 12 - Roof".
             if (gModel.bxp)
             {
-                area.cxd = (gModel.bxp ? " " : "") + area.cxb.ToString() + (String.IsNullOrEmpty(name) ? "" : (" - " + name));
+                area.Name = (gModel.bxp ? " " : "") + area.cGUID.ToString() + (String.IsNullOrEmpty(name) ? "" : (" - " + name));
                 return area;
             }
             else if (!string.IsNullOrEmpty(name))
@@ -260,15 +260,15 @@ namespace ZenviNia
                 {
                     if (test == area)
                         return area;
-                    area.cxd = area.cxb.ToString() + " - " + name;
+                    area.Name = area.cGUID.ToString() + " - " + name;
                     return area;
                 }
-                area.cxd = name;
+                area.Name = name;
             }
             else
             {
                 // Without a name, the area is named by its ID.
-                area.cxd = area.cxb.ToString();
+                area.Name = area.cGUID.ToString();
                 return area;
             }
             return area;
@@ -278,7 +278,7 @@ namespace ZenviNia
             // The property is looked up or created by name. The orientation vector is passed as
             // unset, so only orientNode and orientAngle orient the element.
             Struct2DProp p = gModel.ModelRegistry.Prop2DManager.establishByName(prop);
-            return allocateFE(p.cxb, groupID, nodeIDOne, nodeIDTwo, nodeIDThree, nodeIDFour,pt1,pt2,pt3,pt4, orientNode, Vector3d.Unset, orientAngle,ref triAdditional,lowNodeID,lowElemID,triangulate, dummy);
+            return allocateFE(p.cGUID, groupID, nodeIDOne, nodeIDTwo, nodeIDThree, nodeIDFour,pt1,pt2,pt3,pt4, orientNode, Vector3d.Unset, orientAngle,ref triAdditional,lowNodeID,lowElemID,triangulate, dummy);
         }
         #endregion
         #region Grids
@@ -289,7 +289,7 @@ namespace ZenviNia
             {
                 SAPGridLine line = null;
                 // The grid line ID is requested starting from loID.
-                int loInc = gModel.ModelRegistry.GridLineManager.cgu(loID);
+                int loInc = gModel.ModelRegistry.GridLineManager.generateNewGuid(loID);
                 // General grid lines are defined by the curve alone. The other types use the
                 // coordinate cOrd.
                 if (type == SAPGridLine.GRIDLINETYPE.General)
@@ -310,7 +310,7 @@ namespace ZenviNia
 
         public static void releaseGridLine(int id)
         {
-            gModel.ModelRegistry.GridLineManager.cgw(id);
+            gModel.ModelRegistry.GridLineManager.Remove(id);
         }
         /// <summary>
         /// Only SAP grid lines on the given axis are returned. Other grid line kinds in GridLineManager are
@@ -338,7 +338,7 @@ namespace ZenviNia
                 // whose message is printed.
                 if (plane.IsValid)
                 {
-                    SAPGridAxis axis = new SAPGridAxis(gModel.ModelRegistry.AxisManager.cgu(loID), name, type, plane, upstory, lowstory);
+                    SAPGridAxis axis = new SAPGridAxis(gModel.ModelRegistry.AxisManager.generateNewGuid(loID), name, type, plane, upstory, lowstory);
                     gModel.ModelRegistry.AxisManager.Add(axis);
                     return axis;
                 }
@@ -371,16 +371,16 @@ namespace ZenviNia
             allocateModel();
             // The mass source keeps its own ID as the lower bound, raised to at least 1, and the
             // ID actually assigned is written back and returned.
-            ms.cxb = gModel.ModelRegistry.MassSourceManager.cgu(Math.Max(ms.cxb, 1));
+            ms.cGUID = gModel.ModelRegistry.MassSourceManager.generateNewGuid(Math.Max(ms.cGUID, 1));
             // A mass source marked as a reference gets EXTERNAL status.
             if (isReference)
                 ms.Status = StructObj.STATUS.EXTERNAL;
             gModel.ModelRegistry.MassSourceManager.Add(ms);
-            return ms.cxb;
+            return ms.cGUID;
         }
         public static void releaseMassSource(int id)
         {
-            gModel.ModelRegistry.MassSourceManager.cgw(id);
+            gModel.ModelRegistry.MassSourceManager.Remove(id);
         }
         #endregion
         #region Load
@@ -389,11 +389,11 @@ namespace ZenviNia
             allocateModel();
             // The ID is taken before the load is added. The call after the add advances the
             // counter, but its result is not used outside the loop versions.
-            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
-            StructLoad load = new SAPLoadAreaUniform(area.ID, lc.cxb, val, axisRef, projected, axis);
-            load.cxb = loParentIDInc;
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
+            StructLoad load = new SAPLoadAreaUniform(area.ID, lc.cGUID, val, axisRef, projected, axis);
+            load.cGUID = loParentIDInc;
             gModel.ModelRegistry.LoadManager.Add(load);
-            loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
+            loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(loParentIDInc);
 
             return load;
         }
@@ -402,19 +402,19 @@ namespace ZenviNia
         {
             allocateModel();
             List<StructLoad> loads = new List<StructLoad>();
-            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             // The list definition is expanded into individual element IDs against ListManager. An empty
             // expansion returns an empty list and adds no loads.
             IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.ListManager);
             for (int i = 0; i < ids.Count; i++)
             {
-                StructLoad load = new SAPLoadAreaUniform(ids[i], lc.cxb, val, axisRef, projected, axis);
+                StructLoad load = new SAPLoadAreaUniform(ids[i], lc.cGUID, val, axisRef, projected, axis);
                 // Each load gets the ID found after the previous add, so IDs are taken in sequence
                 // from the lowest free one.
-                load.cxb = loParentIDInc;
+                load.cGUID = loParentIDInc;
                 loads.Add(load);
                 gModel.ModelRegistry.LoadManager.Add(load);
-                loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
+                loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(loParentIDInc);
             }
 
             return loads;
@@ -430,11 +430,11 @@ namespace ZenviNia
                     amo();
                 throw new Exception("License error: " + ae.amh);
             }
-            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
-            StructLoad load = new SAPLoadAreaToFrame(area.ID, lc.cxb, val, twoWay, axisRef, projected, axis);
-            load.cxb = loParentIDInc;
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
+            StructLoad load = new SAPLoadAreaToFrame(area.ID, lc.cGUID, val, twoWay, axisRef, projected, axis);
+            load.cGUID = loParentIDInc;
             gModel.ModelRegistry.LoadManager.Add(load);
-            loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
+            loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(loParentIDInc);
 
             return load;
         }
@@ -448,15 +448,15 @@ namespace ZenviNia
                 throw new Exception("License error: " + ae.amh);
             }
             List<StructLoad> loads = new List<StructLoad>();
-            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.ListManager);
             for (int i = 0; i < ids.Count; i++)
             {
-                StructLoad load = new SAPLoadAreaToFrame(ids[i], lc.cxb, val, twoWay, axisRef, projected, axis);
-                load.cxb = loParentIDInc;
+                StructLoad load = new SAPLoadAreaToFrame(ids[i], lc.cGUID, val, twoWay, axisRef, projected, axis);
+                load.cGUID = loParentIDInc;
                 loads.Add(load);
                 gModel.ModelRegistry.LoadManager.Add(load);
-                loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
+                loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(loParentIDInc);
             }
 
             return loads;
@@ -466,11 +466,11 @@ namespace ZenviNia
         {
 
             // No licence check is made here, unlike the area-to-frame loads.
-            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
-            StructLoad load = new SAPLoadWindPressure(area.ID, lc.cxb, Cp, windward);
-            load.cxb = loParentIDInc;
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
+            StructLoad load = new SAPLoadWindPressure(area.ID, lc.cGUID, Cp, windward);
+            load.cGUID = loParentIDInc;
             gModel.ModelRegistry.LoadManager.Add(load);
-            loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
+            loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(loParentIDInc);
 
             return load;
         }
@@ -478,15 +478,15 @@ namespace ZenviNia
         public static List<StructLoad> allocateLoadWindPressure(IStructList elems, StructLoadCase lc, bool windward, double Cp)
         {
             List<StructLoad> loads = new List<StructLoad>();
-            int loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(1);
+            int loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.ListManager);
             for (int i = 0; i < ids.Count; i++)
             {
-                StructLoad load = new SAPLoadWindPressure(ids[i], lc.cxb, Cp, windward);
-                load.cxb = loParentIDInc;
+                StructLoad load = new SAPLoadWindPressure(ids[i], lc.cGUID, Cp, windward);
+                load.cGUID = loParentIDInc;
                 loads.Add(load);
                 gModel.ModelRegistry.LoadManager.Add(load);
-                loParentIDInc = gModel.ModelRegistry.LoadManager.cgu(loParentIDInc);
+                loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(loParentIDInc);
             }
 
             return loads;
@@ -497,16 +497,16 @@ namespace ZenviNia
         {
             allocateModel();
             // The existing ID is used as the lower bound, raised to at least 1.
-            rs.cxb = gModel.ModelRegistry.ResponseSpectraManager.cgu(Math.Max(rs.cxb, 1));
+            rs.cGUID = gModel.ModelRegistry.ResponseSpectraManager.generateNewGuid(Math.Max(rs.cGUID, 1));
             // An unnamed spectrum is named by its ID, for example "RespSpec3".
             if (string.IsNullOrEmpty(rs.Name))
-                rs.cxd = "RespSpec" + rs.cxb.ToString();
+                rs.Name = "RespSpec" + rs.cGUID.ToString();
             gModel.ModelRegistry.ResponseSpectraManager.Add(rs);
-            return rs.cxb;
+            return rs.cGUID;
         }
         public static void releaseResponseFunction(int id)
         {
-            gModel.ModelRegistry.ResponseSpectraManager.cgw(id, true);
+            gModel.ModelRegistry.ResponseSpectraManager.Remove(id, true);
         }
         #endregion
         #region Property
@@ -527,11 +527,11 @@ namespace ZenviNia
                 SAPSect sap = gModel.ModelRegistry.SectionManager[i];
                 if (sap == null)
                     continue;
-                if (String.Compare(sap.cxd, name, true) == 0)
+                if (String.Compare(sap.Name, name, true) == 0)
                     throw new Exception("SAPSection property number:  " + i.ToString() + " - equals name:  " + name);
             }
             // The section number is requested starting from prms.dsd.
-            int num = gModel.ModelRegistry.SectionManager.chh(prms.dsd);
+            int num = gModel.ModelRegistry.SectionManager.generateNewGuid(prms.dsd);
             SAPSectDesignerProp sapsd = null;
             // Without shapes no section is made and null is returned.
             if (shapes.Count > 0)
@@ -554,7 +554,7 @@ namespace ZenviNia
                 StructBaseProperties bp = StructBaseProperties.Parse(name);
                 if (bp != null) name = bp.Title;
             }
-            SAPSect sap = new SAPSect(gModel.ModelRegistry.SectionManager.chh(1), name, material);
+            SAPSect sap = new SAPSect(gModel.ModelRegistry.SectionManager.generateNewGuid(1), name, material);
             sap.Status = StructObj.STATUS.EXTERNAL;
             // When drw accepts the profile, only the file name is stored. Otherwise the raw
             // profile is stored, unless it is null, in which case nothing is added.
@@ -601,7 +601,7 @@ namespace ZenviNia
             if (chkProfile == null && string.IsNullOrEmpty(filename))
                 return null;
             
-            SAPSect sap = new SAPSect(gModel.ModelRegistry.SectionManager.chh(1), name, material);
+            SAPSect sap = new SAPSect(gModel.ModelRegistry.SectionManager.generateNewGuid(1), name, material);
             sap.Name = name;
             sap.dqm = chkProfile;
             sap.dqt = false;

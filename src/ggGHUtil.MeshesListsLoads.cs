@@ -102,22 +102,22 @@ namespace ZenviNia
                         // so shared corners between elements reuse one node. lowNode is advanced
                         // by ref, so later corners search from the updated value.
                         var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
-                        nodeID1 = structNode.cxb;
+                        nodeID1 = structNode.cGUID;
                         if (added)
-                            structNode.cxd = "APINODE_" + structNode.cxb.ToString();
+                            structNode.Name = "APINODE_" + structNode.cGUID.ToString();
                         // Each element using the node raises this count. releaseFE later calls
                         // releaseNode for each corner.
                         ++structNode.cnt;
                         // The point is snapped to the stored node position, so later distance and
                         // plane tests use the real node coordinates.
-                        pt1 = structNode.rfb;
+                        pt1 = structNode.Point;
                     }
                 }
                 else
                 {
                     var node = gModel.ModelRegistry.NodeManager[nodeID1];
                     if (node != null)
-                        pt1 = node.rfb;
+                        pt1 = node.Point;
                     else
                         returnAll = false;
                 }
@@ -127,18 +127,18 @@ namespace ZenviNia
                     {
                         Point3d loc = new Point3d(pt2.X * modelScale, pt2.Y * modelScale, pt2.Z * modelScale);
                         var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
-                        nodeID2 = structNode.cxb;
+                        nodeID2 = structNode.cGUID;
                         if (added)
-                            structNode.cxd = "APINODE_" + structNode.cxb.ToString();
+                            structNode.Name = "APINODE_" + structNode.cGUID.ToString();
                         ++structNode.cnt;
-                        pt2 = structNode.rfb;
+                        pt2 = structNode.Point;
                     }
                 }
                 else
                 {
                     var node = gModel.ModelRegistry.NodeManager[nodeID2];
                     if (node != null)
-                        pt2 = node.rfb;
+                        pt2 = node.Point;
                     else
                         returnAll = false;
                 }
@@ -148,18 +148,18 @@ namespace ZenviNia
                     {
                         Point3d loc = new Point3d(pt3.X * modelScale, pt3.Y * modelScale, pt3.Z * modelScale);
                         var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
-                        nodeID3 = structNode.cxb;
+                        nodeID3 = structNode.cGUID;
                         if (added)
-                            structNode.cxd = "APINODE_" + structNode.cxb.ToString();
+                            structNode.Name = "APINODE_" + structNode.cGUID.ToString();
                         ++structNode.cnt;
-                        pt3 = structNode.rfb;
+                        pt3 = structNode.Point;
                     }
                 }
                 else
                 {
                     var node = gModel.ModelRegistry.NodeManager[nodeID3];
                     if (node != null)
-                        pt3 = node.rfb;
+                        pt3 = node.Point;
                     else
                         returnAll = false;
                 }
@@ -172,18 +172,18 @@ namespace ZenviNia
                     {
                         Point3d loc = new Point3d(pt4.X * modelScale, pt4.Y * modelScale, pt4.Z * modelScale);
                         var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
-                        nodeID4 = structNode.cxb;
+                        nodeID4 = structNode.cGUID;
                         if (added)
-                            structNode.cxd = "APINODE_" + structNode.cxb.ToString();
+                            structNode.Name = "APINODE_" + structNode.cGUID.ToString();
                         ++structNode.cnt;
-                        pt4 = structNode.rfb;
+                        pt4 = structNode.Point;
                     }
                 }
                 else
                 {
                     var node = gModel.ModelRegistry.NodeManager[nodeID4];
                     if (node != null)
-                        pt4 = node.rfb;
+                        pt4 = node.Point;
                     else
                         returnAll = false;
                 }
@@ -203,7 +203,7 @@ namespace ZenviNia
                     }
                     // Triangles take the first free ID from 1 upward, whereas quads start their
                     // search at lowElemID.
-                    fe = new SAP.SAPArea(gModel.ModelRegistry.PlateManager.cgu(1), propID, new int[] { nodeID1, nodeID2, nodeID3 });
+                    fe = new SAP.SAPArea(gModel.ModelRegistry.PlateManager.generateNewGuid(1), propID, new int[] { nodeID1, nodeID2, nodeID3 });
                     gModel.ModelRegistry.cty(fe);
                     if (orientNode != null)
                     {
@@ -214,12 +214,12 @@ namespace ZenviNia
                         fe.dfw(direction, orientAngle);
                     else
                         fe.rfl = orientAngle;
-                    fe.cxc = groupID;
-                    fe.cxg = dummy;
+                    fe.GroupID = groupID;
+                    fe.Dummy = dummy;
                 }
                 else if (!triangulate)
                 {
-                    fe = new SAP.SAPArea(gModel.ModelRegistry.PlateManager.cgu(lowElemID), propID, new int[] { nodeID1, nodeID2, nodeID3, nodeID4 });
+                    fe = new SAP.SAPArea(gModel.ModelRegistry.PlateManager.generateNewGuid(lowElemID), propID, new int[] { nodeID1, nodeID2, nodeID3, nodeID4 });
                     gModel.ModelRegistry.cty(fe);
                     if (orientNode != null)
                     {
@@ -230,12 +230,12 @@ namespace ZenviNia
                         fe.dfw(direction, orientAngle);
                     else
                         fe.rfl = orientAngle;
-                    fe.cxc = groupID;
-                    fe.cxg = dummy;
+                    fe.GroupID = groupID;
+                    fe.Dummy = dummy;
                 }
                 else
                 {
-                    int aNextID = gModel.ModelRegistry.PlateManager.cgu(lowElemID);
+                    int aNextID = gModel.ModelRegistry.PlateManager.generateNewGuid(lowElemID);
                     // If any supplied node ID was not found, the corner points cannot be trusted
                     // for the geometry tests. A single quad is made from the IDs as given, without
                     // splitting.
@@ -252,8 +252,8 @@ namespace ZenviNia
                             fe.dfw(direction, orientAngle);
                         else
                             fe.rfl = orientAngle;
-                        fe.cxc = groupID;
-                        fe.cxg = dummy;
+                        fe.GroupID = groupID;
+                        fe.Dummy = dummy;
                         return fe;
                     }
                     // Each edge length of the quad feeds maxLength and minLength, with the first
@@ -294,7 +294,7 @@ namespace ZenviNia
                     {
                         // The second triangle takes its ID from the next free ID after aNextID, so
                         // the two triangles never share an ID.
-                        int feTriNextID = gModel.ModelRegistry.PlateManager.cgu(aNextID + 1);
+                        int feTriNextID = gModel.ModelRegistry.PlateManager.generateNewGuid(aNextID + 1);
                         // Splitting runs along the shorter diagonal, which avoids thin triangles.
                         // With 2-4 = 3.0 and 1-3 = 4.2, the triangles are (1,2,4) and (2,3,4).
                         if (pt2.DistanceTo(pt4) < pt1.DistanceTo(pt3))
@@ -323,8 +323,8 @@ namespace ZenviNia
                         // caller must register or track it, because the return value is only the
                         // first triangle.
                         triAdditional = feTri;
-                        feTri.cxc = groupID;
-                        feTri.cxg = dummy;
+                        feTri.GroupID = groupID;
+                        feTri.Dummy = dummy;
                     }
                     else
                     {
@@ -340,9 +340,9 @@ namespace ZenviNia
                         fe.dfw(direction, orientAngle);
                     else
                         fe.rfl = orientAngle;
-                    fe.cxc = groupID;
-                    fe.cxc = groupID;
-                    fe.cxg = dummy;
+                    fe.GroupID = groupID;
+                    fe.GroupID = groupID;
+                    fe.Dummy = dummy;
                 }
                 return fe;
             }
@@ -397,7 +397,7 @@ namespace ZenviNia
                 // argument is ignored, since every axis is made Cartesian.
                 if (plane.IsValid)
                 {
-                    int loC = gModel.ModelRegistry.AxisManager.cgu(loID);
+                    int loC = gModel.ModelRegistry.AxisManager.generateNewGuid(loID);
                     StructAxis axis = new StructAxis(loC, "Local axis " + loC.ToString() + " " + name, STRUCTAXISTYPE.CART, plane);
                     gModel.ModelRegistry.AxisManager.Add(axis);
                     return axis;
@@ -412,7 +412,7 @@ namespace ZenviNia
         /// <param name="id">ID of the axis to remove</param>
         public static void releaseAxis(int id)
         {
-            gModel.ModelRegistry.AxisManager.cgw(id, false);
+            gModel.ModelRegistry.AxisManager.Remove(id, false);
         }
 
         /// <summary>
@@ -422,13 +422,13 @@ namespace ZenviNia
         public static int allocateStage(Structure.StructStage st)
         {
             amp();
-            int index = st.cxb;
+            int index = st.cGUID;
             // The stage keeps its own index only when that index is positive and no stage is
             // already stored under its ID. Otherwise it gets the first free index from 1 upward.
             if (index <= 0 || gModel.ModelRegistry.StageManager[st.ID] != null)
-                st.cxb = gModel.ModelRegistry.StageManager.cgu(1);
+                st.cGUID = gModel.ModelRegistry.StageManager.generateNewGuid(1);
             gModel.ModelRegistry.StageManager.Add(st);
-            return st.cxb;
+            return st.cGUID;
         }
 
         /// <summary>
@@ -437,7 +437,7 @@ namespace ZenviNia
         /// <param name="id">ID of the stage to release</param>
         public static void releaseStage(int id)
         {
-            gModel.ModelRegistry.StageManager.cgw(id, false);
+            gModel.ModelRegistry.StageManager.Remove(id, false);
         }
         /// <summary>
         /// Allocates a StructList to the model
@@ -458,7 +458,7 @@ namespace ZenviNia
             {
                 // The search for a free index always starts at 1 or higher, even when loiD is zero
                 // or negative.
-                int index = gModel.ModelRegistry.ListManager.cgu(Math.Max(1, loiD));
+                int index = gModel.ModelRegistry.ListManager.generateNewGuid(Math.Max(1, loiD));
                 string title = name;
                 // An empty name is replaced with a generated title based on the allocated index,
                 // for example "Struct List 7".
@@ -466,7 +466,7 @@ namespace ZenviNia
                     title = "Struct List " + index.ToString();
                 sList = new Structure.StructLists.StructList(index, title, type, ids);
                 sList.ddm();
-                sList.cxh = col;
+                sList.Colour = col;
                 if (slo != null)
                     sList.dcj = slo;
                 gModel.ModelRegistry.ListManager.Add(sList);
@@ -491,7 +491,7 @@ namespace ZenviNia
         /// <param name="id">Id of the supplied struct list</param>
         public static void releaseList(int id)
         {
-            gModel.ModelRegistry.ListManager.cgw(id, false);
+            gModel.ModelRegistry.ListManager.Remove(id, false);
         }
         /// <summary>
         /// Adds a copy of the list with the supplied id to the model
@@ -501,7 +501,7 @@ namespace ZenviNia
         {
             var list = gModel.ModelRegistry.ListManager[id];
             if (list != null)
-                gModel.ModelRegistry.ListManager.Add(new Structure.StructLists.StructList(list.cxb, list.cxd, list.Type, list.dcf, gModel));
+                gModel.ModelRegistry.ListManager.Add(new Structure.StructLists.StructList(list.cGUID, list.Name, list.Type, list.dcf, gModel));
         }
         /// <summary>
         /// Opens the supplied path in the model
@@ -558,7 +558,7 @@ namespace ZenviNia
             for (int loadCount = 0; loadCount < nodeLoads.Count; loadCount++)
             {
                 Structure.StructLoads.StructLoad ld = nodeLoads[loadCount];
-                ld.cxb = idLoad++;
+                ld.cGUID = idLoad++;
                 gModel.ModelRegistry.LoadManager.Add(ld);
                 loads.Add(ld);
             }
@@ -586,10 +586,10 @@ namespace ZenviNia
             SAP.SAPLoadPattern loadCase = lc;
             // The index search begins at the case's own index, or at 1 if that is lower, and the
             // case is renumbered to whatever free index is found.
-            int index = gModel.ModelRegistry.LoadPatternManager.cgu(Math.Max(lc.cxb, 1));
-            loadCase.cxb = index;
+            int index = gModel.ModelRegistry.LoadPatternManager.generateNewGuid(Math.Max(lc.cGUID, 1));
+            loadCase.cGUID = index;
             gModel.ModelRegistry.LoadPatternManager.Add(lc);
-            return lc.cxb;
+            return lc.cGUID;
         }
 
         /// <summary>
@@ -600,14 +600,14 @@ namespace ZenviNia
         {
             amp();
             SAP.SAPLoadCase analysisCase = ac;
-            int index = gModel.ModelRegistry.LoadCaseManager.cgu(Math.Max(1, ac.cxb));
-            analysisCase.cxb = index;
+            int index = gModel.ModelRegistry.LoadCaseManager.generateNewGuid(Math.Max(1, ac.cGUID));
+            analysisCase.cGUID = index;
             Structure.StructLoads.StructTask task = gModel.ModelRegistry.TaskManager[ac.egy];
             // A case whose task cannot be found is still added to the model, just not to any task.
             if (task != null)
                 task.egg.Add(ac);
             gModel.ModelRegistry.LoadCaseManager.Add(ac);
-            return ac.cxb;
+            return ac.cGUID;
         }
 
         /// <summary>
@@ -616,7 +616,7 @@ namespace ZenviNia
         /// <param name="id">Index to remove</param>
         public static void releaseAnalysisCase(int id)
         {
-            gModel.ModelRegistry.LoadCaseManager.cgw(id, false);
+            gModel.ModelRegistry.LoadCaseManager.Remove(id, false);
         }
 
         /// <summary>
@@ -625,7 +625,7 @@ namespace ZenviNia
         /// <param name="id">Index to remove</param>
         public static void releaseLoadCase(int id)
         {
-            gModel.ModelRegistry.LoadPatternManager.cgw(id, false);
+            gModel.ModelRegistry.LoadPatternManager.Remove(id, false);
         }
         /// <summary>
         /// Allocates a load case combination to
@@ -634,7 +634,7 @@ namespace ZenviNia
         /// <param name="loID">Id to start from when allocating the combination</param>
         public static Structure.StructLoads.StructLoadCaseCombination allocateCaseCombination(int loID, string name, Structure.StructLoads.StructLoadCaseCombination.Type type, List<Structure.StructLoads.StructAnalysisCase> cases, List<double> casefactors, List<Structure.StructLoads.StructLoadCaseCombination> combos, List<double> comboFactors, string notes)
         {
-            Structure.StructLoads.StructLoadCaseCombination loadCombo = new Structure.StructLoads.StructLoadCaseCombination(gModel.ModelRegistry.LoadCaseCombinationManager.cgu(Math.Max(1, loID)), name, type, cases, casefactors, combos, comboFactors, notes);
+            Structure.StructLoads.StructLoadCaseCombination loadCombo = new Structure.StructLoads.StructLoadCaseCombination(gModel.ModelRegistry.LoadCaseCombinationManager.generateNewGuid(Math.Max(1, loID)), name, type, cases, casefactors, combos, comboFactors, notes);
             gModel.ModelRegistry.LoadCaseCombinationManager.Add(loadCombo);
             return loadCombo;
         }
@@ -646,7 +646,7 @@ namespace ZenviNia
         /// <param name="id">Id of the supplied load combo</param>
         public static void releaseCaseCombination(int id)
         {
-            gModel.ModelRegistry.LoadCaseCombinationManager.cgw(id, false);
+            gModel.ModelRegistry.LoadCaseCombinationManager.Remove(id, false);
         }
         /// <summary>
         /// Resets the model database
@@ -663,11 +663,11 @@ namespace ZenviNia
         public static void clearLoads(List<int> existing)
         {
             int index = 0;
-            // The IDs are removed one by one. IDs that are not present are passed through to cgw
+            // The IDs are removed one by one. IDs that are not present are passed through to Remove
             // unchanged.
             while (index < existing.Count)
             {
-                gModel.ModelRegistry.LoadManager.cgw(existing[index], false);
+                gModel.ModelRegistry.LoadManager.Remove(existing[index], false);
                 ++index;
             }
         }
@@ -681,8 +681,8 @@ namespace ZenviNia
         public static Structure.StructLoads.StructLoad allocateLoadGravity(string elems, Structure.StructLoads.StructLoadCase lc, Vector3d grav)
         {
             Structure.StructLoads.StructLoad load = new Structure.StructLoads.StructLoadGravity(elems, lc.ID, grav);
-            int index = gModel.ModelRegistry.LoadManager.cgu(1);
-            load.cxb = index;
+            int index = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
+            load.cGUID = index;
             gModel.ModelRegistry.LoadManager.Add(load);
             return load;
         }
@@ -699,10 +699,10 @@ namespace ZenviNia
         {
             amp();
             List<Structure.StructLoads.StructLoad> loads = new List<Structure.StructLoads.StructLoad>();
-            int index = gModel.ModelRegistry.LoadManager.cgu(1);
-            hj ld = new hj(lc.cxb, node.ID, dir, moment);
-            ld.cxb = index;
-            ld.cxd = name;
+            int index = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
+            hj ld = new hj(lc.cGUID, node.ID, dir, moment);
+            ld.cGUID = index;
+            ld.Name = name;
             loads.Add(ld);
             gModel.ModelRegistry.LoadManager.Add(ld);
             return loads;
@@ -720,20 +720,20 @@ namespace ZenviNia
         {
             amp();
             List<Structure.StructLoads.StructLoad> loads = new List<Structure.StructLoads.StructLoad>();
-            int index = gModel.ModelRegistry.LoadManager.cgu(1);
+            int index = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             // The list definition is expanded into plain node IDs using the model's lists, so
             // nested list references become individual nodes.
             List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def, gModel).dcu(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
-                hj ld = new hj(lc.cxb, n, dir, moment);
-                ld.cxb = index;
-                ld.cxd = name;
+                hj ld = new hj(lc.cGUID, n, dir, moment);
+                ld.cGUID = index;
+                ld.Name = name;
                 loads.Add(ld);
                 gModel.ModelRegistry.LoadManager.Add(ld);
                 // The next ID is searched from the one just used, which gives every load its own
                 // ID.
-                index = gModel.ModelRegistry.LoadManager.cgu(index);
+                index = gModel.ModelRegistry.LoadManager.generateNewGuid(index);
             }
             return loads;
         }
@@ -749,12 +749,12 @@ namespace ZenviNia
         {
             // The index advanced after Add is never used again, so each call makes a fresh search
             // starting from 1.
-            int index = gModel.ModelRegistry.LoadManager.cgu(1);
+            int index = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             Structure.StructLoads.StructLoad loadArea;
-            loadArea = new hp(area.ID, lc.cxb, val, face);
-            loadArea.cxb = index;
+            loadArea = new hp(area.ID, lc.cGUID, val, face);
+            loadArea.cGUID = index;
             gModel.ModelRegistry.LoadManager.Add(loadArea);
-            index = gModel.ModelRegistry.LoadManager.cgu(index);
+            index = gModel.ModelRegistry.LoadManager.generateNewGuid(index);
             return loadArea;
         }
 
@@ -768,15 +768,15 @@ namespace ZenviNia
         public static List<Structure.StructLoads.StructLoad> allocateLoad2dFace(Structure.StructLists.IStructList elems, Structure.StructLoads.StructLoadCase lc, SAP.AreaFace face, double val)
         {
             List<Structure.StructLoads.StructLoad> loadList = new List<Structure.StructLoads.StructLoad>();
-            int index = gModel.ModelRegistry.LoadManager.cgu(1);
+            int index = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.ELEMENT, elems.Def, gModel).dcu(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
-                Structure.StructLoads.StructLoad loadArea = new hp(n, lc.cxb, val, face);
-                loadArea.cxb = index;
+                Structure.StructLoads.StructLoad loadArea = new hp(n, lc.cGUID, val, face);
+                loadArea.cGUID = index;
                 loadList.Add(loadArea);
                 gModel.ModelRegistry.LoadManager.Add(loadArea);
-                index = gModel.ModelRegistry.LoadManager.cgu(index);
+                index = gModel.ModelRegistry.LoadManager.generateNewGuid(index);
             }
             return loadList;
         }
@@ -791,7 +791,7 @@ namespace ZenviNia
         {
             amp();
             List<Structure.StructLoads.StructLoad> supps = new List<Structure.StructLoads.StructLoad>();
-            int lo = gModel.ModelRegistry.LoadManager.cgu(1);
+            int lo = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             // All settlement components share one name, taken from the node list's name.
             string name = "Support settlements " + nodes.Name + "";
             Structure.StructLoads.StructLoadSettlement settlement;
@@ -799,26 +799,26 @@ namespace ZenviNia
             // returns an empty list.
             if (dir.X != 0)
             {
-                settlement = new Structure.StructLoads.StructLoadSettlement(name, lc.cxb, DIRECTION.X, dir.X);
-                settlement.cxb = lo;
+                settlement = new Structure.StructLoads.StructLoadSettlement(name, lc.cGUID, DIRECTION.X, dir.X);
+                settlement.cGUID = lo;
                 gModel.ModelRegistry.LoadManager.Add(settlement);
-                lo = gModel.ModelRegistry.LoadManager.cgu(lo);
+                lo = gModel.ModelRegistry.LoadManager.generateNewGuid(lo);
                 supps.Add(settlement);
             }
             if (dir.Y != 0)
             {
-                settlement = new Structure.StructLoads.StructLoadSettlement(name, lc.cxb, DIRECTION.Y, dir.Y);
-                settlement.cxb = lo;
+                settlement = new Structure.StructLoads.StructLoadSettlement(name, lc.cGUID, DIRECTION.Y, dir.Y);
+                settlement.cGUID = lo;
                 gModel.ModelRegistry.LoadManager.Add(settlement);
-                lo = gModel.ModelRegistry.LoadManager.cgu(lo);
+                lo = gModel.ModelRegistry.LoadManager.generateNewGuid(lo);
                 supps.Add(settlement);
             }
             if (dir.Z != 0)
             {
-                settlement = new Structure.StructLoads.StructLoadSettlement(name, lc.cxb, DIRECTION.Z, dir.Z);
-                settlement.cxb = lo;
+                settlement = new Structure.StructLoads.StructLoadSettlement(name, lc.cGUID, DIRECTION.Z, dir.Z);
+                settlement.cGUID = lo;
                 gModel.ModelRegistry.LoadManager.Add(settlement);
-                lo = gModel.ModelRegistry.LoadManager.cgu(lo);
+                lo = gModel.ModelRegistry.LoadManager.generateNewGuid(lo);
                 supps.Add(settlement);
             }
             return supps;
@@ -840,11 +840,11 @@ namespace ZenviNia
             {
                 // Each displacement searches for a free ID from 1 again, after the previous one
                 // has been added, so the IDs stay unique.
-                int lo = gModel.ModelRegistry.LoadManager.cgu(1);
+                int lo = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
                 // The rotational part of the displacement is always zero. Only the translation dir
                 // is applied.
-                hk disp = new hk(lc.cxb, n, dir, new Vector3d());
-                disp.cxb = lo;
+                hk disp = new hk(lc.cGUID, n, dir, new Vector3d());
+                disp.cGUID = lo;
                 gModel.ModelRegistry.LoadManager.Add(disp);
                 list.Add(disp);
             }

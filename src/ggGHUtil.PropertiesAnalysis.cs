@@ -37,9 +37,9 @@ namespace ZenviNia
       public static StructObj allocateSpringProp(int loid, string name, Color col, int axis, StructPropSpring.AXIALTYPE type, double stiffness, double damping)
       {
          initialiseConfig();
-         // cgu picks a free id starting from the preferred one, so the returned property may carry
+         // generateNewGuid picks a free id starting from the preferred one, so the returned property may carry
          // a different id from loid.
-         int id = gModel.ModelRegistry.SpringManager.cgu(loid);
+         int id = gModel.ModelRegistry.SpringManager.generateNewGuid(loid);
          // The three-way AXIALTYPE choice maps to the matching TYPE; any value other than LINEAR
          // or COMPRESSION becomes TENSION.
          StructPropSpring p = new StructPropSpring(id, string.IsNullOrEmpty(name) ? "SpringProp" + id.ToString() : name, col, axis, type == StructPropSpring.AXIALTYPE.LINEAR ? StructPropSpring.TYPE.LINEAR : (type == StructPropSpring.AXIALTYPE.COMPRESSION ? StructPropSpring.TYPE.COMPRESSION : StructPropSpring.TYPE.TENSION), stiffness, damping);
@@ -61,7 +61,7 @@ namespace ZenviNia
       public static StructObj allocateSpringProp(int loid, string name, Color col, int axis, bool translational, double x, double y, double z, double damping)
       {
          initialiseConfig();
-         int id = gModel.ModelRegistry.SpringManager.cgu(loid);
+         int id = gModel.ModelRegistry.SpringManager.generateNewGuid(loid);
          // Zeros are passed into the alternating slots next to each stiffness, so only x, y and z
          // are set.
          StructPropSpring p = new StructPropSpring(id, string.IsNullOrEmpty(name) ? "SpringProp" + id.ToString() : name, col, axis, translational, 0, x, 0, y, 0, z, damping);
@@ -84,7 +84,7 @@ namespace ZenviNia
       public static StructObj allocateSpringPropGeneral(int loid, string name, Color col, int axis, double x, double y, double z, double xx, double yy, double zz, double damping)
       {
          initialiseConfig();
-         int id = gModel.ModelRegistry.SpringManager.cgu(loid);
+         int id = gModel.ModelRegistry.SpringManager.generateNewGuid(loid);
          // Only the six main stiffnesses are set; each alternating slot is zero, so there is no
          // coupling between directions.
          StructPropSpring p = new StructPropSpring(id, string.IsNullOrEmpty(name) ? "SpringProp" + id.ToString() : name, col, axis, StructPropSpring.TYPE.GENERAL, x, 0, y, 0, z, 0, xx, 0, yy, 0, zz, 0, damping);
@@ -97,7 +97,7 @@ namespace ZenviNia
       /// <param name="id">ID of the SpringProp to release</param>
       public static void releaseSpringProperty(int id)
       {
-         gModel.ModelRegistry.SpringManager.cgw(id, false);
+         gModel.ModelRegistry.SpringManager.Remove(id, false);
       }
       /// <summary>
       /// Allocates a StructMaterial to the model, the ID of the StructMaterial will be changed if the ID is already in use
@@ -107,15 +107,15 @@ namespace ZenviNia
       public static int allocateMaterial(StructMaterial sm, bool isReference = false)
       {
          initialisePropertyConfig();
-         int id = sm.cxb;
+         int id = sm.cGUID;
          // An id of 0 means no id was chosen, and a free one is found starting from 1; a non-zero
          // id is added unchanged.
          if (id == 0)
-            sm.cxb = gModel.ModelRegistry.MaterialManager.cgu(1);
+            sm.cGUID = gModel.ModelRegistry.MaterialManager.generateNewGuid(1);
          gModel.ModelRegistry.MaterialManager.Add(sm);
          if (isReference)
              sm.Status = StructObj.STATUS.EXTERNAL;
-          return sm.cxb;
+          return sm.cGUID;
       }
       /// <summary>
       /// Releases a StructMaterial from the model
@@ -124,24 +124,24 @@ namespace ZenviNia
       /// <param name="id">ID of the StructMaterial to release</param>
       public static void releaseMaterial(int id)
       {
-         gModel.ModelRegistry.MaterialManager.cgw(id, false);
+         gModel.ModelRegistry.MaterialManager.Remove(id, false);
       }
       public static int allocate2dProp(SAPShell p, int loID)
       {
          initialiseConfig();
          // The preferred id is replaced by a free one, and the shell's own id is overwritten.
-         int id = gModel.ModelRegistry.Prop2DManager.cgu(loID);
-         p.cxb = id;
+         int id = gModel.ModelRegistry.Prop2DManager.generateNewGuid(loID);
+         p.cGUID = id;
          gModel.ModelRegistry.Prop2DManager.Add(p);
          return id;
       }
       public static void allocate2dProp(SAPShell p)
       {
          initialiseConfig();
-         int id = p.cxb;
+         int id = p.cGUID;
          // Same rule as allocateMaterial: only an id of 0 gets a new one.
          if (id == 0)
-            p.cxb = gModel.ModelRegistry.Prop2DManager.cgu(1);
+            p.cGUID = gModel.ModelRegistry.Prop2DManager.generateNewGuid(1);
          gModel.ModelRegistry.Prop2DManager.Add(p);
       }
       /// <summary>
@@ -151,7 +151,7 @@ namespace ZenviNia
       public static SAPShell allocate2dPropByRef(string name)
       {
          initialiseConfig();
-         SAPShell p = new SAPShell(gModel.ModelRegistry.Prop2DManager.cgu(1), name);
+         SAPShell p = new SAPShell(gModel.ModelRegistry.Prop2DManager.generateNewGuid(1), name);
          // Marked external so the property refers to a definition in the analysis model rather
          // than one generated here.
          p.Status = StructObj.STATUS.EXTERNAL;
@@ -164,7 +164,7 @@ namespace ZenviNia
       /// <param name="id">ID of the SAP2dProp to release</param>
       public static void release2dProp(int id)
       {
-         gModel.ModelRegistry.Prop2DManager.cgw(id, false);
+         gModel.ModelRegistry.Prop2DManager.Remove(id, false);
       }
       /// <summary>
       /// Releases a SAP3dProp from the model
@@ -172,7 +172,7 @@ namespace ZenviNia
       /// <param name="id">ID of the SAP3dProp to release</param>
       public static void release3dProp(int id)
       {
-         gModel.ModelRegistry.SolidPropManager.cgw(id, false);
+         gModel.ModelRegistry.SolidPropManager.Remove(id, false);
       }
       /// <summary>
       /// Releases a SAPSolid from the model
@@ -587,9 +587,9 @@ namespace ZenviNia
                amo();
             throw new Exception("Not available under ETABS " + ae.amh);
          }
-         int id = gModel.ModelRegistry.SectionManager.chh(1);
+         int id = gModel.ModelRegistry.SectionManager.generateNewGuid(1);
          SAPAutoSelect asp = new SAPAutoSelect(name, candidates, initialIndex, notes, type);
-         asp.cxb = id;
+         asp.cGUID = id;
          gModel.ModelRegistry.SectionManager.Add(asp);
          return asp;
       }
@@ -622,7 +622,7 @@ namespace ZenviNia
                if (nPt1 != Point3d.Unset)
                {
                   sn1 = (StructNode)allocateNode(nPt1, null, Plane.Unset, loidNode, 0, coincNodeTol, true);
-                  nodeIDOne = sn1.cxb;
+                  nodeIDOne = sn1.cGUID;
                }
             }
             else
@@ -636,7 +636,7 @@ namespace ZenviNia
                if (nPt2 != Point3d.Unset)
                {
                   sn2 = (StructNode)allocateNode(nPt2, null, Plane.Unset, loidNode, 0, coincNodeTol, true);
-                  nodeIDTwo = sn2.cxb;
+                  nodeIDTwo = sn2.cGUID;
                }
             }
             else
@@ -652,7 +652,7 @@ namespace ZenviNia
                StructNode sn3 = gModel.ModelRegistry.NodeManager[nodeIDOne];
                string s = "";
                if (sn3 != null)
-                  s = sn3.rfb.ToString();
+                  s = sn3.Point.ToString();
                // An end given by a non-positive id with an unset point has no node to lower.
                if (sn1 != null)
                   --sn1.cnt;
@@ -663,7 +663,7 @@ namespace ZenviNia
          }
          // As with nodes, the preferred element id is kept at 1 or more, then moved to a free id
          // if already taken.
-         int index = gModel.ModelRegistry.FrameManager.cgu(Math.Max(1, loElemID));
+         int index = gModel.ModelRegistry.FrameManager.generateNewGuid(Math.Max(1, loElemID));
          SAPLink elem = new SAPLink(index, prop.ID, nodeIDOne, nodeIDTwo)
          {
             Name = "Link" + index.ToString()

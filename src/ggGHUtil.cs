@@ -292,10 +292,10 @@ namespace ZenviNia {
     public static void releaseConstraint(List<int> ids) {
       // Each id is released in the order given; a null list throws.
       foreach (int i in ids)
-        gModel.ModelRegistry.ConstraintManager.cgw(i, false);
+        gModel.ModelRegistry.ConstraintManager.Remove(i, false);
     }
     public static void releaseConstraint(int id) {
-      gModel.ModelRegistry.ConstraintManager.cgw(id, false);
+      gModel.ModelRegistry.ConstraintManager.Remove(id, false);
     }
 
     /// <summary>
@@ -341,17 +341,17 @@ namespace ZenviNia {
       // otherwise a requested name is used only if no other node already holds it, and a clash
       // prefixes the number so the name stays distinct.
       if (gModel.bxp)
-        n.cxd = ahh.raj(25218) + n.cxb.ToString() + (atts != null && !string.IsNullOrEmpty(atts.Name) ? ahh.raj(25274) + atts.Name : "");
+        n.Name = ahh.raj(25218) + n.cGUID.ToString() + (atts != null && !string.IsNullOrEmpty(atts.Name) ? ahh.raj(25274) + atts.Name : "");
       else if (atts != null && !string.IsNullOrEmpty(atts.Name)) {
         hr nodeByName = gModel.ModelRegistry.NodeManager.getByName(atts.Name);
         // ReferenceEquals lets a node keep its own name when it is found again by location,
         // avoiding a needless numbered prefix.
         if (nodeByName != null && !object.ReferenceEquals(nodeByName, n))
-          n.cxd = n.cxb.ToString() + ahh.raj(25274) + atts.Name;
+          n.Name = n.cGUID.ToString() + ahh.raj(25274) + atts.Name;
         else
-          n.cxd = atts.Name;
+          n.Name = atts.Name;
       } else
-        n.cxd = n.cxb.ToString();
+        n.Name = n.cGUID.ToString();
       if (localAxis.IsValid)
         n.cnv = localAxis;
       n.ezk = merge;
@@ -404,7 +404,7 @@ namespace ZenviNia {
       StructNode n = gModel.ModelRegistry.ctt(cnPt, ref lOwner, tol, out newOwner);
       n.coa(atts);
       if (atts != null && !string.IsNullOrEmpty(atts.Name))
-        n.cxd = atts.Name;
+        n.Name = atts.Name;
       return n;
     }
     /// <summary>

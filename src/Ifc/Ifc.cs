@@ -200,7 +200,7 @@ namespace ZenviNia.Ifc
                     int lo = 1;
                     SAPNode n = r.cto(c.Point * s, ref lo, r.cry, out bool isNew);
                     n.cnt++;
-                    if (isNew && c.Name != null) n.cxd = c.Name;
+                    if (isNew && c.Name != null) n.Name = c.Name;
                     if (c.Fixity != null) n.cnk = (bool[])c.Fixity.Clone();
                     nodes[c] = n;
                 }
@@ -210,15 +210,15 @@ namespace ZenviNia.Ifc
                     if (a == b) continue;
                     a.cnt++;
                     b.cnt++;
-                    r.cua(new SAPFrame(r.FrameManager.cgu(1), section(r, cm.Profile, cm.Material, s), a.cxb, b.cxb) { Name = cm.Name ?? "" });
+                    r.cua(new SAPFrame(r.FrameManager.generateNewGuid(1), section(r, cm.Profile, cm.Material, s), a.cGUID, b.cGUID) { Name = cm.Name ?? "" });
                 }
                 foreach (IfcStructuralSurfaceMember sm in m.Items.OfType<IfcStructuralSurfaceMember>())
                 {
-                    int[] ids = sm.Corners.Select(c => nodes[c].cxb).Distinct().ToArray();
+                    int[] ids = sm.Corners.Select(c => nodes[c].cGUID).Distinct().ToArray();
                     if (ids.Length < 3) continue;
                     foreach (int id in ids) r.NodeManager[id].cnt++;
-                    int prop = sm.Prop == null ? 0 : r.Prop2DManager.establishByName(sm.Prop).cxb;
-                    r.cty(new SAPArea(r.PlateManager.cgu(1), prop, ids) { Name = sm.Name ?? "" });
+                    int prop = sm.Prop == null ? 0 : r.Prop2DManager.establishByName(sm.Prop).cGUID;
+                    r.cty(new SAPArea(r.PlateManager.generateNewGuid(1), prop, ids) { Name = sm.Name ?? "" });
                 }
             }
         }
@@ -232,11 +232,11 @@ namespace ZenviNia.Ifc
             {
                 StructMaterial mat = material == null ? null : r.MaterialManager.getByName(material);
                 if (mat == null && material != null)
-                    r.MaterialManager.Add(mat = new StructMaterial(r.MaterialManager.cgu(1), material));
-                r.SectionManager.Add(sec = new SAPSect(r.SectionManager.chh(1), name, mat) { dqm = DatabaseIfc.Profile(profile, s) });
+                    r.MaterialManager.Add(mat = new StructMaterial(r.MaterialManager.generateNewGuid(1), material));
+                r.SectionManager.Add(sec = new SAPSect(r.SectionManager.generateNewGuid(1), name, mat) { dqm = DatabaseIfc.Profile(profile, s) });
                 sec.dqt = sec.dqm != null;
             }
-            return sec.cxb;
+            return sec.cGUID;
         }
     }
 

@@ -30,7 +30,6 @@ namespace ZenviNia.Structure
     public class StructNode : StructObj, IStructNode
     {
         public Point3d Point { get; set; }
-        public Point3d rfb => Point;
         public int cnt;
         public List<StructObj> cnp = new List<StructObj>();
         public List<StructLine> cns = new List<StructLine>();
@@ -41,7 +40,7 @@ namespace ZenviNia.Structure
         public StructNode(int id, Point3d p) : base(id, "") { Point = p; }
         public StructNode(IStructNode n) : base(n as StructObj)
         {
-            cxb = n.ID;
+            cGUID = n.ID;
             Point = n.Point;
             if (n is StructNode s)
             {
@@ -52,7 +51,7 @@ namespace ZenviNia.Structure
         public void coa(StructNodeAttributes a)
         {
             if (a == null) return;
-            cxh = a.Colour;
+            Colour = a.Colour;
             if (a.Restraints != null) cnk = (bool[])a.Restraints.Clone();
             cnl = a.Spring;
             cno = a.Constraint;
@@ -81,12 +80,12 @@ namespace ZenviNia.Structure
         public StructLine(int id) : base(id, "") { }
         public StructLine(IStructLine l) : base(l as StructObj)
         {
-            cxb = l.ID;
+            cGUID = l.ID;
             if (l is StructLine s) cms = (int[])s.cms.Clone();
         }
         public void cng()
         {
-            StructRegistry r = (cxk ?? ggGHUtil.gModel).ModelRegistry;
+            StructRegistry r = (Model ?? ggGHUtil.gModel).ModelRegistry;
             StructNode a = r.NodeManager[cms[0]], b = r.NodeManager[cms[1]];
             if (a == null || b == null) return;
             double s = GGRhino.GGRhino.mScaleToCAD;

@@ -9,23 +9,21 @@ namespace ZenviNia.Structure
     public class StructObj
     {
         public enum STATUS { ACTIVE, EXTERNAL }
-        public int cxb;
-        public int cxc;
-        public string cxd = "";
-        public bool cxg;
-        public Color cxh;
-        public StructureAnalysisModel cxk;
+        public int cGUID;
+        public int GroupID;
+        public string Name { get; set; } = "";
+        public bool Dummy;
+        public Color Colour;
+        public StructureAnalysisModel Model;
         public STATUS Status;
         public Guid Guid;
-        public int cGUID { get { return cxb; } set { cxb = value; } }
-        public int ID => cxb;
-        public string Name { get { return cxd; } set { cxd = value; } }
+        public int ID => cGUID;
         public StructObj() { }
-        public StructObj(int id, string name) { cxb = id; cxd = name ?? ""; }
+        public StructObj(int id, string name) { cGUID = id; Name = name ?? ""; }
         public StructObj(StructObj o)
         {
             if (o == null) return;
-            cxb = o.cxb; cxc = o.cxc; cxd = o.cxd; cxg = o.cxg; cxh = o.cxh; cxk = o.cxk; Status = o.Status; Guid = o.Guid;
+            cGUID = o.cGUID; GroupID = o.GroupID; Name = o.Name; Dummy = o.Dummy; Colour = o.Colour; Model = o.Model; Status = o.Status; Guid = o.Guid;
         }
     }
 
@@ -50,19 +48,17 @@ namespace ZenviNia.Structure
         public int Last => items.Count == 0 ? 0 : items.Keys.Last();
         public void Add(T o)
         {
-            items[o.cxb] = o;
-            o.cxk = mModel;
+            items[o.cGUID] = o;
+            o.Model = mModel;
             names = null;
         }
-        public int cgu(int lo)
+        public int generateNewGuid(int lo)
         {
             int id = Math.Max(1, lo);
             while (items.ContainsKey(id)) id++;
             return id;
         }
-        public int chh(int lo) => cgu(lo);
-        public int generateNewGuid(int lo) => cgu(lo);
-        public void cgw(int id, bool flag = false)
+        public void Remove(int id, bool flag = false)
         {
             items.Remove(id);
             names = null;
@@ -72,12 +68,12 @@ namespace ZenviNia.Structure
         {
             names = new Dictionary<string, T>();
             foreach (T o in items.Values)
-                if (o.cxd != null && !names.ContainsKey(o.cxd)) names[o.cxd] = o;
+                if (o.Name != null && !names.ContainsKey(o.Name)) names[o.Name] = o;
         }
         public T getByName(string name)
         {
             if (name == null) return null;
-            if (names == null || !names.TryGetValue(name, out T o) || o.cxd != name || this[o.cxb] != o)
+            if (names == null || !names.TryGetValue(name, out T o) || o.Name != name || this[o.cGUID] != o)
             {
                 refreshNameCache();
                 names.TryGetValue(name, out o);
@@ -89,14 +85,14 @@ namespace ZenviNia.Structure
             T o = getByName(name);
             if (o == null && create != null)
             {
-                o = create(cgu(1), name);
+                o = create(generateNewGuid(1), name);
                 Add(o);
             }
             return o;
         }
         internal override void CopyFrom(StructMgr src)
         {
-            foreach (T o in ((StructMgr<T>)src).items.Values) items[o.cxb] = o is SAP.SAPNode n ? (T)(StructObj)new SAP.SAPNode(n) { cxk = mModel } : o;
+            foreach (T o in ((StructMgr<T>)src).items.Values) items[o.cGUID] = o is SAP.SAPNode n ? (T)(StructObj)new SAP.SAPNode(n) { Model = mModel } : o;
         }
         public IEnumerator<T> GetEnumerator() => items.Values.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

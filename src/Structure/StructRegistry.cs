@@ -99,7 +99,7 @@ namespace ZenviNia.Structure
             isNew = n == null;
             if (isNew)
             {
-                lo = m.cgu(lo);
+                lo = m.generateNewGuid(lo);
                 m.Add(n = make(lo, p));
             }
             return n;
@@ -118,11 +118,11 @@ namespace ZenviNia.Structure
         }
         public void cub(SAPNode n) => NodeManager.Add(n);
         public void cuc(StructNode p) => PointManager.Add(p);
-        public void cuf(StructNode p, bool b) => PointManager.cgw(p.cxb);
+        public void cuf(StructNode p, bool b) => PointManager.Remove(p.cGUID);
         public void cui(SAPNode n)
         {
             n.cnt--;
-            if (n.cnt <= 0 && n.cnp.Count == 0 && n.cns.Count == 0) NodeManager.cgw(n.cxb);
+            if (n.cnt <= 0 && n.cnp.Count == 0 && n.cns.Count == 0) NodeManager.Remove(n.cGUID);
         }
         internal void reg(StructObj o, int[] ids, bool add)
         {
@@ -136,18 +136,18 @@ namespace ZenviNia.Structure
             }
         }
         public void cua(SAPFrame f) { FrameManager.Add(f); reg(f, f.dih, true); }
-        public void cuv(SAPFrame f, bool b) { reg(f, f.dih, false); FrameManager.cgw(f.cxb); }
+        public void cuv(SAPFrame f, bool b) { reg(f, f.dih, false); FrameManager.Remove(f.cGUID); }
         public void cty(SAPArea a) { PlateManager.Add(a); reg(a, a.dih, true); }
         public void cuu(SAPArea a, bool remove)
         {
             reg(a, a.dih, false);
-            if (remove) PlateManager.cgw(a.cxb);
+            if (remove) PlateManager.Remove(a.cGUID);
         }
         public void cup(SAPSolid s, bool remove)
         {
             if (s == null) return;
             reg(s, s.dih, false);
-            if (remove) SolidManager.cgw(s.cxb);
+            if (remove) SolidManager.Remove(s.cGUID);
         }
         public void ctz(StructLine l)
         {
@@ -162,7 +162,7 @@ namespace ZenviNia.Structure
         {
             StructLine l = LineManager[id];
             if (l == null) return;
-            LineManager.cgw(id);
+            LineManager.Remove(id);
             foreach (int i in l.cms)
             {
                 SAPNode n = NodeManager[i];
@@ -177,9 +177,9 @@ namespace ZenviNia.Structure
             if (g == Guid.Empty) return;
             foreach (SAPFrame f in FrameManager.Where(x => x.Guid == g).ToList()) cuv(f, true);
             foreach (SAPArea a in PlateManager.Where(x => x.Guid == g).ToList()) cuu(a, true);
-            foreach (StructLine l in LineManager.Where(x => x.Guid == g).ToList()) cuj(l.cxb);
-            foreach (SAPNode n in NodeManager.Where(x => x.Guid == g).ToList()) NodeManager.cgw(n.cxb);
-            foreach (StructNode p in PointManager.Where(x => x.Guid == g).ToList()) PointManager.cgw(p.cxb);
+            foreach (StructLine l in LineManager.Where(x => x.Guid == g).ToList()) cuj(l.cGUID);
+            foreach (SAPNode n in NodeManager.Where(x => x.Guid == g).ToList()) NodeManager.Remove(n.cGUID);
+            foreach (StructNode p in PointManager.Where(x => x.Guid == g).ToList()) PointManager.Remove(p.cGUID);
         }
     }
 }

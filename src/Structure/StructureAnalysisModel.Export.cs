@@ -28,7 +28,7 @@ namespace ZenviNia.Structure
             foreach (S o in objs)
             {
                 list?.Add(o);
-                names.Add(o.cxd);
+                names.Add(o.Name);
             }
             return names;
         }
@@ -43,31 +43,31 @@ namespace ZenviNia.Structure
             double s = LengthToMeters;
             Dictionary<int, IfcStructuralPointConnection> conns = new Dictionary<int, IfcStructuralPointConnection>();
             foreach (SAPNode n in ModelRegistry.NodeManager)
-                conns[n.cxb] = new IfcStructuralPointConnection(sam, n.cxd, n.Point * s, n.cnk);
+                conns[n.cGUID] = new IfcStructuralPointConnection(sam, n.Name, n.Point * s, n.cnk);
             foreach (SAPFrame f in ModelRegistry.FrameManager)
             {
                 if (f.dih == null || f.dih.Length < 2 || !conns.ContainsKey(f.dih[0]) || !conns.ContainsKey(f.dih[1]))
                     continue;
-                IfcStructuralCurveMember m = new IfcStructuralCurveMember(sam, f.cxd, conns[f.dih[0]], conns[f.dih[1]], f is SAPCable);
+                IfcStructuralCurveMember m = new IfcStructuralCurveMember(sam, f.Name, conns[f.dih[0]], conns[f.dih[1]], f is SAPCable);
                 SAPSect sec = ModelRegistry.SectionManager[f.dif];
                 if (sec == null)
                     continue;
-                m.Profile = db.Profile(sec.cxd, sec.dqm, s);
+                m.Profile = db.Profile(sec.Name, sec.dqm, s);
                 m.Material = matName(sec);
-                db.Associate("P" + sec.cxb, () => new IfcBase(db, "IFCMATERIALPROFILESET", sec.cxd, null, new object[] {
-                    new IfcBase(db, "IFCMATERIALPROFILE", sec.cxd, null, db.Material(m.Material), m.Profile, null, null) }, null), m);
+                db.Associate("P" + sec.cGUID, () => new IfcBase(db, "IFCMATERIALPROFILESET", sec.Name, null, new object[] {
+                    new IfcBase(db, "IFCMATERIALPROFILE", sec.Name, null, db.Material(m.Material), m.Profile, null, null) }, null), m);
             }
             foreach (SAPArea a in ModelRegistry.PlateManager)
             {
                 if (a.dih == null || a.dih.Any(id => !conns.ContainsKey(id)))
                     continue;
-                IfcStructuralSurfaceMember m = new IfcStructuralSurfaceMember(sam, a.cxd, a.dih.Select(id => conns[id]).ToArray());
+                IfcStructuralSurfaceMember m = new IfcStructuralSurfaceMember(sam, a.Name, a.dih.Select(id => conns[id]).ToArray());
                 Struct2DProp p = ModelRegistry.Prop2DManager[a.dif];
                 if (p == null)
                     continue;
-                m.Prop = p.cxd;
-                db.Associate("A" + p.cxb, () => new IfcBase(db, "IFCMATERIALLAYERSET", new object[] {
-                    new IfcBase(db, "IFCMATERIALLAYER", db.Material(matName(p)), 0.0, null, p.cxd, null, null, null) }, p.cxd, null), m);
+                m.Prop = p.Name;
+                db.Associate("A" + p.cGUID, () => new IfcBase(db, "IFCMATERIALLAYERSET", new object[] {
+                    new IfcBase(db, "IFCMATERIALLAYER", db.Material(matName(p)), 0.0, null, p.Name, null, null, null) }, p.Name, null), m);
             }
             return db;
         }
@@ -84,8 +84,8 @@ namespace ZenviNia.Structure
                     continue;
                 db.Parts.Add(new DSTV.DatabaseDSTV.Part
                 {
-                    Piece = string.IsNullOrEmpty(f.cxd) ? f.cxb.ToString() : f.cxd,
-                    Profile = sec.cxd,
+                    Piece = string.IsNullOrEmpty(f.Name) ? f.cGUID.ToString() : f.Name,
+                    Profile = sec.Name,
                     Shape = sec.dqm?.Type ?? StructBaseProperties.Shape.NONE,
                     Material = matName(sec),
                     Length = a.Point.DistanceTo(b.Point) * LengthToMeters * 1000,
@@ -95,7 +95,7 @@ namespace ZenviNia.Structure
             return db;
         }
 
-        string matName(StructPropSec p) => ModelRegistry.MaterialManager[p.MATERIALID]?.cxd;
-        string matName(Struct2DProp p) => ModelRegistry.MaterialManager[p.MATERIALID]?.cxd;
+        string matName(StructPropSec p) => ModelRegistry.MaterialManager[p.MATERIALID]?.Name;
+        string matName(Struct2DProp p) => ModelRegistry.MaterialManager[p.MATERIALID]?.Name;
     }
 }

@@ -109,10 +109,10 @@ namespace ZenviNia.Tests
             int lo = 1;
             SAPNode held = q.cto(P(3, 3, 0), ref lo, -1, out bool _);
             held.cnt = 2; // held by two allocations
-            ggGHUtil.releaseNode(held.cxb);
-            Assert.NotNull(q.NodeManager[held.cxb]);
-            ggGHUtil.releaseNode(held.cxb);
-            Assert.Null(q.NodeManager[held.cxb]);
+            ggGHUtil.releaseNode(held.cGUID);
+            Assert.NotNull(q.NodeManager[held.cGUID]);
+            ggGHUtil.releaseNode(held.cGUID);
+            Assert.Null(q.NodeManager[held.cGUID]);
         }
     }
 }

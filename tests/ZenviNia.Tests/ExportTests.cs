@@ -31,12 +31,12 @@ namespace ZenviNia.Tests
             ggGHUtil.resetDatabase();
             StructRegistry r = ggGHUtil.gModel.ModelRegistry;
             SAPNode a = Node(r, 0, 0), b = Node(r, 3, 0), c = Node(r, 3, 2), d = Node(r, 0, 2);
-            a.cxd = "N1";
+            a.Name = "N1";
             a.cnk = new[] { true, true, true, false, false, false };
             r.MaterialManager.Add(new StructMaterial(1, "S355"));
             r.SectionManager.Add(new SAPSect(1, "IPE200", r.MaterialManager[1]));
-            ggGHUtil.allocateCable(r.SectionManager[1], a.cxb, b.cxb, Point3d.Unset, Point3d.Unset, null, default(SAPCableType), 1, 0, 0, 0, false, false, 1, 1, 0.001);
-            r.cty(new SAPArea(r.PlateManager.cgu(1), r.Prop2DManager.establishByName("Slab").cxb, new[] { a.cxb, b.cxb, c.cxb, d.cxb }));
+            ggGHUtil.allocateCable(r.SectionManager[1], a.cGUID, b.cGUID, Point3d.Unset, Point3d.Unset, null, default(SAPCableType), 1, 0, 0, 0, false, false, 1, 1, 0.001);
+            r.cty(new SAPArea(r.PlateManager.generateNewGuid(1), r.Prop2DManager.establishByName("Slab").cGUID, new[] { a.cGUID, b.cGUID, c.cGUID, d.cGUID }));
             return r;
         }
 
@@ -93,7 +93,7 @@ namespace ZenviNia.Tests
         {
             SAPSect s = Model(6606).SectionManager[1];
             s.dqm = new StructBaseProperties("IPE200");
-            s.cxd = "Column"; // the name tells no shape
+            s.Name = "Column"; // the name tells no shape
             string path = Path.GetTempFileName();
             Assert.True(ggGHUtil.ExportToDSTV(path));
             string[] lines = File.ReadAllLines(path).Select(l => l.Trim()).ToArray();
@@ -127,11 +127,11 @@ namespace ZenviNia.Tests
             Assert.Equal(4, r.NodeManager.Count);
             Assert.Equal(new[] { true, true, true, false, false, false }, r.NodeManager.getByName("N1").cnk);
             SAPFrame f = Assert.Single(r.FrameManager);
-            Assert.Equal(new[] { "Cable1", "IPE200" }, new[] { f.cxd, r.SectionManager[f.dif].cxd });
+            Assert.Equal(new[] { "Cable1", "IPE200" }, new[] { f.Name, r.SectionManager[f.dif].Name });
             Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(3, 0, 0) }, f.dih.Select(i => r.NodeManager[i].Point));
             SAPArea a = Assert.Single(r.PlateManager);
             Assert.Equal(src.PlateManager.First().dih.Select(i => src.NodeManager[i].Point), a.dih.Select(i => r.NodeManager[i].Point));
-            Assert.Equal("Slab", r.Prop2DManager[a.dif].cxd);
+            Assert.Equal("Slab", r.Prop2DManager[a.dif].Name);
         }
     }
 }

@@ -63,7 +63,7 @@ namespace ZenviNia.Tests
             int lo = 1;
             SAPFrame Beam(int id, double y)
             {
-                SAPFrame f = new SAPFrame(id, 0, r.cto(new Point3d(0, y, 0), ref lo, 0.001, out bool n1).cxb, r.cto(new Point3d(4, y, 0), ref lo, 0.001, out bool n2).cxb);
+                SAPFrame f = new SAPFrame(id, 0, r.cto(new Point3d(0, y, 0), ref lo, 0.001, out bool n1).cGUID, r.cto(new Point3d(4, y, 0), ref lo, 0.001, out bool n2).cGUID);
                 r.cua(f);
                 return f;
             }
@@ -77,7 +77,7 @@ namespace ZenviNia.Tests
             Assert.Equal(2, perims.Count);
             foreach (StructLoadCase c in cases)
             {
-                List<StructLoadNode> l = loads.Where(x => x.LoadCase == c.cxb).ToList();
+                List<StructLoadNode> l = loads.Where(x => x.LoadCase == c.cGUID).ToList();
                 Assert.Equal(4, l.Count);
                 Assert.Equal(-8, l.Sum(x => x.Force.Z), 6);
             }
@@ -94,7 +94,7 @@ namespace ZenviNia.Tests
             double[][] xy = { new double[] { 0, 0, 4, 0 }, new double[] { 4, 0, 4, 2 }, new double[] { 4, 2, 0, 2 }, new double[] { 0, 2, 0, 0 }, new double[] { 2, 0, 2, 2 } };
             List<IStructBeam> beams = xy.Select(c =>
             {
-                SAPFrame f = new SAPFrame(id++, 0, r.cto(new Point3d(c[0], c[1], 0), ref lo, 0.001, out bool n1).cxb, r.cto(new Point3d(c[2], c[3], 0), ref lo, 0.001, out bool n2).cxb);
+                SAPFrame f = new SAPFrame(id++, 0, r.cto(new Point3d(c[0], c[1], 0), ref lo, 0.001, out bool n1).cGUID, r.cto(new Point3d(c[2], c[3], 0), ref lo, 0.001, out bool n2).cGUID);
                 r.cua(f);
                 return (IStructBeam)f;
             }).ToList();

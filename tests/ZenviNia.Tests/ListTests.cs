@@ -70,7 +70,7 @@ namespace ZenviNia.Tests
             var x = ggGHUtil.allocateGridLine(1, "1", 2, SAPGridLine.GRIDLINETYPE.Y, 2, c);
             Assert.Equal(new[] { a, b }, ggGHUtil.retrieveGridLines(1));
             Assert.Equal(new[] { x }, ggGHUtil.retrieveGridLines(2));
-            ggGHUtil.releaseGridLine(b.cxb);
+            ggGHUtil.releaseGridLine(b.cGUID);
             Assert.Equal(new[] { a }, ggGHUtil.retrieveGridLines(1));
         }
 
@@ -85,11 +85,11 @@ namespace ZenviNia.Tests
 
             var s1 = ggGHUtil.allocateSectionCut("s1", "g", null, Plane.WorldXY, Vector3d.Unset);
             var s2 = ggGHUtil.allocateSectionCut("s2", "g", null, Plane.WorldXY, new Vector3d(0, 1, 1));
-            Assert.NotEqual(s1.cxb, s2.cxb);
+            Assert.NotEqual(s1.cGUID, s2.cGUID);
             Assert.Equal(new Vector3d(1, 0, 0), s1.Axis.XAxis);
             Assert.True(s2.Axis.XAxis.EpsilonEquals(new Vector3d(0, 1, 0), 1e-9) && s2.Axis.ZAxis.EpsilonEquals(Vector3d.ZAxis, 1e-9));
-            ggGHUtil.releaseSectionCut(s1.cxb);
-            Assert.Null(q.SectionCutManager[s1.cxb]);
+            ggGHUtil.releaseSectionCut(s1.cGUID);
+            Assert.Null(q.SectionCutManager[s1.cGUID]);
         }
 
         [Fact]
@@ -97,10 +97,10 @@ namespace ZenviNia.Tests
         {
             StructRegistry q = Reg(7007);
             q.AxisManager.Add(new StructAxis(1, "x", STRUCTAXISTYPE.CART, Plane.WorldXY));
-            q.StageManager.Add(new StructStage { cxb = 1 });
+            q.StageManager.Add(new StructStage { cGUID = 1 });
             q.ListManager.Add(new StructList(1, "L", StructListType.NODE, "1"));
-            q.ConstraintManager.Add(new StructConstraint("c", null) { cxb = 1 });
-            q.ConstraintManager.Add(new StructConstraint("d", null) { cxb = 2 });
+            q.ConstraintManager.Add(new StructConstraint("c", null) { cGUID = 1 });
+            q.ConstraintManager.Add(new StructConstraint("d", null) { cGUID = 2 });
             int ms = ggGHUtil.allocateMassSource(new SAPMassSource(), true);
             Assert.Equal(StructObj.STATUS.EXTERNAL, q.MassSourceManager[ms].Status);
             ggGHUtil.releaseAxis(1);

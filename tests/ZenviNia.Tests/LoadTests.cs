@@ -35,23 +35,23 @@ namespace ZenviNia.Tests
             r.LoadPatternManager.Add(new SAPLoadPattern(2, "LIVE"));
             ggGHUtil.releaseLoadCase(1);
             Assert.Null(r.LoadPatternManager[1]);
-            Assert.Equal(1, r.LoadPatternManager.cgu(1));
+            Assert.Equal(1, r.LoadPatternManager.generateNewGuid(1));
 
-            SAPLoadCase c1 = new SAPLoadCaseStatic("C1", new List<SAPLoadPattern> { r.LoadPatternManager[2] }, new List<double> { 1.5 }) { cxb = 1 };
-            SAPLoadCase c2 = new SAPLoadCaseStatic("C2", null, null) { cxb = 2 };
+            SAPLoadCase c1 = new SAPLoadCaseStatic("C1", new List<SAPLoadPattern> { r.LoadPatternManager[2] }, new List<double> { 1.5 }) { cGUID = 1 };
+            SAPLoadCase c2 = new SAPLoadCaseStatic("C2", null, null) { cGUID = 2 };
             r.LoadCaseManager.Add(c1);
             r.LoadCaseManager.Add(c2);
             var cases = new List<StructAnalysisCase> { c1, c2 };
             StructLoadCaseCombination a = ggGHUtil.allocateCaseCombination(0, "A", StructLoadCaseCombination.Type.Envelope, cases, new List<double> { 1.2, 1.6 }, null, null, "n");
             StructLoadCaseCombination b = ggGHUtil.allocateCaseCombination(0, "B", StructLoadCaseCombination.Type.SRSS, cases, new List<double> { 1, 1 }, new List<StructLoadCaseCombination> { a }, new List<double> { 2 }, "");
-            Assert.Equal(1, a.cxb);
-            Assert.Equal(2, b.cxb);
+            Assert.Equal(1, a.cGUID);
+            Assert.Equal(2, b.cGUID);
             Assert.Equal(new[] { 1, 2 }, b.ehi);
             Assert.Equal(new[] { 1 }, b.mSAPLoadCasesCombinations);
             ggGHUtil.releaseCaseCombination(1);
             Assert.Null(r.LoadCaseCombinationManager[1]);
-            Assert.Equal(1, ggGHUtil.allocateCaseCombination(0, "C", default(StructLoadCaseCombination.Type), null, null, null, null, "").cxb);
-            Assert.Equal(3, ggGHUtil.allocateCaseCombination(2, "D", default(StructLoadCaseCombination.Type), null, null, null, null, "").cxb);
+            Assert.Equal(1, ggGHUtil.allocateCaseCombination(0, "C", default(StructLoadCaseCombination.Type), null, null, null, null, "").cGUID);
+            Assert.Equal(3, ggGHUtil.allocateCaseCombination(2, "D", default(StructLoadCaseCombination.Type), null, null, null, null, "").cGUID);
 
             ggGHUtil.releaseAnalysisCase(1);
             Assert.Null(r.LoadCaseManager[1]);
@@ -70,7 +70,7 @@ namespace ZenviNia.Tests
             List<StructLoad> wind = ggGHUtil.allocateLoadWindPressure(Ids(9), lc, true, 0.8);
 
             List<StructLoad> all = new[] { g }.Concat(faces).Concat(uni).Concat(wind).ToList();
-            Assert.Equal(Enumerable.Range(1, 7), all.Select(l => l.cxb));
+            Assert.Equal(Enumerable.Range(1, 7), all.Select(l => l.cGUID));
             Assert.Equal(7, r.LoadManager.Count);
             Assert.All(all, l => Assert.Equal(3, l.LoadCase));
             Assert.Equal(new[] { 4, 5, 6 }, faces.Select(l => l.Target));
@@ -83,7 +83,7 @@ namespace ZenviNia.Tests
             Assert.Null(r.LoadManager[2]);
             Assert.Null(r.LoadManager[5]);
             StructLoad f = ggGHUtil.allocateLoad2dFace(new SAPArea(11, 1, new[] { 1, 2, 3 }), lc, AreaFace.Bottom, 1);
-            Assert.Equal(2, f.cxb);
+            Assert.Equal(2, f.cGUID);
             Assert.Equal(11, f.Target);
         }
     }

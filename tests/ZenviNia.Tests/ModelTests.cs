@@ -87,12 +87,12 @@ namespace ZenviNia.Tests
             Assert.NotSame(a, r.cto(new Point3d(0.005, 0, 0), ref lo, -1, out added));
             Assert.Equal(2, lo);
             lo = 5;
-            Assert.Equal(5, r.ctn(new Point3d(9, 0, 0), ref lo, out added).cxb);
-            r.NodeManager.cgw(2);
+            Assert.Equal(5, r.ctn(new Point3d(9, 0, 0), ref lo, out added).cGUID);
+            r.NodeManager.Remove(2);
             lo = 1;
-            Assert.Equal(2, r.cto(new Point3d(7, 0, 0), ref lo, 0.01, out added).cxb);
-            Assert.Same(a, ggGHUtil.RetrieveNode(a.cxb));
-            Assert.Same(a, ggGHUtil.Node(a.cxb));
+            Assert.Equal(2, r.cto(new Point3d(7, 0, 0), ref lo, 0.01, out added).cGUID);
+            Assert.Same(a, ggGHUtil.RetrieveNode(a.cGUID));
+            Assert.Same(a, ggGHUtil.Node(a.cGUID));
             IStructNode copy = ggGHUtil.duplicateNode(a);
             Assert.NotSame(a, copy);
             Assert.Equal(a.Point, copy.Point);
@@ -104,7 +104,7 @@ namespace ZenviNia.Tests
             StructRegistry r = Fresh(110);
             int lo = 2;
             SAPNode m = r.ctn(Point3d.Origin, ref lo, out bool added);
-            m.cxd = "M";
+            m.Name = "M";
             lo = 1;
             r.ctn(new Point3d(1, 0, 0), ref lo, out added).coa(new StructNodeAttributes(System.Drawing.Color.Empty, null, 0, "M", 0, 1));
             Assert.Same(m, r.NodeManager.getByName("M"));
@@ -120,21 +120,21 @@ namespace ZenviNia.Tests
             SAPNode[] ends = { r.ctn(Point3d.Origin, ref lo, out added), r.ctn(new Point3d(2, 0, 0), ref lo, out added) };
             for (int i = 0; i < 2; i++)
             {
-                StructLine l = new StructLine(i + 1) { cms = new[] { mid.cxb, ends[i].cxb } };
+                StructLine l = new StructLine(i + 1) { cms = new[] { mid.cGUID, ends[i].cGUID } };
                 mid.cnt++; ends[i].cnt++;
                 r.ctz(l);
             }
-            Assert.Same(r.LineManager[1], mid.cnx(ends[0].cxb));
+            Assert.Same(r.LineManager[1], mid.cnx(ends[0].cGUID));
             Assert.NotSame(r.LineManager[1], ggGHUtil.duplicateLine(r.LineManager[1]));
             ggGHUtil.releaseCurve(1);
-            Assert.Same(mid, r.NodeManager[mid.cxb]);
-            Assert.Null(r.NodeManager[ends[0].cxb]);
+            Assert.Same(mid, r.NodeManager[mid.cGUID]);
+            Assert.Null(r.NodeManager[ends[0].cGUID]);
             ggGHUtil.releaseCurve(2);
-            Assert.Null(r.NodeManager[mid.cxb]);
+            Assert.Null(r.NodeManager[mid.cGUID]);
             SAPNode n = r.ctn(new Point3d(5, 0, 0), ref lo, out added);
             n.cnt = 1;
-            ggGHUtil.releaseNode(n.cxb);
-            Assert.Null(r.NodeManager[n.cxb]);
+            ggGHUtil.releaseNode(n.cGUID);
+            Assert.Null(r.NodeManager[n.cGUID]);
         }
 
         [Fact]
@@ -146,11 +146,11 @@ namespace ZenviNia.Tests
             StructNode p = r.ctt(new Point3d(1, 1, 1), ref lo, 0.01, out added);
             Assert.Equal(p.Point, ggGHUtil.duplicatePoint(p).Point);
             p.cns.Add(new StructLine(9));
-            ggGHUtil.releasePoint(p.cxb);
-            Assert.Same(p, r.PointManager[p.cxb]);
+            ggGHUtil.releasePoint(p.cGUID);
+            Assert.Same(p, r.PointManager[p.cGUID]);
             p.cns.Clear();
-            ggGHUtil.releasePoint(p.cxb);
-            Assert.Null(r.PointManager[p.cxb]);
+            ggGHUtil.releasePoint(p.cGUID);
+            Assert.Null(r.PointManager[p.cGUID]);
         }
 
         [Fact]

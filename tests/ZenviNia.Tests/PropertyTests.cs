@@ -42,8 +42,8 @@ namespace ZenviNia.Tests
             var a = (StructPropSpring)ggGHUtil.allocateSpringProp(1, "", Color.Red, 0, StructPropSpring.AXIALTYPE.TENSION, 5, 0.1);
             var b = (StructPropSpring)ggGHUtil.allocateSpringProp(1, "Rot", Color.Red, 1, false, 1, 2, 3, 0.2);
             var c = (StructPropSpring)ggGHUtil.allocateSpringPropGeneral(1, null, Color.Red, 0, 1, 2, 3, 4, 5, 6, 0.3);
-            Assert.Equal(new[] { 1, 2, 3 }, new[] { a.cxb, b.cxb, c.cxb });
-            Assert.Equal("SpringProp1", a.cxd);
+            Assert.Equal(new[] { 1, 2, 3 }, new[] { a.cGUID, b.cGUID, c.cGUID });
+            Assert.Equal("SpringProp1", a.Name);
             Assert.Same(b, r.SpringManager[2]);
             ggGHUtil.releaseSpringProperty(2);
             Assert.Null(r.SpringManager[2]);
@@ -55,10 +55,10 @@ namespace ZenviNia.Tests
             StructRegistry r = Fresh(603);
             SAPShell s = new SAPShell(0, "Slab");
             ggGHUtil.allocate2dProp(s);
-            Assert.Equal(1, s.cxb);
+            Assert.Equal(1, s.cGUID);
             Assert.Equal(2, ggGHUtil.allocate2dProp(new SAPShell(9, "Wall"), 1));
             SAPShell e = ggGHUtil.allocate2dPropByRef("Ext");
-            Assert.Equal(3, e.cxb);
+            Assert.Equal(3, e.cGUID);
             Assert.Equal(StructObj.STATUS.EXTERNAL, e.Status);
             Assert.Same(s, r.Prop2DManager.getByName("Slab"));
             ggGHUtil.release2dProp(1);
@@ -73,19 +73,19 @@ namespace ZenviNia.Tests
             var shapes = new List<SAPSectDesignerShape> { new SAPSectDesignerShape(new StructBaseProperties("IPE200"), m, 0, 0) };
             var prms = new StructPropSec.Parameters { dsd = 1 };
             SAPSectDesignerProp sd = ggGHUtil.allocateSDSection(shapes, "Built", m, 1, prms);
-            Assert.Equal(1, sd.cxb);
+            Assert.Equal(1, sd.cGUID);
             Assert.Same(sd, r.SectionManager[1]);
             Assert.Throws<Exception>(() => ggGHUtil.allocateSDSection(shapes, "BUILT", m, 0, prms));
             Assert.Null(ggGHUtil.allocateSDSection(new List<SAPSectDesignerShape>(), "Empty", m, 1, prms));
             Assert.Null(r.SectionManager.getByName("Empty"));
 
             SAPSect cat = ggGHUtil.allocateSDShape(new StructBaseProperties("hea100"), "", m, "EURO.PRO");
-            Assert.Equal(2, cat.cxb);
-            Assert.Equal("HEA100", cat.cxd);
+            Assert.Equal(2, cat.cGUID);
+            Assert.Equal("HEA100", cat.Name);
             Assert.True(cat.dqt);
             Assert.Equal("EURO.PRO", cat.fcf);
             SAPSect byName = ggGHUtil.allocateSDShape("", "P:RECT 300 200", m, "");
-            Assert.Equal("RECT 300x200", byName.cxd);
+            Assert.Equal("RECT 300x200", byName.Name);
             Assert.Equal(StructBaseProperties.Shape.RECT, byName.dqm.Type);
             Assert.Throws<Exception>(() => ggGHUtil.allocateSDShape("", "", m, ""));
         }

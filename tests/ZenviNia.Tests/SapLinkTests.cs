@@ -56,35 +56,35 @@ namespace ZenviNia.Tests
             ggGHUtil.allocateMaterial(new StructMaterial(0, "S355"));
             q.SectionManager.Add(new SAPSect(1, "I200", q.MaterialManager[1]) { dqm = StructBaseProperties.Parse("P:I 0.2 0.1 0.0085 0.0056"), dqt = true });
             ggGHUtil.allocate2dProp(new SAPShell(0, "Slab"));
-            q.cua(new SAPFrame(1, 1, a.cxb, b.cxb));
-            q.cty(new SAPArea(1, 1, new[] { a.cxb, b.cxb, c.cxb }));
+            q.cua(new SAPFrame(1, 1, a.cGUID, b.cGUID));
+            q.cty(new SAPArea(1, 1, new[] { a.cGUID, b.cGUID, c.cGUID }));
             q.ListManager.Add(new StructList(1, "Ends", StructListType.NODE, "1 2"));
             q.LoadPatternManager.Add(new SAPLoadPattern(1, "Dead", 1));
-            q.LoadCaseManager.Add(new SAPLoadCaseStatic("DL", new List<SAPLoadPattern> { q.LoadPatternManager[1] }, new List<double> { 1 }) { cxb = 1 });
+            q.LoadCaseManager.Add(new SAPLoadCaseStatic("DL", new List<SAPLoadPattern> { q.LoadPatternManager[1] }, new List<double> { 1 }) { cGUID = 1 });
             q.LoadCaseCombinationManager.Add(new StructLoadCaseCombination(1, "ULS", StructLoadCaseCombination.Type.Envelope, new List<StructAnalysisCase> { q.LoadCaseManager[1] }, new List<double> { 1.35 }, null, null, "uls"));
-            q.LoadManager.Add(new StructLoadNode(1, b.cxb, new Vector3d(0, 0, -10), Vector3d.Zero) { cxb = 1 });
+            q.LoadManager.Add(new StructLoadNode(1, b.cGUID, new Vector3d(0, 0, -10), Vector3d.Zero) { cGUID = 1 });
             string path = Temp("saplink.sdb");
             ggGHUtil.bakeVirtual(new StructureAnalysisModel.BakeOptions { DocumentPath = path });
             Assert.True(File.Exists(path));
 
             Reg(11002);
             ggGHUtil.extractModel(path, true, nodes, beams, areas, mats, secs, shells, lists, pats, cases, combos);
-            Assert.Equal(q.NodeManager.Select(n => n.cxb + " " + n.Point), nodes.Select(n => n.cxb + " " + n.Point));
+            Assert.Equal(q.NodeManager.Select(n => n.cGUID + " " + n.Point), nodes.Select(n => n.cGUID + " " + n.Point));
             Assert.Equal(a.cnk, nodes[0].cnk);
             SAPFrame f = Assert.IsType<SAPFrame>(Assert.Single(beams));
             Assert.Equal(new[] { 1, 2 }, f.dih);
             Assert.Equal(new[] { 1, 2, 3 }, Assert.Single(areas).dih);
             StructPropSec s = Assert.Single(secs);
-            Assert.Equal(new object[] { "I200", f.dif, "S355", StructBaseProperties.Shape.I, 0.0056 }, new object[] { s.cxd, s.cxb, mats.Single(x => x.cxb == s.MATERIALID).cxd, s.dqm.Type, s.dqm.Dims[3] });
-            Assert.Equal(Assert.Single(shells).cxb, areas[0].dif);
+            Assert.Equal(new object[] { "I200", f.dif, "S355", StructBaseProperties.Shape.I, 0.0056 }, new object[] { s.Name, s.cGUID, mats.Single(x => x.cGUID == s.MATERIALID).Name, s.dqm.Type, s.dqm.Dims[3] });
+            Assert.Equal(Assert.Single(shells).cGUID, areas[0].dif);
             Assert.Equal(1.0, Assert.Single(pats).SelfWeight);
             SAPLoadCase lc = Assert.IsType<SAPLoadCaseStatic>(Assert.Single(cases));
-            Assert.Equal(new object[] { "DL", pats[0], 1.0 }, new object[] { lc.cxd, lc.Patterns[0], lc.Factors[0] });
+            Assert.Equal(new object[] { "DL", pats[0], 1.0 }, new object[] { lc.Name, lc.Patterns[0], lc.Factors[0] });
             StructLoadCaseCombination cb = Assert.Single(combos);
-            Assert.Equal(new object[] { "ULS", StructLoadCaseCombination.Type.Envelope, lc.cxb, 1.35, "uls" }, new object[] { cb.cxd, cb.mType, cb.mSAPLoadCases[0], cb.mFactorsCases[0], cb.mDescription });
+            Assert.Equal(new object[] { "ULS", StructLoadCaseCombination.Type.Envelope, lc.cGUID, 1.35, "uls" }, new object[] { cb.Name, cb.mType, cb.mSAPLoadCases[0], cb.mFactorsCases[0], cb.mDescription });
             StructList g = Assert.IsType<SAPGroup>(Assert.Single(lists));
-            Assert.Equal("Ends", g.cxd);
-            Assert.Equal(new[] { 1, 2 }, ggGHUtil.GetListElements(g.cxb).Select(o => o.cxb));
+            Assert.Equal("Ends", g.Name);
+            Assert.Equal(new[] { 1, 2 }, ggGHUtil.GetListElements(g.cGUID).Select(o => o.cGUID));
             Exit();
         }
 
@@ -103,12 +103,12 @@ namespace ZenviNia.Tests
             m.LoadPatterns.Add("Live", eLoadPatternType.Live);
 
             ggGHUtil.extractModelCOM(nodes, beams, areas, mats, secs, shells, lists, pats, cases, combos);
-            Assert.Equal(new[] { "A", "B" }, nodes.Select(n => n.cxd));
+            Assert.Equal(new[] { "A", "B" }, nodes.Select(n => n.Name));
             Assert.Equal(2.0, nodes[1].Point.X, 9);
             Assert.Equal(0.3, secs[0].dqm.Dims[0], 9);
-            Assert.Equal(new[] { nodes[0].cxb, nodes[1].cxb }, ((SAPFrame)Assert.Single(beams)).dih);
-            Assert.Equal("Live", Assert.Single(pats).cxd);
-            Assert.Equal("Live", Assert.Single(cases).Patterns[0].cxd);
+            Assert.Equal(new[] { nodes[0].cGUID, nodes[1].cGUID }, ((SAPFrame)Assert.Single(beams)).dih);
+            Assert.Equal("Live", Assert.Single(pats).Name);
+            Assert.Equal("Live", Assert.Single(cases).Patterns[0].Name);
             api.ApplicationExit(false);
         }
 
@@ -148,7 +148,7 @@ namespace ZenviNia.Tests
             a.cnk = new[] { true, true, true, false, false, false }; a.cnl = b.cno = 1;
             b.cnv = new Plane(Point3d.Origin, Vector3d.YAxis, -Vector3d.XAxis);
             q.SpringManager.Add(new StructPropSpring(1, "K", default, 0, 0, 5, 0));
-            q.ConstraintManager.Add(new SAPConstraintDiaphragm("D", null, SAPConstraintDiaphragm.AXIS.Z, null, true) { cxb = 1 });
+            q.ConstraintManager.Add(new SAPConstraintDiaphragm("D", null, SAPConstraintDiaphragm.AXIS.Z, null, true) { cGUID = 1 });
             q.MaterialManager.Add(new StructMaterial(1, "C30")); q.Prop2DManager.Add(new SAPShell(1, "S") { MATERIALID = 1 });
             q.SectionManager.Add(new SAPSectLink(2, "L")); q.SectionManager.Add(new SAPSectTendon(3, "T"));
             q.cua(new SAPFrame(1, 0, 1, 2) { rfl = Math.PI / 2, dik = new[] { Vector3d.ZAxis, default } });
@@ -159,7 +159,7 @@ namespace ZenviNia.Tests
                 new StructLoadBeamUDL(1, q.LoadPatternManager[1], 0, false, DIRECTION.Z, -2), new StructLoadBeamPoint(1, 1, 0, false, DIRECTION.YY, 1000, -5), new StructLoadBeamTemp(1, 1, 20, 0),
                 new hp(1, 1, 1, AreaFace.Top), new SAPLoadWindPressure(1, 1, 0.8, true), new SAPLoadAreaToFrame(1, 1, -2, true, 0, false, CARTAXIS.Z),
                 new StructLoadGravity("1", 1, -Vector3d.ZAxis), new hk(1, 3, -5 * Vector3d.ZAxis, default), new StructLoadSettlement("s", 1, DIRECTION.Z, -10) };
-            for (int i = 0; i < ls.Length; i++) { ls[i].cxb = i + 1; q.LoadManager.Add(ls[i]); }
+            for (int i = 0; i < ls.Length; i++) { ls[i].cGUID = i + 1; q.LoadManager.Add(ls[i]); }
             ggGHUtil.gModel.cbh(new StructureAnalysisModel.BakeOptions());
             cSapModel m = ggGHUtil.gModel.ApiHandle.SapModel;
             Assert.Equal("1|1|1|1|90|0 0 1|L|T|150|D|0 0 -5 0 0 0|0 0 -10 0 0 0|5 0 0 0 0 0|90 0 0", string.Join("|",
@@ -173,7 +173,7 @@ namespace ZenviNia.Tests
             Assert.Equal(5, q.LoadManager.Select(l => l.GetType()).Distinct().Count());
             Assert.Equal(2000, ((StructLoadNode)q.LoadManager.First()).Moment.Z);
             Assert.Equal(new[] { -5.0, -3000 }, q.LoadManager.OfType<StructLoadBeamPoint>().Select(l => Math.Round(l.Value, 9)));
-            Assert.Equal("C30", q.MaterialManager[q.Prop2DManager.First().MATERIALID].cxd);
+            Assert.Equal("C30", q.MaterialManager[q.Prop2DManager.First().MATERIALID].Name);
             Exit();
         }
     }

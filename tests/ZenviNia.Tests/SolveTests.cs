@@ -33,11 +33,11 @@ namespace ZenviNia.Tests
             StructRegistry q = ggGHUtil.gModel.ModelRegistry;
             int lo = 1;
             SAPNode a = q.cto(new Point3d(0, 0, 0), ref lo, 0.001, out _), b = q.cto(new Point3d(4, 0, 0), ref lo, 0.001, out _);
-            q.cua(new SAPFrame(1, 1, a.cxb, b.cxb));
+            q.cua(new SAPFrame(1, 1, a.cGUID, b.cGUID));
             for (int i = 1; i < 3; i++)
             {
                 q.LoadPatternManager.Add(new SAPLoadPattern(i, "P" + i, 2 - i));
-                q.LoadCaseManager.Add(new SAPLoadCaseStatic(i == 1 ? "DL" : "LL", new List<SAPLoadPattern> { q.LoadPatternManager[i] }, new List<double> { 1 }) { cxb = i });
+                q.LoadCaseManager.Add(new SAPLoadCaseStatic(i == 1 ? "DL" : "LL", new List<SAPLoadPattern> { q.LoadPatternManager[i] }, new List<double> { 1 }) { cGUID = i });
             }
             q.LoadCaseCombinationManager.Add(new StructLoadCaseCombination(1, "ULS", StructLoadCaseCombination.Type.LinearAdditive, new List<StructAnalysisCase> { q.LoadCaseManager[1] }, new List<double> { 1.35 }, null, null, ""));
             return q;
@@ -75,7 +75,7 @@ namespace ZenviNia.Tests
             Res res = new(), resD = new();
             Assert.True(ggGHUtil.Design(Temp("design.sdb"), true, true, opts, new Ex { ggGHUtil.createResultNodeDisp(I(2), 1, false) }, res,
                 new Ex { ggGHUtil.createResultSteelUtilisationSummary(I(1)) }, resD, new SAPDesignCode("AISC 360-16"), inputs, ref log));
-            Assert.Equal(new[] { "DL" }, opts.ccy.Select(c => c.cxd));
+            Assert.Equal(new[] { "DL" }, opts.ccy.Select(c => c.Name));
             Assert.Equal("2 DL U1 U2 U3 R1 R2 R3", Rows(res[0]));
             Assert.Equal("1  Ratio", Rows(resD[0]));
 

@@ -34,6 +34,6 @@ namespace ZenviNia.Structure.Elements
             Guid = StructureModel.cqj.Bake(doc, Guid, dfz(), dfy);
         }
         internal virtual GeometryBase dfz() => null;
-        internal StructRegistry Registry => (cxk ?? ggGHUtil.gModel).ModelRegistry;
+        internal StructRegistry Registry => (Model ?? ggGHUtil.gModel).ModelRegistry;
     }
 }

@@ -13,7 +13,7 @@ namespace ZenviNia.Structure.Props
         public string dqu;
         public Parameters drc = new Parameters();
 
-        public StructPropSec(int id, string name, StructMaterial material) : base(id, name) { MATERIALID = material?.cxb ?? 0; }
+        public StructPropSec(int id, string name, StructMaterial material) : base(id, name) { MATERIALID = material?.cGUID ?? 0; }
         public StructPropSec(StructPropSec p) : base(p)
         {
             if (p == null) return;

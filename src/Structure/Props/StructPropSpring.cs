@@ -14,7 +14,7 @@ namespace ZenviNia.Structure.Props
 
         StructPropSpring(int id, string name, Color col, int axis, TYPE type, double damping) : base(id, name)
         {
-            cxh = col; Axis = axis; Type = type; Damping = damping;
+            Colour = col; Axis = axis; Type = type; Damping = damping;
         }
 
         public StructPropSpring(int id, string name, Color col, int axis, TYPE type, double stiffness, double damping)

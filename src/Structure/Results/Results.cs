@@ -37,7 +37,7 @@ namespace ZenviNia.Structure.Results {
       StructRegistry r = m.ModelRegistry;
       StructObj c0 = combo ? (StructObj)r.LoadCaseCombinationManager[rc] : r.LoadCaseManager[rc];
       if (cs == null) mCase = c0 == null ? null : m.SapNm(c0);
-      else { mCase = cs; dzm = cs == "" ? 0 : (combo ? (StructObj)r.LoadCaseCombinationManager.getByName(cs) : r.LoadCaseManager.getByName(cs))?.cxb ?? 0; }
+      else { mCase = cs; dzm = cs == "" ? 0 : (combo ? (StructObj)r.LoadCaseCombinationManager.getByName(cs) : r.LoadCaseManager.getByName(cs))?.cGUID ?? 0; }
       var n = new List<string>(); var c = new List<int>(); string[] all = nm.Split(' ');
       for (int i = 0; i < all.Length; i++)
         if (on.Length == 0 || on[i]) { n.Add(all[i]); c.Add(cs2?[i] ?? i); }

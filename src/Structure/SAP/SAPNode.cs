@@ -16,7 +16,7 @@ namespace ZenviNia.Structure.SAP
         public StructElem con(int other)
         {
             foreach (StructObj o in cnp)
-                if (o is SAPFrame f && f.dih != null && f.dih.Length == 2 && (f.dih[0] == other || f.dih[1] == other) && other != cxb)
+                if (o is SAPFrame f && f.dih != null && f.dih.Length == 2 && (f.dih[0] == other || f.dih[1] == other) && other != cGUID)
                     return f;
             return null;
         }

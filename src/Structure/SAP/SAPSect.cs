@@ -66,7 +66,7 @@ namespace ZenviNia.Structure.SAP
 
         public SAPSectDesignerShape(StructBaseProperties profile, StructMaterial material, double x, double y)
         {
-            Profile = profile; MATERIALID = material?.cxb ?? 0; X = x; Y = y;
+            Profile = profile; MATERIALID = material?.cGUID ?? 0; X = x; Y = y;
         }
     }
 

@@ -25,7 +25,7 @@ namespace ZenviNia.Structure.StructLists
 
         public StructList(int id, string name, StructListType type, List<int> ids) : base(id, name) { Type = type; this.ids = ids; }
         public StructList(int id, string name, StructListType type, string def) : base(id, name) { Type = type; dcf = def ?? ""; }
-        public StructList(int id, string name, StructListType type, string def, StructureAnalysisModel model) : this(id, name, type, def) { cxk = model; }
+        public StructList(int id, string name, StructListType type, string def, StructureAnalysisModel model) : this(id, name, type, def) { Model = model; }
 
         public void ddm() { dcf = ids == null ? "" : string.Join(" ", ids); }
 
@@ -39,7 +39,7 @@ namespace ZenviNia.Structure.StructLists
         void expand(StructMgr<StructList> lists, List<int> r, HashSet<StructList> seen)
         {
             if (!seen.Add(this)) return;
-            if (this is SAPGroup g) r.AddRange(g.faa.Select(o => o.cxb));
+            if (this is SAPGroup g) r.AddRange(g.faa.Select(o => o.cGUID));
             List<string> t = Regex.Matches(dcf, "\"[^\"]*\"|[^\\s,]+").Cast<Match>().Select(m => m.Value.Trim('"')).ToList();
             for (int i = 0; i < t.Count; i++)
             {
@@ -60,7 +60,7 @@ namespace ZenviNia.Structure.StructLists
         {
             if (this is SAPGroup g) return g.getObjects();
             List<StructObj> r = new List<StructObj>();
-            StructureAnalysisModel m = cxk ?? ggGHUtil.gModel;
+            StructureAnalysisModel m = Model ?? ggGHUtil.gModel;
             if (m == null) return r;
             StructRegistry q = m.ModelRegistry;
             List<int> ids = dcu(q.ListManager);

@@ -34,9 +34,9 @@ namespace ZenviNia.Structure.StructLoads {
     public List<int> ehi => mSAPLoadCases;
     public StructLoadCaseCombination(int id, string name, Type type, List<StructAnalysisCase> cases, List<double> caseFactors, List<StructLoadCaseCombination> combos, List<double> comboFactors, string notes) : base(id, name) {
       mType = type;
-      mSAPLoadCases = cases == null ? new List<int>() : cases.ConvertAll(c => c.cxb);
+      mSAPLoadCases = cases == null ? new List<int>() : cases.ConvertAll(c => c.cGUID);
       mFactorsCases = caseFactors ?? new List<double>();
-      mSAPLoadCasesCombinations = combos == null ? new List<int>() : combos.ConvertAll(c => c.cxb);
+      mSAPLoadCasesCombinations = combos == null ? new List<int>() : combos.ConvertAll(c => c.cGUID);
       mFactorsCombos = comboFactors ?? new List<double>();
       mDescription = notes ?? "";
     }
@@ -51,7 +51,7 @@ namespace ZenviNia.Structure.StructLoads {
   public class StructLoadSettlement : StructLoad {
     public DIRECTION Direction;
     public double Value;
-    public StructLoadSettlement(string name, int loadCase, DIRECTION dir, double value) : base(loadCase, 0) { cxd = name ?? ""; Direction = dir; Value = value; }
+    public StructLoadSettlement(string name, int loadCase, DIRECTION dir, double value) : base(loadCase, 0) { Name = name ?? ""; Direction = dir; Value = value; }
   }
 
   public class StructLoadNode : StructLoad {
@@ -68,7 +68,7 @@ namespace ZenviNia.Structure.StructLoads {
 
   public class StructLoadBeamUDL : StructLoadBeam {
     public double Value;
-    public StructLoadBeamUDL(int frame, StructLoadCase loadCase, AxisReference axis, bool projected, DIRECTION dir, double value) : base(loadCase == null ? 0 : loadCase.cxb, frame, axis, projected, dir) { Value = value; }
+    public StructLoadBeamUDL(int frame, StructLoadCase loadCase, AxisReference axis, bool projected, DIRECTION dir, double value) : base(loadCase == null ? 0 : loadCase.cGUID, frame, axis, projected, dir) { Value = value; }
   }
 
   public class StructLoadBeamTrapezoidal : StructLoadBeam {
