@@ -17,10 +17,10 @@ namespace ZenviNia {
 
     public ey(List<IStructBeam> elements, StructureAnalysisModel model, bool b1, bool b2, bool b3, int maxFaceEdgeCount) {
       fc = maxFaceEdgeCount;
-      tol = model.cqe > 0 ? model.cqe : 1e-6;
+      tol = model.Tolerance > 0 ? model.Tolerance : 1e-6;
       foreach (StructElem e in elements.OfType<StructElem>()) {
-        if (e.dih == null || e.dih.Length < 2) continue;
-        StructNode p = model.ModelRegistry.NodeManager[e.dih[0]], q = model.ModelRegistry.NodeManager[e.dih[e.dih.Length - 1]];
+        if (e.NodeIDs == null || e.NodeIDs.Length < 2) continue;
+        StructNode p = model.ModelRegistry.NodeManager[e.NodeIDs[0]], q = model.ModelRegistry.NodeManager[e.NodeIDs[e.NodeIDs.Length - 1]];
         if (p != null && q != null) beams.Add((p.cGUID, q.cGUID, p.Point, q.Point));
       }
     }

@@ -58,7 +58,7 @@ namespace ZenviNia {
       } else {
         nOne = gModel.ModelRegistry.NodeManager[onRef];
         if (nOne != null)
-          nOne.cnt += 1;
+          nOne.UseCount += 1;
       }
       if (nodeIDTwo <= 0) {
         if (nPt2 != Point3d.Unset) {
@@ -72,18 +72,18 @@ namespace ZenviNia {
       } else {
         nTwo = gModel.ModelRegistry.NodeManager[otRef];
         if (nTwo != null)
-          nTwo.cnt += 1;
+          nTwo.UseCount += 1;
       }
       // An orientation ID of zero or less means no orientation node.
       if (orientNodeID <= 0)
         onoRef = 0;
       // A curve overrides both node IDs and both points, because it reassigns both ends; the nodes
-      // chosen above give back their cnt.
+      // chosen above give back their UseCount.
       if (cl != null) {
         if (nOne != null)
-          nOne.cnt -= 1;
+          nOne.UseCount -= 1;
         if (nTwo != null)
-          nTwo.cnt -= 1;
+          nTwo.UseCount -= 1;
         Point3d ptOne = cl.PointAtStart;
         nOne = allocateNode(ptOne, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
         onRef = nOne.cGUID;
@@ -102,12 +102,12 @@ namespace ZenviNia {
           eOne = ptTwo - np2;
         // A non-linear curve is stored as an arc through its start, the point at half its length
         // and its end. Any other curvature is not kept.
-        if (!cl.IsLinear(gModel.cqe)) {
+        if (!cl.IsLinear(gModel.Tolerance)) {
           elem.esc = cl.PointAtNormalizedLength(0.5) * GGRhino.GGRhino.mScaleFromCAD;
           elem.mAxisCurve = new ArcCurve(new Arc(cl.PointAtStart * GGRhino.GGRhino.mScaleFromCAD, elem.esc, cl.PointAtEnd * GGRhino.GGRhino.mScaleFromCAD));
         }
       }
-      // Start and end on the same node cannot form a beam. cnt is lowered on both nodes before
+      // Start and end on the same node cannot form a beam. UseCount is lowered on both nodes before
       // throwing.
       if (onRef == otRef) {
         StructNode n = gModel.ModelRegistry.NodeManager[onRef];
@@ -115,53 +115,53 @@ namespace ZenviNia {
         if (n != null)
           ts = n.Point.ToString();
         if (nOne != null)
-          nOne.cnt -= 1;
+          nOne.UseCount -= 1;
         if (nTwo != null)
-          nTwo.cnt -= 1;
+          nTwo.UseCount -= 1;
         throw new Exception("Reference for start/end of beam element are identical (" + onRef.ToString() + ") location of node: "+ts);
       }
       // Except for tendons, a frame already joining these two nodes is returned instead of a new
-      // one, and cnt is lowered on both nodes.
+      // one, and UseCount is lowered on both nodes.
       if (!isTendon) {
-        SAPFrame sec = nOne.con(nTwo.cGUID) as SAPFrame;
+        SAPFrame sec = nOne.frameTo(nTwo.cGUID) as SAPFrame;
         if (sec != null) {
-          nOne.cnt -= 1;
-          nTwo.cnt -= 1;
+          nOne.UseCount -= 1;
+          nTwo.UseCount -= 1;
           return sec;
         }
       }
-      elem.dif = loPropID;
-      elem.dig = onoRef;
-      // An end offset is stored only when longer than gModel.cqe. The other end gets Vector3d.Zero,
-      // and values already in dik are added to rather than replaced.
-      if (pOne.IsValid && pOne.Length > gModel.cqe) {
-        if (eOne.IsValid && eOne.Length > gModel.cqe) {
-          if (elem.dik == null)
-            elem.dik = new Vector3d[] { pOne, eOne };
+      elem.PropID = loPropID;
+      elem.OrientNodeID = onoRef;
+      // An end offset is stored only when longer than gModel.Tolerance. The other end gets Vector3d.Zero,
+      // and values already in EndOffsets are added to rather than replaced.
+      if (pOne.IsValid && pOne.Length > gModel.Tolerance) {
+        if (eOne.IsValid && eOne.Length > gModel.Tolerance) {
+          if (elem.EndOffsets == null)
+            elem.EndOffsets = new Vector3d[] { pOne, eOne };
           else {
-            elem.dik[0] = pOne + (elem.dik[0].IsValid ? elem.dik[0] : Vector3d.Zero);
-            elem.dik[1] = eOne + (elem.dik[1].IsValid ? elem.dik[1] : Vector3d.Zero);
+            elem.EndOffsets[0] = pOne + (elem.EndOffsets[0].IsValid ? elem.EndOffsets[0] : Vector3d.Zero);
+            elem.EndOffsets[1] = eOne + (elem.EndOffsets[1].IsValid ? elem.EndOffsets[1] : Vector3d.Zero);
           }
         } else {
-          if (elem.dik == null)
-            elem.dik = new Vector3d[] { pOne, Vector3d.Zero };
+          if (elem.EndOffsets == null)
+            elem.EndOffsets = new Vector3d[] { pOne, Vector3d.Zero };
           else
-            elem.dik[0] = pOne + (elem.dik[0].IsValid ? elem.dik[0] : Vector3d.Zero);
+            elem.EndOffsets[0] = pOne + (elem.EndOffsets[0].IsValid ? elem.EndOffsets[0] : Vector3d.Zero);
         }
-      } else if (eOne.IsValid && eOne.Length > gModel.cqe) {
-        if (elem.dik == null)
-          elem.dik = new Vector3d[] { Vector3d.Zero, eOne };
+      } else if (eOne.IsValid && eOne.Length > gModel.Tolerance) {
+        if (elem.EndOffsets == null)
+          elem.EndOffsets = new Vector3d[] { Vector3d.Zero, eOne };
         else
-          elem.dik[1] = eOne + (elem.dik[1].IsValid ? elem.dik[1] : Vector3d.Zero);
+          elem.EndOffsets[1] = eOne + (elem.EndOffsets[1].IsValid ? elem.EndOffsets[1] : Vector3d.Zero);
       }
-      elem.dih = new int[] { onRef, otRef };
-      gModel.ModelRegistry.cua(elem);
+      elem.NodeIDs = new int[] { onRef, otRef };
+      gModel.ModelRegistry.addFrame(elem);
       // A valid orientation vector is scaled to model units and applied with the angle. Without
       // one, only the angle is stored.
       if (orientation.IsValid)
-        elem.dfu(orientation* scale, angle);
+        elem.orientToPoint(orientation* scale, angle);
       else
-        elem.rfl = angle;
+        elem.Angle = angle;
       elem.esd = mAttributes.mCardinal;
       SAPSect sf = gModel.ModelRegistry.SectionManager[loPropID];
       // A centroid cardinal point is replaced by the one derived from the section's integration
@@ -200,7 +200,7 @@ namespace ZenviNia {
         p.Transform(GGRhino.GGRhino.mXformToCAD);
         p.Transform(xform);
         p.Transform(GGRhino.GGRhino.mXformFromCAD);
-        return allocateNode(p, new StructNodeAttributes(n.Colour, n.cnk, n.cnl, n.Name, n.cno, loNode), loNode, tol, false);
+        return allocateNode(p, new StructNodeAttributes(n.Colour, n.Restraints, n.Spring, n.Name, n.Constraint, loNode), loNode, tol, false);
       } catch (Exception) { }
       return null;
     }
@@ -228,7 +228,7 @@ namespace ZenviNia {
           nElem.esc.Transform(t);
         if (group > 0)
           nElem.GroupID = group;
-        SAPNode n = gModel.ModelRegistry.NodeManager[nElem.dih[0]];
+        SAPNode n = gModel.ModelRegistry.NodeManager[nElem.NodeIDs[0]];
         if (n == null)
           return null;
         Point3d p = n.Point;
@@ -236,14 +236,14 @@ namespace ZenviNia {
         p.Transform(xform);
         p.Transform(GGRhino.GGRhino.mXformFromCAD);
         Point3d pStart = p;
-        nElem.dih[0] = TransformNode(n, loNode, xform, tol).ID;
-        n = gModel.ModelRegistry.NodeManager[nElem.dih[1]];
+        nElem.NodeIDs[0] = TransformNode(n, loNode, xform, tol).ID;
+        n = gModel.ModelRegistry.NodeManager[nElem.NodeIDs[1]];
         if (n == null)
           return null;
-        nElem.dih[1] = TransformNode(n, loNode, xform, tol).ID;
-        if (nElem.dig > 0) {
-          n = gModel.ModelRegistry.NodeManager[nElem.dig];
-          nElem.dig = TransformNode(n, loNode, xform, tol).ID;
+        nElem.NodeIDs[1] = TransformNode(n, loNode, xform, tol).ID;
+        if (nElem.OrientNodeID > 0) {
+          n = gModel.ModelRegistry.NodeManager[nElem.OrientNodeID];
+          nElem.OrientNodeID = TransformNode(n, loNode, xform, tol).ID;
         } else {
           // Without an orientation node, the point one unit along the local Z axis is moved and
           // its direction from the moved start node is kept as the new orientation.
@@ -252,10 +252,10 @@ namespace ZenviNia {
           p.Transform(xform);
           p = GGRhino.GGRhino.mScaleFromCAD * p;
           Vector3d v = p - pStart;
-          nElem.dfw(v, 0);
+          nElem.orientAlong(v, 0);
         }
         // The copy joins the model only once its orientation is moved too.
-        gModel.ModelRegistry.cua(nElem);
+        gModel.ModelRegistry.addFrame(nElem);
         return nElem;
       } catch (Exception) { }
       return null;
@@ -269,8 +269,8 @@ namespace ZenviNia {
       SAPFrame elem = gModel.ModelRegistry.FrameManager[id];
       List<int> ids = new List<int>();
       if (elem != null) {
-        ids.AddRange(elem.dih);
-        gModel.ModelRegistry.cuv(elem, false);
+        ids.AddRange(elem.NodeIDs);
+        gModel.ModelRegistry.removeFrame(elem, false);
       }
       foreach (int i in ids)
         releaseNode(i);
@@ -293,48 +293,48 @@ namespace ZenviNia {
         int oNodeID = nodeIDOne, tNodeID = nodeIDTwo, orientID = 0;
         int loNode = gModel.ModelRegistry.NodeManager.generateNewGuid(atts.mLoNodeID);
         bool changed = false;
-        // Nodes whose cnt is raised here give it back when no new line is made.
+        // Nodes whose UseCount is raised here give it back when no new line is made.
         List<SAPNode> raised = new List<SAPNode>();
         if (nodeIDOne <= 0 && nPt1 != Point3d.Unset) {
           Point3d np = new Point3d(nPt1.X * scale, nPt1.Y * scale, nPt1.Z * scale) ;
-          SAPNode nd = gModel.ModelRegistry.ctn(np, ref loNode, out changed);
+          SAPNode nd = gModel.ModelRegistry.establishNode(np, ref loNode, out changed);
           oNodeID = nd.cGUID;
-          nd.cnt += 1;
+          nd.UseCount += 1;
           raised.Add(nd);
         }
         if (nodeIDTwo <= 0 && nPt2 != Point3d.Unset) {
           Point3d np = new Point3d(nPt2.X * scale, nPt2.Y * scale, nPt2.Z * scale);
-          SAPNode nd = gModel.ModelRegistry.ctn(np, ref loNode, out changed);
+          SAPNode nd = gModel.ModelRegistry.establishNode(np, ref loNode, out changed);
           tNodeID = nd.cGUID;
-          nd.cnt += 1;
+          nd.UseCount += 1;
           raised.Add(nd);
         }
         if (cl != null) {
           Curve c = cl.DuplicateCurve();
           c.Transform(GGRhino.GGRhino.mXformFromCAD);
-          SAPNode nd = gModel.ModelRegistry.ctn(c.PointAtStart, ref loNode, out changed);
+          SAPNode nd = gModel.ModelRegistry.establishNode(c.PointAtStart, ref loNode, out changed);
           oNodeID = nd.cGUID;
-          nd.cnt += 1;
+          nd.UseCount += 1;
           raised.Add(nd);
-          nd = gModel.ModelRegistry.ctn(c.PointAtEnd, ref loNode, out changed);
+          nd = gModel.ModelRegistry.establishNode(c.PointAtEnd, ref loNode, out changed);
           tNodeID = nd.cGUID;
-          nd.cnt += 1;
+          nd.UseCount += 1;
           raised.Add(nd);
         }
         if (oNodeID == tNodeID && orientID == 0) {
-          raised.ForEach(n => n.cnt -= 1);
+          raised.ForEach(n => n.UseCount -= 1);
           return null;
         }
         if (orientID == oNodeID || orientID == tNodeID)
           return null;
-        ZenviNia.Structure.StructLine ret = gModel.ModelRegistry.NodeManager[oNodeID].cnx(tNodeID);
+        ZenviNia.Structure.StructLine ret = gModel.ModelRegistry.NodeManager[oNodeID].lineTo(tNodeID);
         if(ret!=null) {
-          raised.ForEach(n => n.cnt -= 1);
+          raised.ForEach(n => n.UseCount -= 1);
           return ret;
         }
         ret = new ZenviNia.Structure.StructLine(gModel.ModelRegistry.LineManager.generateNewGuid(Math.Max(1, atts.mLoID)));
-        ret.cms = new int[] { oNodeID, tNodeID };
-        gModel.ModelRegistry.ctz(ret);
+        ret.NodeIDs = new int[] { oNodeID, tNodeID };
+        gModel.ModelRegistry.addLine(ret);
         return ret;
       } catch (Exception err) { ggBasic.printMessage(err.Message); }
       return null;
@@ -344,7 +344,7 @@ namespace ZenviNia {
       return l == null ? new ZenviNia.Structure.StructLine(line) : new ZenviNia.Structure.StructLine(l);
     }
     public static void releaseCurve(int id) {
-      gModel.ModelRegistry.cuj(id);
+      gModel.ModelRegistry.removeLine(id);
     }
     #endregion Line Regions
     #region Wall
@@ -365,7 +365,7 @@ namespace ZenviNia {
     }
     public static void releaseArea(int id) {
       if (gModel.ModelRegistry.PlateManager[id] != null)
-        gModel.ModelRegistry.cuu(gModel.ModelRegistry.PlateManager[id], false);
+        gModel.ModelRegistry.removeArea(gModel.ModelRegistry.PlateManager[id], false);
       gModel.ModelRegistry.PlateManager.Remove(id, true);
     }
     #endregion Wall
@@ -380,15 +380,15 @@ namespace ZenviNia {
       SAPArea f = c;
       if (f == null) {
         f = new SAPArea(elem);
-        gModel.ModelRegistry.cty(f);
+        gModel.ModelRegistry.addArea(f);
       }
       if (!StructureModel.cqj.cvl)
         StructureModel.cqj.cvn(gModel, true, false);
-      f.__nd569f65ac7be64108c26cf33(StructureModel.cqj.cvf.LayerIndex);
-      foreach (int id in f.dih)
+      f.setLayer(StructureModel.cqj.cvf.LayerIndex);
+      foreach (int id in f.NodeIDs)
         bakeNode(rhinoDoc, gModel.ModelRegistry.NodeManager[id]);
       if (StructureModel.cqi.ain)
-        f.__n63af4b98098c7671d356ce63(rhinoDoc);
+        f.bake(rhinoDoc);
       GGRhinoUtil.Instance.ank.aqr = b;
       return f.Guid;
     }
@@ -433,14 +433,14 @@ namespace ZenviNia {
       lenFactor = scaleFromCAD;
       double maxDistance = atts.mCoincTol * lenFactor;
       // Each vertex reuses any node within maxDistance (the coincidence tolerance in model units),
-      // otherwise a new node named "MESH.<id>" is made. cnt rises once per vertex, even when the
+      // otherwise a new node named "MESH.<id>" is made. UseCount rises once per vertex, even when the
       // node is shared.
       for (int i = 0; i < nVertices; i++) {
         Rhino.Geometry.Point3f pntf = mesh.Vertices[i];
-        SAPNode newNode = gModel.ModelRegistry.cto(new Point3d(pntf.X * lenFactor, pntf.Y * lenFactor, pntf.Z * lenFactor), ref loNode, maxDistance, out changed);
+        SAPNode newNode = gModel.ModelRegistry.establishNode(new Point3d(pntf.X * lenFactor, pntf.Y * lenFactor, pntf.Z * lenFactor), ref loNode, maxDistance, out changed);
         if (changed)
           newNode.Name = "MESH." + newNode.cGUID.ToString();
-        newNode.cnt++;
+        newNode.UseCount++;
         nodes.Add(newNode);
         nodeIDs[i] = newNode.ID;
       }
@@ -512,23 +512,23 @@ namespace ZenviNia {
       SAPFrame elem2 = gModel.ModelRegistry.FrameManager[elem.ID];
       if (elem2 == null) {
         elem2 = new SAPFrame(elem);
-        gModel.ModelRegistry.cua(elem2);
+        gModel.ModelRegistry.addFrame(elem2);
       }
       if (!StructureModel.cqj.cvl)
         StructureModel.cqj.cvn(gModel, true, false);
       // Only end nodes whose cnu flag is false are drawn.
-      SAPNode nd = gModel.ModelRegistry.NodeManager[elem2.dih[0]];
+      SAPNode nd = gModel.ModelRegistry.NodeManager[elem2.NodeIDs[0]];
       if (nd != null && !nd.cnu)
         bakeNode(rhinoDoc, nd);
-      nd = gModel.ModelRegistry.NodeManager[elem2.dih[1]];
+      nd = gModel.ModelRegistry.NodeManager[elem2.NodeIDs[1]];
       if (nd != null && !nd.cnu)
         bakeNode(rhinoDoc, nd);
-      elem2.__nd569f65ac7be64108c26cf33(StructureModel.cqj.cvf.LayerIndex);
+      elem2.setLayer(StructureModel.cqj.cvf.LayerIndex);
       if (StructureModel.cqi.aim) {
         // A section missing from this model is copied from the model the element came from.
-        if (gModel.ModelRegistry.SectionManager[elem2.dif] == null)
-          gModel.ModelRegistry.SectionManager.Add(new SAPSect((StructPropSec)((elem as StructElem)?.Registry ?? gModel.ModelRegistry).SectionManager[elem2.dif]));
-        elem2.__n63af4b98098c7671d356ce63(rhinoDoc);
+        if (gModel.ModelRegistry.SectionManager[elem2.PropID] == null)
+          gModel.ModelRegistry.SectionManager.Add(new SAPSect((StructPropSec)((elem as StructElem)?.Registry ?? gModel.ModelRegistry).SectionManager[elem2.PropID]));
+        elem2.bake(rhinoDoc);
       }
       GGRhinoUtil.Instance.ank.aqr = b;
       return elem2.Guid;
@@ -540,15 +540,15 @@ namespace ZenviNia {
       StructLine elem2 = c;
       if (elem2 == null) {
         elem2 = new ZenviNia.Structure.StructLine(elem);
-        gModel.ModelRegistry.ctz(elem2);
+        gModel.ModelRegistry.addLine(elem2);
       }
       if (!StructureModel.cqj.cvl)
         StructureModel.cqj.cvn(gModel, true, false);
-      elem2.cng();
-      SAPNode nd = gModel.ModelRegistry.NodeManager[elem2.cms[0]];
+      elem2.bake();
+      SAPNode nd = gModel.ModelRegistry.NodeManager[elem2.NodeIDs[0]];
       if (nd != null)
         bakeNode(rhinoDoc, nd);
-      nd = gModel.ModelRegistry.NodeManager[elem2.cms[1]];
+      nd = gModel.ModelRegistry.NodeManager[elem2.NodeIDs[1]];
       if (nd != null)
         bakeNode(rhinoDoc, nd);
       GGRhinoUtil.Instance.ank.aqr = b;

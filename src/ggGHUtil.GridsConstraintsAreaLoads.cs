@@ -57,11 +57,11 @@ namespace ZenviNia
             }
             else
             {
-                // A positive ID refers to an existing node. Its cnt is raised for this cable end
+                // A positive ID refers to an existing node. Its UseCount is raised for this cable end
                 // and lowered again if the ends turn out to coincide.
                 startNode = gModel.ModelRegistry.NodeManager[nodeIDOne];
                 if (startNode != null)
-                    startNode.cnt++;
+                    startNode.UseCount++;
             }
             if (nodeIDTwo <= 0)
             {
@@ -79,16 +79,16 @@ namespace ZenviNia
             {
                 endNode = gModel.ModelRegistry.NodeManager[nodeIDTwo];
                 if (endNode != null)
-                    endNode.cnt++;
+                    endNode.UseCount++;
             }
             // A curve takes precedence: its endpoints replace whatever start and end nodes were
-            // chosen from IDs or points above, and their cnt increments are undone.
+            // chosen from IDs or points above, and their UseCount increments are undone.
             if (cl != null)
             {
                 if (startNode != null)
-                    startNode.cnt--;
+                    startNode.UseCount--;
                 if (endNode != null)
-                    endNode.cnt--;
+                    endNode.UseCount--;
                 end = cl.PointAtStart;
                 startNode = (SAPNode)allocateNode(end, null, Plane.Unset, loN, 0, coincNodeTol);
                 nodeIDOne = startNode.cGUID;
@@ -102,7 +102,7 @@ namespace ZenviNia
                 if (pnt.DistanceTo(end) > TOL)
                     error2 = end - pnt;
             }
-            // A cable whose two ends resolve to the same node is rejected. The cnt increments made
+            // A cable whose two ends resolve to the same node is rejected. The UseCount increments made
             // for both ends are undone before throwing.
             if (nodeIDOne == nodeIDTwo)
             {
@@ -111,18 +111,18 @@ namespace ZenviNia
                 if (nnn != null)
                     msg = nnn.Point.ToString();
                 if (startNode != null)
-                    startNode.cnt--;
+                    startNode.UseCount--;
                 if (endNode != null)
-                    endNode.cnt--;
+                    endNode.UseCount--;
                 throw new Exception("Nodes with " + nodeIDOne.ToString() + " are coincident...   node positions:  " + msg);
             }
             // The element ID is requested from loELemID upward, with a floor of 1.
             int elemID = gModel.ModelRegistry.FrameManager.generateNewGuid(Math.Max(1, loELemID));
             SAPCable beamSAP = new SAPCable(elemID, nodeIDOne, nodeIDTwo, cableType, numSegs, addWeight, projLoad, shapeVal, useDeform, asFrame);
             beamSAP.Name = "Cable" + elemID.ToString();
-            beamSAP.dif = prop.ID;
-            beamSAP.dih = new int[2] { nodeIDOne, nodeIDTwo };
-            gModel.ModelRegistry.cua(beamSAP);
+            beamSAP.PropID = prop.ID;
+            beamSAP.NodeIDs = new int[2] { nodeIDOne, nodeIDTwo };
+            gModel.ModelRegistry.addFrame(beamSAP);
             return beamSAP;
         }
 
@@ -209,7 +209,7 @@ namespace ZenviNia
             // point coincides, null is returned.
             int count = perim.Count;
             Point3d startpt = perim[count - 1];
-            double tol = gModel.cqe;
+            double tol = gModel.Tolerance;
             while (startpt.DistanceTo(perim[0]) < tol)
             {
                 count--;
@@ -225,7 +225,7 @@ namespace ZenviNia
                 Point3d pt = perim[i];
                 if (pt.DistanceTo(startpt) < tol)
                     continue;
-                StructNode node = allocateNode(pt, null, id, gModel.cqe, false);
+                StructNode node = allocateNode(pt, null, id, gModel.Tolerance, false);
                 nodeIDs.Add(node.ID);
                 nodes.Add(node);
                 startpt = pt;
@@ -240,14 +240,14 @@ namespace ZenviNia
             area.Model =gModel;
             if (direction.IsValid)
             {
-                area.dfw(direction);
+                area.orientAlong(direction);
             }
-            gModel.ModelRegistry.cty(area);
-            // When bxp is set, the name is a leading space plus the ID and an optional " - name",
+            gModel.ModelRegistry.addArea(area);
+            // When UpdateTag is set, the name is a leading space plus the ID and an optional " - name",
             // for example " 12 - Roof".
-            if (gModel.bxp)
+            if (gModel.UpdateTag)
             {
-                area.Name = (gModel.bxp ? " " : "") + area.cGUID.ToString() + (String.IsNullOrEmpty(name) ? "" : (" - " + name));
+                area.Name = (gModel.UpdateTag ? " " : "") + area.cGUID.ToString() + (String.IsNullOrEmpty(name) ? "" : (" - " + name));
                 return area;
             }
             else if (!string.IsNullOrEmpty(name))
@@ -549,7 +549,7 @@ namespace ZenviNia
             {
                 name = profile.Title;
             }
-            else if (name.StartsWith(StructBaseProperties.cry) || name.StartsWith(StructBaseProperties.crw))
+            else if (name.StartsWith(StructBaseProperties.ProfilePrefix) || name.StartsWith(StructBaseProperties.CataloguePrefix))
             {
                 StructBaseProperties bp = StructBaseProperties.Parse(name);
                 if (bp != null) name = bp.Title;
@@ -588,7 +588,7 @@ namespace ZenviNia
             }
             if (String.IsNullOrEmpty(name))
                 throw new Exception("allocateSDShape - named required");
-            if (name.StartsWith(StructBaseProperties.cry) || name.StartsWith(StructBaseProperties.crw))
+            if (name.StartsWith(StructBaseProperties.ProfilePrefix) || name.StartsWith(StructBaseProperties.CataloguePrefix))
             {
                 StructBaseProperties bp = StructBaseProperties.Parse(name);
                 if (bp != null) name = bp.Title;

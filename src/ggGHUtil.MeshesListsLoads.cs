@@ -98,16 +98,16 @@ namespace ZenviNia
                         // Points are scaled from design-tool units into model units before nodes
                         // are looked up, so matching uses model coordinates.
                         Point3d loc = new Point3d(pt1.X * modelScale, pt1.Y * modelScale, pt1.Z * modelScale);
-                        // ctn may return an existing node at this location instead of a new one,
+                        // establishNode may return an existing node at this location instead of a new one,
                         // so shared corners between elements reuse one node. lowNode is advanced
                         // by ref, so later corners search from the updated value.
-                        var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
+                        var structNode = gModel.ModelRegistry.establishNode(loc, ref lowNode, out added);
                         nodeID1 = structNode.cGUID;
                         if (added)
                             structNode.Name = "APINODE_" + structNode.cGUID.ToString();
                         // Each element using the node raises this count. releaseFE later calls
                         // releaseNode for each corner.
-                        ++structNode.cnt;
+                        ++structNode.UseCount;
                         // The point is snapped to the stored node position, so later distance and
                         // plane tests use the real node coordinates.
                         pt1 = structNode.Point;
@@ -126,11 +126,11 @@ namespace ZenviNia
                     if (pt2 != Point3d.Unset)
                     {
                         Point3d loc = new Point3d(pt2.X * modelScale, pt2.Y * modelScale, pt2.Z * modelScale);
-                        var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
+                        var structNode = gModel.ModelRegistry.establishNode(loc, ref lowNode, out added);
                         nodeID2 = structNode.cGUID;
                         if (added)
                             structNode.Name = "APINODE_" + structNode.cGUID.ToString();
-                        ++structNode.cnt;
+                        ++structNode.UseCount;
                         pt2 = structNode.Point;
                     }
                 }
@@ -147,11 +147,11 @@ namespace ZenviNia
                     if (pt3 != Point3d.Unset)
                     {
                         Point3d loc = new Point3d(pt3.X * modelScale, pt3.Y * modelScale, pt3.Z * modelScale);
-                        var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
+                        var structNode = gModel.ModelRegistry.establishNode(loc, ref lowNode, out added);
                         nodeID3 = structNode.cGUID;
                         if (added)
                             structNode.Name = "APINODE_" + structNode.cGUID.ToString();
-                        ++structNode.cnt;
+                        ++structNode.UseCount;
                         pt3 = structNode.Point;
                     }
                 }
@@ -171,11 +171,11 @@ namespace ZenviNia
                     if (pt4 != Point3d.Unset)
                     {
                         Point3d loc = new Point3d(pt4.X * modelScale, pt4.Y * modelScale, pt4.Z * modelScale);
-                        var structNode = gModel.ModelRegistry.ctn(loc, ref lowNode, out added);
+                        var structNode = gModel.ModelRegistry.establishNode(loc, ref lowNode, out added);
                         nodeID4 = structNode.cGUID;
                         if (added)
                             structNode.Name = "APINODE_" + structNode.cGUID.ToString();
-                        ++structNode.cnt;
+                        ++structNode.UseCount;
                         pt4 = structNode.Point;
                     }
                 }
@@ -190,7 +190,7 @@ namespace ZenviNia
                 SAP.SAPArea fe = null;
                 // A missing fourth node, or one that repeats node 1 or node 3, gives a triangle. A
                 // triangle with any repeated corner is rejected and returns null, and corners made
-                // from points above give back their cnt.
+                // from points above give back their UseCount.
                 if (nodeID4 <= 0 || nodeID3 == nodeID4 || nodeID1 == nodeID4)
                 {
                     if (nodeID1 == nodeID2 || nodeID1 == nodeID3 || nodeID2 == nodeID3)
@@ -198,38 +198,38 @@ namespace ZenviNia
                         int[] given = { nodeIDOne, nodeIDTwo, nodeIDThree, nodeIDFour }, used = { nodeID1, nodeID2, nodeID3, nodeID4 };
                         for (int i = 0; i < 4; i++)
                             if (given[i] <= 0 && used[i] > 0)
-                                --gModel.ModelRegistry.NodeManager[used[i]].cnt;
+                                --gModel.ModelRegistry.NodeManager[used[i]].UseCount;
                         return null;
                     }
                     // Triangles take the first free ID from 1 upward, whereas quads start their
                     // search at lowElemID.
                     fe = new SAP.SAPArea(gModel.ModelRegistry.PlateManager.generateNewGuid(1), propID, new int[] { nodeID1, nodeID2, nodeID3 });
-                    gModel.ModelRegistry.cty(fe);
+                    gModel.ModelRegistry.addArea(fe);
                     if (orientNode != null)
                     {
-                        fe.dig = orientNode.ID;
-                        fe.rfl = orientAngle;
+                        fe.OrientNodeID = orientNode.ID;
+                        fe.Angle = orientAngle;
                     }
                     else if (direction.IsValid)
-                        fe.dfw(direction, orientAngle);
+                        fe.orientAlong(direction, orientAngle);
                     else
-                        fe.rfl = orientAngle;
+                        fe.Angle = orientAngle;
                     fe.GroupID = groupID;
                     fe.Dummy = dummy;
                 }
                 else if (!triangulate)
                 {
                     fe = new SAP.SAPArea(gModel.ModelRegistry.PlateManager.generateNewGuid(lowElemID), propID, new int[] { nodeID1, nodeID2, nodeID3, nodeID4 });
-                    gModel.ModelRegistry.cty(fe);
+                    gModel.ModelRegistry.addArea(fe);
                     if (orientNode != null)
                     {
-                        fe.dig = orientNode.ID;
-                        fe.rfl = orientAngle;
+                        fe.OrientNodeID = orientNode.ID;
+                        fe.Angle = orientAngle;
                     }
                     else if (direction.IsValid)
-                        fe.dfw(direction, orientAngle);
+                        fe.orientAlong(direction, orientAngle);
                     else
-                        fe.rfl = orientAngle;
+                        fe.Angle = orientAngle;
                     fe.GroupID = groupID;
                     fe.Dummy = dummy;
                 }
@@ -242,16 +242,16 @@ namespace ZenviNia
                     if (!returnAll)
                     {
                         fe = new SAP.SAPArea(aNextID, propID, new int[] { nodeID1, nodeID2, nodeID3, nodeID4 });
-                        gModel.ModelRegistry.cty(fe);
+                        gModel.ModelRegistry.addArea(fe);
                         if (orientNode != null)
                         {
-                            fe.dig = orientNode.ID;
-                            fe.rfl = orientAngle;
+                            fe.OrientNodeID = orientNode.ID;
+                            fe.Angle = orientAngle;
                         }
                         else if (direction.IsValid)
-                            fe.dfw(direction, orientAngle);
+                            fe.orientAlong(direction, orientAngle);
                         else
-                            fe.rfl = orientAngle;
+                            fe.Angle = orientAngle;
                         fe.GroupID = groupID;
                         fe.Dummy = dummy;
                         return fe;
@@ -307,17 +307,17 @@ namespace ZenviNia
                             fe = new SAP.SAPArea(aNextID, propID, new int[] { nodeID1, nodeID2, nodeID3 });
                             feTri = new SAP.SAPArea(feTriNextID, propID, new int[] { nodeID3, nodeID4, nodeID1 });
                         }
-                        gModel.ModelRegistry.cty(fe);
-                        gModel.ModelRegistry.cty(feTri);
+                        gModel.ModelRegistry.addArea(fe);
+                        gModel.ModelRegistry.addArea(feTri);
                         if (orientNode != null)
                         {
-                            feTri.dig = orientNode.ID;
-                            feTri.rfl = orientAngle;
+                            feTri.OrientNodeID = orientNode.ID;
+                            feTri.Angle = orientAngle;
                         }
                         else if (direction.IsValid)
-                            feTri.dfw(direction, orientAngle);
+                            feTri.orientAlong(direction, orientAngle);
                         else
-                            feTri.rfl = orientAngle;
+                            feTri.Angle = orientAngle;
 
                         // The second triangle goes back to the caller through triAdditional. The
                         // caller must register or track it, because the return value is only the
@@ -329,17 +329,17 @@ namespace ZenviNia
                     else
                     {
                         fe = new SAP.SAPArea(aNextID, propID, new int[] { nodeID1, nodeID2, nodeID3, nodeID4 });
-                        gModel.ModelRegistry.cty(fe);
+                        gModel.ModelRegistry.addArea(fe);
                     }
                     if (orientNode != null)
                     {
-                        fe.dig = orientNode.ID;
-                        fe.rfl = orientAngle;
+                        fe.OrientNodeID = orientNode.ID;
+                        fe.Angle = orientAngle;
                     }
                     else if (direction.IsValid)
-                        fe.dfw(direction, orientAngle);
+                        fe.orientAlong(direction, orientAngle);
                     else
-                        fe.rfl = orientAngle;
+                        fe.Angle = orientAngle;
                     fe.GroupID = groupID;
                     fe.GroupID = groupID;
                     fe.Dummy = dummy;
@@ -373,13 +373,13 @@ namespace ZenviNia
             {
                 // The node IDs are copied before removal, because the element's own list might not
                 // be available afterwards.
-                List<int> li = ((IEnumerable<int>)fe.dih).ToList<int>();
+                List<int> li = ((IEnumerable<int>)fe.NodeIDs).ToList<int>();
                 // Judging from the call order, the element is first removed with false, each
                 // corner node is released, and then the element is removed again with true.
-                gModel.ModelRegistry.cuu(fe, false);
+                gModel.ModelRegistry.removeArea(fe, false);
                 foreach (int n in li)
                     releaseNode(n);
-                gModel.ModelRegistry.cuu(fe, true);
+                gModel.ModelRegistry.removeArea(fe, true);
             }
         }
         /// <summary>
@@ -653,7 +653,7 @@ namespace ZenviNia
         /// </summary>
         public static void resetDatabase()
         {
-            gModel.ModelRegistry.ctl(false);
+            gModel.ModelRegistry.clear(false);
         }
 
         /// <summary>

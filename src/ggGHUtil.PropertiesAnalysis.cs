@@ -187,40 +187,40 @@ namespace ZenviNia
          if (s != null)
          {
             // Node ids are copied before the solid is removed, so the list stays usable even if
-            // removal clears or changes dih.
-            ids.AddRange(s.dih);
-            gModel.ModelRegistry.cup(s, false);
+            // removal clears or changes NodeIDs.
+            ids.AddRange(s.NodeIDs);
+            gModel.ModelRegistry.removeSolid(s, false);
             for (int index = 0; index < ids.Count; ++index)
             {
                var sn = gModel.ModelRegistry.NodeManager[ids[index]];
                if (sn != null)
-                  gModel.ModelRegistry.cui(sn);
+                  gModel.ModelRegistry.releaseNode(sn);
             }
          }
          // This second call with true runs even when s is null, so it must tolerate a missing
          // solid.
-         gModel.ModelRegistry.cup(s, true);
+         gModel.ModelRegistry.removeSolid(s, true);
       }
       /// <summary>
       /// Sets the Units for base model units
       /// </summary>
       public static StructureAnalysisModel.UNITS Units
       {
-         get { return gModel.bxm; }
+         get { return gModel.Units; }
          // Setting the units also updates the cached _Units, so both always hold the same value.
-         set { _Units = gModel.bxm = value; }
+         set { _Units = gModel.Units = value; }
       }
       public static bool UpdateTag
       {
-         get { return gModel.bxp; }
-         set { gModel.bxp = value; }
+         get { return gModel.UpdateTag; }
+         set { gModel.UpdateTag = value; }
       }
       /// <summary>
       /// Sets the Path to SAP2000 executable
       /// </summary>
       public static string ApplicationPath
       {
-         set { gModel.bxr = value; }
+         set { gModel.ApplicationPath = value; }
       }
       /// <summary>
       /// Solves the model with the load cases required by the design inputs, runs the design and optionally extracts results.
@@ -629,7 +629,7 @@ namespace ZenviNia
             {
                sn1 = gModel.ModelRegistry.NodeManager[nodeIDOne];
                if (sn1 != null)
-                  ++sn1.cnt;
+                  ++sn1.UseCount;
             }
             if (nodeIDTwo <= 0)
             {
@@ -643,7 +643,7 @@ namespace ZenviNia
             {
                sn2 = gModel.ModelRegistry.NodeManager[nodeIDTwo];
                if (sn2 != null)
-                  ++sn2.cnt;
+                  ++sn2.UseCount;
             }
             // Two unset points leave both ids at zero or below, which also lands here and is
             // reported as coincident nodes.
@@ -655,9 +655,9 @@ namespace ZenviNia
                   s = sn3.Point.ToString();
                // An end given by a non-positive id with an unset point has no node to lower.
                if (sn1 != null)
-                  --sn1.cnt;
+                  --sn1.UseCount;
                if (sn2 != null)
-                  --sn2.cnt;
+                  --sn2.UseCount;
                throw new Exception("Internal configuration error Nodes are at the same location " + nodeIDOne.ToString() + " " + s);
             }
          }
@@ -670,9 +670,9 @@ namespace ZenviNia
          };
          // The end node ids are stored again as the element's node list, in the same order as the
          // constructor arguments.
-         elem.dih = new int[2] { nodeIDOne, nodeIDTwo };
+         elem.NodeIDs = new int[2] { nodeIDOne, nodeIDTwo };
          {
-            gModel.ModelRegistry.cua(elem);
+            gModel.ModelRegistry.addFrame(elem);
             return elem;
          }
       }

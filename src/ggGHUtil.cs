@@ -40,14 +40,14 @@ namespace ZenviNia {
       // Reuses an existing model with this id; only when none matches is a new model created with
       // the current units and added to the list, so repeated calls never duplicate an id.
       for (int i = 0; i < gModels.Count; i++)
-        if (gModels[i].cqg == id) {
+        if (gModels[i].DatabaseID == id) {
           gModel = gModels[i];
           return;
         }
       gModel = new StructureAnalysisModel();
       gModel.bxu = true;
-      gModel.bxm = _Units;
-      gModel.cqg = id;
+      gModel.Units = _Units;
+      gModel.DatabaseID = id;
       gModels.Add(gModel);
     }
     /// <summary>
@@ -55,10 +55,10 @@ namespace ZenviNia {
     /// </summary>
     public static void closeDatabase(UInt64 id) {
       for (int i = 0; i < gModels.Count; i++)
-        if (gModels[i].cqg == id) {
+        if (gModels[i].DatabaseID == id) {
           // The model is shut down before it is removed from the list. An unknown id does nothing.
           // If the closed model is also gModel, gModel still refers to it afterwards.
-          gModels[i].cal(false);
+          gModels[i].clear(false);
           gModels.RemoveAt(i);
           return;
         }
@@ -193,7 +193,7 @@ namespace ZenviNia {
       StructureAnalysisModel sam = gModel;
       // Both IFC imports set this value to 0.001 before extraction, so the extraction runs with
       // that setting.
-      sam.ModelRegistry.cry = 0.001;
+      sam.ModelRegistry.MergeTolerance = 0.001;
       // Only a project context can be extracted; any other context leaves a message in log and
       // returns false.
       if (!(db.Context is Ifc.IfcProject proj)) {
@@ -202,7 +202,7 @@ namespace ZenviNia {
       }
       // Without append the active model is emptied first, and the extraction fills it.
       if (!append)
-        sam.cal(false);
+        sam.clear(false);
       proj.extractStructureAnalysis(sam, options);
       sam.bxs.Title = proj.Name;
       sam.bxs.SubTitle = proj.LongName;
@@ -218,7 +218,7 @@ namespace ZenviNia {
       // When independent is false, the model is built from the active model through the
       // constructor, and the active model itself is not used directly.
       StructureAnalysisModel sam = independent ? new StructureAnalysisModel() : new StructureAnalysisModel(gModel);
-      sam.ModelRegistry.cry = 0.001;
+      sam.ModelRegistry.MergeTolerance = 0.001;
       if (!(db.Context is Ifc.IfcProject proj)) {
         log = ahh.raj(25583);
         return false;
@@ -244,7 +244,7 @@ namespace ZenviNia {
     /// uuid: unique ID
     /// </summary>
     public static void deleteRhinoStructureElement(Rhino.RhinoDoc doc, Guid uuid) {
-      gModel.ModelRegistry.cuo(doc, uuid);
+      gModel.ModelRegistry.deleteByGuid(doc, uuid);
     }
 
     public static void releaseNode(int id) {
@@ -254,7 +254,7 @@ namespace ZenviNia {
       // Ids with no node are ignored.
       hr n = model.ModelRegistry.NodeManager[id];
       if (n != null)
-        model.ModelRegistry.cui(n);
+        model.ModelRegistry.releaseNode(n);
     }
     public static IStructNode duplicateNode(IStructNode node) {
       hr n = gModel.ModelRegistry.NodeManager[node.ID];
@@ -279,10 +279,10 @@ namespace ZenviNia {
       // stored node.
       if (nod == null) {
         nod = new hr(node);
-        gModel.ModelRegistry.cub(nod);
+        gModel.ModelRegistry.addNode(nod);
       }
       nod.Point = node.Point;
-      nod.__nffdd50dda2e596e1a951fe52(rhinoDoc);
+      nod.bake(rhinoDoc);
       GGRhinoUtil.Instance.ank.aqr = changesSuppressed;
       return nod.Guid;
     }
@@ -328,19 +328,19 @@ namespace ZenviNia {
       // Negative tolerance is passed through unscaled as -1; only a non-negative tolerance is
       // multiplied by the CAD-to-SI factor when scaleToSI is true, so the merge search runs in the
       // same units as p.
-      hr n = sam.ModelRegistry.cto(p, ref lOwner, tol < 0 ? -1 : tol * (scaleToSI ? ZenviNia.GGRhino.GGRhino.mScaleFromCAD : 1), out newOwner);
+      hr n = sam.ModelRegistry.establishNode(p, ref lOwner, tol < 0 ? -1 : tol * (scaleToSI ? ZenviNia.GGRhino.GGRhino.mScaleFromCAD : 1), out newOwner);
       hr result = n;
       // Incremented for every allocation, including when an existing node at this location is
       // returned, so repeated calls on the same point accumulate.
-      n.cnt++;
+      n.UseCount++;
 
       if (atts != null)
-        n.coa(atts);
+        n.applyAttributes(atts);
 
       // Naming order matters: the numbered form is used first when the model flag is set;
       // otherwise a requested name is used only if no other node already holds it, and a clash
       // prefixes the number so the name stays distinct.
-      if (gModel.bxp)
+      if (gModel.UpdateTag)
         n.Name = ahh.raj(25218) + n.cGUID.ToString() + (atts != null && !string.IsNullOrEmpty(atts.Name) ? ahh.raj(25274) + atts.Name : "");
       else if (atts != null && !string.IsNullOrEmpty(atts.Name)) {
         hr nodeByName = gModel.ModelRegistry.NodeManager.getByName(atts.Name);
@@ -353,23 +353,23 @@ namespace ZenviNia {
       } else
         n.Name = n.cGUID.ToString();
       if (localAxis.IsValid)
-        n.cnv = localAxis;
-      n.ezk = merge;
+        n.LocalAxis = localAxis;
+      n.Merge = merge;
       // Records whether the caller asked for the negative-tolerance mode so later code can tell it
       // apart from a real tolerance.
-      n.ezl = tol < 0;
+      n.NegativeTolerance = tol < 0;
       return result;
     }
     public static void releasePoint(int id) {
       StructNode n = gModel.ModelRegistry.PointManager[id];
       // A point is removed only when both of its reference collections are empty; points still in
       // use are left untouched.
-      if (n != null && n.cnp.Count == 0 && n.cns.Count == 0)
-        gModel.ModelRegistry.cuf(n, false);
+      if (n != null && n.ConnectedElements.Count == 0 && n.ConnectedLines.Count == 0)
+        gModel.ModelRegistry.removePoint(n, false);
     }
     private static void releaseNodePoint(StructNode n) {
-      if (n != null && n.cnp.Count == 0 && n.cns.Count == 0)
-        gModel.ModelRegistry.cuf(n, false);
+      if (n != null && n.ConnectedElements.Count == 0 && n.ConnectedLines.Count == 0)
+        gModel.ModelRegistry.removePoint(n, false);
     }
     public static IStructNode duplicatePoint(IStructNode node) {
       StructNode n = gModel.ModelRegistry.PointManager[node.ID];
@@ -383,13 +383,13 @@ namespace ZenviNia {
       StructNode n = gModel.ModelRegistry.PointManager[node.ID];
       if (n == null) {
         n = new StructNode(node);
-        gModel.ModelRegistry.cuc(n);
+        gModel.ModelRegistry.addPoint(n);
       }
       n.Point = node.Point;
       if (!StructureModel.cqj.cvl) {
         StructureModel.cqj.cvn(gModel, true, false);
       }
-      n.__nffdd50dda2e596e1a951fe52(rhinoDoc);
+      n.bake(rhinoDoc);
       GGRhinoUtil.Instance.ank.aqv(changesSuppressed);
       return n.Guid;
     }
@@ -401,8 +401,8 @@ namespace ZenviNia {
       cnPt.Transform(ZenviNia.GGRhino.GGRhino.mXformFromCAD);
       int lOwner = Math.Max(1, loID);
       bool newOwner = false;
-      StructNode n = gModel.ModelRegistry.ctt(cnPt, ref lOwner, tol, out newOwner);
-      n.coa(atts);
+      StructNode n = gModel.ModelRegistry.establishPoint(cnPt, ref lOwner, tol, out newOwner);
+      n.applyAttributes(atts);
       if (atts != null && !string.IsNullOrEmpty(atts.Name))
         n.Name = atts.Name;
       return n;

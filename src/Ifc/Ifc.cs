@@ -198,27 +198,27 @@ namespace ZenviNia.Ifc
                 foreach (IfcStructuralPointConnection c in m.Items.OfType<IfcStructuralPointConnection>())
                 {
                     int lo = 1;
-                    SAPNode n = r.cto(c.Point * s, ref lo, r.cry, out bool isNew);
-                    n.cnt++;
+                    SAPNode n = r.establishNode(c.Point * s, ref lo, r.MergeTolerance, out bool isNew);
+                    n.UseCount++;
                     if (isNew && c.Name != null) n.Name = c.Name;
-                    if (c.Fixity != null) n.cnk = (bool[])c.Fixity.Clone();
+                    if (c.Fixity != null) n.Restraints = (bool[])c.Fixity.Clone();
                     nodes[c] = n;
                 }
                 foreach (IfcStructuralCurveMember cm in m.Items.OfType<IfcStructuralCurveMember>())
                 {
                     SAPNode a = nodes[cm.Ends[0]], b = nodes[cm.Ends[1]];
                     if (a == b) continue;
-                    a.cnt++;
-                    b.cnt++;
-                    r.cua(new SAPFrame(r.FrameManager.generateNewGuid(1), section(r, cm.Profile, cm.Material, s), a.cGUID, b.cGUID) { Name = cm.Name ?? "" });
+                    a.UseCount++;
+                    b.UseCount++;
+                    r.addFrame(new SAPFrame(r.FrameManager.generateNewGuid(1), section(r, cm.Profile, cm.Material, s), a.cGUID, b.cGUID) { Name = cm.Name ?? "" });
                 }
                 foreach (IfcStructuralSurfaceMember sm in m.Items.OfType<IfcStructuralSurfaceMember>())
                 {
                     int[] ids = sm.Corners.Select(c => nodes[c].cGUID).Distinct().ToArray();
                     if (ids.Length < 3) continue;
-                    foreach (int id in ids) r.NodeManager[id].cnt++;
+                    foreach (int id in ids) r.NodeManager[id].UseCount++;
                     int prop = sm.Prop == null ? 0 : r.Prop2DManager.establishByName(sm.Prop).cGUID;
-                    r.cty(new SAPArea(r.PlateManager.generateNewGuid(1), prop, ids) { Name = sm.Name ?? "" });
+                    r.addArea(new SAPArea(r.PlateManager.generateNewGuid(1), prop, ids) { Name = sm.Name ?? "" });
                 }
             }
         }

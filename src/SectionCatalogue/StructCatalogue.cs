@@ -36,7 +36,7 @@ namespace ZenviNia.SectionCatalogue
                     }
                     else
                     {
-                        StructBaseProperties p = StructBaseProperties.Parse(StructBaseProperties.cry + shape + " " + l.Trim().Substring(w[0].Length));
+                        StructBaseProperties p = StructBaseProperties.Parse(StructBaseProperties.ProfilePrefix + shape + " " + l.Trim().Substring(w[0].Length));
                         if (p == null)
                             throw new InvalidDataException("Catalogue.txt: " + l);
                         p.Title = w[0];

@@ -6,13 +6,13 @@ using ZenviNia.SectionCatalogue;
 
 namespace ZenviNia.Structure
 {
-    // A section profile: a shape and its dimensions. Written as text, cry + "SHAPE d1 d2 ..." is a
-    // profile by dimensions and crw + "NAME" a section of the shipped catalogue.
+    // A section profile: a shape and its dimensions. Written as text, ProfilePrefix + "SHAPE d1 d2 ..." is a
+    // profile by dimensions and CataloguePrefix + "NAME" a section of the shipped catalogue.
     public class StructBaseProperties
     {
         public enum Shape { NONE, I, CHANNEL, ANGLE, TEE, RECT, BOX, PIPE, CIRCLE }
         static readonly int[] dims = { -1, 4, 4, 3, 4, 2, 3, 2, 1 };
-        public const string cry = "P:", crw = "C:";
+        public const string ProfilePrefix = "P:", CataloguePrefix = "C:";
         public Shape Type;
         public double[] Dims = new double[0];
         public string Title;
@@ -31,15 +31,15 @@ namespace ZenviNia.Structure
 
         public override string ToString()
         {
-            return cat ? crw + Title : cry + Type + " " + string.Join(" ", Dims.Select(f));
+            return cat ? CataloguePrefix + Title : ProfilePrefix + Type + " " + string.Join(" ", Dims.Select(f));
         }
 
         public static StructBaseProperties Parse(string s)
         {
             if (s == null) return null;
-            if (s.StartsWith(crw)) return find(s.Substring(crw.Length));
-            if (!s.StartsWith(cry)) return null;
-            string[] w = s.Substring(cry.Length).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (s.StartsWith(CataloguePrefix)) return find(s.Substring(CataloguePrefix.Length));
+            if (!s.StartsWith(ProfilePrefix)) return null;
+            string[] w = s.Substring(ProfilePrefix.Length).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             Shape t;
             if (w.Length == 0 || !char.IsLetter(w[0][0]) || !Enum.TryParse(w[0], true, out t) || w.Length != dims[(int)t] + 1)
                 return null;
@@ -52,7 +52,7 @@ namespace ZenviNia.Structure
 
         static string f(double d) => d.ToString("R", CultureInfo.InvariantCulture);
 
-        internal static StructBaseProperties Of(Shape t, IEnumerable<double> d) => Parse(cry + t + " " + string.Join(" ", d.Select(f)));
+        internal static StructBaseProperties Of(Shape t, IEnumerable<double> d) => Parse(ProfilePrefix + t + " " + string.Join(" ", d.Select(f)));
 
         // A catalogue section in the active model's length unit.
         static StructBaseProperties find(string name)

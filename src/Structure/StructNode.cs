@@ -30,13 +30,13 @@ namespace ZenviNia.Structure
     public class StructNode : StructObj, IStructNode
     {
         public Point3d Point { get; set; }
-        public int cnt;
-        public List<StructObj> cnp = new List<StructObj>();
-        public List<StructLine> cns = new List<StructLine>();
-        public bool[] cnk;
-        public int cnl;
-        public int cno;
-        public Plane cnv = Plane.Unset;
+        public int UseCount;
+        public List<StructObj> ConnectedElements = new List<StructObj>();
+        public List<StructLine> ConnectedLines = new List<StructLine>();
+        public bool[] Restraints;
+        public int Spring;
+        public int Constraint;
+        public Plane LocalAxis = Plane.Unset;
         public StructNode(int id, Point3d p) : base(id, "") { Point = p; }
         public StructNode(IStructNode n) : base(n as StructObj)
         {
@@ -44,19 +44,19 @@ namespace ZenviNia.Structure
             Point = n.Point;
             if (n is StructNode s)
             {
-                cnt = s.cnt; cnk = (bool[])s.cnk?.Clone(); cnl = s.cnl; cno = s.cno; cnv = s.cnv;
-                cnp = new List<StructObj>(s.cnp); cns = new List<StructLine>(s.cns);
+                UseCount = s.UseCount; Restraints = (bool[])s.Restraints?.Clone(); Spring = s.Spring; Constraint = s.Constraint; LocalAxis = s.LocalAxis;
+                ConnectedElements = new List<StructObj>(s.ConnectedElements); ConnectedLines = new List<StructLine>(s.ConnectedLines);
             }
         }
-        public void coa(StructNodeAttributes a)
+        public void applyAttributes(StructNodeAttributes a)
         {
             if (a == null) return;
             Colour = a.Colour;
-            if (a.Restraints != null) cnk = (bool[])a.Restraints.Clone();
-            cnl = a.Spring;
-            cno = a.Constraint;
+            if (a.Restraints != null) Restraints = (bool[])a.Restraints.Clone();
+            Spring = a.Spring;
+            Constraint = a.Constraint;
         }
-        public void __nffdd50dda2e596e1a951fe52(RhinoDoc doc)
+        public void bake(RhinoDoc doc)
         {
             Guid = StructureModel.cqj.Bake(doc, Guid, new global::Rhino.Geometry.Point(Point * GGRhino.GGRhino.mScaleToCAD));
         }
@@ -76,17 +76,17 @@ namespace ZenviNia.Structure
 
     public class StructLine : StructObj, IStructLine
     {
-        public int[] cms = new int[2];
+        public int[] NodeIDs = new int[2];
         public StructLine(int id) : base(id, "") { }
         public StructLine(IStructLine l) : base(l as StructObj)
         {
             cGUID = l.ID;
-            if (l is StructLine s) cms = (int[])s.cms.Clone();
+            if (l is StructLine s) NodeIDs = (int[])s.NodeIDs.Clone();
         }
-        public void cng()
+        public void bake()
         {
             StructRegistry r = (Model ?? ggGHUtil.gModel).ModelRegistry;
-            StructNode a = r.NodeManager[cms[0]], b = r.NodeManager[cms[1]];
+            StructNode a = r.NodeManager[NodeIDs[0]], b = r.NodeManager[NodeIDs[1]];
             if (a == null || b == null) return;
             double s = GGRhino.GGRhino.mScaleToCAD;
             Guid = StructureModel.cqj.Bake(RhinoDoc.ActiveDoc, Guid, new LineCurve(a.Point * s, b.Point * s));

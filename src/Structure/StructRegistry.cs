@@ -20,7 +20,7 @@ namespace ZenviNia.Structure
     {
         internal StructureAnalysisModel mModel;
         readonly List<StructMgr> all = new List<StructMgr>();
-        public double cry = 0.001;
+        public double MergeTolerance = 0.001;
         public readonly StructMgr<SAPNode> NodeManager;
         public readonly StructMgr<StructNode> PointManager;
         public readonly StructMgr<StructLine> LineManager;
@@ -75,7 +75,7 @@ namespace ZenviNia.Structure
             LoadManager = mk<StructLoad>();
             if (src != null)
             {
-                cry = src.cry;
+                MergeTolerance = src.MergeTolerance;
                 for (int i = 0; i < all.Count; i++) all[i].CopyFrom(src.all[i]);
             }
         }
@@ -85,14 +85,14 @@ namespace ZenviNia.Structure
             all.Add(m);
             return m;
         }
-        public void ctl(bool b)
+        public void clear(bool b)
         {
             foreach (StructMgr m in all) m.Clear();
         }
 
-        public SAPNode cto(Point3d p, ref int lo, double tol, out bool isNew) => find(NodeManager, p, ref lo, tol, out isNew, (id, q) => new SAPNode(id, q));
-        public SAPNode ctn(Point3d p, ref int lo, out bool isNew) => cto(p, ref lo, mModel.cqe, out isNew);
-        public StructNode ctt(Point3d p, ref int lo, double tol, out bool isNew) => find(PointManager, p, ref lo, tol, out isNew, (id, q) => new StructNode(id, q));
+        public SAPNode establishNode(Point3d p, ref int lo, double tol, out bool isNew) => find(NodeManager, p, ref lo, tol, out isNew, (id, q) => new SAPNode(id, q));
+        public SAPNode establishNode(Point3d p, ref int lo, out bool isNew) => establishNode(p, ref lo, mModel.Tolerance, out isNew);
+        public StructNode establishPoint(Point3d p, ref int lo, double tol, out bool isNew) => find(PointManager, p, ref lo, tol, out isNew, (id, q) => new StructNode(id, q));
         static T find<T>(StructMgr<T> m, Point3d p, ref int lo, double tol, out bool isNew, Func<int, Point3d, T> make) where T : StructNode
         {
             T n = near(m, p, tol);
@@ -116,68 +116,68 @@ namespace ZenviNia.Structure
                 }
             return best;
         }
-        public void cub(SAPNode n) => NodeManager.Add(n);
-        public void cuc(StructNode p) => PointManager.Add(p);
-        public void cuf(StructNode p, bool b) => PointManager.Remove(p.cGUID);
-        public void cui(SAPNode n)
+        public void addNode(SAPNode n) => NodeManager.Add(n);
+        public void addPoint(StructNode p) => PointManager.Add(p);
+        public void removePoint(StructNode p, bool b) => PointManager.Remove(p.cGUID);
+        public void releaseNode(SAPNode n)
         {
-            n.cnt--;
-            if (n.cnt <= 0 && n.cnp.Count == 0 && n.cns.Count == 0) NodeManager.Remove(n.cGUID);
+            n.UseCount--;
+            if (n.UseCount <= 0 && n.ConnectedElements.Count == 0 && n.ConnectedLines.Count == 0) NodeManager.Remove(n.cGUID);
         }
-        internal void reg(StructObj o, int[] ids, bool add)
+        internal void register(StructObj o, int[] ids, bool add)
         {
             if (ids == null) return;
             foreach (int id in ids)
             {
                 SAPNode n = NodeManager[id];
                 if (n == null) continue;
-                n.cnp.Remove(o);
-                if (add) n.cnp.Add(o);
+                n.ConnectedElements.Remove(o);
+                if (add) n.ConnectedElements.Add(o);
             }
         }
-        public void cua(SAPFrame f) { FrameManager.Add(f); reg(f, f.dih, true); }
-        public void cuv(SAPFrame f, bool b) { reg(f, f.dih, false); FrameManager.Remove(f.cGUID); }
-        public void cty(SAPArea a) { PlateManager.Add(a); reg(a, a.dih, true); }
-        public void cuu(SAPArea a, bool remove)
+        public void addFrame(SAPFrame f) { FrameManager.Add(f); register(f, f.NodeIDs, true); }
+        public void removeFrame(SAPFrame f, bool b) { register(f, f.NodeIDs, false); FrameManager.Remove(f.cGUID); }
+        public void addArea(SAPArea a) { PlateManager.Add(a); register(a, a.NodeIDs, true); }
+        public void removeArea(SAPArea a, bool remove)
         {
-            reg(a, a.dih, false);
+            register(a, a.NodeIDs, false);
             if (remove) PlateManager.Remove(a.cGUID);
         }
-        public void cup(SAPSolid s, bool remove)
+        public void removeSolid(SAPSolid s, bool remove)
         {
             if (s == null) return;
-            reg(s, s.dih, false);
+            register(s, s.NodeIDs, false);
             if (remove) SolidManager.Remove(s.cGUID);
         }
-        public void ctz(StructLine l)
+        public void addLine(StructLine l)
         {
             LineManager.Add(l);
-            foreach (int id in l.cms)
+            foreach (int id in l.NodeIDs)
             {
                 SAPNode n = NodeManager[id];
-                if (n != null && !n.cns.Contains(l)) n.cns.Add(l);
+                if (n != null && !n.ConnectedLines.Contains(l)) n.ConnectedLines.Add(l);
             }
         }
-        public void cuj(int id)
+        public void removeLine(int id)
         {
             StructLine l = LineManager[id];
             if (l == null) return;
             LineManager.Remove(id);
-            foreach (int i in l.cms)
+            foreach (int i in l.NodeIDs)
             {
                 SAPNode n = NodeManager[i];
                 if (n == null) continue;
-                n.cns.Remove(l);
-                cui(n);
+                n.ConnectedLines.Remove(l);
+                releaseNode(n);
             }
         }
-        public void cuo(RhinoDoc doc, Guid g)
+        public void deleteByGuid(RhinoDoc doc, Guid g)
         {
             doc.Objects.Delete(g);
             if (g == Guid.Empty) return;
-            foreach (SAPFrame f in FrameManager.Where(x => x.Guid == g).ToList()) cuv(f, true);
-            foreach (SAPArea a in PlateManager.Where(x => x.Guid == g).ToList()) cuu(a, true);
-            foreach (StructLine l in LineManager.Where(x => x.Guid == g).ToList()) cuj(l.cGUID);
+            foreach (SAPFrame f in FrameManager.Where(x => x.Guid == g).ToList()) removeFrame(f, true);
+            foreach (SAPArea a in PlateManager.Where(x => x.Guid == g).ToList()) removeArea(a, true);
+            foreach (StructLine l in LineManager.Where(x => x.Guid == g).ToList()) removeLine(l.cGUID);
             foreach (SAPNode n in NodeManager.Where(x => x.Guid == g).ToList()) NodeManager.Remove(n.cGUID);
             foreach (StructNode p in PointManager.Where(x => x.Guid == g).ToList()) PointManager.Remove(p.cGUID);
         }

@@ -43,13 +43,13 @@ namespace ZenviNia.Structure
             double s = LengthToMeters;
             Dictionary<int, IfcStructuralPointConnection> conns = new Dictionary<int, IfcStructuralPointConnection>();
             foreach (SAPNode n in ModelRegistry.NodeManager)
-                conns[n.cGUID] = new IfcStructuralPointConnection(sam, n.Name, n.Point * s, n.cnk);
+                conns[n.cGUID] = new IfcStructuralPointConnection(sam, n.Name, n.Point * s, n.Restraints);
             foreach (SAPFrame f in ModelRegistry.FrameManager)
             {
-                if (f.dih == null || f.dih.Length < 2 || !conns.ContainsKey(f.dih[0]) || !conns.ContainsKey(f.dih[1]))
+                if (f.NodeIDs == null || f.NodeIDs.Length < 2 || !conns.ContainsKey(f.NodeIDs[0]) || !conns.ContainsKey(f.NodeIDs[1]))
                     continue;
-                IfcStructuralCurveMember m = new IfcStructuralCurveMember(sam, f.Name, conns[f.dih[0]], conns[f.dih[1]], f is SAPCable);
-                SAPSect sec = ModelRegistry.SectionManager[f.dif];
+                IfcStructuralCurveMember m = new IfcStructuralCurveMember(sam, f.Name, conns[f.NodeIDs[0]], conns[f.NodeIDs[1]], f is SAPCable);
+                SAPSect sec = ModelRegistry.SectionManager[f.PropID];
                 if (sec == null)
                     continue;
                 m.Profile = db.Profile(sec.Name, sec.dqm, s);
@@ -59,10 +59,10 @@ namespace ZenviNia.Structure
             }
             foreach (SAPArea a in ModelRegistry.PlateManager)
             {
-                if (a.dih == null || a.dih.Any(id => !conns.ContainsKey(id)))
+                if (a.NodeIDs == null || a.NodeIDs.Any(id => !conns.ContainsKey(id)))
                     continue;
-                IfcStructuralSurfaceMember m = new IfcStructuralSurfaceMember(sam, a.Name, a.dih.Select(id => conns[id]).ToArray());
-                Struct2DProp p = ModelRegistry.Prop2DManager[a.dif];
+                IfcStructuralSurfaceMember m = new IfcStructuralSurfaceMember(sam, a.Name, a.NodeIDs.Select(id => conns[id]).ToArray());
+                Struct2DProp p = ModelRegistry.Prop2DManager[a.PropID];
                 if (p == null)
                     continue;
                 m.Prop = p.Name;
@@ -77,9 +77,9 @@ namespace ZenviNia.Structure
             DSTV.DatabaseDSTV db = new DSTV.DatabaseDSTV();
             foreach (SAPFrame f in ModelRegistry.FrameManager)
             {
-                SAPSect sec = ModelRegistry.SectionManager[f.dif];
-                SAPNode a = f.dih == null || f.dih.Length < 2 ? null : ModelRegistry.NodeManager[f.dih[0]];
-                SAPNode b = a == null ? null : ModelRegistry.NodeManager[f.dih[1]];
+                SAPSect sec = ModelRegistry.SectionManager[f.PropID];
+                SAPNode a = f.NodeIDs == null || f.NodeIDs.Length < 2 ? null : ModelRegistry.NodeManager[f.NodeIDs[0]];
+                SAPNode b = a == null ? null : ModelRegistry.NodeManager[f.NodeIDs[1]];
                 if (sec == null || b == null)
                     continue;
                 db.Parts.Add(new DSTV.DatabaseDSTV.Part

@@ -19,14 +19,14 @@ namespace ZenviNia.Tests
             StructRegistry q = ggGHUtil.gModel.ModelRegistry;
             int lo = 1;
             foreach (Point3d p in pts)
-                q.cto(p, ref lo, -1, out bool _);
+                q.establishNode(p, ref lo, -1, out bool _);
             return q;
         }
 
         static SAPFrame Frame(StructRegistry q, int id, int n1, int n2)
         {
             var f = new SAPFrame(id, 0, n1, n2);
-            q.cua(f);
+            q.addFrame(f);
             return f;
         }
 
@@ -44,7 +44,7 @@ namespace ZenviNia.Tests
             IStructBeam c = cable(1, 2);
             cable(2, 3);
             Assert.Equal("Cable1", ((SAPCable)c).Name);
-            Assert.Same(c, q.NodeManager[1].con(2));
+            Assert.Same(c, q.NodeManager[1].frameTo(2));
 
             List<Plane> o = ggGHUtil.getOrientations(new List<int> { c.ID, 99 });
             Near(Vector3d.ZAxis, o[0].Normal);
@@ -52,7 +52,7 @@ namespace ZenviNia.Tests
 
             SAPFrame d = (SAPFrame)ggGHUtil.duplicateBeam(c);
             Assert.NotSame(c, d);
-            Assert.Equal(new[] { 1, 2 }, d.dih);
+            Assert.Equal(new[] { 1, 2 }, d.NodeIDs);
 
             ggGHUtil.releaseElement(c.ID);
             Assert.Null(q.FrameManager[c.ID]);
@@ -65,10 +65,10 @@ namespace ZenviNia.Tests
         {
             StructRegistry q = Reg(4102, P(0, 0, 0), P(4, 0, 0), P(4, 0, 3), P(0, 5, 0));
             SAPFrame f = Frame(q, 1, 1, 2);
-            f.rfl = Math.PI / 2;
+            f.Angle = Math.PI / 2;
             Near(-Vector3d.YAxis, f.OrientationPlane().ZAxis);
-            f.rfl = 0;
-            f.dig = 4;
+            f.Angle = 0;
+            f.OrientNodeID = 4;
             Near(Vector3d.YAxis, f.OrientationPlane().ZAxis);
             Plane up = Frame(q, 2, 2, 3).OrientationPlane();
             Near(Vector3d.XAxis, up.ZAxis);
@@ -82,11 +82,11 @@ namespace ZenviNia.Tests
         {
             StructRegistry q = Reg(4103, P(0, 0, 0), P(1, 0, 0), P(1, 1, 0), P(0, 1, 0), P(2, 0, 0));
             SAPArea a1 = new SAPArea(1, 0, new[] { 1, 2, 3, 4 });
-            q.cty(a1);
-            q.cty(new SAPArea(2, 0, new[] { 2, 5, 3 }));
+            q.addArea(a1);
+            q.addArea(new SAPArea(2, 0, new[] { 2, 5, 3 }));
             var copy = ggGHUtil.duplicateFE(ggGHUtil.FE(1));
             Assert.NotSame(q.PlateManager[1], copy);
-            Assert.Equal(q.PlateManager[1].dih, ((SAPArea)copy).dih);
+            Assert.Equal(q.PlateManager[1].NodeIDs, ((SAPArea)copy).NodeIDs);
             Guid g = ggGHUtil.bakeFE(RhinoDoc.ActiveDoc, copy);
             Assert.Equal(4, ((Mesh)RhinoDoc.ActiveDoc.Objects.FindId(g).Geometry).Vertices.Count);
 
@@ -95,7 +95,7 @@ namespace ZenviNia.Tests
             Assert.Null(q.NodeManager[1]);
             Assert.Null(q.NodeManager[4]);
             Assert.NotNull(q.NodeManager[2]);
-            Assert.DoesNotContain(a1, q.NodeManager[2].cnp);
+            Assert.DoesNotContain(a1, q.NodeManager[2].ConnectedElements);
 
             q.SolidManager.Add(new SAPSolid(1, 0, new[] { 2, 3, 5 }));
             ggGHUtil.releaseSolid(1);
@@ -107,8 +107,8 @@ namespace ZenviNia.Tests
             Assert.Null(q.NodeManager[5]);
 
             int lo = 1;
-            SAPNode held = q.cto(P(3, 3, 0), ref lo, -1, out bool _);
-            held.cnt = 2; // held by two allocations
+            SAPNode held = q.establishNode(P(3, 3, 0), ref lo, -1, out bool _);
+            held.UseCount = 2; // held by two allocations
             ggGHUtil.releaseNode(held.cGUID);
             Assert.NotNull(q.NodeManager[held.cGUID]);
             ggGHUtil.releaseNode(held.cGUID);

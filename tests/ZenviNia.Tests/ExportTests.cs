@@ -19,8 +19,8 @@ namespace ZenviNia.Tests
         static SAPNode Node(StructRegistry r, double x, double y, double tol = 0.001)
         {
             int lo = 1;
-            SAPNode n = r.cto(new Point3d(x, y, 0), ref lo, tol, out bool _);
-            n.cnt++;
+            SAPNode n = r.establishNode(new Point3d(x, y, 0), ref lo, tol, out bool _);
+            n.UseCount++;
             return n;
         }
 
@@ -32,11 +32,11 @@ namespace ZenviNia.Tests
             StructRegistry r = ggGHUtil.gModel.ModelRegistry;
             SAPNode a = Node(r, 0, 0), b = Node(r, 3, 0), c = Node(r, 3, 2), d = Node(r, 0, 2);
             a.Name = "N1";
-            a.cnk = new[] { true, true, true, false, false, false };
+            a.Restraints = new[] { true, true, true, false, false, false };
             r.MaterialManager.Add(new StructMaterial(1, "S355"));
             r.SectionManager.Add(new SAPSect(1, "IPE200", r.MaterialManager[1]));
             ggGHUtil.allocateCable(r.SectionManager[1], a.cGUID, b.cGUID, Point3d.Unset, Point3d.Unset, null, default(SAPCableType), 1, 0, 0, 0, false, false, 1, 1, 0.001);
-            r.cty(new SAPArea(r.PlateManager.generateNewGuid(1), r.Prop2DManager.establishByName("Slab").cGUID, new[] { a.cGUID, b.cGUID, c.cGUID, d.cGUID }));
+            r.addArea(new SAPArea(r.PlateManager.generateNewGuid(1), r.Prop2DManager.establishByName("Slab").cGUID, new[] { a.cGUID, b.cGUID, c.cGUID, d.cGUID }));
             return r;
         }
 
@@ -105,7 +105,7 @@ namespace ZenviNia.Tests
         public void IfcKeepsSectionShapes()
         {
             StructRegistry r = Model(6607);
-            ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.N_mm_C;
+            ggGHUtil.gModel.Units = StructureAnalysisModel.UNITS.N_mm_C;
             r.SectionManager[1].dqm = StructBaseProperties.Parse("P:BOX 200 100 8");
             var back = new StructureAnalysisModel();
             ggGHUtil.gModel.cbx(ModelView.Ifc4DesignTransfer, null).Project.extractStructureAnalysis(back, null);
@@ -118,20 +118,20 @@ namespace ZenviNia.Tests
         public void ExtractGivesModelBackMergingNodes()
         {
             StructRegistry src = Model(6605);
-            Node(src, 3.0005, 2, -1); // a lone node within cry of a corner
+            Node(src, 3.0005, 2, -1); // a lone node within MergeTolerance of a corner
             var db = ggGHUtil.gModel.cbx(ModelView.Ifc4DesignTransfer, new StructureAnalysisModel.ConvertToIfcOptions());
             Assert.NotNull(db.Project.RootElement().FindStructAnalysisModel(true));
             var back = new StructureAnalysisModel();
             db.Project.extractStructureAnalysis(back, new IfcStructuralAnalysisModel.ConvertFromIfcOptions());
             var r = back.ModelRegistry;
             Assert.Equal(4, r.NodeManager.Count);
-            Assert.Equal(new[] { true, true, true, false, false, false }, r.NodeManager.getByName("N1").cnk);
+            Assert.Equal(new[] { true, true, true, false, false, false }, r.NodeManager.getByName("N1").Restraints);
             SAPFrame f = Assert.Single(r.FrameManager);
-            Assert.Equal(new[] { "Cable1", "IPE200" }, new[] { f.Name, r.SectionManager[f.dif].Name });
-            Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(3, 0, 0) }, f.dih.Select(i => r.NodeManager[i].Point));
+            Assert.Equal(new[] { "Cable1", "IPE200" }, new[] { f.Name, r.SectionManager[f.PropID].Name });
+            Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(3, 0, 0) }, f.NodeIDs.Select(i => r.NodeManager[i].Point));
             SAPArea a = Assert.Single(r.PlateManager);
-            Assert.Equal(src.PlateManager.First().dih.Select(i => src.NodeManager[i].Point), a.dih.Select(i => r.NodeManager[i].Point));
-            Assert.Equal("Slab", r.Prop2DManager[a.dif].Name);
+            Assert.Equal(src.PlateManager.First().NodeIDs.Select(i => src.NodeManager[i].Point), a.NodeIDs.Select(i => r.NodeManager[i].Point));
+            Assert.Equal("Slab", r.Prop2DManager[a.PropID].Name);
         }
     }
 }

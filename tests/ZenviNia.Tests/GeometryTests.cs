@@ -58,13 +58,13 @@ namespace ZenviNia.Tests
             ggGHUtil.changeDatabase(902);
             ggGHUtil.resetDatabase();
             StructureAnalysisModel model = ggGHUtil.gModel;
-            model.bxm = StructureAnalysisModel.UNITS.N_m_C;
+            model.Units = StructureAnalysisModel.UNITS.N_m_C;
             StructRegistry r = model.ModelRegistry;
             int lo = 1;
             SAPFrame Beam(int id, double y)
             {
-                SAPFrame f = new SAPFrame(id, 0, r.cto(new Point3d(0, y, 0), ref lo, 0.001, out bool n1).cGUID, r.cto(new Point3d(4, y, 0), ref lo, 0.001, out bool n2).cGUID);
-                r.cua(f);
+                SAPFrame f = new SAPFrame(id, 0, r.establishNode(new Point3d(0, y, 0), ref lo, 0.001, out bool n1).cGUID, r.establishNode(new Point3d(4, y, 0), ref lo, 0.001, out bool n2).cGUID);
+                r.addFrame(f);
                 return f;
             }
             List<IStructBeam> beams = new List<IStructBeam> { Beam(1, 0), Beam(2, 2) };
@@ -88,14 +88,14 @@ namespace ZenviNia.Tests
         {
             ggGHUtil.changeDatabase(903);
             ggGHUtil.resetDatabase();
-            ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.N_m_C;
+            ggGHUtil.gModel.Units = StructureAnalysisModel.UNITS.N_m_C;
             StructRegistry r = ggGHUtil.gModel.ModelRegistry;
             int lo = 1, id = 1;
             double[][] xy = { new double[] { 0, 0, 4, 0 }, new double[] { 4, 0, 4, 2 }, new double[] { 4, 2, 0, 2 }, new double[] { 0, 2, 0, 0 }, new double[] { 2, 0, 2, 2 } };
             List<IStructBeam> beams = xy.Select(c =>
             {
-                SAPFrame f = new SAPFrame(id++, 0, r.cto(new Point3d(c[0], c[1], 0), ref lo, 0.001, out bool n1).cGUID, r.cto(new Point3d(c[2], c[3], 0), ref lo, 0.001, out bool n2).cGUID);
-                r.cua(f);
+                SAPFrame f = new SAPFrame(id++, 0, r.establishNode(new Point3d(c[0], c[1], 0), ref lo, 0.001, out bool n1).cGUID, r.establishNode(new Point3d(c[2], c[3], 0), ref lo, 0.001, out bool n2).cGUID);
+                r.addFrame(f);
                 return (IStructBeam)f;
             }).ToList();
             List<double> areas = new List<double>();

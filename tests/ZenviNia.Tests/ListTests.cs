@@ -48,8 +48,8 @@ namespace ZenviNia.Tests
         {
             StructRegistry q = Reg(7004);
             int lo = 1;
-            SAPNode n1 = q.cto(new Point3d(0, 0, 0), ref lo, 0.001, out bool b);
-            SAPNode n2 = q.cto(new Point3d(1, 0, 0), ref lo, 0.001, out b);
+            SAPNode n1 = q.establishNode(new Point3d(0, 0, 0), ref lo, 0.001, out bool b);
+            SAPNode n2 = q.establishNode(new Point3d(1, 0, 0), ref lo, 0.001, out b);
             q.ListManager.Add(new StructList(1, "N", StructListType.NODE, "1 to 3"));
             q.ListManager.Add(new SAPGroup(2, "G", new List<StructObj> { n2 }));
             q.ListManager.Add(new StructList(3, "R", StructListType.NODE, "G"));

@@ -35,11 +35,11 @@ namespace ZenviNia.Tests
             Assert.Equal(count + 1, ggGHUtil.gModels.Count);
             bool added;
             int lo = 1;
-            first.ModelRegistry.cto(new Point3d(1, 2, 3), ref lo, 0.01, out added);
+            first.ModelRegistry.establishNode(new Point3d(1, 2, 3), ref lo, 0.01, out added);
             ggGHUtil.resetDatabase();
             Assert.Equal(0, first.ModelRegistry.NodeManager.Count);
             ggGHUtil.closeDatabase(102);
-            Assert.DoesNotContain(ggGHUtil.gModels, m => m.cqg == 102);
+            Assert.DoesNotContain(ggGHUtil.gModels, m => m.DatabaseID == 102);
         }
 
         [Fact]
@@ -48,7 +48,7 @@ namespace ZenviNia.Tests
             Fresh(108);
             ggGHUtil.Units = StructureAnalysisModel.UNITS.kN_mm_C;
             ggGHUtil.changeDatabase(109);
-            Assert.Equal(StructureAnalysisModel.UNITS.kN_mm_C, ggGHUtil.gModel.bxm);
+            Assert.Equal(StructureAnalysisModel.UNITS.kN_mm_C, ggGHUtil.gModel.Units);
             Assert.Equal(1000, GGRhino.GGRhino.mScaleFromCAD, 9);
             ggGHUtil.Units = StructureAnalysisModel.UNITS.N_m_C;
             Assert.Equal(1, GGRhino.GGRhino.mScaleFromCAD, 9);
@@ -78,19 +78,19 @@ namespace ZenviNia.Tests
             StructRegistry r = Fresh(104);
             bool added;
             int lo = 1;
-            SAPNode a = r.cto(new Point3d(0, 0, 0), ref lo, 0.01, out added);
+            SAPNode a = r.establishNode(new Point3d(0, 0, 0), ref lo, 0.01, out added);
             Assert.True(added);
             lo = 1;
-            Assert.Same(a, r.cto(new Point3d(0.005, 0, 0), ref lo, 0.01, out added));
+            Assert.Same(a, r.establishNode(new Point3d(0.005, 0, 0), ref lo, 0.01, out added));
             Assert.False(added);
             lo = 1;
-            Assert.NotSame(a, r.cto(new Point3d(0.005, 0, 0), ref lo, -1, out added));
+            Assert.NotSame(a, r.establishNode(new Point3d(0.005, 0, 0), ref lo, -1, out added));
             Assert.Equal(2, lo);
             lo = 5;
-            Assert.Equal(5, r.ctn(new Point3d(9, 0, 0), ref lo, out added).cGUID);
+            Assert.Equal(5, r.establishNode(new Point3d(9, 0, 0), ref lo, out added).cGUID);
             r.NodeManager.Remove(2);
             lo = 1;
-            Assert.Equal(2, r.cto(new Point3d(7, 0, 0), ref lo, 0.01, out added).cGUID);
+            Assert.Equal(2, r.establishNode(new Point3d(7, 0, 0), ref lo, 0.01, out added).cGUID);
             Assert.Same(a, ggGHUtil.RetrieveNode(a.cGUID));
             Assert.Same(a, ggGHUtil.Node(a.cGUID));
             IStructNode copy = ggGHUtil.duplicateNode(a);
@@ -103,10 +103,10 @@ namespace ZenviNia.Tests
         {
             StructRegistry r = Fresh(110);
             int lo = 2;
-            SAPNode m = r.ctn(Point3d.Origin, ref lo, out bool added);
+            SAPNode m = r.establishNode(Point3d.Origin, ref lo, out bool added);
             m.Name = "M";
             lo = 1;
-            r.ctn(new Point3d(1, 0, 0), ref lo, out added).coa(new StructNodeAttributes(System.Drawing.Color.Empty, null, 0, "M", 0, 1));
+            r.establishNode(new Point3d(1, 0, 0), ref lo, out added).applyAttributes(new StructNodeAttributes(System.Drawing.Color.Empty, null, 0, "M", 0, 1));
             Assert.Same(m, r.NodeManager.getByName("M"));
         }
 
@@ -116,23 +116,23 @@ namespace ZenviNia.Tests
             StructRegistry r = Fresh(105);
             bool added;
             int lo = 1;
-            SAPNode mid = r.ctn(new Point3d(1, 0, 0), ref lo, out added);
-            SAPNode[] ends = { r.ctn(Point3d.Origin, ref lo, out added), r.ctn(new Point3d(2, 0, 0), ref lo, out added) };
+            SAPNode mid = r.establishNode(new Point3d(1, 0, 0), ref lo, out added);
+            SAPNode[] ends = { r.establishNode(Point3d.Origin, ref lo, out added), r.establishNode(new Point3d(2, 0, 0), ref lo, out added) };
             for (int i = 0; i < 2; i++)
             {
-                StructLine l = new StructLine(i + 1) { cms = new[] { mid.cGUID, ends[i].cGUID } };
-                mid.cnt++; ends[i].cnt++;
-                r.ctz(l);
+                StructLine l = new StructLine(i + 1) { NodeIDs = new[] { mid.cGUID, ends[i].cGUID } };
+                mid.UseCount++; ends[i].UseCount++;
+                r.addLine(l);
             }
-            Assert.Same(r.LineManager[1], mid.cnx(ends[0].cGUID));
+            Assert.Same(r.LineManager[1], mid.lineTo(ends[0].cGUID));
             Assert.NotSame(r.LineManager[1], ggGHUtil.duplicateLine(r.LineManager[1]));
             ggGHUtil.releaseCurve(1);
             Assert.Same(mid, r.NodeManager[mid.cGUID]);
             Assert.Null(r.NodeManager[ends[0].cGUID]);
             ggGHUtil.releaseCurve(2);
             Assert.Null(r.NodeManager[mid.cGUID]);
-            SAPNode n = r.ctn(new Point3d(5, 0, 0), ref lo, out added);
-            n.cnt = 1;
+            SAPNode n = r.establishNode(new Point3d(5, 0, 0), ref lo, out added);
+            n.UseCount = 1;
             ggGHUtil.releaseNode(n.cGUID);
             Assert.Null(r.NodeManager[n.cGUID]);
         }
@@ -143,12 +143,12 @@ namespace ZenviNia.Tests
             StructRegistry r = Fresh(106);
             bool added;
             int lo = 1;
-            StructNode p = r.ctt(new Point3d(1, 1, 1), ref lo, 0.01, out added);
+            StructNode p = r.establishPoint(new Point3d(1, 1, 1), ref lo, 0.01, out added);
             Assert.Equal(p.Point, ggGHUtil.duplicatePoint(p).Point);
-            p.cns.Add(new StructLine(9));
+            p.ConnectedLines.Add(new StructLine(9));
             ggGHUtil.releasePoint(p.cGUID);
             Assert.Same(p, r.PointManager[p.cGUID]);
-            p.cns.Clear();
+            p.ConnectedLines.Clear();
             ggGHUtil.releasePoint(p.cGUID);
             Assert.Null(r.PointManager[p.cGUID]);
         }
@@ -160,15 +160,15 @@ namespace ZenviNia.Tests
             RhinoDoc doc = RhinoDoc.ActiveDoc;
             bool added;
             int lo = 1;
-            SAPNode[] n = { r.ctn(new Point3d(2, 0, 0), ref lo, out added), r.ctn(new Point3d(2, 3, 0), ref lo, out added), r.ctn(new Point3d(0, 3, 0), ref lo, out added) };
+            SAPNode[] n = { r.establishNode(new Point3d(2, 0, 0), ref lo, out added), r.establishNode(new Point3d(2, 3, 0), ref lo, out added), r.establishNode(new Point3d(0, 3, 0), ref lo, out added) };
             SAPFrame cable = new SAPCable(1, 1, 2, default(SAPCableType), 1, 0, 0, 0, false, false);
-            r.cua(cable);
+            r.addFrame(cable);
             SAPArea area = new SAPArea(1, 0, new[] { 1, 2, 3 });
-            r.cty(area);
-            StructLine line = new StructLine(1) { cms = new[] { 1, 3 } };
-            r.ctz(line);
+            r.addArea(area);
+            StructLine line = new StructLine(1) { NodeIDs = new[] { 1, 3 } };
+            r.addLine(line);
             int lo2 = 1;
-            StructNode point = r.ctt(new Point3d(5, 5, 5), ref lo2, 0, out added);
+            StructNode point = r.establishPoint(new Point3d(5, 5, 5), ref lo2, 0, out added);
             Guid[] g = { ggGHUtil.bakeNode(doc, n[0]), ggGHUtil.bakeElement(doc, cable), ggGHUtil.bakeFE(doc, area), ggGHUtil.bakeLine(doc, line), ggGHUtil.bakePoint(doc, point) };
             Assert.Equal(area.Guid, ggGHUtil.bakeArea(area));
             int count = doc.Objects.Count;
@@ -192,7 +192,7 @@ namespace ZenviNia.Tests
             StructRegistry other = Fresh(117);
             other.SectionManager.Add(new SAPSect(4, "Beam", null));
             SAPFrame beam = new SAPFrame(2, 4, 1, 2);
-            other.cua(beam);
+            other.addFrame(beam);
             ggGHUtil.changeDatabase(107);
             ggGHUtil.bakeElement(doc, beam);
             Assert.Equal("Beam", r.SectionManager[4]?.Name);

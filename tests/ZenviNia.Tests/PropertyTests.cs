@@ -103,7 +103,7 @@ namespace ZenviNia.Tests
             Fresh(606);
             Assert.Equal(0.3, ggGHUtil.allocateSDShape("C:IPE300", "IPE300", null, "").dqm.Dims[0], 12);
             Assert.Equal(0.30988, new StructBaseProperties("W12X26").Dims[0], 12);
-            ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.kN_mm_C;
+            ggGHUtil.gModel.Units = StructureAnalysisModel.UNITS.kN_mm_C;
             Assert.Equal(new[] { 309.88, 164.846 }, StructBaseProperties.Parse("C:W12X26").Dims.Take(2).Select(d => Math.Round(d, 9)));
         }
     }

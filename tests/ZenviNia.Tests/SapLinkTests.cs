@@ -51,13 +51,13 @@ namespace ZenviNia.Tests
         {
             StructRegistry q = Reg(11001);
             int lo = 1;
-            SAPNode a = q.cto(new Point3d(0, 0, 0), ref lo, 0.001, out _), b = q.cto(new Point3d(4, 0, 3), ref lo, 0.001, out _), c = q.cto(new Point3d(0, 3, 0), ref lo, 0.001, out _);
-            a.cnk = new[] { true, true, true, false, false, false };
+            SAPNode a = q.establishNode(new Point3d(0, 0, 0), ref lo, 0.001, out _), b = q.establishNode(new Point3d(4, 0, 3), ref lo, 0.001, out _), c = q.establishNode(new Point3d(0, 3, 0), ref lo, 0.001, out _);
+            a.Restraints = new[] { true, true, true, false, false, false };
             ggGHUtil.allocateMaterial(new StructMaterial(0, "S355"));
             q.SectionManager.Add(new SAPSect(1, "I200", q.MaterialManager[1]) { dqm = StructBaseProperties.Parse("P:I 0.2 0.1 0.0085 0.0056"), dqt = true });
             ggGHUtil.allocate2dProp(new SAPShell(0, "Slab"));
-            q.cua(new SAPFrame(1, 1, a.cGUID, b.cGUID));
-            q.cty(new SAPArea(1, 1, new[] { a.cGUID, b.cGUID, c.cGUID }));
+            q.addFrame(new SAPFrame(1, 1, a.cGUID, b.cGUID));
+            q.addArea(new SAPArea(1, 1, new[] { a.cGUID, b.cGUID, c.cGUID }));
             q.ListManager.Add(new StructList(1, "Ends", StructListType.NODE, "1 2"));
             q.LoadPatternManager.Add(new SAPLoadPattern(1, "Dead", 1));
             q.LoadCaseManager.Add(new SAPLoadCaseStatic("DL", new List<SAPLoadPattern> { q.LoadPatternManager[1] }, new List<double> { 1 }) { cGUID = 1 });
@@ -70,13 +70,13 @@ namespace ZenviNia.Tests
             Reg(11002);
             ggGHUtil.extractModel(path, true, nodes, beams, areas, mats, secs, shells, lists, pats, cases, combos);
             Assert.Equal(q.NodeManager.Select(n => n.cGUID + " " + n.Point), nodes.Select(n => n.cGUID + " " + n.Point));
-            Assert.Equal(a.cnk, nodes[0].cnk);
+            Assert.Equal(a.Restraints, nodes[0].Restraints);
             SAPFrame f = Assert.IsType<SAPFrame>(Assert.Single(beams));
-            Assert.Equal(new[] { 1, 2 }, f.dih);
-            Assert.Equal(new[] { 1, 2, 3 }, Assert.Single(areas).dih);
+            Assert.Equal(new[] { 1, 2 }, f.NodeIDs);
+            Assert.Equal(new[] { 1, 2, 3 }, Assert.Single(areas).NodeIDs);
             StructPropSec s = Assert.Single(secs);
-            Assert.Equal(new object[] { "I200", f.dif, "S355", StructBaseProperties.Shape.I, 0.0056 }, new object[] { s.Name, s.cGUID, mats.Single(x => x.cGUID == s.MATERIALID).Name, s.dqm.Type, s.dqm.Dims[3] });
-            Assert.Equal(Assert.Single(shells).cGUID, areas[0].dif);
+            Assert.Equal(new object[] { "I200", f.PropID, "S355", StructBaseProperties.Shape.I, 0.0056 }, new object[] { s.Name, s.cGUID, mats.Single(x => x.cGUID == s.MATERIALID).Name, s.dqm.Type, s.dqm.Dims[3] });
+            Assert.Equal(Assert.Single(shells).cGUID, areas[0].PropID);
             Assert.Equal(1.0, Assert.Single(pats).SelfWeight);
             SAPLoadCase lc = Assert.IsType<SAPLoadCaseStatic>(Assert.Single(cases));
             Assert.Equal(new object[] { "DL", pats[0], 1.0 }, new object[] { lc.Name, lc.Patterns[0], lc.Factors[0] });
@@ -106,7 +106,7 @@ namespace ZenviNia.Tests
             Assert.Equal(new[] { "A", "B" }, nodes.Select(n => n.Name));
             Assert.Equal(2.0, nodes[1].Point.X, 9);
             Assert.Equal(0.3, secs[0].dqm.Dims[0], 9);
-            Assert.Equal(new[] { nodes[0].cGUID, nodes[1].cGUID }, ((SAPFrame)Assert.Single(beams)).dih);
+            Assert.Equal(new[] { nodes[0].cGUID, nodes[1].cGUID }, ((SAPFrame)Assert.Single(beams)).NodeIDs);
             Assert.Equal("Live", Assert.Single(pats).Name);
             Assert.Equal("Live", Assert.Single(cases).Patterns[0].Name);
             api.ApplicationExit(false);
@@ -141,20 +141,20 @@ namespace ZenviNia.Tests
         public void BakesAllKindsReadsLoadsBack()
         {
             StructRegistry q = Reg(11006);
-            ggGHUtil.gModel.bxm = StructureAnalysisModel.UNITS.kN_mm_C;
+            ggGHUtil.gModel.Units = StructureAnalysisModel.UNITS.kN_mm_C;
             int lo = 1;
-            SAPNode N(double x, double y) => q.cto(new Point3d(x, y, 0), ref lo, 1, out _);
+            SAPNode N(double x, double y) => q.establishNode(new Point3d(x, y, 0), ref lo, 1, out _);
             SAPNode a = N(0, 0), b = N(4, 0), c = N(0, 3);
-            a.cnk = new[] { true, true, true, false, false, false }; a.cnl = b.cno = 1;
-            b.cnv = new Plane(Point3d.Origin, Vector3d.YAxis, -Vector3d.XAxis);
+            a.Restraints = new[] { true, true, true, false, false, false }; a.Spring = b.Constraint = 1;
+            b.LocalAxis = new Plane(Point3d.Origin, Vector3d.YAxis, -Vector3d.XAxis);
             q.SpringManager.Add(new StructPropSpring(1, "K", default, 0, 0, 5, 0));
             q.ConstraintManager.Add(new SAPConstraintDiaphragm("D", null, SAPConstraintDiaphragm.AXIS.Z, null, true) { cGUID = 1 });
             q.MaterialManager.Add(new StructMaterial(1, "C30")); q.Prop2DManager.Add(new SAPShell(1, "S") { MATERIALID = 1 });
             q.SectionManager.Add(new SAPSectLink(2, "L")); q.SectionManager.Add(new SAPSectTendon(3, "T"));
-            q.cua(new SAPFrame(1, 0, 1, 2) { rfl = Math.PI / 2, dik = new[] { Vector3d.ZAxis, default } });
-            q.cua(new SAPLink(2, 2, 2, 3)); q.cua(new SAPTendon(4, 3, 3, 2));
-            q.cua(new SAPCable(3, 1, 3, SAPCableType.MaxSag, 4, 0, 0, 150, false, false));
-            q.cty(new SAPArea(1, 1, new[] { 1, 2, 3 })); q.LoadPatternManager.Add(new SAPLoadPattern(1, "P"));
+            q.addFrame(new SAPFrame(1, 0, 1, 2) { Angle = Math.PI / 2, EndOffsets = new[] { Vector3d.ZAxis, default } });
+            q.addFrame(new SAPLink(2, 2, 2, 3)); q.addFrame(new SAPTendon(4, 3, 3, 2));
+            q.addFrame(new SAPCable(3, 1, 3, SAPCableType.MaxSag, 4, 0, 0, 150, false, false));
+            q.addArea(new SAPArea(1, 1, new[] { 1, 2, 3 })); q.LoadPatternManager.Add(new SAPLoadPattern(1, "P"));
             StructLoad[] ls = { new StructLoadNode(1, 2, -Vector3d.ZAxis, 2000 * Vector3d.ZAxis), new SAPLoadAreaUniform(1, 1, -1, 0, false, CARTAXIS.Z),
                 new StructLoadBeamUDL(1, q.LoadPatternManager[1], 0, false, DIRECTION.Z, -2), new StructLoadBeamPoint(1, 1, 0, false, DIRECTION.YY, 1000, -5), new StructLoadBeamTemp(1, 1, 20, 0),
                 new hp(1, 1, 1, AreaFace.Top), new SAPLoadWindPressure(1, 1, 0.8, true), new SAPLoadAreaToFrame(1, 1, -2, true, 0, false, CARTAXIS.Z),

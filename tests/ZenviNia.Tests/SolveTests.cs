@@ -32,8 +32,8 @@ namespace ZenviNia.Tests
             ggGHUtil.resetDatabase();
             StructRegistry q = ggGHUtil.gModel.ModelRegistry;
             int lo = 1;
-            SAPNode a = q.cto(new Point3d(0, 0, 0), ref lo, 0.001, out _), b = q.cto(new Point3d(4, 0, 0), ref lo, 0.001, out _);
-            q.cua(new SAPFrame(1, 1, a.cGUID, b.cGUID));
+            SAPNode a = q.establishNode(new Point3d(0, 0, 0), ref lo, 0.001, out _), b = q.establishNode(new Point3d(4, 0, 0), ref lo, 0.001, out _);
+            q.addFrame(new SAPFrame(1, 1, a.cGUID, b.cGUID));
             for (int i = 1; i < 3; i++)
             {
                 q.LoadPatternManager.Add(new SAPLoadPattern(i, "P" + i, 2 - i));

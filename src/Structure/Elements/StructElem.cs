@@ -11,29 +11,29 @@ namespace ZenviNia.Structure.Elements
 
     public partial class StructElem : StructObj
     {
-        public int dif;
-        public int dig;
-        public int[] dih;
-        public Vector3d[] dik;
-        public double rfl;
-        public Point3d dfv = Point3d.Unset;
-        public Vector3d dfx = Vector3d.Unset;
-        public int dfy = -1;
+        public int PropID;
+        public int OrientNodeID;
+        public int[] NodeIDs;
+        public Vector3d[] EndOffsets;
+        public double Angle;
+        public Point3d OrientPoint = Point3d.Unset;
+        public Vector3d OrientVector = Vector3d.Unset;
+        public int LayerIndex = -1;
         public StructElem() { }
-        public StructElem(int id, int prop, int[] nodes) : base(id, "") { dif = prop; dih = nodes; }
+        public StructElem(int id, int prop, int[] nodes) : base(id, "") { PropID = prop; NodeIDs = nodes; }
         public StructElem(StructElem e) : base(e)
         {
-            dif = e.dif; dig = e.dig; dih = (int[])e.dih?.Clone(); dik = (Vector3d[])e.dik?.Clone();
-            rfl = e.rfl; dfv = e.dfv; dfx = e.dfx; dfy = e.dfy;
+            PropID = e.PropID; OrientNodeID = e.OrientNodeID; NodeIDs = (int[])e.NodeIDs?.Clone(); EndOffsets = (Vector3d[])e.EndOffsets?.Clone();
+            Angle = e.Angle; OrientPoint = e.OrientPoint; OrientVector = e.OrientVector; LayerIndex = e.LayerIndex;
         }
-        public void dfu(Point3d p, double angle) { dfv = p; dfx = Vector3d.Unset; rfl = angle; }
-        public void dfw(Vector3d v, double angle = 0) { dfx = v; dfv = Point3d.Unset; rfl = angle; }
-        public void __nd569f65ac7be64108c26cf33(int layerIndex) { dfy = layerIndex; }
-        public void __n63af4b98098c7671d356ce63(RhinoDoc doc)
+        public void orientToPoint(Point3d p, double angle) { OrientPoint = p; OrientVector = Vector3d.Unset; Angle = angle; }
+        public void orientAlong(Vector3d v, double angle = 0) { OrientVector = v; OrientPoint = Point3d.Unset; Angle = angle; }
+        public void setLayer(int layerIndex) { LayerIndex = layerIndex; }
+        public void bake(RhinoDoc doc)
         {
-            Guid = StructureModel.cqj.Bake(doc, Guid, dfz(), dfy);
+            Guid = StructureModel.cqj.Bake(doc, Guid, geometry(), LayerIndex);
         }
-        internal virtual GeometryBase dfz() => null;
+        internal virtual GeometryBase geometry() => null;
         internal StructRegistry Registry => (Model ?? ggGHUtil.gModel).ModelRegistry;
     }
 }

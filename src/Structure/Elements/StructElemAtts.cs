@@ -45,24 +45,24 @@ namespace ZenviNia.Structure.Elements
 
         // X along the member from its start node; Z is the local 2 axis, pointing toward the orientation
         // node, point or direction, else SAP2000's default (global X for a vertical member, otherwise
-        // upward in the vertical plane); then turned by rfl about X. Model units.
+        // upward in the vertical plane); then turned by Angle about X. Model units.
         public Plane OrientationPlane()
         {
             var r = Registry;
-            StructNode a = dih == null || dih.Length < 2 ? null : r.NodeManager[dih[0]], b = a == null ? null : r.NodeManager[dih[1]];
+            StructNode a = NodeIDs == null || NodeIDs.Length < 2 ? null : r.NodeManager[NodeIDs[0]], b = a == null ? null : r.NodeManager[NodeIDs[1]];
             if (b == null)
                 return Plane.Unset;
             Vector3d x = b.Point - a.Point;
             if (!x.Unitize())
                 return Plane.Unset;
-            StructNode o = dig > 0 ? r.NodeManager[dig] : null;
-            Vector3d v = o != null ? o.Point - a.Point : dfv.IsValid ? dfv - a.Point : dfx.IsValid ? dfx : Vector3d.Zero;
+            StructNode o = OrientNodeID > 0 ? r.NodeManager[OrientNodeID] : null;
+            Vector3d v = o != null ? o.Point - a.Point : OrientPoint.IsValid ? OrientPoint - a.Point : OrientVector.IsValid ? OrientVector : Vector3d.Zero;
             v -= (v * x) * x;
             if (v.Length < 1e-9)
                 v = Math.Sqrt(x.X * x.X + x.Y * x.Y) < 1e-3 ? Vector3d.XAxis : Vector3d.ZAxis - x.Z * x;
             v.Unitize();
             Plane p = new Plane(a.Point, x, Vector3d.CrossProduct(v, x));
-            p.Rotate(rfl, x);
+            p.Rotate(Angle, x);
             return p;
         }
     }

@@ -146,7 +146,7 @@ namespace ZenviNia.Structure.Results {
       : base(ids, rc, null, combo, m, opt, 7, "SMaxTop SMinTop SAngleTop SMaxBot SMinBot SAngleBot", new[] { 3, 4, 5, 10, 11, 12 }) { }
     internal override ResultRow Make(StructObj o) {
       var set = new ResultSet2dElementsPrincipalStress();
-      foreach (int n in (o as Elements.StructElem)?.dih ?? new int[0])
+      foreach (int n in (o as Elements.StructElem)?.NodeIDs ?? new int[0])
         if (mModel.ModelRegistry.NodeManager[n] != null) set.mLocations.Add(mModel.ModelRegistry.NodeManager[n].Point);
       return set;
     }

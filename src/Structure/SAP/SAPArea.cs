@@ -16,10 +16,10 @@ namespace ZenviNia.Structure.SAP
         public SAPArea(IStructFiniteElement e) : base(e as StructElem ?? new StructElem()) { mMeshOptions = (e as SAPArea)?.mMeshOptions; }
 
         // One face through the corner nodes in CAD units; more than four corners are fanned into triangles.
-        internal override GeometryBase dfz()
+        internal override GeometryBase geometry()
         {
             Mesh m = new Mesh();
-            foreach (int id in dih)
+            foreach (int id in NodeIDs)
             {
                 StructNode n = Registry.NodeManager[id];
                 if (n == null)

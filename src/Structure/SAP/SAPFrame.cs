@@ -34,16 +34,16 @@ namespace ZenviNia.Structure.SAP
         }
 
         // The axis in CAD units: the stored arc, else the line between the ends (nodes plus offsets).
-        internal override GeometryBase dfz()
+        internal override GeometryBase geometry()
         {
-            StructNode a = Registry.NodeManager[dih[0]], b = Registry.NodeManager[dih[1]];
+            StructNode a = Registry.NodeManager[NodeIDs[0]], b = Registry.NodeManager[NodeIDs[1]];
             Curve c = mAxisCurve?.DuplicateCurve();
             if (c == null && a != null && b != null)
                 c = new LineCurve(a.Point + end(0), b.Point + end(1));
             c?.Transform(Transform.Scale(Point3d.Origin, GGRhino.GGRhino.mScaleToCAD));
             return c;
         }
-        Vector3d end(int i) => dik != null && dik[i].IsValid ? dik[i] : Vector3d.Zero;
+        Vector3d end(int i) => EndOffsets != null && EndOffsets[i].IsValid ? EndOffsets[i] : Vector3d.Zero;
     }
 
     public class SAPLink : SAPFrame

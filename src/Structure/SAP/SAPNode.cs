@@ -5,25 +5,25 @@ namespace ZenviNia.Structure.SAP
 {
     public class SAPNode : StructNode
     {
-        public int ezk;
-        public bool ezl;
+        public int Merge;
+        public bool NegativeTolerance;
         public bool cnu;
         public SAPNode(int id, Point3d p) : base(id, p) { }
         public SAPNode(IStructNode n) : base(n)
         {
-            if (n is SAPNode s) { ezk = s.ezk; ezl = s.ezl; cnu = s.cnu; }
+            if (n is SAPNode s) { Merge = s.Merge; NegativeTolerance = s.NegativeTolerance; cnu = s.cnu; }
         }
-        public StructElem con(int other)
+        public StructElem frameTo(int other)
         {
-            foreach (StructObj o in cnp)
-                if (o is SAPFrame f && f.dih != null && f.dih.Length == 2 && (f.dih[0] == other || f.dih[1] == other) && other != cGUID)
+            foreach (StructObj o in ConnectedElements)
+                if (o is SAPFrame f && f.NodeIDs != null && f.NodeIDs.Length == 2 && (f.NodeIDs[0] == other || f.NodeIDs[1] == other) && other != cGUID)
                     return f;
             return null;
         }
-        public StructLine cnx(int other)
+        public StructLine lineTo(int other)
         {
-            foreach (StructLine l in cns)
-                if (l.cms[0] == other || l.cms[1] == other) return l;
+            foreach (StructLine l in ConnectedLines)
+                if (l.NodeIDs[0] == other || l.NodeIDs[1] == other) return l;
             return null;
         }
     }
