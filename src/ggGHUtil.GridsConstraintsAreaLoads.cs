@@ -353,15 +353,15 @@ namespace ZenviNia
         #region Normal
         public static void comRemove()
         {
-            gModel.byv();
+            gModel.releaseSAP();
         }
         public static void comExtract(string path)
         {
-            gModel.byu(path);
+            gModel.openAndRead(path);
         }
         public static void comNew()
         {
-            gModel.byr(true);
+            gModel.newModel(true);
         }
 
         #endregion

@@ -515,7 +515,7 @@ namespace ZenviNia
                     amo();
                 throw new Exception(ahh.raj(23551) + ae.amh);
             }
-            gModel.byz(path);
+            gModel.openFile(path);
         }
 
         /// <summary>

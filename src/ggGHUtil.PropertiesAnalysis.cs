@@ -269,7 +269,7 @@ namespace ZenviNia
          // results are queried afterwards.
          solve(new StructureAnalysisModel.BakeOptions() { DocumentPath = filePath, NewFile = newModel }, bake, options, extractResults, results, ref log);
          // The design pass or fail is returned even when the later result query logs problems.
-         bool pass = gModel.bzc(design, inputs);
+         bool pass = gModel.runDesign(design, inputs);
          if (extractResultsD != null && extractResultsD.Count > 0)
             query(extractResultsD, resultsD, ref log);
          return pass;
@@ -282,9 +282,9 @@ namespace ZenviNia
       /// <param name="save">Flag with model should be saved after modifications</param>
       public static bool modifyModel(List<ModifyModel> modifications, string savefileName, bool save, ref string log)
       {
-         gModel.bza(modifications, ref log);
+         gModel.unlockAndModify(modifications, ref log);
          if (save)
-            gModel.byl(savefileName);
+            gModel.saveSAP(savefileName);
          return true;
       }
       /// <summary>
@@ -295,9 +295,9 @@ namespace ZenviNia
       /// <param name="save">Flag with model should be saved after modifications</param>
       public static bool modifyDesignModel(List<ModifyModel> modifications, string savefileName, bool save, ref string log)
       {
-         gModel.bzb(modifications, ref log);
+         gModel.applyModifications(modifications, ref log);
          if (save)
-            gModel.byl(savefileName);
+            gModel.saveSAP(savefileName);
          return true;
       }
       /// <summary>
@@ -308,19 +308,19 @@ namespace ZenviNia
          // With no target file name, saving is turned off instead of writing to an empty path.
          if (string.IsNullOrEmpty(solveFileName))
             save = false;
-         gModel.bzg();
-         // A missing template closes the session bzg started before returning.
+         gModel.startSession();
+         // A missing template closes the session startSession started before returning.
          if (!File.Exists(templateFileName))
          {
-            gModel.bzh();
+            gModel.endSession();
             return false;
          }
-         gModel.byx(templateFileName);
-         gModel.bza(modifications, ref log);
+         gModel.openFile(templateFileName);
+         gModel.unlockAndModify(modifications, ref log);
          if (save)
-            gModel.byl(solveFileName);
-         // bzh closes the session opened by bzg once the modifications and save are done.
-         gModel.bzh();
+            gModel.saveSAP(solveFileName);
+         // endSession closes the session opened by startSession once the modifications and save are done.
+         gModel.endSession();
          return true;
       }
       /// <summary>
@@ -339,14 +339,14 @@ namespace ZenviNia
          {
             // Saving happens only when a file name is given; the solve itself runs either way.
             bool save = !string.IsNullOrEmpty(solveFileName);
-            gModel.bzg();
-            gModel.byx(templateFileName);
-            gModel.bza(modifications, ref log);
-            gModel.byn(solveFileName, save, options, ref log);
+            gModel.startSession();
+            gModel.openFile(templateFileName);
+            gModel.unlockAndModify(modifications, ref log);
+            gModel.runAnalysis(solveFileName, save, options, ref log);
             if (extractResults != null && extractResults.Count > 0)
                query(extractResults, results, ref log);
-            // Results are queried before bzh, since extraction needs the open session.
-            gModel.bzh();
+            // Results are queried before endSession, since extraction needs the open session.
+            gModel.endSession();
          }
          return true;
       }
@@ -361,14 +361,14 @@ namespace ZenviNia
       public static bool solve(StructureAnalysisModel.BakeOptions bakeOptions, bool bake, StructureAnalysisModel.SolveOptions options, List<ResultsExtract> extractResults, List<List<object>> results, ref string log)
       {
          if (bake)
-            gModel.cbh(bakeOptions);
+            gModel.bakeToSAP(bakeOptions);
 
          // The solve always saves to the document path, whether or not a bake was done.
-         gModel.byn(bakeOptions.DocumentPath, true, options, ref log);
+         gModel.runAnalysis(bakeOptions.DocumentPath, true, options, ref log);
          if (extractResults != null && extractResults.Count > 0)
             query(extractResults, results, ref log);
          // Any caller that wants more results, such as Design, must query again after this.
-         gModel.bzh();
+         gModel.endSession();
          return true;
       }
       /// <summary>
@@ -377,9 +377,9 @@ namespace ZenviNia
       /// <param name="results">A Empty list of the correct size to the extractResults size</param>
       public static bool query(List<ResultsExtract> extractResults, List<List<object>> results, ref string log)
       {
-         // results must already hold one inner list per extract request; byq fills them by
+         // results must already hold one inner list per extract request; readResults fills them by
          // position.
-         gModel.byq(extractResults, results, ref log);
+         gModel.readResults(extractResults, results, ref log);
          for (int resultsIterator = 0; resultsIterator < results.Count; resultsIterator++)
          {
             foreach (object o in results[resultsIterator])
@@ -416,7 +416,7 @@ namespace ZenviNia
          // Results are not extracted during the solve; they are queried after the design.
          if (!solve(bakeOptions, bake, options, null, results, ref log))
             return false;
-         gModel.byk(designTasks, failed, notChecked, designed);
+         gModel.runDesignTasks(designTasks, failed, notChecked, designed);
          query(extractResults, results, ref log);
          return true;
       }
@@ -568,7 +568,7 @@ namespace ZenviNia
          }
          StructureAnalysisModel model = new StructureAnalysisModel();
          // A file that fails to load gives null and not an exception.
-         if (!model.bzj(filepath))
+         if (!model.openAndRead(filepath))
             return null;
          StructureAnalysisModel.ConvertToIfcOptions opts = new StructureAnalysisModel.ConvertToIfcOptions();
          opts.GenerateStructureAnalysis = true;

@@ -125,9 +125,9 @@ namespace ZenviNia {
       StructureAnalysisModel sam = append ? gModel : new StructureAnalysisModel();
       // The extension comparison ignores case.
       if (string.Compare(System.IO.Path.GetExtension(filePath), ahh.raj(30533), true) == 0)
-        sam.cak(filePath);
+        sam.openAndRead(filePath);
       else
-        sam.bzk(StructObj.STATUS.ACTIVE, filePath);
+        sam.openAndRead(StructObj.STATUS.ACTIVE, filePath);
       sam.cbf(nodes, linElems, finElems, mats, sps, aps, lists, patterns, tasks, combinations);
     }
 
@@ -136,7 +136,7 @@ namespace ZenviNia {
     /// </summary>
     public static void extractModelCOM(List<StructNode> nodes, List<Elements.IStructBeam> linElems, List<SAP.SAPArea> finElems, List<StructMaterial> mats, List<Props.StructPropSec> sps, List<Props.Struct2DProp> aps, List<StructLists.StructList> lists, List<SAP.SAPLoadPattern> patterns, List<SAP.SAPLoadCase> tasks, List<StructLoads.StructLoadCaseCombination> combinations) {
       StructureAnalysisModel sam = new StructureAnalysisModel();
-      sam.bzl(StructObj.STATUS.ACTIVE);
+      sam.readSAP(StructObj.STATUS.ACTIVE);
       sam.cbf(nodes, linElems, finElems, mats, sps, aps, lists, patterns, tasks, combinations);
     }
 
@@ -204,8 +204,8 @@ namespace ZenviNia {
       if (!append)
         sam.clear(false);
       proj.extractStructureAnalysis(sam, options);
-      sam.bxs.Title = proj.Name;
-      sam.bxs.SubTitle = proj.LongName;
+      sam.Project.Title = proj.Name;
+      sam.Project.SubTitle = proj.LongName;
       return true;
     }
 
@@ -224,18 +224,18 @@ namespace ZenviNia {
         return false;
       }
       proj.extractStructureAnalysis(sam, options);
-      sam.bxs.Title = proj.Name;
-      sam.bxs.SubTitle = proj.LongName;
-      return sam.cbh(new StructureAnalysisModel.BakeOptions { DocumentPath = filePath });
+      sam.Project.Title = proj.Name;
+      sam.Project.SubTitle = proj.LongName;
+      return sam.bakeToSAP(new StructureAnalysisModel.BakeOptions { DocumentPath = filePath });
     }
 
     public static void bakeVirtual(StructureAnalysisModel.BakeOptions options) {
       ggBasic.printMessage(ahh.raj(25344));
       // Errors from baking or saving are printed, not thrown, so callers get no failure signal.
       try {
-        gModel.cbh(options);
+        gModel.bakeToSAP(options);
         if (options.SaveModelOnBake)
-          gModel.byl(options.DocumentPath);
+          gModel.saveSAP(options.DocumentPath);
       } catch (System.Exception e) { ggBasic.printMessage(ahh.raj(25437) + e.Message); }
     }
     /// <summary>

@@ -14,7 +14,7 @@ namespace ZenviNia.Structure
     {
         public class ConvertToIfcOptions { public bool GenerateStructureAnalysis = true; }
         public class ProjectInfo { public string Title = "", SubTitle = ""; }
-        public ProjectInfo bxs = new ProjectInfo();
+        public ProjectInfo Project = new ProjectInfo();
 
         public List<List<string>> cbf(List<StructNode> nodes, List<IStructBeam> linElems, List<SAPArea> finElems, List<StructMaterial> mats, List<StructPropSec> sps, List<Struct2DProp> aps, List<StructList> lists, List<SAPLoadPattern> patterns, List<SAPLoadCase> tasks, List<StructLoadCaseCombination> combinations)
         {
@@ -36,10 +36,10 @@ namespace ZenviNia.Structure
         public DatabaseIfc cbx(ModelView view, ConvertToIfcOptions options)
         {
             DatabaseIfc db = new DatabaseIfc(view);
-            IfcProject proj = new IfcProject(db, string.IsNullOrEmpty(bxs.Title) ? "Project" : bxs.Title) { LongName = bxs.SubTitle };
+            IfcProject proj = new IfcProject(db, string.IsNullOrEmpty(Project.Title) ? "Project" : Project.Title) { LongName = Project.SubTitle };
             if (options != null && !options.GenerateStructureAnalysis)
                 return db;
-            IfcStructuralAnalysisModel sam = new IfcStructuralAnalysisModel(proj, bxs.Title);
+            IfcStructuralAnalysisModel sam = new IfcStructuralAnalysisModel(proj, Project.Title);
             double s = LengthToMeters;
             Dictionary<int, IfcStructuralPointConnection> conns = new Dictionary<int, IfcStructuralPointConnection>();
             foreach (SAPNode n in ModelRegistry.NodeManager)

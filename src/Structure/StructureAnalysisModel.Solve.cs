@@ -15,7 +15,7 @@ namespace ZenviNia.Structure {
     string lastRun = "";
     internal string SapNm(StructObj o) => sn(o) != "" ? sn(o) : sapName(o);
 
-    // The open model; once a session ended (bzh) a new one opens the file last analysed, whose results it keeps.
+    // The open model; once a session ended (endSession) a new one opens the file last analysed, whose results it keeps.
     cSapModel Sap(ref string log) {
       if (ApiHandle == null && sapConnect(true) && System.IO.File.Exists(lastRun)) ApiHandle.SapModel.File.OpenFile(lastRun);
       cSapModel s = ApiHandle?.SapModel;
@@ -24,19 +24,19 @@ namespace ZenviNia.Structure {
     }
 
     // Runs the cases of options.ccy (every case when none is given), saving to path first when asked.
-    internal void byn(string path, bool save, SolveOptions options, ref string log) {
+    internal void runAnalysis(string path, bool save, SolveOptions options, ref string log) {
       cSapModel s = Sap(ref log);
       if (s == null) return;
       List<SAPLoadCase> cases = options?.ccy.Where(c => c != null).ToList() ?? new List<SAPLoadCase>();
       s.Analyze.SetRunCaseFlag("", cases.Count == 0, true);
       foreach (SAPLoadCase c in cases)
         if (s.Analyze.SetRunCaseFlag(SapNm(c), true) != 0) log += "Case " + SapNm(c) + " is not in the SAP2000 model\n";
-      if (save && !string.IsNullOrEmpty(path)) byl(path);
+      if (save && !string.IsNullOrEmpty(path)) saveSAP(path);
       if (s.Analyze.RunAnalysis() != 0) log += "The analysis did not run\n";
       lastRun = s.GetModelFilename();
     }
 
-    internal void byq(List<ResultsExtract> extracts, List<List<object>> results, ref string log) {
+    internal void readResults(List<ResultsExtract> extracts, List<List<object>> results, ref string log) {
       cSapModel s = Sap(ref log);
       for (int i = 0; i < extracts.Count; i++) {
         if (results.Count <= i) results.Add(new List<object>());
@@ -46,7 +46,7 @@ namespace ZenviNia.Structure {
     }
 
     // Designs with the code and combinations given; true when every member passed.
-    internal bool bzc(SAPDesignCode design, SAPDesignCode.SAPDesignInputs inputs) {
+    internal bool runDesign(SAPDesignCode design, SAPDesignCode.SAPDesignInputs inputs) {
       string log = "";
       cSapModel s = Sap(ref log);
       if (s == null) return false;
@@ -63,12 +63,12 @@ namespace ZenviNia.Structure {
     }
 
     // Runs each task's design and sorts its members by their summary: no summary = not checked, an error or a ratio over 1 = failed.
-    internal void byk(List<StructDesign> tasks, List<string> failed, List<string> notChecked, List<IStructBeam> designed) {
+    internal void runDesignTasks(List<StructDesign> tasks, List<string> failed, List<string> notChecked, List<IStructBeam> designed) {
       string log = "";
       cSapModel s = Sap(ref log);
       if (s == null) return;
       foreach (StructDesign t in tasks) {
-        bzc(t.Code, t.Inputs);
+        runDesign(t.Code, t.Inputs);
         foreach (IStructBeam b in t.Members) {
           StructObj f = b as StructObj ?? ModelRegistry.FrameManager[b.ID];
           string nm = f == null ? b.ID.ToString() : SapNm(f);
@@ -86,15 +86,15 @@ namespace ZenviNia.Structure {
       }
     }
 
-    // bza unlocks the model (deleting its results, as SAP2000 does) before the modifications; bzb keeps them (design changes).
-    internal void bza(List<ModifyModel> mods, ref string log) {
+    // unlockAndModify unlocks the model (deleting its results, as SAP2000 does) before the modifications; applyModifications keeps them (design changes).
+    internal void unlockAndModify(List<ModifyModel> mods, ref string log) {
       cSapModel s = Sap(ref log);
       if (s == null) return;
       s.SetModelIsLocked(false);
-      bzb(mods, ref log);
+      applyModifications(mods, ref log);
     }
 
-    internal void bzb(List<ModifyModel> mods, ref string log) {
+    internal void applyModifications(List<ModifyModel> mods, ref string log) {
       cSapModel s = Sap(ref log);
       if (s == null || mods == null) return;
       foreach (ModifyModel m in mods) {

@@ -133,7 +133,7 @@ namespace ZenviNia.Tests
             ggGHUtil.comRemove();
             Assert.Null(ggGHUtil.gModel.ApiHandle);
             Assert.NotNull(new Helper().GetObject(ProgID));
-            Assert.False(ggGHUtil.gModel.bzj(Temp("missing.sdb")));
+            Assert.False(ggGHUtil.gModel.openAndRead(Temp("missing.sdb")));
             Exit();
         }
 
@@ -160,7 +160,7 @@ namespace ZenviNia.Tests
                 new hp(1, 1, 1, AreaFace.Top), new SAPLoadWindPressure(1, 1, 0.8, true), new SAPLoadAreaToFrame(1, 1, -2, true, 0, false, CARTAXIS.Z),
                 new StructLoadGravity("1", 1, -Vector3d.ZAxis), new hk(1, 3, -5 * Vector3d.ZAxis, default), new StructLoadSettlement("s", 1, DIRECTION.Z, -10) };
             for (int i = 0; i < ls.Length; i++) { ls[i].cGUID = i + 1; q.LoadManager.Add(ls[i]); }
-            ggGHUtil.gModel.cbh(new StructureAnalysisModel.BakeOptions());
+            ggGHUtil.gModel.bakeToSAP(new StructureAnalysisModel.BakeOptions());
             cSapModel m = ggGHUtil.gModel.ApiHandle.SapModel;
             Assert.Equal("1|1|1|1|90|0 0 1|L|T|150|D|0 0 -5 0 0 0|0 0 -10 0 0 0|5 0 0 0 0 0|90 0 0", string.Join("|",
                 "Area 1 S,Area 1 W,Area 1 UF,Area 1 G,Frame 1 Ang,Frame 1 OffI,Link 2 Prop,Tendon 4 Prop,Cable 3 Value,Point 2 C0.0,Point 3 Dsp0.2,Point 1 Dsp0.2,Point 1 K,Point 2 Ang"
@@ -169,7 +169,7 @@ namespace ZenviNia.Tests
             m.FrameObj.SetGroupAssign("1", ""); m.AreaObj.SetGroupAssign("1", "");
             m.FrameObj.SetLoadPoint("1", "P", 1, 11, 0.5, 3);
             q = Reg(11007);
-            ggGHUtil.gModel.bzl(StructObj.STATUS.ACTIVE);
+            ggGHUtil.gModel.readSAP(StructObj.STATUS.ACTIVE);
             Assert.Equal(5, q.LoadManager.Select(l => l.GetType()).Distinct().Count());
             Assert.Equal(2000, ((StructLoadNode)q.LoadManager.First()).Moment.Z);
             Assert.Equal(new[] { -5.0, -3000 }, q.LoadManager.OfType<StructLoadBeamPoint>().Select(l => Math.Round(l.Value, 9)));
