@@ -24,7 +24,7 @@ namespace ZenviNia {
     /// of zero or less gets a node allocated at its point. When the allocated node lies away from
     /// the point, the gap becomes that end's offset.
     /// </summary>
-    internal static SAPFrame ams(StructCurveElemAtts mAttributes, int loPropID, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, 
+    internal static SAPFrame allocateSAPFrame(StructCurveElemAtts mAttributes, int loPropID, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, 
       Curve cl, int orientNodeID, Point3d orientation, double angle) {
       amq();
       SAPFrame elem;
@@ -349,18 +349,18 @@ namespace ZenviNia {
     #endregion Line Regions
     #region Wall
     /// <summary>
-    /// The flag read by aqw is restored with aqv before returning. An unknown area returns
+    /// The flag read by isSuppressed is restored with restore before returning. An unknown area returns
     /// Guid.Empty.
     /// </summary>
     public static Guid bakeArea(IStructArea area) {
-      bool b = GGRhinoUtil.Instance.ank.aqw();
+      bool b = GGRhinoUtil.Instance.ChangeState.isSuppressed();
       SAPArea c = gModel.ModelRegistry.PlateManager[area.ID];
       SAPArea elem = c;
       if (elem == null)
         return Guid.Empty;
-      if (!StructureModel.cqj.cvl)
-        StructureModel.cqj.cvn(gModel, true, false);
-      GGRhinoUtil.Instance.ank.aqv(b);
+      if (!StructureModel.Document.Attached)
+        StructureModel.Document.attach(gModel, true, false);
+      GGRhinoUtil.Instance.ChangeState.restore(b);
       return elem.Guid;
     }
     public static void releaseArea(int id) {
@@ -371,25 +371,25 @@ namespace ZenviNia {
     #endregion Wall
     #region FiniteElement
     /// <summary>
-    /// An element not yet in the model is added before drawing. The flag read by aqw is restored at
+    /// An element not yet in the model is added before drawing. The flag read by isSuppressed is restored at
     /// the end.
     /// </summary>
     public static Guid bakeFE(RhinoDoc rhinoDoc, IStructFiniteElement elem) {
-      bool b = GGRhinoUtil.Instance.ank.aqw();
+      bool b = GGRhinoUtil.Instance.ChangeState.isSuppressed();
       SAPArea c = gModel.ModelRegistry.PlateManager[elem.ID];
       SAPArea f = c;
       if (f == null) {
         f = new SAPArea(elem);
         gModel.ModelRegistry.addArea(f);
       }
-      if (!StructureModel.cqj.cvl)
-        StructureModel.cqj.cvn(gModel, true, false);
-      f.setLayer(StructureModel.cqj.cvf.LayerIndex);
+      if (!StructureModel.Document.Attached)
+        StructureModel.Document.attach(gModel, true, false);
+      f.setLayer(StructureModel.Document.Attributes.LayerIndex);
       foreach (int id in f.NodeIDs)
         bakeNode(rhinoDoc, gModel.ModelRegistry.NodeManager[id]);
-      if (StructureModel.cqi.ain)
+      if (StructureModel.Settings.ain)
         f.bake(rhinoDoc);
-      GGRhinoUtil.Instance.ank.aqr = b;
+      GGRhinoUtil.Instance.ChangeState.Suppressed = b;
       return f.Guid;
     }
     #endregion FiniteElement
@@ -507,15 +507,15 @@ namespace ZenviNia {
     }
     #endregion Mesh
     public static Guid bakeElement(RhinoDoc rhinoDoc, IStructElement elem) {
-      bool b = GGRhinoUtil.Instance.ank.aqw();
-      GGRhinoUtil.Instance.ank.arg();
+      bool b = GGRhinoUtil.Instance.ChangeState.isSuppressed();
+      GGRhinoUtil.Instance.ChangeState.suppress();
       SAPFrame elem2 = gModel.ModelRegistry.FrameManager[elem.ID];
       if (elem2 == null) {
         elem2 = new SAPFrame(elem);
         gModel.ModelRegistry.addFrame(elem2);
       }
-      if (!StructureModel.cqj.cvl)
-        StructureModel.cqj.cvn(gModel, true, false);
+      if (!StructureModel.Document.Attached)
+        StructureModel.Document.attach(gModel, true, false);
       // Only end nodes whose cnu flag is false are drawn.
       SAPNode nd = gModel.ModelRegistry.NodeManager[elem2.NodeIDs[0]];
       if (nd != null && !nd.cnu)
@@ -523,27 +523,27 @@ namespace ZenviNia {
       nd = gModel.ModelRegistry.NodeManager[elem2.NodeIDs[1]];
       if (nd != null && !nd.cnu)
         bakeNode(rhinoDoc, nd);
-      elem2.setLayer(StructureModel.cqj.cvf.LayerIndex);
-      if (StructureModel.cqi.aim) {
+      elem2.setLayer(StructureModel.Document.Attributes.LayerIndex);
+      if (StructureModel.Settings.aim) {
         // A section missing from this model is copied from the model the element came from.
         if (gModel.ModelRegistry.SectionManager[elem2.PropID] == null)
           gModel.ModelRegistry.SectionManager.Add(new SAPSect((StructPropSec)((elem as StructElem)?.Registry ?? gModel.ModelRegistry).SectionManager[elem2.PropID]));
         elem2.bake(rhinoDoc);
       }
-      GGRhinoUtil.Instance.ank.aqr = b;
+      GGRhinoUtil.Instance.ChangeState.Suppressed = b;
       return elem2.Guid;
     }
     #region Line
     public static Guid bakeLine(RhinoDoc rhinoDoc, IStructLine elem) {
-      bool b = GGRhinoUtil.Instance.ank.aqw();
+      bool b = GGRhinoUtil.Instance.ChangeState.isSuppressed();
       StructLine c = gModel.ModelRegistry.LineManager[elem.ID];
       StructLine elem2 = c;
       if (elem2 == null) {
         elem2 = new ZenviNia.Structure.StructLine(elem);
         gModel.ModelRegistry.addLine(elem2);
       }
-      if (!StructureModel.cqj.cvl)
-        StructureModel.cqj.cvn(gModel, true, false);
+      if (!StructureModel.Document.Attached)
+        StructureModel.Document.attach(gModel, true, false);
       elem2.bake();
       SAPNode nd = gModel.ModelRegistry.NodeManager[elem2.NodeIDs[0]];
       if (nd != null)
@@ -551,7 +551,7 @@ namespace ZenviNia {
       nd = gModel.ModelRegistry.NodeManager[elem2.NodeIDs[1]];
       if (nd != null)
         bakeNode(rhinoDoc, nd);
-      GGRhinoUtil.Instance.ank.aqr = b;
+      GGRhinoUtil.Instance.ChangeState.Suppressed = b;
       return elem2.Guid;
     }
     #endregion Line

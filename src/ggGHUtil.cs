@@ -267,12 +267,12 @@ namespace ZenviNia {
       // The current suppression state is saved before suppressing changes and restored at the end,
       // so a caller that already suppressed changes keeps that state. An exception from the bake
       // step skips the restore.
-      bool changesSuppressed = GGRhinoUtil.Instance.ank.aqw();
-      GGRhinoUtil.Instance.ank.arg();
+      bool changesSuppressed = GGRhinoUtil.Instance.ChangeState.isSuppressed();
+      GGRhinoUtil.Instance.ChangeState.suppress();
       // Ensures the shared structure model is set up on the active model before the node is
       // written to the document.
-      if (!StructureModel.cqj.cvl) {
-        StructureModel.cqj.cvn(gModel, true, false);
+      if (!StructureModel.Document.Attached) {
+        StructureModel.Document.attach(gModel, true, false);
       }
       hr nod = gModel.ModelRegistry.NodeManager[node.ID];
       // A node not yet in the model is added before baking so the returned Guid belongs to a
@@ -283,7 +283,7 @@ namespace ZenviNia {
       }
       nod.Point = node.Point;
       nod.bake(rhinoDoc);
-      GGRhinoUtil.Instance.ank.aqr = changesSuppressed;
+      GGRhinoUtil.Instance.ChangeState.Suppressed = changesSuppressed;
       return nod.Guid;
     }
     public static IStructNode Node(int index) {
@@ -378,19 +378,19 @@ namespace ZenviNia {
       return new StructNode(n);
     }
     public static Guid bakePoint(Rhino.RhinoDoc rhinoDoc, IStructNode node) {
-      bool changesSuppressed = GGRhinoUtil.Instance.ank.aqw();
-      GGRhinoUtil.Instance.ank.arg();
+      bool changesSuppressed = GGRhinoUtil.Instance.ChangeState.isSuppressed();
+      GGRhinoUtil.Instance.ChangeState.suppress();
       StructNode n = gModel.ModelRegistry.PointManager[node.ID];
       if (n == null) {
         n = new StructNode(node);
         gModel.ModelRegistry.addPoint(n);
       }
       n.Point = node.Point;
-      if (!StructureModel.cqj.cvl) {
-        StructureModel.cqj.cvn(gModel, true, false);
+      if (!StructureModel.Document.Attached) {
+        StructureModel.Document.attach(gModel, true, false);
       }
       n.bake(rhinoDoc);
-      GGRhinoUtil.Instance.ank.aqv(changesSuppressed);
+      GGRhinoUtil.Instance.ChangeState.restore(changesSuppressed);
       return n.Guid;
     }
     public static IStructNode allocatePoint(Rhino.Geometry.Point3d pt, StructNodeAttributes atts, int loID, double tol) {
@@ -411,7 +411,7 @@ namespace ZenviNia {
     /// Convenience function instantiate or retrieve beam with parameters provided
     /// </summary>
     public static SAP.SAPFrame allocateBeam(Elements.StructElem.StructCurveElemAtts atts, int prop, int nodeIDOne, int nodeIDTwo, Rhino.Geometry.Point3d nPt1, Rhino.Geometry.Point3d nPt2, Rhino.Geometry.Curve cl, int nodeIDOrient, Rhino.Geometry.Point3d ptOrient, double angle) {
-      return ams(atts, prop, nodeIDOne, nodeIDTwo, nPt1, nPt2, cl, nodeIDOrient, ptOrient, angle);
+      return allocateSAPFrame(atts, prop, nodeIDOne, nodeIDTwo, nPt1, nPt2, cl, nodeIDOrient, ptOrient, angle);
     }
   }
 }

@@ -20,15 +20,15 @@ namespace ZenviNia
 {
     internal class GGRhinoUtil
     {
-        internal class an
+        internal class ChangeSuppression
         {
             bool suppressed;
-            internal bool aqw() => suppressed;
-            internal void arg() => suppressed = true;
-            internal bool aqr { set { suppressed = value; } }
-            internal void aqv(bool b) => suppressed = b;
+            internal bool isSuppressed() => suppressed;
+            internal void suppress() => suppressed = true;
+            internal bool Suppressed { set { suppressed = value; } }
+            internal void restore(bool b) => suppressed = b;
         }
         internal static GGRhinoUtil Instance { get; } = new GGRhinoUtil();
-        internal an ank = new an();
+        internal ChangeSuppression ChangeState = new ChangeSuppression();
     }
 }

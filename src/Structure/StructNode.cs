@@ -58,7 +58,7 @@ namespace ZenviNia.Structure
         }
         public void bake(RhinoDoc doc)
         {
-            Guid = StructureModel.cqj.Bake(doc, Guid, new global::Rhino.Geometry.Point(Point * GGRhino.GGRhino.mScaleToCAD));
+            Guid = StructureModel.Document.Bake(doc, Guid, new global::Rhino.Geometry.Point(Point * GGRhino.GGRhino.mScaleToCAD));
         }
     }
 
@@ -89,7 +89,7 @@ namespace ZenviNia.Structure
             StructNode a = r.NodeManager[NodeIDs[0]], b = r.NodeManager[NodeIDs[1]];
             if (a == null || b == null) return;
             double s = GGRhino.GGRhino.mScaleToCAD;
-            Guid = StructureModel.cqj.Bake(RhinoDoc.ActiveDoc, Guid, new LineCurve(a.Point * s, b.Point * s));
+            Guid = StructureModel.Document.Bake(RhinoDoc.ActiveDoc, Guid, new LineCurve(a.Point * s, b.Point * s));
         }
     }
 }

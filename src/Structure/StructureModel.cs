@@ -10,31 +10,31 @@ namespace ZenviNia.Structure
         /// <summary>
         /// Ties a model to the active CAD document and bakes its objects on the model's layer.
         /// </summary>
-        internal class cvk
+        internal class DocumentLink
         {
-            internal bool cvl;
-            internal ObjectAttributes cvf = new ObjectAttributes();
-            internal void cvn(StructureAnalysisModel model, bool makeLayer, bool b)
+            internal bool Attached;
+            internal ObjectAttributes Attributes = new ObjectAttributes();
+            internal void attach(StructureAnalysisModel model, bool makeLayer, bool b)
             {
-                if (cvl) return;
+                if (Attached) return;
                 RhinoDoc doc = RhinoDoc.ActiveDoc;
                 int index = -1;
                 for (int i = 0; i < doc.Layers.Count; i++)
                     if (doc.Layers.FindIndex(i).Name == LayerName) index = i;
                 if (index < 0 && makeLayer) index = doc.Layers.AddLayer(LayerName, System.Drawing.Color.Black);
-                cvf.LayerIndex = Math.Max(0, index);
-                cvl = true;
+                Attributes.LayerIndex = Math.Max(0, index);
+                Attached = true;
             }
             internal Guid Bake(RhinoDoc doc, Guid old, GeometryBase g, int layer = -1)
             {
                 if (old != Guid.Empty) doc.Objects.Delete(old);
                 if (g == null) return Guid.Empty;
-                ObjectAttributes a = new ObjectAttributes { LayerIndex = layer >= 0 ? layer : cvf.LayerIndex };
+                ObjectAttributes a = new ObjectAttributes { LayerIndex = layer >= 0 ? layer : Attributes.LayerIndex };
                 return doc.Objects.Add(g, a);
             }
         }
         internal const string LayerName = "ZenviNia";
-        internal static cvk cqj = new cvk();
-        internal static ai cqi = new ai();
+        internal static DocumentLink Document = new DocumentLink();
+        internal static ai Settings = new ai();
     }
 }

@@ -31,7 +31,7 @@ namespace ZenviNia.Structure.Elements
         public void setLayer(int layerIndex) { LayerIndex = layerIndex; }
         public void bake(RhinoDoc doc)
         {
-            Guid = StructureModel.cqj.Bake(doc, Guid, geometry(), LayerIndex);
+            Guid = StructureModel.Document.Bake(doc, Guid, geometry(), LayerIndex);
         }
         internal virtual GeometryBase geometry() => null;
         internal StructRegistry Registry => (Model ?? ggGHUtil.gModel).ModelRegistry;
