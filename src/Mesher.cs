@@ -5,14 +5,14 @@ using Rhino.Geometry;
 
 namespace ZenviNia {
   // Mesher for faceted breps: each planar face is triangulated on its plane, edges divided once and shared.
-  internal static class cv {
-    internal class cw {
-      public double tol, bis, bit;
-      public bool biu, bir;
-      public cw(double tolerance) { tol = tolerance; }
+  internal static class Mesher {
+    internal class Options {
+      public double tol, MinEdgeLength, AngleTolerance;
+      public bool AllowNewVertex, bir;
+      public Options(double tolerance) { tol = tolerance; }
     }
 
-    internal static Mesh bii(Brep brep, List<Point3d> points, double edgeLength, cw options, ref string message) {
+    internal static Mesh MeshBrep(Brep brep, List<Point3d> points, double edgeLength, Options options, ref string message) {
       double tol = Math.Max(options.tol, 1e-9), h = edgeLength > tol ? edgeLength : double.MaxValue;
       List<Point3d> given = (points ?? new List<Point3d>()).Distinct().ToList();
       List<Point3d> P = new List<Point3d>();
@@ -20,7 +20,7 @@ namespace ZenviNia {
       for (int i = 0; i < vx.Length; i++) { vx[i] = P.Count; P.Add(brep.Vertices[i].Location); }
       List<int>[] ed = new List<int>[brep.Edges.Count];
       foreach (BrepEdge e in brep.Edges) {
-        List<Point3d> pts = Divide(e, options.biu ? h : double.MaxValue, Math.Max(options.bit, 1e-3), given, tol);
+        List<Point3d> pts = Divide(e, options.AllowNewVertex ? h : double.MaxValue, Math.Max(options.AngleTolerance, 1e-3), given, tol);
         List<int> ids = new List<int> { vx[e.StartVertex.VertexIndex] };
         for (int i = 1; i + 1 < pts.Count; i++) { ids.Add(P.Count); P.Add(pts[i]); }
         ids.Add(vx[e.EndVertex.VertexIndex]);
@@ -53,7 +53,7 @@ namespace ZenviNia {
         Func<Point2d, bool> inside = p => Inside(polys[0], p) && !polys.Skip(1).Any(o => Inside(o, p));
         Func<Point2d, double> bd = p => polys.Min(o => Dist(o, p));
         List<Point2d> extra = new List<Point2d>();
-        if (options.biu && h < double.MaxValue) {
+        if (options.AllowNewVertex && h < double.MaxValue) {
           BoundingBox bb = new BoundingBox(polys[0].Select(p => new Point3d(p.X, p.Y, 0)));
           double dy = h * Math.Sqrt(3) / 2;
           int ny = (int)(bb.Diagonal.Y / dy), nx = (int)(bb.Diagonal.X / h);
@@ -61,13 +61,13 @@ namespace ZenviNia {
           for (int j = 0; j <= ny; j++)
             for (int i = -1; i <= nx; i++) {
               Point2d p = new Point2d(x0 + i * h + (j % 2) * h / 2, y0 + j * dy);
-              if (inside(p) && bd(p) > Math.Max(0.6 * h, options.bis)) extra.Add(p);
+              if (inside(p) && bd(p) > Math.Max(0.6 * h, options.MinEdgeLength)) extra.Add(p);
             }
         }
         foreach (Point3d g in given) {
           Point2d p = uv(g);
           if (Math.Abs(pl.DistanceTo(g)) > tol || !inside(p) || bd(p) <= tol || vid.Any(i => P[i].DistanceTo(g) <= tol)) continue;
-          extra.RemoveAll(x => x.DistanceTo(p) < Math.Max(options.bis, h / 2));
+          extra.RemoveAll(x => x.DistanceTo(p) < Math.Max(options.MinEdgeLength, h / 2));
           vid.Add(P.Count); P.Add(g); q.Add(p);
         }
         foreach (Point2d p in extra) { vid.Add(P.Count); P.Add(pl.PointAt(p.X, p.Y)); q.Add(p); }
@@ -75,11 +75,11 @@ namespace ZenviNia {
         for (int it = 0; ; it++) {
           List<int[]> tr = Delaunay(q).Where(t => inside(cen(t)) && Cross(q[t[0]], q[t[1]], q[t[2]]) > tol * tol).ToList();
           List<Point2d> add = new List<Point2d>();
-          if (options.biu && it < 10)
+          if (options.AllowNewVertex && it < 10)
             foreach (int[] t in tr)
               for (int k = 0; k < 3; k++) {
                 Point2d a = q[t[k]], b = q[t[(k + 1) % 3]], c = (a + b) / 2;
-                if (a.DistanceTo(b) > 1.3 * h && inside(c) && bd(c) > options.bis && q.Concat(add).All(x => x.DistanceTo(c) > Math.Max(options.bis, h / 3))) add.Add(c);
+                if (a.DistanceTo(b) > 1.3 * h && inside(c) && bd(c) > options.MinEdgeLength && q.Concat(add).All(x => x.DistanceTo(c) > Math.Max(options.MinEdgeLength, h / 3))) add.Add(c);
               }
           if (add.Count == 0) {
             tris.AddRange(tr.Select(t => t.Select(k => vid[k]).ToArray()).Select(t => f.OrientationIsReversed ? new[] { t[0], t[2], t[1] } : t));

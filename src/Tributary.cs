@@ -9,13 +9,13 @@ using ZenviNia.Structure.StructLoads;
 namespace ZenviNia {
   // Tributary areas: each planar loading face is meshed, each mesh vertex goes to the support nearest in space, and triangles
   // whose corners go to different supports are cut where the distances, interpolated linearly, are equal.
-  internal class ey {
+  internal class TributaryAnalyser {
     public bool dan;
     readonly List<(int n0, int n1, Point3d a, Point3d b)> beams = new List<(int, int, Point3d, Point3d)>();
     readonly int fc;
     readonly double tol;
 
-    public ey(List<IStructBeam> elements, StructureAnalysisModel model, bool b1, bool b2, bool b3, int maxFaceEdgeCount) {
+    public TributaryAnalyser(List<IStructBeam> elements, StructureAnalysisModel model, bool b1, bool b2, bool b3, int maxFaceEdgeCount) {
       fc = maxFaceEdgeCount;
       tol = model.Tolerance > 0 ? model.Tolerance : 1e-6;
       foreach (StructElem e in elements.OfType<StructElem>()) {
@@ -25,7 +25,7 @@ namespace ZenviNia {
       }
     }
 
-    public List<StructLoadNode> dbq(List<Brep> loadings, List<StructLoadCase> cases, Plane structureRef, Plane loadRef, Vector3d optLoadDir, bool projectedAreas, double SIscale, List<Curve> tribAreaPerims, List<double> areas) {
+    public List<StructLoadNode> distributeLoads(List<Brep> loadings, List<StructLoadCase> cases, Plane structureRef, Plane loadRef, Vector3d optLoadDir, bool projectedAreas, double SIscale, List<Curve> tribAreaPerims, List<double> areas) {
       Vector3d dir = optLoadDir.IsValid && !optLoadDir.IsZero ? optLoadDir : -(structureRef.IsValid ? structureRef.ZAxis : Vector3d.ZAxis);
       dir.Unitize();
       double[] share = new double[beams.Count];
@@ -38,7 +38,7 @@ namespace ZenviNia {
           if (sup.Count == 0 || f.AdjacentEdges().Length > fc || !f.UnderlyingSurface().TryGetPlane(out Plane fp, tol)) continue;
           double cos = projectedAreas ? Math.Abs(dir * fp.ZAxis) : 1, h = f.GetBoundingBox(false).Diagonal.Length / 40;
           string msg = "";
-          Mesh mesh = cos < 1e-6 ? null : cv.bii(f.DuplicateFace(false), beams.SelectMany(x => new[] { x.a, x.b }).ToList(), h, new cv.cw(tol) { bis = h / 10, biu = true }, ref msg);
+          Mesh mesh = cos < 1e-6 ? null : Mesher.MeshBrep(f.DuplicateFace(false), beams.SelectMany(x => new[] { x.a, x.b }).ToList(), h, new Mesher.Options(tol) { MinEdgeLength = h / 10, AllowNewVertex = true }, ref msg);
           if (mesh == null) continue;
           Point3d[] P = mesh.Vertices.ToPoint3dArray();
           Func<int, int, double> d = (i, v) => sup[i].DistanceTo(P[v], true);

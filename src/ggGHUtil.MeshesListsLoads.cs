@@ -45,8 +45,8 @@ namespace ZenviNia
             }
             // The minimum edge length is one tenth of the target, so with edgeLength = 2.0 it is
             // 0.2.
-            Mesh mesh = cv.bii(facetedBrep, points, edgeLength, new cv.cw(tol) { bis = edgeLength / 10, bit = angTol, biu = allowNewVertex, bir = true }, ref str);
-            // If meshing fails, the message that cv.bii placed in str is rethrown as the exception
+            Mesh mesh = Mesher.MeshBrep(facetedBrep, points, edgeLength, new Mesher.Options(tol) { MinEdgeLength = edgeLength / 10, AngleTolerance = angTol, AllowNewVertex = allowNewVertex, bir = true }, ref str);
+            // If meshing fails, the message that Mesher.MeshBrep placed in str is rethrown as the exception
             // text.
             if (mesh == null)
                 throw new Exception(str);
@@ -545,12 +545,12 @@ namespace ZenviNia
             // Two or fewer edges means no limit, so every face edge is considered.
             if (maxFaceEdgeCount > 2)
                 fc = maxFaceEdgeCount;
-            ey analyser = new ey(elements, gModel, false, true, true, fc);
+            TributaryAnalyser analyser = new TributaryAnalyser(elements, gModel, false, true, true, fc);
             analyser.dan = false;
             Vector3d gravity = Vector3d.Unset;
             if (optLoadDir.IsValid)
                 gravity = new Vector3d(optLoadDir.X, optLoadDir.Y, optLoadDir.Z);
-            List<Structure.StructLoads.StructLoadNode> nodeLoads = analyser.dbq(loadings, cases, StructureReference, loadReference, optLoadDir, projectedAreas, SIscale, tribAreaPerims, areas);
+            List<Structure.StructLoads.StructLoadNode> nodeLoads = analyser.distributeLoads(loadings, cases, StructureReference, loadReference, optLoadDir, projectedAreas, SIscale, tribAreaPerims, areas);
             List<Structure.StructLoads.StructLoad> loads = new List<Structure.StructLoads.StructLoad>(nodeLoads.Count);
             // Load IDs continue on from the highest current ID. For example, if Last is 40, the
             // new loads are numbered 41, 42, and so on.

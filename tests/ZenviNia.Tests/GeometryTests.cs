@@ -20,7 +20,7 @@ namespace ZenviNia.Tests
         {
             string msg = "";
             Point3d p = new Point3d(0.7, 0.3, 0);
-            Mesh m = cv.bii(Rect(2, 1), new List<Point3d> { p }, 0.5, new cv.cw(0.001) { bis = 0.05, biu = true }, ref msg);
+            Mesh m = Mesher.MeshBrep(Rect(2, 1), new List<Point3d> { p }, 0.5, new Mesher.Options(0.001) { MinEdgeLength = 0.05, AllowNewVertex = true }, ref msg);
             double area = 0, longest = 0;
             foreach (MeshFace f in m.Faces)
             {
@@ -38,9 +38,9 @@ namespace ZenviNia.Tests
         public void SharedEdgesAreWeldedAndNoNewVerticesWhenNotAllowed()
         {
             string msg = "";
-            Mesh box = cv.bii(Brep.CreateFromBox(new BoundingBox(0, 0, 0, 2, 1, 1)), null, 0.4, new cv.cw(0.001) { bis = 0.04, biu = true }, ref msg);
+            Mesh box = Mesher.MeshBrep(Brep.CreateFromBox(new BoundingBox(0, 0, 0, 2, 1, 1)), null, 0.4, new Mesher.Options(0.001) { MinEdgeLength = 0.04, AllowNewVertex = true }, ref msg);
             Assert.True(box.IsClosed);
-            Mesh few = cv.bii(Rect(2, 1), new List<Point3d> { new Point3d(0.7, 0.3, 0) }, 0.5, new cv.cw(0.001) { biu = false }, ref msg);
+            Mesh few = Mesher.MeshBrep(Rect(2, 1), new List<Point3d> { new Point3d(0.7, 0.3, 0) }, 0.5, new Mesher.Options(0.001) { AllowNewVertex = false }, ref msg);
             Assert.Equal(5, few.Vertices.Count);
         }
 
@@ -48,7 +48,7 @@ namespace ZenviNia.Tests
         public void NonPlanarFaceGivesNullWithMessage()
         {
             string msg = "";
-            Assert.Null(cv.bii(Brep.CreateFromSphere(new Sphere(Point3d.Origin, 1)), null, 0.5, new cv.cw(0.001) { biu = true }, ref msg));
+            Assert.Null(Mesher.MeshBrep(Brep.CreateFromSphere(new Sphere(Point3d.Origin, 1)), null, 0.5, new Mesher.Options(0.001) { AllowNewVertex = true }, ref msg));
             Assert.NotEmpty(msg);
         }
 
@@ -71,7 +71,7 @@ namespace ZenviNia.Tests
             List<StructLoadCase> cases = new List<StructLoadCase> { new StructLoadCase(1, "A"), new StructLoadCase(2, "B") };
             List<double> areas = new List<double>();
             List<Curve> perims = new List<Curve>();
-            List<StructLoadNode> loads = new ey(beams, model, false, true, true, int.MaxValue).dbq(new List<Brep> { Rect(4, 2) }, cases, Plane.WorldXY, Plane.WorldXY, Vector3d.Unset, false, 1, perims, areas);
+            List<StructLoadNode> loads = new TributaryAnalyser(beams, model, false, true, true, int.MaxValue).distributeLoads(new List<Brep> { Rect(4, 2) }, cases, Plane.WorldXY, Plane.WorldXY, Vector3d.Unset, false, 1, perims, areas);
             Assert.Equal(2, areas.Count);
             Assert.All(areas, a => Assert.Equal(4, a, 6));
             Assert.Equal(2, perims.Count);
@@ -100,7 +100,7 @@ namespace ZenviNia.Tests
             }).ToList();
             List<double> areas = new List<double>();
             List<Curve> perims = new List<Curve>();
-            List<StructLoadNode> loads = new ey(beams, ggGHUtil.gModel, false, true, true, int.MaxValue).dbq(new List<Brep> { Rect(4, 2) }, new List<StructLoadCase> { new StructLoadCase(1, "A") }, Plane.WorldXY, Plane.WorldXY, Vector3d.Unset, false, 1, perims, areas);
+            List<StructLoadNode> loads = new TributaryAnalyser(beams, ggGHUtil.gModel, false, true, true, int.MaxValue).distributeLoads(new List<Brep> { Rect(4, 2) }, new List<StructLoadCase> { new StructLoadCase(1, "A") }, Plane.WorldXY, Plane.WorldXY, Vector3d.Unset, false, 1, perims, areas);
             Assert.Equal(new[] { 2.0, 1, 2, 1, 2 }, areas.Select(a => Math.Round(a, 6)));
             Assert.Equal(5, perims.Count(c => c.IsClosed));
             Assert.Equal(-8, loads.Sum(x => x.Force.Z), 6);
