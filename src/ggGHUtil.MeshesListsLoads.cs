@@ -6,7 +6,7 @@ using Rhino.Geometry;
 using ZenviNia.Structure;
 using SAP = ZenviNia.Structure.SAP;
 using BasicOpenNurbs = ZenviNia.Geometry.BasicOpenNurbs;
-using hj = ZenviNia.Structure.StructLoads.StructLoadNode;
+using ZenviNia.Structure.StructLoads;
 
 namespace ZenviNia
 {
@@ -700,7 +700,7 @@ namespace ZenviNia
             amp();
             List<Structure.StructLoads.StructLoad> loads = new List<Structure.StructLoads.StructLoad>();
             int index = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
-            hj ld = new hj(lc.cGUID, node.ID, dir, moment);
+            StructLoadNode ld = new StructLoadNode(lc.cGUID, node.ID, dir, moment);
             ld.cGUID = index;
             ld.Name = name;
             loads.Add(ld);
@@ -726,7 +726,7 @@ namespace ZenviNia
             List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def, gModel).dcu(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
-                hj ld = new hj(lc.cGUID, n, dir, moment);
+                StructLoadNode ld = new StructLoadNode(lc.cGUID, n, dir, moment);
                 ld.cGUID = index;
                 ld.Name = name;
                 loads.Add(ld);
@@ -751,7 +751,7 @@ namespace ZenviNia
             // starting from 1.
             int index = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             Structure.StructLoads.StructLoad loadArea;
-            loadArea = new hp(area.ID, lc.cGUID, val, face);
+            loadArea = new StructLoadAreaFace(area.ID, lc.cGUID, val, face);
             loadArea.cGUID = index;
             gModel.ModelRegistry.LoadManager.Add(loadArea);
             index = gModel.ModelRegistry.LoadManager.generateNewGuid(index);
@@ -772,7 +772,7 @@ namespace ZenviNia
             List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.ELEMENT, elems.Def, gModel).dcu(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
-                Structure.StructLoads.StructLoad loadArea = new hp(n, lc.cGUID, val, face);
+                Structure.StructLoads.StructLoad loadArea = new StructLoadAreaFace(n, lc.cGUID, val, face);
                 loadArea.cGUID = index;
                 loadList.Add(loadArea);
                 gModel.ModelRegistry.LoadManager.Add(loadArea);
@@ -843,7 +843,7 @@ namespace ZenviNia
                 int lo = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
                 // The rotational part of the displacement is always zero. Only the translation dir
                 // is applied.
-                hk disp = new hk(lc.cGUID, n, dir, new Vector3d());
+                StructLoadNodeDisplacement disp = new StructLoadNodeDisplacement(lc.cGUID, n, dir, new Vector3d());
                 disp.cGUID = lo;
                 gModel.ModelRegistry.LoadManager.Add(disp);
                 list.Add(disp);

@@ -6,7 +6,6 @@ using Props = ZenviNia.Structure.Props;
 using SAP = ZenviNia.Structure.SAP;
 using StructLists = ZenviNia.Structure.StructLists;
 using StructLoads = ZenviNia.Structure.StructLoads;
-using hr = ZenviNia.Structure.SAP.SAPNode;
 //ggGrasshopperUtilities
 namespace ZenviNia {
   /// <summary>
@@ -252,16 +251,16 @@ namespace ZenviNia {
     }
     public static void releaseNode(StructureAnalysisModel model, int id) {
       // Ids with no node are ignored.
-      hr n = model.ModelRegistry.NodeManager[id];
+      SAP.SAPNode n = model.ModelRegistry.NodeManager[id];
       if (n != null)
         model.ModelRegistry.releaseNode(n);
     }
     public static IStructNode duplicateNode(IStructNode node) {
-      hr n = gModel.ModelRegistry.NodeManager[node.ID];
+      SAP.SAPNode n = gModel.ModelRegistry.NodeManager[node.ID];
       // When the id is not in the model, the copy is built from the caller's node instead.
       if (n == null)
-        return new hr(node);
-      return new hr(n);
+        return new SAP.SAPNode(node);
+      return new SAP.SAPNode(n);
     }
     public static Guid bakeNode(Rhino.RhinoDoc rhinoDoc, IStructNode node) {
       // The current suppression state is saved before suppressing changes and restored at the end,
@@ -274,11 +273,11 @@ namespace ZenviNia {
       if (!StructureModel.Document.Attached) {
         StructureModel.Document.attach(gModel, true, false);
       }
-      hr nod = gModel.ModelRegistry.NodeManager[node.ID];
+      SAP.SAPNode nod = gModel.ModelRegistry.NodeManager[node.ID];
       // A node not yet in the model is added before baking so the returned Guid belongs to a
       // stored node.
       if (nod == null) {
-        nod = new hr(node);
+        nod = new SAP.SAPNode(node);
         gModel.ModelRegistry.addNode(nod);
       }
       nod.Point = node.Point;
@@ -328,8 +327,8 @@ namespace ZenviNia {
       // Negative tolerance is passed through unscaled as -1; only a non-negative tolerance is
       // multiplied by the CAD-to-SI factor when scaleToSI is true, so the merge search runs in the
       // same units as p.
-      hr n = sam.ModelRegistry.establishNode(p, ref lOwner, tol < 0 ? -1 : tol * (scaleToSI ? ZenviNia.GGRhino.GGRhino.mScaleFromCAD : 1), out newOwner);
-      hr result = n;
+      SAP.SAPNode n = sam.ModelRegistry.establishNode(p, ref lOwner, tol < 0 ? -1 : tol * (scaleToSI ? ZenviNia.GGRhino.GGRhino.mScaleFromCAD : 1), out newOwner);
+      SAP.SAPNode result = n;
       // Incremented for every allocation, including when an existing node at this location is
       // returned, so repeated calls on the same point accumulate.
       n.UseCount++;
@@ -343,7 +342,7 @@ namespace ZenviNia {
       if (gModel.UpdateTag)
         n.Name = ahh.raj(25218) + n.cGUID.ToString() + (atts != null && !string.IsNullOrEmpty(atts.Name) ? ahh.raj(25274) + atts.Name : "");
       else if (atts != null && !string.IsNullOrEmpty(atts.Name)) {
-        hr nodeByName = gModel.ModelRegistry.NodeManager.getByName(atts.Name);
+        SAP.SAPNode nodeByName = gModel.ModelRegistry.NodeManager.getByName(atts.Name);
         // ReferenceEquals lets a node keep its own name when it is found again by location,
         // avoiding a needless numbered prefix.
         if (nodeByName != null && !object.ReferenceEquals(nodeByName, n))

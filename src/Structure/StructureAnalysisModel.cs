@@ -7,7 +7,6 @@ using ZenviNia.Structure.SAP;
 using ZenviNia.Structure.StructLoads;
 using System.Windows.Forms;
 using Rhino;
-using AnalysisNode = ZenviNia.Structure.SAP.SAPNode;
 
 namespace ZenviNia.Structure
 {
@@ -413,7 +412,7 @@ namespace ZenviNia.Structure
                 {
                     name = (string)stringArray.GetValue(j);
                     SAPLoadPattern lp = getOrCreate((string)uniqueName.GetValue(j), loadPatterns);
-                    AnalysisNode structNode = ModelRegistry.NodeManager.getByName(name);
+                    SAPNode structNode = ModelRegistry.NodeManager.getByName(name);
                     // Forces are scaled by ForceScale. Moment components are multiplied by
                     // ForceScale * LengthScale.
                     StructLoadNode node = new StructLoadNode(lp.cGUID, structNode.cGUID, scale.ForceScale * new Vector3d((double)f1.GetValue(j), (double)f2.GetValue(j), (double)f3.GetValue(j)), scale.ForceScale * scale.LengthScale * new Vector3d((double)m1.GetValue(j), (double)m2.GetValue(j), (double)m3.GetValue(j)));

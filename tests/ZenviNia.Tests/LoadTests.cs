@@ -74,7 +74,7 @@ namespace ZenviNia.Tests
             Assert.Equal(7, r.LoadManager.Count);
             Assert.All(all, l => Assert.Equal(3, l.LoadCase));
             Assert.Equal(new[] { 4, 5, 6 }, faces.Select(l => l.Target));
-            Assert.Equal(AreaFace.Top, ((hp)faces[0]).Face);
+            Assert.Equal(AreaFace.Top, ((StructLoadAreaFace)faces[0]).Face);
             Assert.Equal(CARTAXIS.Z, ((SAPLoadAreaUniform)uni[1]).Direction);
             Assert.Equal(9, wind[0].Target);
 

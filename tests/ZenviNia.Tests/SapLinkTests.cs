@@ -157,8 +157,8 @@ namespace ZenviNia.Tests
             q.addArea(new SAPArea(1, 1, new[] { 1, 2, 3 })); q.LoadPatternManager.Add(new SAPLoadPattern(1, "P"));
             StructLoad[] ls = { new StructLoadNode(1, 2, -Vector3d.ZAxis, 2000 * Vector3d.ZAxis), new SAPLoadAreaUniform(1, 1, -1, 0, false, CARTAXIS.Z),
                 new StructLoadBeamUDL(1, q.LoadPatternManager[1], 0, false, DIRECTION.Z, -2), new StructLoadBeamPoint(1, 1, 0, false, DIRECTION.YY, 1000, -5), new StructLoadBeamTemp(1, 1, 20, 0),
-                new hp(1, 1, 1, AreaFace.Top), new SAPLoadWindPressure(1, 1, 0.8, true), new SAPLoadAreaToFrame(1, 1, -2, true, 0, false, CARTAXIS.Z),
-                new StructLoadGravity("1", 1, -Vector3d.ZAxis), new hk(1, 3, -5 * Vector3d.ZAxis, default), new StructLoadSettlement("s", 1, DIRECTION.Z, -10) };
+                new StructLoadAreaFace(1, 1, 1, AreaFace.Top), new SAPLoadWindPressure(1, 1, 0.8, true), new SAPLoadAreaToFrame(1, 1, -2, true, 0, false, CARTAXIS.Z),
+                new StructLoadGravity("1", 1, -Vector3d.ZAxis), new StructLoadNodeDisplacement(1, 3, -5 * Vector3d.ZAxis, default), new StructLoadSettlement("s", 1, DIRECTION.Z, -10) };
             for (int i = 0; i < ls.Length; i++) { ls[i].cGUID = i + 1; q.LoadManager.Add(ls[i]); }
             ggGHUtil.gModel.bakeToSAP(new StructureAnalysisModel.BakeOptions());
             cSapModel m = ggGHUtil.gModel.ApiHandle.SapModel;
