@@ -405,7 +405,7 @@ namespace ZenviNia
             int loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             // The list definition is expanded into individual element IDs against ListManager. An empty
             // expansion returns an empty list and adds no loads.
-            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.ListManager);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).expandIDs(gModel.ModelRegistry.ListManager);
             for (int i = 0; i < ids.Count; i++)
             {
                 StructLoad load = new SAPLoadAreaUniform(ids[i], lc.cGUID, val, axisRef, projected, axis);
@@ -449,7 +449,7 @@ namespace ZenviNia
             }
             List<StructLoad> loads = new List<StructLoad>();
             int loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
-            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.ListManager);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).expandIDs(gModel.ModelRegistry.ListManager);
             for (int i = 0; i < ids.Count; i++)
             {
                 StructLoad load = new SAPLoadAreaToFrame(ids[i], lc.cGUID, val, twoWay, axisRef, projected, axis);
@@ -479,7 +479,7 @@ namespace ZenviNia
         {
             List<StructLoad> loads = new List<StructLoad>();
             int loParentIDInc = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
-            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).dcu(gModel.ModelRegistry.ListManager);
+            IList<int> ids = new StructList(0, "", StructListType.ELEMENT, elems.Def).expandIDs(gModel.ModelRegistry.ListManager);
             for (int i = 0; i < ids.Count; i++)
             {
                 StructLoad load = new SAPLoadWindPressure(ids[i], lc.cGUID, Cp, windward);

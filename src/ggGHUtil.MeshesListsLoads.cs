@@ -465,10 +465,10 @@ namespace ZenviNia
                 if (name == "")
                     title = "Struct List " + index.ToString();
                 sList = new Structure.StructLists.StructList(index, title, type, ids);
-                sList.ddm();
+                sList.updateDef();
                 sList.Colour = col;
                 if (slo != null)
-                    sList.dcj = slo;
+                    sList.Options = slo;
                 gModel.ModelRegistry.ListManager.Add(sList);
             }
             return sList;
@@ -482,7 +482,7 @@ namespace ZenviNia
         public static List<int> expandList(Structure.StructLists.StructList list)
         {
             amp();
-            return list.dcu(gModel.ModelRegistry.ListManager);
+            return list.expandIDs(gModel.ModelRegistry.ListManager);
         }
 
         /// <summary>
@@ -501,7 +501,7 @@ namespace ZenviNia
         {
             var list = gModel.ModelRegistry.ListManager[id];
             if (list != null)
-                gModel.ModelRegistry.ListManager.Add(new Structure.StructLists.StructList(list.cGUID, list.Name, list.Type, list.dcf, gModel));
+                gModel.ModelRegistry.ListManager.Add(new Structure.StructLists.StructList(list.cGUID, list.Name, list.Type, list.Def, gModel));
         }
         /// <summary>
         /// Opens the supplied path in the model
@@ -723,7 +723,7 @@ namespace ZenviNia
             int index = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
             // The list definition is expanded into plain node IDs using the model's lists, so
             // nested list references become individual nodes.
-            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def, gModel).dcu(gModel.ModelRegistry.ListManager);
+            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def, gModel).expandIDs(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
                 StructLoadNode ld = new StructLoadNode(lc.cGUID, n, dir, moment);
@@ -769,7 +769,7 @@ namespace ZenviNia
         {
             List<Structure.StructLoads.StructLoad> loadList = new List<Structure.StructLoads.StructLoad>();
             int index = gModel.ModelRegistry.LoadManager.generateNewGuid(1);
-            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.ELEMENT, elems.Def, gModel).dcu(gModel.ModelRegistry.ListManager);
+            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.ELEMENT, elems.Def, gModel).expandIDs(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
                 Structure.StructLoads.StructLoad loadArea = new StructLoadAreaFace(n, lc.cGUID, val, face);
@@ -835,7 +835,7 @@ namespace ZenviNia
         {
             amp();
             List<Structure.StructLoads.StructLoad> list = new List<Structure.StructLoads.StructLoad>();
-            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def).dcu(gModel.ModelRegistry.ListManager);
+            List<int> ids = new Structure.StructLists.StructList(0, "", Structure.StructLists.StructListType.NODE, nodes.Def).expandIDs(gModel.ModelRegistry.ListManager);
             foreach (int n in ids)
             {
                 // Each displacement searches for a free ID from 1 again, after the previous one

@@ -229,7 +229,7 @@ namespace ZenviNia
       {
          // Starts from the load cases already chosen for solving; list keeps the ids so each case
          // is added at most once.
-         List<int> list = options.ccy.ConvertAll(x => x.ID);
+         List<int> list = options.Cases.ConvertAll(x => x.ID);
          // Every case used by a deflection or strength combination must be solved before the
          // design can check it, so missing cases are added.
          foreach (StructLoads.StructLoadCaseCombination sdci in inputs.DeflectionCombinations)
@@ -239,7 +239,7 @@ namespace ZenviNia
                if (!list.Contains(lc))
                {
                   list.Add(lc);
-                  options.ccy.Add(gModel.ModelRegistry.LoadCaseManager[lc]);
+                  options.Cases.Add(gModel.ModelRegistry.LoadCaseManager[lc]);
                }
             }
          }
@@ -250,7 +250,7 @@ namespace ZenviNia
                if (!list.Contains(lc))
                {
                   list.Add(lc);
-                  options.ccy.Add(gModel.ModelRegistry.LoadCaseManager[lc]);
+                  options.Cases.Add(gModel.ModelRegistry.LoadCaseManager[lc]);
                }
             }
          }
@@ -262,7 +262,7 @@ namespace ZenviNia
             if (!list.Contains(ci))
             {
                list.Add(ci);
-               options.ccy.Add(gModel.ModelRegistry.LoadCaseManager[ci]);
+               options.Cases.Add(gModel.ModelRegistry.LoadCaseManager[ci]);
             }
          }
          // The solve comes before design, and the solve also extracts the analysis results; design
@@ -574,7 +574,7 @@ namespace ZenviNia
          opts.GenerateStructureAnalysis = true;
          // Exports with the IFC4 design transfer view and returns the structural analysis model
          // found under the project root.
-         return model.cbx(Ifc.ModelView.Ifc4DesignTransfer, opts).Project.RootElement().FindStructAnalysisModel(true);
+         return model.toIfc(Ifc.ModelView.Ifc4DesignTransfer, opts).Project.RootElement().FindStructAnalysisModel(true);
       }
 
       public static StructObj allocateAutoSelect(string name, List<StructPropSec> candidates, int initialIndex, string notes, SAPAutoSelect.Type type)

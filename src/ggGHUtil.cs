@@ -105,14 +105,14 @@ namespace ZenviNia {
     public static List<StructObj> GetListElements(int id) {
       StructLists.StructList sl = gModel.ModelRegistry.ListManager[id];
       if (sl == null) return new List<StructObj>();
-      return sl.dct();
+      return sl.objects();
     }
 
     /// <summary>
     /// Decompose current active structure model, save all elements and constraints etc into the lists provided
     /// </summary>
     public static List<List<string>> ModelDecompose(List<StructNode> nodes, List<Elements.IStructBeam> linElems, List<SAP.SAPArea> finElems, List<StructMaterial> mats, List<Props.StructPropSec> sps, List<Props.Struct2DProp> aps, List<StructLists.StructList> lists, List<SAP.SAPLoadPattern> patterns, List<SAP.SAPLoadCase> tasks, List<StructLoads.StructLoadCaseCombination> combinations) {
-      return gModel.cbf(nodes, linElems, finElems, mats, sps, aps, lists, patterns, tasks, combinations);
+      return gModel.decompose(nodes, linElems, finElems, mats, sps, aps, lists, patterns, tasks, combinations);
     }
 
     /// <summary>
@@ -127,7 +127,7 @@ namespace ZenviNia {
         sam.openAndRead(filePath);
       else
         sam.openAndRead(StructObj.STATUS.ACTIVE, filePath);
-      sam.cbf(nodes, linElems, finElems, mats, sps, aps, lists, patterns, tasks, combinations);
+      sam.decompose(nodes, linElems, finElems, mats, sps, aps, lists, patterns, tasks, combinations);
     }
 
     /// <summary>
@@ -136,7 +136,7 @@ namespace ZenviNia {
     public static void extractModelCOM(List<StructNode> nodes, List<Elements.IStructBeam> linElems, List<SAP.SAPArea> finElems, List<StructMaterial> mats, List<Props.StructPropSec> sps, List<Props.Struct2DProp> aps, List<StructLists.StructList> lists, List<SAP.SAPLoadPattern> patterns, List<SAP.SAPLoadCase> tasks, List<StructLoads.StructLoadCaseCombination> combinations) {
       StructureAnalysisModel sam = new StructureAnalysisModel();
       sam.readSAP(StructObj.STATUS.ACTIVE);
-      sam.cbf(nodes, linElems, finElems, mats, sps, aps, lists, patterns, tasks, combinations);
+      sam.decompose(nodes, linElems, finElems, mats, sps, aps, lists, patterns, tasks, combinations);
     }
 
     /// <summary>
@@ -150,14 +150,14 @@ namespace ZenviNia {
     /// Convert Structure Model to an Ifc model with default options
     /// </summary>
     public static Ifc.DatabaseIfc ExportToIFC(Ifc.ModelView modelView) {
-      return gModel.cbx(modelView, new StructureAnalysisModel.ConvertToIfcOptions());
+      return gModel.toIfc(modelView, new StructureAnalysisModel.ConvertToIfcOptions());
     }
 
     /// <summary>
     /// Convert Structure Model to an Ifc model, write to path with options provided
     /// </summary>
     public static bool ExportToIFC(Ifc.ModelView modelView, string path, StructureAnalysisModel.ConvertToIfcOptions options) {
-      Ifc.DatabaseIfc db = gModel.cbx(modelView, options);
+      Ifc.DatabaseIfc db = gModel.toIfc(modelView, options);
       // An empty path opens a save prompt; cancelling it returns false without writing, though the
       // IFC conversion has already run.
       if (string.IsNullOrEmpty(path)) {
@@ -171,7 +171,7 @@ namespace ZenviNia {
     /// Convert Structure Model to a DSTV model, write to path provided
     /// </summary>
     public static bool ExportToDSTV(string path) {
-      DSTV.DatabaseDSTV db = gModel.cby();
+      DSTV.DatabaseDSTV db = gModel.toDSTV();
       if (string.IsNullOrEmpty(path)) {
         System.Windows.Forms.SaveFileDialog sfDialog = new System.Windows.Forms.SaveFileDialog();
         sfDialog.Filter = ahh.raj(29892);

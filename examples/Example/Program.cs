@@ -75,7 +75,7 @@ class Program
 
         // Solve and query the displacement of the nodes.
         var options = new StructureAnalysisModel.SolveOptions();
-        options.ccy.AddRange(cases);
+        options.Cases.AddRange(cases);
         var ids = nodes.ConvertAll(n => n.ID);
         var extracts = new List<ResultsExtract> { ggGHUtil.createResultNodeDisp(ids, cases[0].ID, false) };
         var results = new List<List<object>> { new List<object>() };

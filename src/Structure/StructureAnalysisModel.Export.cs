@@ -16,7 +16,7 @@ namespace ZenviNia.Structure
         public class ProjectInfo { public string Title = "", SubTitle = ""; }
         public ProjectInfo Project = new ProjectInfo();
 
-        public List<List<string>> cbf(List<StructNode> nodes, List<IStructBeam> linElems, List<SAPArea> finElems, List<StructMaterial> mats, List<StructPropSec> sps, List<Struct2DProp> aps, List<StructList> lists, List<SAPLoadPattern> patterns, List<SAPLoadCase> tasks, List<StructLoadCaseCombination> combinations)
+        public List<List<string>> decompose(List<StructNode> nodes, List<IStructBeam> linElems, List<SAPArea> finElems, List<StructMaterial> mats, List<StructPropSec> sps, List<Struct2DProp> aps, List<StructList> lists, List<SAPLoadPattern> patterns, List<SAPLoadCase> tasks, List<StructLoadCaseCombination> combinations)
         {
             return new List<List<string>> { fill(nodes, ModelRegistry.NodeManager), fill(linElems, ModelRegistry.FrameManager), fill(finElems, ModelRegistry.PlateManager), fill(mats, ModelRegistry.MaterialManager), fill(sps, ModelRegistry.SectionManager),
                 fill(aps, ModelRegistry.Prop2DManager), fill(lists, ModelRegistry.ListManager), fill(patterns, ModelRegistry.LoadPatternManager), fill(tasks, ModelRegistry.LoadCaseManager), fill(combinations, ModelRegistry.LoadCaseCombinationManager) };
@@ -33,7 +33,7 @@ namespace ZenviNia.Structure
             return names;
         }
 
-        public DatabaseIfc cbx(ModelView view, ConvertToIfcOptions options)
+        public DatabaseIfc toIfc(ModelView view, ConvertToIfcOptions options)
         {
             DatabaseIfc db = new DatabaseIfc(view);
             IfcProject proj = new IfcProject(db, string.IsNullOrEmpty(Project.Title) ? "Project" : Project.Title) { LongName = Project.SubTitle };
@@ -72,7 +72,7 @@ namespace ZenviNia.Structure
             return db;
         }
 
-        public DSTV.DatabaseDSTV cby()
+        public DSTV.DatabaseDSTV toDSTV()
         {
             DSTV.DatabaseDSTV db = new DSTV.DatabaseDSTV();
             foreach (SAPFrame f in ModelRegistry.FrameManager)

@@ -9,7 +9,7 @@ using ZenviNia.Structure.SAP;
 namespace ZenviNia.Structure {
   public partial class StructureAnalysisModel {
     public class SolveOptions {
-      public List<SAPLoadCase> ccy = new List<SAPLoadCase>();
+      public List<SAPLoadCase> Cases = new List<SAPLoadCase>();
     }
 
     string lastRun = "";
@@ -23,11 +23,11 @@ namespace ZenviNia.Structure {
       return s;
     }
 
-    // Runs the cases of options.ccy (every case when none is given), saving to path first when asked.
+    // Runs the cases of options.Cases (every case when none is given), saving to path first when asked.
     internal void runAnalysis(string path, bool save, SolveOptions options, ref string log) {
       cSapModel s = Sap(ref log);
       if (s == null) return;
-      List<SAPLoadCase> cases = options?.ccy.Where(c => c != null).ToList() ?? new List<SAPLoadCase>();
+      List<SAPLoadCase> cases = options?.Cases.Where(c => c != null).ToList() ?? new List<SAPLoadCase>();
       s.Analyze.SetRunCaseFlag("", cases.Count == 0, true);
       foreach (SAPLoadCase c in cases)
         if (s.Analyze.SetRunCaseFlag(SapNm(c), true) != 0) log += "Case " + SapNm(c) + " is not in the SAP2000 model\n";

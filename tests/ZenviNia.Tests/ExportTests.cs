@@ -108,7 +108,7 @@ namespace ZenviNia.Tests
             ggGHUtil.gModel.Units = StructureAnalysisModel.UNITS.N_mm_C;
             r.SectionManager[1].dqm = StructBaseProperties.Parse("P:BOX 200 100 8");
             var back = new StructureAnalysisModel();
-            ggGHUtil.gModel.cbx(ModelView.Ifc4DesignTransfer, null).Project.extractStructureAnalysis(back, null);
+            ggGHUtil.gModel.toIfc(ModelView.Ifc4DesignTransfer, null).Project.extractStructureAnalysis(back, null);
             StructBaseProperties p = back.ModelRegistry.SectionManager.getByName("IPE200").dqm;
             Assert.Equal(StructBaseProperties.Shape.BOX, p.Type);
             Assert.Equal(new[] { 0.2, 0.1, 0.008 }, p.Dims.Select(d => System.Math.Round(d, 9)));
@@ -119,7 +119,7 @@ namespace ZenviNia.Tests
         {
             StructRegistry src = Model(6605);
             Node(src, 3.0005, 2, -1); // a lone node within MergeTolerance of a corner
-            var db = ggGHUtil.gModel.cbx(ModelView.Ifc4DesignTransfer, new StructureAnalysisModel.ConvertToIfcOptions());
+            var db = ggGHUtil.gModel.toIfc(ModelView.Ifc4DesignTransfer, new StructureAnalysisModel.ConvertToIfcOptions());
             Assert.NotNull(db.Project.RootElement().FindStructAnalysisModel(true));
             var back = new StructureAnalysisModel();
             db.Project.extractStructureAnalysis(back, new IfcStructuralAnalysisModel.ConvertFromIfcOptions());

@@ -25,12 +25,12 @@ namespace ZenviNia.Tests
         {
             StructRegistry q = Reg(7002);
             var ids = new StructList(1, "A", StructListType.NODE, new List<int> { 1, 2, 5, 6, 7 });
-            ids.ddm();
+            ids.updateDef();
             q.ListManager.Add(new StructList(1, "Base list", StructListType.NODE, "1 2 5 to 7"));
             q.ListManager.Add(new StructList(2, "B", StructListType.NODE, "\"Base list\" 9, 3 12 to 10"));
-            Assert.Equal(new[] { 1, 2, 5, 6, 7 }, q.ListManager[1].dcu(q.ListManager));
-            Assert.Equal(new[] { 1, 2, 5, 6, 7, 9, 3, 10, 11, 12 }, q.ListManager[2].dcu(q.ListManager));
-            Assert.Equal(q.ListManager[1].dcu(q.ListManager), new StructList(3, "", StructListType.NODE, ids.Def).dcu(q.ListManager));
+            Assert.Equal(new[] { 1, 2, 5, 6, 7 }, q.ListManager[1].expandIDs(q.ListManager));
+            Assert.Equal(new[] { 1, 2, 5, 6, 7, 9, 3, 10, 11, 12 }, q.ListManager[2].expandIDs(q.ListManager));
+            Assert.Equal(q.ListManager[1].expandIDs(q.ListManager), new StructList(3, "", StructListType.NODE, ids.Def).expandIDs(q.ListManager));
         }
 
         [Fact]
@@ -39,8 +39,8 @@ namespace ZenviNia.Tests
             StructRegistry q = Reg(7003);
             q.ListManager.Add(new StructList(1, "C", StructListType.NODE, "C 4 D"));
             q.ListManager.Add(new StructList(2, "D", StructListType.NODE, "8 C"));
-            Assert.Equal(new[] { 4, 8 }, q.ListManager[1].dcu(q.ListManager));
-            Assert.Equal(new[] { 8, 4 }, q.ListManager[2].dcu(q.ListManager));
+            Assert.Equal(new[] { 4, 8 }, q.ListManager[1].expandIDs(q.ListManager));
+            Assert.Equal(new[] { 8, 4 }, q.ListManager[2].expandIDs(q.ListManager));
         }
 
         [Fact]
@@ -57,7 +57,7 @@ namespace ZenviNia.Tests
             Assert.Equal(new StructObj[] { n2 }, ggGHUtil.GetListElements(2));
             Assert.Equal(new StructObj[] { n2 }, ggGHUtil.GetListElements(3));
             ggGHUtil.bakeList(1);
-            Assert.Equal("1 to 3", q.ListManager[1].dcf);
+            Assert.Equal("1 to 3", q.ListManager[1].Def);
         }
 
         [Fact]

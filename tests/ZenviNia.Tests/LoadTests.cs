@@ -23,7 +23,7 @@ namespace ZenviNia.Tests
         static StructList Ids(params int[] ids)
         {
             StructList l = new StructList(0, "L", StructListType.ELEMENT, ids.ToList());
-            l.ddm();
+            l.updateDef();
             return l;
         }
 

@@ -51,7 +51,7 @@ namespace ZenviNia.Tests
             var want = new[] { "1 DL U1 U2 U3 R1 R2 R3,2 DL U1 U2 U3 R1 R2 R3", "1 ULS P M3" };
             Ex ex = new() { ggGHUtil.createResultNodeDisp(I(1, 2), 1, false), ggGHUtil.createResultForce1d(I(1), 1, true, false, false, false, false, true, Results1DOption.Stations, true) };
             Res res = new(), again = new();
-            Assert.True(ggGHUtil.solve(new Bake { DocumentPath = Temp("solve.sdb") }, true, new Opts { ccy = { q.LoadCaseManager[1] } }, ex, res, ref log));
+            Assert.True(ggGHUtil.solve(new Bake { DocumentPath = Temp("solve.sdb") }, true, new Opts { Cases = { q.LoadCaseManager[1] } }, ex, res, ref log));
             Assert.Equal(want, res.Select(Rows));
             ggGHUtil.query(ex, again, ref log);
             Assert.Equal(want, again.Select(Rows));
@@ -75,7 +75,7 @@ namespace ZenviNia.Tests
             Res res = new(), resD = new();
             Assert.True(ggGHUtil.Design(Temp("design.sdb"), true, true, opts, new Ex { ggGHUtil.createResultNodeDisp(I(2), 1, false) }, res,
                 new Ex { ggGHUtil.createResultSteelUtilisationSummary(I(1)) }, resD, new SAPDesignCode("AISC 360-16"), inputs, ref log));
-            Assert.Equal(new[] { "DL" }, opts.ccy.Select(c => c.Name));
+            Assert.Equal(new[] { "DL" }, opts.Cases.Select(c => c.Name));
             Assert.Equal("2 DL U1 U2 U3 R1 R2 R3", Rows(res[0]));
             Assert.Equal("1  Ratio", Rows(resD[0]));
 

@@ -18,18 +18,17 @@ namespace ZenviNia.Structure.StructLists
     public class StructList : StructObj, IStructList
     {
         public StructListType Type;
-        public string dcf = "";
-        public string Def => dcf;
-        public SAPListOptions dcj;
+        public string Def { get; set; } = "";
+        public SAPListOptions Options;
         readonly List<int> ids;
 
         public StructList(int id, string name, StructListType type, List<int> ids) : base(id, name) { Type = type; this.ids = ids; }
-        public StructList(int id, string name, StructListType type, string def) : base(id, name) { Type = type; dcf = def ?? ""; }
+        public StructList(int id, string name, StructListType type, string def) : base(id, name) { Type = type; Def = def ?? ""; }
         public StructList(int id, string name, StructListType type, string def, StructureAnalysisModel model) : this(id, name, type, def) { Model = model; }
 
-        public void ddm() { dcf = ids == null ? "" : string.Join(" ", ids); }
+        public void updateDef() { Def = ids == null ? "" : string.Join(" ", ids); }
 
-        public List<int> dcu(StructMgr<StructList> lists)
+        public List<int> expandIDs(StructMgr<StructList> lists)
         {
             List<int> r = new List<int>();
             expand(lists, r, new HashSet<StructList>());
@@ -40,7 +39,7 @@ namespace ZenviNia.Structure.StructLists
         {
             if (!seen.Add(this)) return;
             if (this is SAPGroup g) r.AddRange(g.faa.Select(o => o.cGUID));
-            List<string> t = Regex.Matches(dcf, "\"[^\"]*\"|[^\\s,]+").Cast<Match>().Select(m => m.Value.Trim('"')).ToList();
+            List<string> t = Regex.Matches(Def, "\"[^\"]*\"|[^\\s,]+").Cast<Match>().Select(m => m.Value.Trim('"')).ToList();
             for (int i = 0; i < t.Count; i++)
             {
                 if (int.TryParse(t[i], out int a))
@@ -56,14 +55,14 @@ namespace ZenviNia.Structure.StructLists
             }
         }
 
-        public List<StructObj> dct()
+        public List<StructObj> objects()
         {
             if (this is SAPGroup g) return g.getObjects();
             List<StructObj> r = new List<StructObj>();
             StructureAnalysisModel m = Model ?? ggGHUtil.gModel;
             if (m == null) return r;
             StructRegistry q = m.ModelRegistry;
-            List<int> ids = dcu(q.ListManager);
+            List<int> ids = expandIDs(q.ListManager);
             void add<T>(StructMgr<T> mgr) where T : StructObj
             {
                 foreach (int i in ids)
