@@ -49,7 +49,7 @@ namespace ZenviNia {
       if (nodeIDOne <= 0) {
         if (nPt1 != Point3d.Unset) {
           Point3d np = scale * nPt1;
-          nOne = allocateNode(nPt1, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
+          nOne = allocateNode(nPt1, null, Plane.Unset, loNode, 0, mAttributes.mNodeTolerance * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
           onRef = nOne.cGUID;
           Point3d np2 = nOne.Point;
           if (np2.DistanceTo(np) > 0.001)
@@ -63,7 +63,7 @@ namespace ZenviNia {
       if (nodeIDTwo <= 0) {
         if (nPt2 != Point3d.Unset) {
           Point3d np = scale * nPt2;
-          nTwo = allocateNode(nPt2, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
+          nTwo = allocateNode(nPt2, null, Plane.Unset, loNode, 0, mAttributes.mNodeTolerance * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
           otRef = nTwo.cGUID;
           Point3d np2 = nTwo.Point;
           if (np2.DistanceTo(np) > tol * GGRhino.GGRhino.mScaleFromCAD)
@@ -85,7 +85,7 @@ namespace ZenviNia {
         if (nTwo != null)
           nTwo.UseCount -= 1;
         Point3d ptOne = cl.PointAtStart;
-        nOne = allocateNode(ptOne, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
+        nOne = allocateNode(ptOne, null, Plane.Unset, loNode, 0, mAttributes.mNodeTolerance * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
         onRef = nOne.cGUID;
         Point3d np2 = nOne.Point;
         // Curve ends are in CAD units. They are scaled to model units before being compared with
@@ -94,7 +94,7 @@ namespace ZenviNia {
         if (np2.DistanceTo(ptOne) > tol * GGRhino.GGRhino.mScaleFromCAD)
           pOne = ptOne - np2;
         Point3d ptTwo = cl.PointAtEnd;
-        nTwo = allocateNode(ptTwo, null, Plane.Unset, loNode, 0, mAttributes.dhm * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
+        nTwo = allocateNode(ptTwo, null, Plane.Unset, loNode, 0, mAttributes.mNodeTolerance * GGRhino.GGRhino.mScaleToCAD, true) as SAPNode;
         otRef = nTwo.cGUID;
         np2 = nTwo.Point;
         ptTwo *= GGRhino.GGRhino.mScaleFromCAD;
@@ -103,8 +103,8 @@ namespace ZenviNia {
         // A non-linear curve is stored as an arc through its start, the point at half its length
         // and its end. Any other curvature is not kept.
         if (!cl.IsLinear(gModel.Tolerance)) {
-          elem.esc = cl.PointAtNormalizedLength(0.5) * GGRhino.GGRhino.mScaleFromCAD;
-          elem.mAxisCurve = new ArcCurve(new Arc(cl.PointAtStart * GGRhino.GGRhino.mScaleFromCAD, elem.esc, cl.PointAtEnd * GGRhino.GGRhino.mScaleFromCAD));
+          elem.MidPoint = cl.PointAtNormalizedLength(0.5) * GGRhino.GGRhino.mScaleFromCAD;
+          elem.mAxisCurve = new ArcCurve(new Arc(cl.PointAtStart * GGRhino.GGRhino.mScaleFromCAD, elem.MidPoint, cl.PointAtEnd * GGRhino.GGRhino.mScaleFromCAD));
         }
       }
       // Start and end on the same node cannot form a beam. UseCount is lowered on both nodes before
@@ -162,15 +162,15 @@ namespace ZenviNia {
         elem.orientToPoint(orientation* scale, angle);
       else
         elem.Angle = angle;
-      elem.esd = mAttributes.mCardinal;
+      elem.CardinalPoint = mAttributes.mCardinal;
       SAPSect sf = gModel.ModelRegistry.SectionManager[loPropID];
       // A centroid cardinal point is replaced by the one derived from the section's integration
       // points whenever those are not centroid.
       if (sf != null && mAttributes.mCardinal == SAPSect.Cardinal.CENTROID && sf.IP != ggPropSec.IntegrationPoints.CENTROID)
-        elem.esd = SAPSect.fch(sf.IP);
-      elem.esf = mAttributes.CompressionLimit;
-      elem.esg = mAttributes.TensionLimit;
-      elem.ese = mAttributes.mHingeAssignments;
+        elem.CardinalPoint = SAPSect.cardinalOf(sf.IP);
+      elem.CompressionLimit = mAttributes.CompressionLimit;
+      elem.TensionLimit = mAttributes.TensionLimit;
+      elem.HingeAssignments = mAttributes.mHingeAssignments;
       elem.setAtts(mAttributes);
       return elem;
     }
@@ -224,8 +224,8 @@ namespace ZenviNia {
         nElem.Guid = Guid.Empty;
         Transform t = GGRhino.GGRhino.mXformFromCAD * xform * GGRhino.GGRhino.mXformToCAD;
         nElem.mAxisCurve?.Transform(t);
-        if (nElem.esc.IsValid)
-          nElem.esc.Transform(t);
+        if (nElem.MidPoint.IsValid)
+          nElem.MidPoint.Transform(t);
         if (group > 0)
           nElem.GroupID = group;
         SAPNode n = gModel.ModelRegistry.NodeManager[nElem.NodeIDs[0]];

@@ -175,7 +175,7 @@ namespace ZenviNia
                 sectioncut.cGUID = gModel.ModelRegistry.SectionCutManager.generateNewGuid(1);
             // An invalid direction vector leaves the section cut at its default orientation.
             if(direction.IsValid)
-            sectioncut.fan(direction, 0);
+            sectioncut.setDirection(direction, 0);
             gModel.ModelRegistry.SectionCutManager.Add(sectioncut);
             return sectioncut;
 
@@ -530,14 +530,14 @@ namespace ZenviNia
                 if (String.Compare(sap.Name, name, true) == 0)
                     throw new Exception("SAPSection property number:  " + i.ToString() + " - equals name:  " + name);
             }
-            // The section number is requested starting from prms.dsd.
-            int num = gModel.ModelRegistry.SectionManager.generateNewGuid(prms.dsd);
+            // The section number is requested starting from prms.LowID.
+            int num = gModel.ModelRegistry.SectionManager.generateNewGuid(prms.LowID);
             SAPSectDesignerProp sapsd = null;
             // Without shapes no section is made and null is returned.
             if (shapes.Count > 0)
             {
                 sapsd = new SAPSectDesignerProp(num, name, material, (SAPSectDesignerProp.DesignType)designtype, prms, shapes);
-                sapsd.drc.dvl =false ;
+                sapsd.Params.dvl =false ;
                 gModel.ModelRegistry.SectionManager.Add(sapsd);
             }
             return sapsd;
@@ -556,18 +556,18 @@ namespace ZenviNia
             }
             SAPSect sap = new SAPSect(gModel.ModelRegistry.SectionManager.generateNewGuid(1), name, material);
             sap.Status = StructObj.STATUS.EXTERNAL;
-            // When drw accepts the profile, only the file name is stored. Otherwise the raw
+            // When setProfile accepts the profile, only the file name is stored. Otherwise the raw
             // profile is stored, unless it is null, in which case nothing is added.
-            if (sap.drw(profile, name, 1))
+            if (sap.setProfile(profile, name, 1))
             {
-                sap.fcf = filename;
+                sap.SectionFile = filename;
                 gModel.ModelRegistry.SectionManager.Add(sap);
                 return sap;
             }
             StructBaseProperties chkProfile = profile;
             if (chkProfile == null)
                 return null;
-            sap.dqm = chkProfile;
+            sap.Profile = chkProfile;
             gModel.ModelRegistry.SectionManager.Add(sap);
             return sap;
             
@@ -603,10 +603,10 @@ namespace ZenviNia
             
             SAPSect sap = new SAPSect(gModel.ModelRegistry.SectionManager.generateNewGuid(1), name, material);
             sap.Name = name;
-            sap.dqm = chkProfile;
-            sap.dqt = false;
-            sap.dqu = name;
-            sap.fcf = filename;
+            sap.Profile = chkProfile;
+            sap.ByDimensions = false;
+            sap.FileSectionName = name;
+            sap.SectionFile = filename;
             gModel.ModelRegistry.SectionManager.Add(sap);
             return sap;
         }

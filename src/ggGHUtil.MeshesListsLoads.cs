@@ -602,10 +602,10 @@ namespace ZenviNia
             SAP.SAPLoadCase analysisCase = ac;
             int index = gModel.ModelRegistry.LoadCaseManager.generateNewGuid(Math.Max(1, ac.cGUID));
             analysisCase.cGUID = index;
-            Structure.StructLoads.StructTask task = gModel.ModelRegistry.TaskManager[ac.egy];
+            Structure.StructLoads.StructTask task = gModel.ModelRegistry.TaskManager[ac.TaskID];
             // A case whose task cannot be found is still added to the model, just not to any task.
             if (task != null)
-                task.egg.Add(ac);
+                task.Cases.Add(ac);
             gModel.ModelRegistry.LoadCaseManager.Add(ac);
             return ac.cGUID;
         }

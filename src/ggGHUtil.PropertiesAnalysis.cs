@@ -234,7 +234,7 @@ namespace ZenviNia
          // design can check it, so missing cases are added.
          foreach (StructLoads.StructLoadCaseCombination sdci in inputs.DeflectionCombinations)
          {
-            foreach (int lc in sdci.ehi)
+            foreach (int lc in sdci.mSAPLoadCases)
             {
                if (!list.Contains(lc))
                {
@@ -245,7 +245,7 @@ namespace ZenviNia
          }
          foreach (StructLoads.StructLoadCaseCombination sdci in inputs.StrengthCombinations)
          {
-            foreach (int lc in sdci.ehi)
+            foreach (int lc in sdci.mSAPLoadCases)
             {
                if (!list.Contains(lc))
                {
@@ -258,7 +258,7 @@ namespace ZenviNia
          // for unsolved cases.
          foreach (ResultsExtract s in extractResults)
          {
-            int ci = s.dzm;
+            int ci = s.CaseID;
             if (!list.Contains(ci))
             {
                list.Add(ci);

@@ -233,8 +233,8 @@ namespace ZenviNia.Ifc
                 StructMaterial mat = material == null ? null : r.MaterialManager.getByName(material);
                 if (mat == null && material != null)
                     r.MaterialManager.Add(mat = new StructMaterial(r.MaterialManager.generateNewGuid(1), material));
-                r.SectionManager.Add(sec = new SAPSect(r.SectionManager.generateNewGuid(1), name, mat) { dqm = DatabaseIfc.Profile(profile, s) });
-                sec.dqt = sec.dqm != null;
+                r.SectionManager.Add(sec = new SAPSect(r.SectionManager.generateNewGuid(1), name, mat) { Profile = DatabaseIfc.Profile(profile, s) });
+                sec.ByDimensions = sec.Profile != null;
             }
             return sec.cGUID;
         }

@@ -52,7 +52,7 @@ namespace ZenviNia.Structure
                 SAPSect sec = ModelRegistry.SectionManager[f.PropID];
                 if (sec == null)
                     continue;
-                m.Profile = db.Profile(sec.Name, sec.dqm, s);
+                m.Profile = db.Profile(sec.Name, sec.Profile, s);
                 m.Material = matName(sec);
                 db.Associate("P" + sec.cGUID, () => new IfcBase(db, "IFCMATERIALPROFILESET", sec.Name, null, new object[] {
                     new IfcBase(db, "IFCMATERIALPROFILE", sec.Name, null, db.Material(m.Material), m.Profile, null, null) }, null), m);
@@ -86,10 +86,10 @@ namespace ZenviNia.Structure
                 {
                     Piece = string.IsNullOrEmpty(f.Name) ? f.cGUID.ToString() : f.Name,
                     Profile = sec.Name,
-                    Shape = sec.dqm?.Type ?? StructBaseProperties.Shape.NONE,
+                    Shape = sec.Profile?.Type ?? StructBaseProperties.Shape.NONE,
                     Material = matName(sec),
                     Length = a.Point.DistanceTo(b.Point) * LengthToMeters * 1000,
-                    Section = DSTV.DatabaseDSTV.Section(sec.dqm, LengthToMeters * 1000)
+                    Section = DSTV.DatabaseDSTV.Section(sec.Profile, LengthToMeters * 1000)
                 });
             }
             return db;

@@ -92,7 +92,7 @@ namespace ZenviNia.Tests
         public void DstvHeaderHoldsSectionDimensions()
         {
             SAPSect s = Model(6606).SectionManager[1];
-            s.dqm = new StructBaseProperties("IPE200");
+            s.Profile = new StructBaseProperties("IPE200");
             s.Name = "Column"; // the name tells no shape
             string path = Path.GetTempFileName();
             Assert.True(ggGHUtil.ExportToDSTV(path));
@@ -106,10 +106,10 @@ namespace ZenviNia.Tests
         {
             StructRegistry r = Model(6607);
             ggGHUtil.gModel.Units = StructureAnalysisModel.UNITS.N_mm_C;
-            r.SectionManager[1].dqm = StructBaseProperties.Parse("P:BOX 200 100 8");
+            r.SectionManager[1].Profile = StructBaseProperties.Parse("P:BOX 200 100 8");
             var back = new StructureAnalysisModel();
             ggGHUtil.gModel.toIfc(ModelView.Ifc4DesignTransfer, null).Project.extractStructureAnalysis(back, null);
-            StructBaseProperties p = back.ModelRegistry.SectionManager.getByName("IPE200").dqm;
+            StructBaseProperties p = back.ModelRegistry.SectionManager.getByName("IPE200").Profile;
             Assert.Equal(StructBaseProperties.Shape.BOX, p.Type);
             Assert.Equal(new[] { 0.2, 0.1, 0.008 }, p.Dims.Select(d => System.Math.Round(d, 9)));
         }

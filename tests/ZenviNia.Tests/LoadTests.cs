@@ -46,7 +46,7 @@ namespace ZenviNia.Tests
             StructLoadCaseCombination b = ggGHUtil.allocateCaseCombination(0, "B", StructLoadCaseCombination.Type.SRSS, cases, new List<double> { 1, 1 }, new List<StructLoadCaseCombination> { a }, new List<double> { 2 }, "");
             Assert.Equal(1, a.cGUID);
             Assert.Equal(2, b.cGUID);
-            Assert.Equal(new[] { 1, 2 }, b.ehi);
+            Assert.Equal(new[] { 1, 2 }, b.mSAPLoadCases);
             Assert.Equal(new[] { 1 }, b.mSAPLoadCasesCombinations);
             ggGHUtil.releaseCaseCombination(1);
             Assert.Null(r.LoadCaseCombinationManager[1]);

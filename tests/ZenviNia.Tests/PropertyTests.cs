@@ -71,7 +71,7 @@ namespace ZenviNia.Tests
             StructRegistry r = Fresh(604);
             StructMaterial m = new StructMaterial(1, "S275");
             var shapes = new List<SAPSectDesignerShape> { new SAPSectDesignerShape(new StructBaseProperties("IPE200"), m, 0, 0) };
-            var prms = new StructPropSec.Parameters { dsd = 1 };
+            var prms = new StructPropSec.Parameters { LowID = 1 };
             SAPSectDesignerProp sd = ggGHUtil.allocateSDSection(shapes, "Built", m, 1, prms);
             Assert.Equal(1, sd.cGUID);
             Assert.Same(sd, r.SectionManager[1]);
@@ -82,11 +82,11 @@ namespace ZenviNia.Tests
             SAPSect cat = ggGHUtil.allocateSDShape(new StructBaseProperties("hea100"), "", m, "EURO.PRO");
             Assert.Equal(2, cat.cGUID);
             Assert.Equal("HEA100", cat.Name);
-            Assert.True(cat.dqt);
-            Assert.Equal("EURO.PRO", cat.fcf);
+            Assert.True(cat.ByDimensions);
+            Assert.Equal("EURO.PRO", cat.SectionFile);
             SAPSect byName = ggGHUtil.allocateSDShape("", "P:RECT 300 200", m, "");
             Assert.Equal("RECT 300x200", byName.Name);
-            Assert.Equal(StructBaseProperties.Shape.RECT, byName.dqm.Type);
+            Assert.Equal(StructBaseProperties.Shape.RECT, byName.Profile.Type);
             Assert.Throws<Exception>(() => ggGHUtil.allocateSDShape("", "", m, ""));
         }
 
@@ -101,7 +101,7 @@ namespace ZenviNia.Tests
         public void CatalogueProfilesComeInModelUnits()
         {
             Fresh(606);
-            Assert.Equal(0.3, ggGHUtil.allocateSDShape("C:IPE300", "IPE300", null, "").dqm.Dims[0], 12);
+            Assert.Equal(0.3, ggGHUtil.allocateSDShape("C:IPE300", "IPE300", null, "").Profile.Dims[0], 12);
             Assert.Equal(0.30988, new StructBaseProperties("W12X26").Dims[0], 12);
             ggGHUtil.gModel.Units = StructureAnalysisModel.UNITS.kN_mm_C;
             Assert.Equal(new[] { 309.88, 164.846 }, StructBaseProperties.Parse("C:W12X26").Dims.Take(2).Select(d => Math.Round(d, 9)));

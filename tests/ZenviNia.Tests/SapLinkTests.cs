@@ -54,7 +54,7 @@ namespace ZenviNia.Tests
             SAPNode a = q.establishNode(new Point3d(0, 0, 0), ref lo, 0.001, out _), b = q.establishNode(new Point3d(4, 0, 3), ref lo, 0.001, out _), c = q.establishNode(new Point3d(0, 3, 0), ref lo, 0.001, out _);
             a.Restraints = new[] { true, true, true, false, false, false };
             ggGHUtil.allocateMaterial(new StructMaterial(0, "S355"));
-            q.SectionManager.Add(new SAPSect(1, "I200", q.MaterialManager[1]) { dqm = StructBaseProperties.Parse("P:I 0.2 0.1 0.0085 0.0056"), dqt = true });
+            q.SectionManager.Add(new SAPSect(1, "I200", q.MaterialManager[1]) { Profile = StructBaseProperties.Parse("P:I 0.2 0.1 0.0085 0.0056"), ByDimensions = true });
             ggGHUtil.allocate2dProp(new SAPShell(0, "Slab"));
             q.addFrame(new SAPFrame(1, 1, a.cGUID, b.cGUID));
             q.addArea(new SAPArea(1, 1, new[] { a.cGUID, b.cGUID, c.cGUID }));
@@ -75,7 +75,7 @@ namespace ZenviNia.Tests
             Assert.Equal(new[] { 1, 2 }, f.NodeIDs);
             Assert.Equal(new[] { 1, 2, 3 }, Assert.Single(areas).NodeIDs);
             StructPropSec s = Assert.Single(secs);
-            Assert.Equal(new object[] { "I200", f.PropID, "S355", StructBaseProperties.Shape.I, 0.0056 }, new object[] { s.Name, s.cGUID, mats.Single(x => x.cGUID == s.MATERIALID).Name, s.dqm.Type, s.dqm.Dims[3] });
+            Assert.Equal(new object[] { "I200", f.PropID, "S355", StructBaseProperties.Shape.I, 0.0056 }, new object[] { s.Name, s.cGUID, mats.Single(x => x.cGUID == s.MATERIALID).Name, s.Profile.Type, s.Profile.Dims[3] });
             Assert.Equal(Assert.Single(shells).cGUID, areas[0].PropID);
             Assert.Equal(1.0, Assert.Single(pats).SelfWeight);
             SAPLoadCase lc = Assert.IsType<SAPLoadCaseStatic>(Assert.Single(cases));
@@ -105,7 +105,7 @@ namespace ZenviNia.Tests
             ggGHUtil.extractModelCOM(nodes, beams, areas, mats, secs, shells, lists, pats, cases, combos);
             Assert.Equal(new[] { "A", "B" }, nodes.Select(n => n.Name));
             Assert.Equal(2.0, nodes[1].Point.X, 9);
-            Assert.Equal(0.3, secs[0].dqm.Dims[0], 9);
+            Assert.Equal(0.3, secs[0].Profile.Dims[0], 9);
             Assert.Equal(new[] { nodes[0].cGUID, nodes[1].cGUID }, ((SAPFrame)Assert.Single(beams)).NodeIDs);
             Assert.Equal("Live", Assert.Single(pats).Name);
             Assert.Equal("Live", Assert.Single(cases).Patterns[0].Name);

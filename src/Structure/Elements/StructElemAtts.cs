@@ -12,7 +12,7 @@ namespace ZenviNia.Structure.Elements
         {
             public int mLowID = 1;
             public Guid mGlobalID;
-            public double dhm;
+            public double mNodeTolerance;
             public SAPSect.Cardinal mCardinal = SAPSect.Cardinal.CENTROID;
             public double CompressionLimit, TensionLimit;
             public List<int> mHingeAssignments;

@@ -4,27 +4,27 @@ namespace ZenviNia.Structure.Props
     {
         public class Parameters
         {
-            public int dsd;
+            public int LowID;
             public bool dvl;
         }
         public int MATERIALID;
-        public StructBaseProperties dqm;   // profile
-        public bool dqt;                   // defined by the profile's dimensions (else by name dqu from a file)
-        public string dqu;
-        public Parameters drc = new Parameters();
+        public StructBaseProperties Profile;
+        public bool ByDimensions;   // defined by the profile's dimensions (else by name FileSectionName from a file)
+        public string FileSectionName;
+        public Parameters Params = new Parameters();
 
         public StructPropSec(int id, string name, StructMaterial material) : base(id, name) { MATERIALID = material?.cGUID ?? 0; }
         public StructPropSec(StructPropSec p) : base(p)
         {
             if (p == null) return;
-            MATERIALID = p.MATERIALID; dqm = p.dqm; dqt = p.dqt; dqu = p.dqu; drc = p.drc;
+            MATERIALID = p.MATERIALID; Profile = p.Profile; ByDimensions = p.ByDimensions; FileSectionName = p.FileSectionName; Params = p.Params;
         }
 
         // Takes the profile as the section's shape when it has one.
-        public bool drw(StructBaseProperties profile, string name, int n)
+        public bool setProfile(StructBaseProperties profile, string name, int n)
         {
             if (profile == null || profile.Type == StructBaseProperties.Shape.NONE) return false;
-            dqm = profile; dqt = true; dqu = name;
+            Profile = profile; ByDimensions = true; FileSectionName = name;
             return true;
         }
     }

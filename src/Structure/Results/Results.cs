@@ -22,7 +22,7 @@ namespace ZenviNia.Structure.Results {
 
   // Every kind asks one SAP2000 call (api) for each object and keeps the columns (cols, named names) its flags ask for.
   public class ResultsExtract {
-    public int dzm;
+    public int CaseID;
     internal string mCase;
     internal bool mCombo;
     internal List<int> mIds;
@@ -33,11 +33,11 @@ namespace ZenviNia.Structure.Results {
     readonly int[] cols;
 
     internal ResultsExtract(List<int> ids, int rc, string cs, bool combo, StructureAnalysisModel m, object opt, int api, string nm, int[] cs2, params bool[] on) {
-      mIds = ids ?? new List<int>(); mCombo = combo; mModel = m; mOpt = opt; this.api = api; dzm = rc;
+      mIds = ids ?? new List<int>(); mCombo = combo; mModel = m; mOpt = opt; this.api = api; CaseID = rc;
       StructRegistry r = m.ModelRegistry;
       StructObj c0 = combo ? (StructObj)r.LoadCaseCombinationManager[rc] : r.LoadCaseManager[rc];
       if (cs == null) mCase = c0 == null ? null : m.SapNm(c0);
-      else { mCase = cs; dzm = cs == "" ? 0 : (combo ? (StructObj)r.LoadCaseCombinationManager.getByName(cs) : r.LoadCaseManager.getByName(cs))?.cGUID ?? 0; }
+      else { mCase = cs; CaseID = cs == "" ? 0 : (combo ? (StructObj)r.LoadCaseCombinationManager.getByName(cs) : r.LoadCaseManager.getByName(cs))?.cGUID ?? 0; }
       var n = new List<string>(); var c = new List<int>(); string[] all = nm.Split(' ');
       for (int i = 0; i < all.Length; i++)
         if (on.Length == 0 || on[i]) { n.Add(all[i]); c.Add(cs2?[i] ?? i); }
@@ -86,7 +86,7 @@ namespace ZenviNia.Structure.Results {
         cAnalysisResultsSetup u = s.Results.Setup;
         u.DeselectAllCasesAndCombosForOutput();
         if (mCase == null || (mCombo ? u.SetComboSelectedForOutput(mCase) : u.SetCaseSelectedForOutput(mCase)) != 0) {
-          log += kind + "no result case " + (mCase ?? dzm.ToString()) + "\n";
+          log += kind + "no result case " + (mCase ?? CaseID.ToString()) + "\n";
           return rows;
         }
       }

@@ -26,7 +26,7 @@ namespace ZenviNia.Structure.SAP
         public SAPSectionCut(int id, string name, string group, Brep cutSurface, Plane localAxis) : base(id, name) { Group = group; Surface = cutSurface; Axis = localAxis; }
 
         // Turns the local x axis about the local z axis towards the direction (projected onto the plane), then by angle.
-        public void fan(Vector3d direction, double angle)
+        public void setDirection(Vector3d direction, double angle)
         {
             if (!Axis.IsValid) return;
             Vector3d z = Axis.ZAxis, x = direction - (direction * z) * z;

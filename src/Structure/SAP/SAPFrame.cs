@@ -6,11 +6,11 @@ namespace ZenviNia.Structure.SAP
 {
     public class SAPFrame : StructElem, IStructBeam, IStructElement
     {
-        public Point3d esc = Point3d.Unset;
+        public Point3d MidPoint = Point3d.Unset;
         public Curve mAxisCurve;
-        public SAPSect.Cardinal esd = SAPSect.Cardinal.CENTROID;
-        public double esf, esg;
-        public List<int> ese;
+        public SAPSect.Cardinal CardinalPoint = SAPSect.Cardinal.CENTROID;
+        public double CompressionLimit, TensionLimit;
+        public List<int> HingeAssignments;
 
         public SAPFrame(int id, int prop, int n1, int n2) : base(id, prop, new int[] { n1, n2 }) { }
         public SAPFrame(IStructBeam b) : this((object)b) { }
@@ -19,18 +19,18 @@ namespace ZenviNia.Structure.SAP
         {
             if (!(o is SAPFrame f))
                 return;
-            esc = f.esc;
+            MidPoint = f.MidPoint;
             mAxisCurve = f.mAxisCurve?.DuplicateCurve();
-            esd = f.esd;
-            setAtts(f.esf, f.esg, f.ese);
+            CardinalPoint = f.CardinalPoint;
+            setAtts(f.CompressionLimit, f.TensionLimit, f.HingeAssignments);
         }
 
         public void setAtts(StructCurveElemAtts a) => setAtts(a.CompressionLimit, a.TensionLimit, a.mHingeAssignments);
         void setAtts(double c, double t, List<int> h)
         {
-            esf = c;
-            esg = t;
-            ese = h == null ? null : new List<int>(h);
+            CompressionLimit = c;
+            TensionLimit = t;
+            HingeAssignments = h == null ? null : new List<int>(h);
         }
 
         // The axis in CAD units: the stored arc, else the line between the ends (nodes plus offsets).

@@ -8,7 +8,7 @@ namespace ZenviNia.Structure.SAP {
   }
 
   public class SAPLoadCase : StructAnalysisCase {
-    public int egy;   // owning task id (TaskManager)
+    public int TaskID;   // owning task id (TaskManager)
     public List<SAPLoadPattern> Patterns;
     public List<double> Factors;
     public SAPLoadCase InitialCase;

@@ -12,15 +12,15 @@ namespace ZenviNia.Structure.SAP
             TOP_LEFT, TOP_CENTER, TOP_RIGHT, CENTROID, SHEAR_CENTER
         }
         public ggPropSec.IntegrationPoints IP;
-        public string fcf;   // section property file
+        public string SectionFile;
 
         public SAPSect(StructPropSec p) : base(p)
         {
-            if (p is SAPSect s) { IP = s.IP; fcf = s.fcf; }
+            if (p is SAPSect s) { IP = s.IP; SectionFile = s.SectionFile; }
         }
         public SAPSect(int id, string name, StructMaterial material) : base(id, name, material) { }
 
-        public static Cardinal fch(ggPropSec.IntegrationPoints ip)
+        public static Cardinal cardinalOf(ggPropSec.IntegrationPoints ip)
         {
             switch (ip)
             {
@@ -80,7 +80,7 @@ namespace ZenviNia.Structure.SAP
         public SAPSectDesignerProp(int id, string name, StructMaterial material, DesignType type, Parameters prms, List<SAPSectDesignerShape> shapes)
             : base(id, name, material)
         {
-            Design = type; drc = prms; Shapes = shapes;
+            Design = type; Params = prms; Shapes = shapes;
         }
     }
 

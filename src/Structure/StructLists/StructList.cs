@@ -38,7 +38,7 @@ namespace ZenviNia.Structure.StructLists
         void expand(StructMgr<StructList> lists, List<int> r, HashSet<StructList> seen)
         {
             if (!seen.Add(this)) return;
-            if (this is SAPGroup g) r.AddRange(g.faa.Select(o => o.cGUID));
+            if (this is SAPGroup g) r.AddRange(g.Children.Select(o => o.cGUID));
             List<string> t = Regex.Matches(Def, "\"[^\"]*\"|[^\\s,]+").Cast<Match>().Select(m => m.Value.Trim('"')).ToList();
             for (int i = 0; i < t.Count; i++)
             {

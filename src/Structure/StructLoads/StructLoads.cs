@@ -18,7 +18,7 @@ namespace ZenviNia.Structure.StructLoads {
   }
 
   public class StructTask : StructObj {
-    public List<SAPLoadCase> egg = new List<SAPLoadCase>();
+    public List<SAPLoadCase> Cases = new List<SAPLoadCase>();
     public StructTask(int id, string name) : base(id, name) { }
   }
 
@@ -31,7 +31,6 @@ namespace ZenviNia.Structure.StructLoads {
     public List<double> mFactorsCombos;
     public Type mType;
     public string mDescription;
-    public List<int> ehi => mSAPLoadCases;
     public StructLoadCaseCombination(int id, string name, Type type, List<StructAnalysisCase> cases, List<double> caseFactors, List<StructLoadCaseCombination> combos, List<double> comboFactors, string notes) : base(id, name) {
       mType = type;
       mSAPLoadCases = cases == null ? new List<int>() : cases.ConvertAll(c => c.cGUID);
