@@ -527,7 +527,7 @@ namespace ZenviNia {
       if (StructureModel.Settings.aim) {
         // A section missing from this model is copied from the model the element came from.
         if (gModel.ModelRegistry.SectionManager[elem2.PropID] == null)
-          gModel.ModelRegistry.SectionManager.Add(new SAPSect((StructPropSec)((elem as StructElem)?.Registry ?? gModel.ModelRegistry).SectionManager[elem2.PropID]));
+          gModel.ModelRegistry.SectionManager.Add(new SAPSect(((elem as StructElem)?.Registry ?? gModel.ModelRegistry).SectionManager[elem2.PropID]));
         elem2.bake(rhinoDoc);
       }
       GGRhinoUtil.Instance.ChangeState.Suppressed = b;

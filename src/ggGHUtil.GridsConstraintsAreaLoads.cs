@@ -520,8 +520,6 @@ namespace ZenviNia
             // clash throws before any section is created.
             int id = gModel.ModelRegistry.SectionManager.Last + 1;
 
-            double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
-            double scale = GGRhino.GGRhino.mScaleFromCAD;
             for (int i = 1; i < id; i++)
             {
                 SAPSect sap = gModel.ModelRegistry.SectionManager[i];
@@ -593,8 +591,6 @@ namespace ZenviNia
                 StructBaseProperties bp = StructBaseProperties.Parse(name);
                 if (bp != null) name = bp.Title;
             }
-            double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
-            double scale = GGRhino.GGRhino.mScaleFromCAD;
         
 
             // A null profile is still accepted when a file name is given.

@@ -358,7 +358,7 @@ namespace ZenviNia
         {
             SAP.SAPArea sa = gModel.ModelRegistry.PlateManager[elem.ID];
             if (sa != null)
-                return new SAP.SAPArea((Structure.Elements.IStructFiniteElement)sa);
+                return new SAP.SAPArea(sa);
             return new SAP.SAPArea(elem);
         }
 
@@ -373,7 +373,7 @@ namespace ZenviNia
             {
                 // The node IDs are copied before removal, because the element's own list might not
                 // be available afterwards.
-                List<int> li = ((IEnumerable<int>)fe.NodeIDs).ToList<int>();
+                List<int> li = fe.NodeIDs.ToList<int>();
                 // Judging from the call order, the element is first removed with false, each
                 // corner node is released, and then the element is removed again with true.
                 gModel.ModelRegistry.removeArea(fe, false);
@@ -547,9 +547,6 @@ namespace ZenviNia
                 fc = maxFaceEdgeCount;
             TributaryAnalyser analyser = new TributaryAnalyser(elements, gModel, false, true, true, fc);
             analyser.dan = false;
-            Vector3d gravity = Vector3d.Unset;
-            if (optLoadDir.IsValid)
-                gravity = new Vector3d(optLoadDir.X, optLoadDir.Y, optLoadDir.Z);
             List<Structure.StructLoads.StructLoadNode> nodeLoads = analyser.distributeLoads(loadings, cases, StructureReference, loadReference, optLoadDir, projectedAreas, SIscale, tribAreaPerims, areas);
             List<Structure.StructLoads.StructLoad> loads = new List<Structure.StructLoads.StructLoad>(nodeLoads.Count);
             // Load IDs continue on from the highest current ID. For example, if Last is 40, the

@@ -621,7 +621,7 @@ namespace ZenviNia
             {
                if (nPt1 != Point3d.Unset)
                {
-                  sn1 = (StructNode)allocateNode(nPt1, null, Plane.Unset, loidNode, 0, coincNodeTol, true);
+                  sn1 = allocateNode(nPt1, null, Plane.Unset, loidNode, 0, coincNodeTol, true);
                   nodeIDOne = sn1.cGUID;
                }
             }
@@ -635,7 +635,7 @@ namespace ZenviNia
             {
                if (nPt2 != Point3d.Unset)
                {
-                  sn2 = (StructNode)allocateNode(nPt2, null, Plane.Unset, loidNode, 0, coincNodeTol, true);
+                  sn2 = allocateNode(nPt2, null, Plane.Unset, loidNode, 0, coincNodeTol, true);
                   nodeIDTwo = sn2.cGUID;
                }
             }

@@ -79,7 +79,7 @@ namespace ZenviNia.Structure
                             // The API numbers DOFs from 1 and the enum numbers them from 0, so 1
                             // is subtracted. The monitor node is looked up by name among the nodes
                             // already read.
-                            SAPFullLoadApplicationControl fullLoad = new SAPFullLoadApplicationControl((IStructNode)ModelRegistry.NodeManager.getByName(monitorNode), (SAPFullLoadApplicationControl.DOF)(dof - 1));
+                            SAPFullLoadApplicationControl fullLoad = new SAPFullLoadApplicationControl(ModelRegistry.NodeManager.getByName(monitorNode), (SAPFullLoadApplicationControl.DOF)(dof - 1));
                             int maxTotalSteps = 0;
                             int maxNullSteps = 0;
                             int maxIterations = 0;
@@ -608,7 +608,7 @@ namespace ZenviNia.Structure
                     // load.
                     if (distOneRel < 1E-9 && Math.Abs(distTwoRel - 1) < 1E-9 && Math.Abs(f11 - f22) < 1E-5)
                     {
-                        beamLoad = new StructLoadBeamUDL(mSAPFrame.cGUID, (StructLoadCase)lp, ar, projected, direction, autoSizeMemberSizing * f11 * FSign);
+                        beamLoad = new StructLoadBeamUDL(mSAPFrame.cGUID, lp, ar, projected, direction, autoSizeMemberSizing * f11 * FSign);
                     }
                     else
                     {

@@ -35,7 +35,7 @@ namespace ZenviNia.Structure.Results {
     internal ResultsExtract(List<int> ids, int rc, string cs, bool combo, StructureAnalysisModel m, object opt, int api, string nm, int[] cs2, params bool[] on) {
       mIds = ids ?? new List<int>(); mCombo = combo; mModel = m; mOpt = opt; this.api = api; CaseID = rc;
       StructRegistry r = m.ModelRegistry;
-      StructObj c0 = combo ? (StructObj)r.LoadCaseCombinationManager[rc] : r.LoadCaseManager[rc];
+      StructObj c0 = combo ? r.LoadCaseCombinationManager[rc] : r.LoadCaseManager[rc];
       if (cs == null) mCase = c0 == null ? null : m.SapNm(c0);
       else { mCase = cs; CaseID = cs == "" ? 0 : (combo ? (StructObj)r.LoadCaseCombinationManager.getByName(cs) : r.LoadCaseManager.getByName(cs))?.cGUID ?? 0; }
       var n = new List<string>(); var c = new List<int>(); string[] all = nm.Split(' ');
@@ -46,7 +46,7 @@ namespace ZenviNia.Structure.Results {
 
     StructObj Obj(int id) {
       StructRegistry r = mModel.ModelRegistry;
-      return api < 4 ? r.NodeManager[id] : api == 5 || api > 9 ? r.FrameManager[id] : api == 9 ? r.SectionCutManager[id] : (StructObj)r.PlateManager[id];
+      return api < 4 ? r.NodeManager[id] : api == 5 || api > 9 ? r.FrameManager[id] : api == 9 ? r.SectionCutManager[id] : r.PlateManager[id];
     }
 
     internal virtual ResultRow Make(StructObj o) => new ResultRow();
