@@ -13,7 +13,7 @@ namespace ZenviNia.Structure {
     }
 
     string lastRun = "";
-    internal string SapNm(StructObj o) => sn(o) != "" ? sn(o) : sapName(o);
+    internal string SapNm(StructObj o) => bakedName(o) != "" ? bakedName(o) : sapName(o);
 
     // The open model; once a session ended (endSession) a new one opens the file last analysed, whose results it keeps.
     cSapModel Sap(ref string log) {
