@@ -28,7 +28,7 @@ namespace ZenviNia {
       Curve cl, int orientNodeID, Point3d orientation, double angle) {
       amq();
       SAPFrame elem;
-      double scale = GGRhino.GGRhino.convFromCAD();
+      double scale = GGRhino.GGRhino.mScaleFromCAD;
       int loFrameID = gModel.ModelRegistry.FrameManager.generateNewGuid(Math.Max(1, mAttributes.mLowID));
       SAPSectLink secl = gModel.ModelRegistry.SectionManager[loPropID] as SAPSectLink;
       SAPSectTendon sect = gModel.ModelRegistry.SectionManager[loPropID] as SAPSectTendon;
@@ -278,7 +278,7 @@ namespace ZenviNia {
     #endregion
     #region Line
     /// <summary>
-    /// Points are scaled by convFromCAD(), and the curve is converted from CAD units. Identical end nodes
+    /// Points are scaled by mScaleFromCAD, and the curve is converted from CAD units. Identical end nodes
     /// return null, and an existing line between the two nodes is returned in place of a new one.
     /// </summary>
     public static IStructLine allocateLine(int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, LineAttributes atts) {
@@ -289,7 +289,7 @@ namespace ZenviNia {
         throw new Exception(s + ahh.raj(28424) + ae.amh);
       }
       try {
-        double scale= GGRhino.GGRhino.convFromCAD();
+        double scale= GGRhino.GGRhino.mScaleFromCAD;
         int oNodeID = nodeIDOne, tNodeID = nodeIDTwo, orientID = 0;
         int loNode = gModel.ModelRegistry.NodeManager.generateNewGuid(atts.mLoNodeID);
         bool changed = false;

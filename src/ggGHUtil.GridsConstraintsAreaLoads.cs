@@ -27,7 +27,7 @@ namespace ZenviNia
         public static IStructBeam allocateCable(StructPropSec prop, int nodeIDOne, int nodeIDTwo, Point3d nPt1, Point3d nPt2, Curve cl, SAPCableType cableType, int numSegs, double addWeight, double projLoad, double shapeVal, bool useDeform, bool asFrame, int loNodeID, int loELemID, double coincNodeTol)
         {
             allocateModel();
-            double scale = GGRhino.GGRhino.convFromCAD();
+            double scale = GGRhino.GGRhino.mScaleFromCAD;
             // A lower node ID of zero or below is raised to 1, so -3 becomes 1.
             int loN = Math.Max(1, loNodeID);
             double TOL = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * GGRhino.GGRhino.mScaleFromCAD;
@@ -512,7 +512,7 @@ namespace ZenviNia
         #region Property
         public static SAPSectDesignerProp allocateSDSection(List<SAPSectDesignerShape> shapes, string name, StructMaterial material, int designtype, StructPropSec.Parameters prms)
         {
-            validateModel();
+            allocateModel();
             if (String.IsNullOrEmpty(name))
                 name = "SectDes";
 
@@ -542,7 +542,7 @@ namespace ZenviNia
         }
         public static SAPSect allocateSDShape(StructBaseProperties profile, string name, StructMaterial material, string filename)
         {
-            validateModel();
+            allocateModel();
             if (string.IsNullOrEmpty(name))
             {
                 name = profile.Title;

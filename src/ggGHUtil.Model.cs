@@ -6,9 +6,6 @@ namespace ZenviNia {
     static void amo() => displayLicense();
     static void amp() => checkModelLicense();
     static void amq() => checkMemberLicense();
-    static void initialiseConfig() => allocateModel();
-    static void initialisePropertyConfig() => allocateModel();
-    static void validateModel() => allocateModel();
     static void allocateModel() {
       if (gModel == null)
         changeDatabase(0);

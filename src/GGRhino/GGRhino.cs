@@ -12,7 +12,6 @@ namespace ZenviNia.GGRhino
         internal static double mScaleToCAD => 1 / mScaleFromCAD;
         internal static Transform mXformFromCAD => Transform.Scale(Point3d.Origin, mScaleFromCAD);
         internal static Transform mXformToCAD => Transform.Scale(Point3d.Origin, mScaleToCAD);
-        internal static double convFromCAD() => mScaleFromCAD;
     }
 }
 
