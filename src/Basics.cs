@@ -14,9 +14,8 @@ namespace ZenviNia
     internal class ai
     {
         internal bool bSuppressLicense;
-        internal bool ain = true;
-        internal bool aim = true;
-        internal double ajq;
+        internal bool BakeAreas = true;
+        internal bool BakeElements = true;
     }
 
     internal static class j

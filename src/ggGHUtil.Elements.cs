@@ -387,7 +387,7 @@ namespace ZenviNia {
       f.setLayer(StructureModel.Document.Attributes.LayerIndex);
       foreach (int id in f.NodeIDs)
         bakeNode(rhinoDoc, gModel.ModelRegistry.NodeManager[id]);
-      if (StructureModel.Settings.ain)
+      if (StructureModel.Settings.BakeAreas)
         f.bake(rhinoDoc);
       GGRhinoUtil.Instance.ChangeState.Suppressed = b;
       return f.Guid;
@@ -524,7 +524,7 @@ namespace ZenviNia {
       if (nd != null && !nd.cnu)
         bakeNode(rhinoDoc, nd);
       elem2.setLayer(StructureModel.Document.Attributes.LayerIndex);
-      if (StructureModel.Settings.aim) {
+      if (StructureModel.Settings.BakeElements) {
         // A section missing from this model is copied from the model the element came from.
         if (gModel.ModelRegistry.SectionManager[elem2.PropID] == null)
           gModel.ModelRegistry.SectionManager.Add(new SAPSect(((elem as StructElem)?.Registry ?? gModel.ModelRegistry).SectionManager[elem2.PropID]));

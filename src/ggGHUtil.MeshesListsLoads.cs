@@ -87,7 +87,6 @@ namespace ZenviNia
                 int nodeID4 = nodeIDFour;
                 int lowNode = lowNodeID;
 
-                var model = StructureModel.Settings.ajq;
                 bool returnAll = true;
                 bool added = false;
                 SAP.SAPArea feTri = null;
