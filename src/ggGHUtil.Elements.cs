@@ -349,7 +349,7 @@ namespace ZenviNia {
     #endregion Line Regions
     #region Wall
     /// <summary>
-    /// The flag read by isSuppressed is restored with restore before returning. An unknown area returns
+    /// The flag read by isSuppressed is restored through Suppressed before returning. An unknown area returns
     /// Guid.Empty.
     /// </summary>
     public static Guid bakeArea(IStructArea area) {
@@ -360,7 +360,7 @@ namespace ZenviNia {
         return Guid.Empty;
       if (!StructureModel.Document.Attached)
         StructureModel.Document.attach(gModel, true, false);
-      GGRhinoUtil.Instance.ChangeState.restore(b);
+      GGRhinoUtil.Instance.ChangeState.Suppressed = b;
       return elem.Guid;
     }
     public static void releaseArea(int id) {

@@ -389,7 +389,7 @@ namespace ZenviNia {
         StructureModel.Document.attach(gModel, true, false);
       }
       n.bake(rhinoDoc);
-      GGRhinoUtil.Instance.ChangeState.restore(changesSuppressed);
+      GGRhinoUtil.Instance.ChangeState.Suppressed = changesSuppressed;
       return n.Guid;
     }
     public static IStructNode allocatePoint(Rhino.Geometry.Point3d pt, StructNodeAttributes atts, int loID, double tol) {

@@ -25,7 +25,6 @@ namespace ZenviNia
             internal bool isSuppressed() => suppressed;
             internal void suppress() => suppressed = true;
             internal bool Suppressed { set { suppressed = value; } }
-            internal void restore(bool b) => suppressed = b;
         }
         internal static GGRhinoUtil Instance { get; } = new GGRhinoUtil();
         internal ChangeSuppression ChangeState = new ChangeSuppression();
